@@ -1,0 +1,10 @@
+using Cloo;
+
+namespace Milabex.DSP.Filters
+{
+    class OpenCLDFT
+    {
+
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZENRITIX.Framework
+{
+    public abstract class AreaAnalysis
+    {
+        public abstract ReportSection Generate();
+    }
+}

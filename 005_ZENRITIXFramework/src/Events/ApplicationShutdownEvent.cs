@@ -1,0 +1,7 @@
+namespace ZENRITIX.Framework.Events
+{
+    public class ApplicationShutdownEvent : FrameworkEvent<ApplicationEventArgs>
+    {
+
+    }
+}

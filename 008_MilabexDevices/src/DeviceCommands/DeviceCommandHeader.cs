@@ -1,0 +1,19 @@
+/*
+ * Holds only a CommandType as protobuf field 1, the value IMessageSerializer.DeserializeCommand
+ * takes to choose the command type.
+ */
+namespace Milabex.Devices.DeviceCommands
+{
+    using ProtoBuf;
+
+    namespace Milabex.Devices.DeviceMessages
+    {
+        [ProtoContract]
+        public class DeviceCommandHeader 
+        {
+
+            [ProtoMember(1)]
+            public DeviceCommandType CommandType { get; set; }
+        }
+    }
+}

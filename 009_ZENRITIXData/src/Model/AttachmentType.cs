@@ -1,0 +1,9 @@
+namespace ZENRITIX.Data.Model
+{
+    public enum AttachmentType
+    {
+        PrimaryImage = 1,
+        Document = 2,
+        DXFModel = 3
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+
+namespace ZENRITIX.Data.Model
+{
+    public enum ControlPointBehavior
+    {
+        Position,
+        Parameter,
+        Rotation,
+    }
+
+    public interface IControlPoint
+    {
+        ControlPointBehavior Behavior { get; }
+        Point Position { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZENRITIX.Data.Model
+{
+    public interface IHasDocument
+    {
+        void OpenDocument();
+    }
+}

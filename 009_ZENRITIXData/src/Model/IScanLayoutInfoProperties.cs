@@ -1,0 +1,7 @@
+namespace ZENRITIX.Data.Model
+{
+    public interface IScanLayoutInfoProperties
+    {
+        void RaisePropertyChanged(string name);
+    }
+}

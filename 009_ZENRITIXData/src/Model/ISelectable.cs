@@ -1,0 +1,14 @@
+using System;
+using System.Windows;
+
+namespace ZENRITIX.Data.Model
+{
+    public interface ISelectable
+    {
+        bool IsSelected { get; set; }
+        Rect WorldBounds { get; set; }
+        event EventHandler BoundsChanged;
+        bool InActualBounds(Point point, double zoom);
+        int ZIndex { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZENRITIX.Data.Model
+{
+    public enum MarkerType
+    {
+        GreenPin,
+        RedPin,
+        YellowPin,
+        BluePin,
+        AScanPin
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZENRITIX.Data.Model
+{
+    public enum MaterialType
+    {
+        Unknown = 1,
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZENRITIX.Data.Model
+{
+    public enum PatchPlateType
+    {
+        Rectangular = 1,
+        Tombstone = 2
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZENRITIX.Data.Model
+{
+    public enum PlateType
+    {
+        Rectangular = 1,
+        Annular = 2,
+        Sketch = 3
+    }
+}

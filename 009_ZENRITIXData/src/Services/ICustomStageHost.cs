@@ -1,0 +1,10 @@
+namespace ZENRITIX.Data.Services
+{
+    public interface ICustomStageHost
+    {
+        /// <summary>
+        /// Определяет, представляет ли объект к визуализации собственную кастомную сцену.
+        /// </summary>
+        bool HasCustomStage();
+    }
+}

@@ -1,0 +1,23 @@
+namespace ZENRITIX.Data.Versioning.Updates
+{
+    public class VersionUpdate_2_27 : VersionUpdate
+    {
+        public override int ApplicationVersion
+        {
+            get { return 2; }
+        }
+
+        public override int ScriptNumber
+        {
+            get { return 27; }
+        }
+
+        public override void Apply()
+        {
+            ExecuteSQL("insert into Parameters (Name, ModuleName, GroupName, DefaultValue, ParameterType)" +
+                            "values ('param_AutoOpenAScans','Layout','Layout','true','boolean')");
+
+            base.Apply();
+        }
+    }
+}

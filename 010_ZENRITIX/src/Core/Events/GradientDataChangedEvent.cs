@@ -1,0 +1,10 @@
+/*
+ * The event key for gradient changes, carrying GradientDataEventArgs.
+ */
+namespace ZENRITIX.Core.Events
+{
+    public class GradientDataChangedEvent : PubSubEvent<GradientDataEventArgs>
+    {
+
+    }
+}

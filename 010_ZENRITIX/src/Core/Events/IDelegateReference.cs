@@ -1,0 +1,9 @@
+using System;
+
+namespace ZENRITIX.Core.Events
+{
+    public interface IDelegateReference
+    {
+        Delegate Target { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZENRITIX.Core.Graphics.Filters
+{
+    public enum FilterControlType
+    {
+        Boolean,
+        FloatingPoint,
+        Integer
+    }
+}

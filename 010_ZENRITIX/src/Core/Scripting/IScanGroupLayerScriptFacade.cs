@@ -1,0 +1,7 @@
+namespace ZENRITIX.Core.Scripting
+{
+    public interface IScanGroupLayerScriptFacade
+    {
+        string Name { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZENRITIX.Core.Scripting
+{
+    public interface IScriptExtension
+    {
+        string Name { get; }
+
+        string Description { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZENRITIX.Core.Scripting
+{
+    public class PackageScriptFileType
+    {
+        public PackageScriptFileType()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZENRITIX.Core.Services
+{
+    public interface IGradientEditorService
+    {
+        bool IsEnabled { get; set; }
+    }
+}

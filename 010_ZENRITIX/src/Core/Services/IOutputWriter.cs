@@ -1,0 +1,7 @@
+namespace ZENRITIX.Core.Services
+{
+    public interface IOutputWriter
+    {
+        void Write(string message);
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZENRITIX.Core.Services
+{
+    public interface IPropertyEditorService
+    {
+        object SelectedObject { get; }
+
+        void Refresh();
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZENRITIX.Core.Services
+{
+    public enum ScriptFileType
+    {
+        CSharp,
+        XAML,
+        Reference,
+        Unknown
+    }
+}

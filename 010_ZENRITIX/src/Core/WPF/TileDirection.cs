@@ -1,0 +1,8 @@
+namespace ZENRITIX.Core.WPF
+{
+    public enum TileDirection
+    {
+        Horizontal,
+        Vertical
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZENRITIX.Floormap.Services.Importers
+{
+    public enum SegmentDataSource
+    {
+        Top,
+        Bottom,
+        TopAndBottom
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZENRITIX.Floormap.Services
+{
+    public enum PlateSide
+    {
+        Top,
+        Bottom
+    }
+}

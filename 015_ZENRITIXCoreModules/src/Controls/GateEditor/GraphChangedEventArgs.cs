@@ -1,0 +1,11 @@
+using System;
+
+namespace ZENRITIX.CoreModules.Controls.GateEditor
+{
+    public class GraphChangedEventArgs : EventArgs
+    {
+        public GraphChangedEventArgs()
+        {
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Windows;
+using ZENRITIX.CoreModules.BLL;
+using ZENRITIX.CoreModules.Graphics.DXF;
+using ZENRITIX.CoreModules.Graphics.Filters;
+using ZENRITIX.CoreModules.Graphics.Scans;
+using ZENRITIX.Core.Controls;
+using ZENRITIX.Core.Data;
+using ZENRITIX.Core.Graphics.Filters;
+using ZENRITIX.Core.Graphics.Framework;
+using ZENRITIX.Core.Services;
+using ZENRITIX.Data;
+using ZENRITIX.Data.EF;
+using ZENRITIX.Data.Services;
+using ZENRITIX.Framework.Graphics;
+using ZENRITIX.Framework.Graphics.Surfaces;
+using Milabex.WPF.Services;
+using Matrix = ZENRITIX.Framework.Graphics.Matrix;
+
+namespace ZENRITIX.CoreModules.Graphics.Rendering
+{
+    /// <summary>
+    /// Layout render stage for filters
+    /// </summary>
+    public partial class FilterRenderStage : ILayoutRenderStage
+    {
+        public bool IsDataStage => false;
+    }
+}

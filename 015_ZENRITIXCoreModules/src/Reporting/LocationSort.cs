@@ -1,0 +1,6 @@
+namespace ZENRITIX.CoreModules.Reporting
+{
+    public class LocationSort
+    {
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Passes a single numeric value to a compass display.
+ */
+namespace ZENRITIX.CoreModules.Services
+{
+    public interface ICompassViewerService
+    {
+        void SetCompass(double value);
+    }
+}

@@ -1,0 +1,4 @@
+namespace ZENRITIX.CoreModules.ViewModels
+{
+    public enum DocumentToolMode { Select, Drag, RectangleSelect, None }
+}

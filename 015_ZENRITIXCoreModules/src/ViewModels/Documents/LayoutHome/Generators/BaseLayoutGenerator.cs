@@ -1,0 +1,7 @@
+namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Generators
+{
+    public abstract class BaseLayoutGenerator
+    {
+        public abstract void Execute(LayoutManager layoutManager);
+    }
+}

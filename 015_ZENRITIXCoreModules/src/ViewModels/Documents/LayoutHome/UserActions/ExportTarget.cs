@@ -1,0 +1,4 @@
+namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
+{
+    public enum ExportTarget { Clipboard, File }
+}

@@ -1,0 +1,12 @@
+namespace ZENRITIX.CoreModules.ViewModels.Tools
+{
+    class MeasurementType
+    {
+        
+
+
+        public MeasurementType()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Forms;
+using Antlr4.StringTemplate;
+using MilaBex.FileFormats.ReportingTank;
+using MilaBex.Forms;
+
+
+namespace MilaBex.FileFormats
+{
+    public partial class TemplateErrorListener : ITemplateErrorListener
+    {
+    }
+}
