@@ -93,8 +93,8 @@ namespace ZENRITIX.LicenseServer.Data
         }
 
         /// <summary>
-        /// Compares case-insensitively against every adapter, including loopback and all-zero ones,
-        /// without the filtering Value applies.
+        /// Compares case-insensitively against every adapter with a usable address; empty
+        /// (loopback) and all-zero addresses never match, so a blank hid is not valid anywhere.
         /// </summary>
         public static bool IsValid(string checkAddress)
         {
@@ -103,7 +103,7 @@ namespace ZENRITIX.LicenseServer.Data
             foreach (NetworkInterface ni in netWorkInterfaces)
             {
                 PhysicalAddress address = ni.GetPhysicalAddress();
-                if (address != null && address.ToString().ToUpper() == checkAddress.ToUpper())
+                if (address != null && !IsEmptyAddress(address) && address.ToString().ToUpper() == checkAddress.ToUpper())
                 {
                     return true;
                 }

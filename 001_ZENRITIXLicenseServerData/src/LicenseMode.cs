@@ -1,5 +1,6 @@
 /*
- * Names three licence modes: none, service plan and full.
+ * Names the licence modes: none, service plan and full, and the modes ZENRITIX Reporting sets
+ * from a licence: time limited, standard and professional.
  */
 namespace ZENRITIX.LicenseServer.Data
 {
@@ -7,6 +8,9 @@ namespace ZENRITIX.LicenseServer.Data
     {
         None,
         ServicePlan,
-        Full
+        Full,
+        TimeLimited,
+        Standard,
+        Professional
     }
 }

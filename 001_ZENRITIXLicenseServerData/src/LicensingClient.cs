@@ -5,7 +5,6 @@ using System.Xml;
 using System.Security.Cryptography.Xml;
 using System.Security.Cryptography;
 using System.IO;
-using System.Reflection;
 using System.Net.Http;
 using NLog;
 using ZENRITIX.LicenseServer.Data.Model;
@@ -27,6 +26,12 @@ namespace ZENRITIX.LicenseServer.Data
         public static string LicenseeName = null;
         public static string LicenseeCompany = null;
         public static string LicenseType = null;
+        public static string LicenseKey = null;
+
+        /// <summary>
+        /// Mode the application runs in, set by its start from the licence's modules.
+        /// </summary>
+        public static LicenseMode LicenseMode;
 
         public static string ErrorMessage;
         public static Dictionary<string, ModuleInfo> Modules;
@@ -52,6 +57,9 @@ namespace ZENRITIX.LicenseServer.Data
 
         public static void LoadLicense(string path, string product)
         {
+            // Cleared first, so a missing, unreadable or rejected file never keeps the result of
+            // an earlier load.
+            FoundValidLicense = false;
             var doc = new XmlDocument();
             // A null XmlResolver stops the parser from fetching external entities or DTDs named in
             // the file.
@@ -63,6 +71,7 @@ namespace ZENRITIX.LicenseServer.Data
 
         public static void LoadLicenseXML(string xml, string product)
         {
+            FoundValidLicense = false;
             var doc = new XmlDocument();
             // A null XmlResolver stops the parser from fetching external entities or DTDs named in
             // the string.
@@ -89,6 +98,28 @@ namespace ZENRITIX.LicenseServer.Data
             LicenseeName = null;
             LicenseeCompany = null;
             LicenseType = "Trial";
+            LicenseKey = null;
+        }
+
+        /// <summary>
+        /// Returns to the state without a licence, as after the licence file is deleted; no module
+        /// stays available.
+        /// </summary>
+        public static void LoadReadonlyLicense()
+        {
+            LoadTrialLicense();
+            LicenseType = "Readonly";
+            Modules = new Dictionary<string, ModuleInfo>();
+        }
+
+        /// <summary>
+        /// True when a valid licence is loaded and lists the module with an expiry not yet passed.
+        /// </summary>
+        public static bool ModuleAvailable(string module)
+        {
+            ModuleInfo info;
+            return FoundValidLicense && module != null && Modules != null
+                && Modules.TryGetValue(module, out info) && DateTime.Now <= info.Expires;
         }
 
         /// <summary>
@@ -155,8 +186,8 @@ namespace ZENRITIX.LicenseServer.Data
             XmlNode xnode = licenseDoc.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0];
             verifier.LoadXml((XmlElement)xnode);
 
-            // A bad signature sets neither FoundValidLicense nor ErrorMessage, so callers see only
-            // that no valid license was found, and any message left from an earlier call remains.
+            // A bad signature sets no ErrorMessage, so callers see only that no valid license was
+            // found (FoundValidLicense was cleared by the load), and any earlier message remains.
             if (verifier.CheckSignature(key) && SignatureCoversDocument(verifier, licenseDoc))
             {
                 // This must come after the signature check so that no unsigned value ever reaches
@@ -208,6 +239,7 @@ namespace ZENRITIX.LicenseServer.Data
             LicenseeName = license.SelectSingleNode("licensee").SelectSingleNode("contact").InnerText;
             LicenseeCompany = license.SelectSingleNode("licensee").SelectSingleNode("company").InnerText;
             LicenseType = license.SelectSingleNode("type").InnerText;
+            LicenseKey = license.SelectSingleNode("customerkey")?.InnerText;
 
             Modules = new Dictionary<string, ModuleInfo>();
             foreach (XmlElement module in license.SelectNodes("modules/module"))
@@ -255,6 +287,18 @@ namespace ZENRITIX.LicenseServer.Data
             httpClient.DefaultRequestHeaders.Add("Access-Token", authenticationResponse.AccessToken);
 
             return authenticationResponse;
+        }
+
+        /// <summary>
+        /// Sends the contact e-mail registered for the licence key to the service
+        /// (LicenseRepository.RegisterContact on its side).
+        /// </summary>
+        public static void RegisterLicenseContact(string key, string contactEmail)
+        {
+            RegisterContactRequest request = new RegisterContactRequest() { Key = key, ContactEmail = contactEmail };
+            HttpResponseMessage response = httpClient.PostAsJsonAsync("api/licenses/registercontact", request).Result;
+            if (!response.IsSuccessStatusCode)
+                ErrorMessage = response.Content.ReadAsStringAsync().Result;
         }
 
         public static void Logout()

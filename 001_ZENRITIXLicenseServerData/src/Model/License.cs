@@ -64,6 +64,16 @@ namespace ZENRITIX.LicenseServer.Data.Model
         public string SerialNumber { get; set; }
 
         /// <summary>
+        /// Serial number of the customer's system and e-mail of its contact, as registered by the
+        /// client after activation (LicenseRepository.RegisterContact).
+        /// </summary>
+        [MaxLength(100)]
+        public string SystemSerialNumber { get; set; }
+
+        [MaxLength(100)]
+        public string ContactEmail { get; set; }
+
+        /// <summary>
         /// Mapped through ProductTypeId, not a ProductId column.
         /// </summary>
         [ForeignKey("ProductTypeId")]
