@@ -6,7 +6,7 @@ namespace Milabex.DSP
         /// Returns the sample rate of the supplied PCM format value
         /// https://msdn.microsoft.com/en-us/library/windows/desktop/aa914457.aspx
         /// </summary>
-        public static double ToHz(int _value)
+        public static double ToHz(this int _value)
         {
             switch(_value)
             {
@@ -14,7 +14,7 @@ namespace Milabex.DSP
                 case 1: return 25;  // 25
                 case 2: return 12.5; // 12.5
                 case 3: return 6.25; // 6.25
-                default: return (_value / 1000); // 8, 16, 22, 44: kHz
+                default: return (_value / 1000.0); // 8, 16, 22.05, 44.1: kHz
             }
         }
     }

@@ -108,6 +108,19 @@ namespace Milabex.DSP
         }
 
         /// <summary>
+        /// Performs a peak detection with a threshold given as a percentage of the signal's height:
+        /// of its peak-to-peak range when <paramref name="relativeToRange"/>, else of its maximum value.
+        /// </summary>
+        public void PeakDetect(ThreshHoldPercent thresholdPercent, bool detectMaxFirst, bool relativeToRange, out List<DataPoint1D<T>> minima, out List<DataPoint1D<T>> maxima)
+        {
+            double max = internalData.Length == 0 ? 0 : Convert.ToDouble(GetMaxValue());
+            double height = relativeToRange && internalData.Length > 0 ? max - Convert.ToDouble(GetMinValue()) : max;
+            T threshold = (T)Convert.ChangeType(height * (int)thresholdPercent / 100.0, typeof(T));
+
+            PeakDetect(threshold, detectMaxFirst, out minima, out maxima);
+        }
+
+        /// <summary>
         /// Performs a peak detection on the internal buffer
         /// </summary>
         public void PeakDetect(T threshold, bool detectMaxFirst, out List<DataPoint1D<T>> minima, out List<DataPoint1D<T>> maxima)

@@ -477,14 +477,14 @@ namespace Milabex.DSP.UT
             List<DataPoint1D<byte>> maxima2;
             List<DataPoint1D<byte>> minima2;
 
-            gateSource.PeakDetect(1, true, out maxima2, out minima2);
+            gateSource.PeakDetect(1, true, out minima2, out maxima2);
 
-            minima2 = minima2.Where(p => p.X >= gateToCalculate.CalculatedGateStartX && p.X <= gateToCalculate.CalculatedGateEndX).Select(pt => pt).ToList();
+            maxima2 = maxima2.Where(p => p.X >= gateToCalculate.CalculatedGateStartX && p.X <= gateToCalculate.CalculatedGateEndX).Select(pt => pt).ToList();
 
-            if (minima2.Count > 0)
+            if (maxima2.Count > 0)
             {
                 // find the highest peak                
-                var maxPeak = minima2.OrderByDescending(p => p.Value).First();
+                var maxPeak = maxima2.OrderByDescending(p => p.Value).First();
 
                 if (maxPeak.Value == 255)
                 {
@@ -1068,7 +1068,7 @@ namespace Milabex.DSP.UT
                 return false;
             }
 
-            if (flankMin.X < gate.CalculatedGateStartX && flankMax.X < gate.CalculatedGateStartY)
+            if (flankMin.X < gate.CalculatedGateStartX && flankMax.X < gate.CalculatedGateStartX)
             {
                 return false;
             }

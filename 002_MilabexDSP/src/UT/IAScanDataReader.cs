@@ -29,7 +29,7 @@ namespace Milabex.DSP.UT
         /// <param name="dataWidth"></param>
         /// <param name="offset"></param>
         /// <returns></returns>
-        SignalBuffer1D<byte> GetAscanBuffer(string ascanPath, Point scanPosition, int dataWidth, int offset);
+        SignalBuffer1D<byte> GetAscanBuffer(string ascanPath, Point scanPosition, int dataWidth, int offset = 0);
 
         /// <summary>
         /// Header containing information about the ascan data.

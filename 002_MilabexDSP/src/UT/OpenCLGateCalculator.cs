@@ -88,7 +88,7 @@ namespace Milabex.DSP.UT
             return gateResults;
         }
 
-        public int Amplitude_CPU(int gateIndex, int gateStart, int gateEnd, int gateLevel, int ascanOffset, ref byte[] sourceData, float dataMultiplier)
+        public int Amplitude_CPU(int gateIndex, int gateStart, int gateEnd, int gateLevel, int ascanOffset, ref byte[] sourceData, float dataMultiplier = 1.0f)
         {
             int maxAmplitude = 0;
             for (int idx = gateStart; idx < gateEnd; idx++)
@@ -194,6 +194,8 @@ namespace Milabex.DSP.UT
 
         public void Reset()
         {
+            if (commands == null)
+                return;
             commands.Flush();
             commands.Finish();
         }

@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using System.Linq;
+using Milabex.DSP;
+using Milabex.DSP.UT;
+using Milabex.IO.AScan;
+using Xunit;
+
+namespace Milabex.DSP.Tests
+{
+    public class GateCalculatorTests
+    {
+        private const double SampleRateMHz = 50;
+        private const double Velocity = 5.92; // mm/µs, steel
+
+        // interface echo at sample 100, back wall at 300
+        private static readonly byte[] AScan = SignalTests.EchoTrain(512, 100, 230, 300, 180);
+
+        private static AScanGateInfo Gate(string name, AScanGateType type, double startX, double endX, int levelFromBottom, int measureFrom = -1)
+        {
+            return new AScanGateInfo
+            {
+                Name = name,
+                Type = type,
+                GateStartX = startX,
+                GateEndX = endX,
+                GateStartY = 255 - levelFromBottom,
+                GateEndY = 255 - levelFromBottom,
+                IndexOfGateToMeasureFrom = measureFrom,
+                Velocity = Velocity
+            };
+        }
+
+        private static void Calculate(List<AScanGateInfo> gates)
+        {
+            var buffer = new SignalBuffer1D<byte>(AScan);
+            List<DataPoint1D<byte>> minima, maxima;
+            buffer.PeakDetect(5, false, out minima, out maxima);
+            new GateCalculator().CalculateGates(gates, buffer, minima, maxima, SampleRateMHz);
+        }
+
+        [Fact]
+        public void CalculateGates_gives_each_gate_its_trigger_value_and_thickness()
+        {
+            var gates = new List<AScanGateInfo>
+            {
+                Gate("Interface", AScanGateType.Peak, 50, 150, 100),
+                Gate("Back wall", AScanGateType.Peak, 250, 350, 100, measureFrom: 0),
+                Gate("Formula", AScanGateType.Peak, 250, 350, 100),
+                Gate("Interface 2", AScanGateType.Peak, 50, 150, 100),
+                Gate("Missing", AScanGateType.Peak, 400, 500, 100)
+            };
+            gates[2].IndexOfGateToSubtract = 3; // 0 means no gate
+
+            Calculate(gates);
+
+            Assert.Equal(AScanGateStatus.Valid, gates[0].GateStatus);
+            Assert.Equal(100, gates[0].TriggerPoint.Value.X);
+            Assert.Equal(230, gates[0].TriggerPoint.Value.Y);
+
+            // thickness = v * t / 2 with t = 200 samples / 50 MHz = 4 µs
+            Assert.Equal(AScanGateStatus.Valid, gates[1].GateStatus);
+            Assert.Equal(300, gates[1].TriggerPoint.Value.X);
+            Assert.Equal(200, gates[1].GateValue);
+            Assert.Equal(Velocity * 4 / 2, gates[1].CalculatedValue.Value, 9);
+
+            // the formula gate: its own 300 samples less those of gate 3 (100)
+            Assert.Equal(300, gates[2].GateValue);
+            Assert.Equal(Velocity * 4 / 2, gates[2].CalculatedValue.Value, 9);
+
+            Assert.Equal(AScanGateStatus.Out_of_Range, gates[4].GateStatus);
+            Assert.Null(gates[4].TriggerPoint);
+        }
+
+        [Fact]
+        public void A_flank_before_the_gate_is_not_counted()
+        {
+            // the second flank inside the window is asked for, but only one echo lies inside it
+            var gates = new List<AScanGateInfo> { Gate("Flank", AScanGateType.Flank, 250, 350, 90, measureFrom: 0) };
+            gates[0].FlankToSelect = 2;
+
+            Calculate(gates);
+
+            Assert.Equal(AScanGateStatus.Out_of_Range, gates[0].GateStatus);
+
+            gates[0].FlankToSelect = 1;
+            Calculate(gates);
+            Assert.Equal(AScanGateStatus.Valid, gates[0].GateStatus);
+            Assert.Equal(298, gates[0].TriggerPoint.Value.X);
+        }
+
+        [Fact]
+        public void OmniPeak_gate_triggers_on_the_highest_peak_in_its_window()
+        {
+            var gates = new List<AScanGateInfo> { Gate("Omni", AScanGateType.OmniPeak, 50, 350, 100) };
+
+            Calculate(gates);
+
+            Assert.Equal(AScanGateStatus.Valid, gates[0].GateStatus);
+            Assert.Equal(100, gates[0].TriggerPoint.Value.X);
+        }
+
+        [Fact]
+        public void Kernel_simulator_agrees_with_the_gate_calculator()
+        {
+            var gates = new List<AScanGateInfo>
+            {
+                Gate("Interface", AScanGateType.Peak, 50, 150, 100),
+                Gate("Back wall", AScanGateType.Peak, 250, 350, 100, measureFrom: 0)
+            };
+            Calculate(gates);
+
+            var openCLGates = gates.Select(g => new OpenCLGateInfo
+            {
+                Level = (byte)(255 - g.GateStartY),
+                Start = (uint)g.GateStartX,
+                End = (uint)g.GateEndX,
+                FlankIndex = 1
+            }).ToArray();
+            byte[] data = AScan;
+            float[] results = new OpenCLGateCalculator().CalculateGatesKernel_CPU(openCLGates, openCLGates.Length, ref data);
+
+            int size = OpenCLGateCalculator.GATE_RESULT_SIZE;
+            Assert.Equal(gates[0].TriggerPoint.Value.X, results[OpenCLGateCalculator.PEAK_IDX]);
+            Assert.Equal(gates[1].TriggerPoint.Value.X, results[size + OpenCLGateCalculator.PEAK_IDX]);
+            Assert.Equal(gates[1].GateValue.Value, results[size + OpenCLGateCalculator.PEAK_IDX] - results[OpenCLGateCalculator.PEAK_IDX]);
+            Assert.Equal(gates[0].TriggerPoint.Value.Y, results[OpenCLGateCalculator.MAX_AMPLITUDE]);
+            Assert.Equal(1, results[size + OpenCLGateCalculator.TRIGGERED]);
+        }
+    }
+}
