@@ -112,7 +112,7 @@ namespace Milabex.Devices
                             }
                             else
                             {
-                                await Task.Delay(HEARTBEAT_UPDATE_DURATION);
+                                await Task.Delay(HEARTBEAT_UPDATE_DURATION, sessionHeartbeatState.CancellationToken.Token);
                             }
 
                             if (sessionHeartbeatState.CancellationToken.IsCancellationRequested)
@@ -126,8 +126,6 @@ namespace Milabex.Devices
                         }
                     }
                 }, sessionHeartbeatState.CancellationToken.Token);
-
-                sessionHeartbeatStates.Remove(sessionId);
             }
             else
             {

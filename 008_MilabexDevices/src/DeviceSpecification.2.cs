@@ -1,4 +1,3 @@
-using Milabex.Devices.Collections;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,7 +45,7 @@ namespace Milabex.Devices
         {
             var header = root.Elements().Where(e => e.Name == "DeviceHeader").First();
             DeviceName = header.Elements().Where(e => e.Name == "DeviceName").First().Value;
-            DeviceId = header.Elements().Where(e => e.Name == "DeviceName").First().Value;
+            DeviceId = header.Elements().Where(e => e.Name == "DeviceId").First().Value;
             MinimumProtocolVersionSupported = int.Parse( header.Elements().Where(e => e.Name == "MinimumProtocolVersionSupported").First().Value);
         }
 

@@ -13,15 +13,11 @@ namespace Milabex.Devices
     {
         void SerializeMessage(Stream destinationStream, IDeviceMessage message);
         void SerializeCommand(Stream destinationStream, IDeviceCommand command);
-        /// <summary>
-        /// The doubled path is the header's real namespace, because its file nests a second
-        /// namespace.
-        /// </summary>
-        void SerializeCommandHeader(Stream destinationStream, DeviceCommands.Milabex.Devices.DeviceMessages.DeviceCommandHeader header);
+        void SerializeCommandHeader(Stream destinationStream, DeviceCommandHeader header);
         void SerializeMessageHeader(Stream destinationStream, DeviceMessageHeader header);
         IDeviceMessage DeserializeMessage(Stream sourceStream, DeviceMessageType messageType);
         IDeviceCommand DeserializeCommand(Stream sourceStream, DeviceCommandType commandType);
-        DeviceCommands.Milabex.Devices.DeviceMessages.DeviceCommandHeader DeserializeCommandHeader(Stream sourceStream);
+        DeviceCommandHeader DeserializeCommandHeader(Stream sourceStream);
         DeviceMessageHeader DeserializeMessageHeader(Stream sourceStream);
     }
 }

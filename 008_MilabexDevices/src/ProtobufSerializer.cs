@@ -4,9 +4,27 @@ namespace Milabex.Devices
     using Milabex.Devices.DeviceMessages;
     using System;
     using System.IO;
+    using System.Reflection;
 
     public class ProtobufSerializer : IMessageSerializer
     {
+        static ProtobufSerializer()
+        {
+            // Mono lacks ICustomTypeProvider (DeviceParameter implements it): there the first look at
+            // a DeviceSpecification method that names DeviceParameter fails and later looks succeed,
+            // so that look is taken here, before protobuf-net takes it.
+            foreach (var method in typeof(DeviceSpecification).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                try
+                {
+                    var declaringType = method.DeclaringType;
+                }
+                catch (TypeLoadException)
+                {
+                }
+            }
+        }
+
         public void SerializeMessageHeader(Stream destinationStream, DeviceMessageHeader header)
         {
             ProtoBuf.Serializer.SerializeWithLengthPrefix(destinationStream, header, ProtoBuf.PrefixStyle.Fixed32);
@@ -56,6 +74,10 @@ namespace Milabex.Devices
                     ProtoBuf.Serializer.SerializeWithLengthPrefix(destinationStream, message as RobotsConnectedMessage, ProtoBuf.PrefixStyle.Fixed32);
                     break;
 
+                case DeviceMessageType.DeviceConnected:
+                    ProtoBuf.Serializer.SerializeWithLengthPrefix(destinationStream, message as DeviceConnectedMessage, ProtoBuf.PrefixStyle.Fixed32);
+                    break;
+
 
                 default:
                     throw new Exception("Unhandled message");
@@ -83,7 +105,7 @@ namespace Milabex.Devices
                     break;
 
                 case DeviceCommandType.SetDeviceParameter:
-                    ProtoBuf.Serializer.SerializeWithLengthPrefix(destinationStream, command as SetDeviceParameterCommand, ProtoBuf.PrefixStyle.Fixed32);
+                    SerializeSetDeviceParameterCommand(destinationStream, command);
                     break;
 
                 case DeviceCommandType.RequestHeartbeat:
@@ -125,6 +147,14 @@ namespace Milabex.Devices
                     ProtoBuf.Serializer.SerializeWithLengthPrefix(destinationStream, command as SetJoystickPositionCommand, ProtoBuf.PrefixStyle.Fixed32);
                     break;
 
+                case DeviceCommandType.SetDeviceParameters:
+                    ProtoBuf.Serializer.SerializeWithLengthPrefix(destinationStream, command as SetDeviceParametersCommand, ProtoBuf.PrefixStyle.Fixed32);
+                    break;
+
+                case DeviceCommandType.Stop:
+                    ProtoBuf.Serializer.SerializeWithLengthPrefix(destinationStream, command as StopCommand, ProtoBuf.PrefixStyle.Fixed32);
+                    break;
+
                 default:
                     throw new Exception("Unhandled command");
             }
@@ -160,6 +190,9 @@ namespace Milabex.Devices
                 case DeviceMessageType.DeviceControlGroupState:
                     return ProtoBuf.Serializer.DeserializeWithLengthPrefix<DeviceControlGroupStateMessage>(sourceStream, ProtoBuf.PrefixStyle.Fixed32);
 
+                case DeviceMessageType.RobotsConnected:
+                    return ProtoBuf.Serializer.DeserializeWithLengthPrefix<RobotsConnectedMessage>(sourceStream, ProtoBuf.PrefixStyle.Fixed32);
+
                 default:
                     throw new Exception("Unhandled message");
             }
@@ -182,7 +215,7 @@ namespace Milabex.Devices
                     return ProtoBuf.Serializer.DeserializeWithLengthPrefix<EndMFLScanAquisitionCommand>(sourceStream, ProtoBuf.PrefixStyle.Fixed32);
 
                 case DeviceCommandType.SetDeviceParameter:
-                    return ProtoBuf.Serializer.DeserializeWithLengthPrefix<SetDeviceParameterCommand>(sourceStream, ProtoBuf.PrefixStyle.Fixed32);
+                    return DeserializeSetDeviceParameterCommand(sourceStream);
 
                 case DeviceCommandType.SetDeviceParameters:
                     return ProtoBuf.Serializer.DeserializeWithLengthPrefix<SetDeviceParametersCommand>(sourceStream, ProtoBuf.PrefixStyle.Fixed32);
@@ -215,10 +248,25 @@ namespace Milabex.Devices
                 case DeviceCommandType.SetJoystickPosition:
                     return ProtoBuf.Serializer.DeserializeWithLengthPrefix<SetJoystickPositionCommand>(sourceStream, ProtoBuf.PrefixStyle.Fixed32);
 
+                case DeviceCommandType.Stop:
+                    return ProtoBuf.Serializer.DeserializeWithLengthPrefix<StopCommand>(sourceStream, ProtoBuf.PrefixStyle.Fixed32);
+
 
                 default:
                     throw new Exception("Unhandled command");
             }
+        }
+
+        // Kept out of the switches: DeviceParameter implements ICustomTypeProvider, which Mono lacks,
+        // and a method naming it cannot run there; the other commands then still can.
+        private void SerializeSetDeviceParameterCommand(Stream destinationStream, IDeviceCommand command)
+        {
+            ProtoBuf.Serializer.SerializeWithLengthPrefix(destinationStream, command as SetDeviceParameterCommand, ProtoBuf.PrefixStyle.Fixed32);
+        }
+
+        private IDeviceCommand DeserializeSetDeviceParameterCommand(Stream sourceStream)
+        {
+            return ProtoBuf.Serializer.DeserializeWithLengthPrefix<SetDeviceParameterCommand>(sourceStream, ProtoBuf.PrefixStyle.Fixed32);
         }
 
         public DeviceMessageHeader DeserializeMessageHeader(Stream sourceStream)

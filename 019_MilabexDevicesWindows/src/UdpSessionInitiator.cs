@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Net;
-using Milabex.Core;
 using System.Threading;
 using System.Net.Sockets;
 
@@ -39,6 +38,12 @@ namespace Milabex.Devices.Windows
         ProtobufSerializer serializer;
 
 
+        /// <summary>
+        /// The address GetLocalIPAddress routes towards (no packet is sent) to learn which local
+        /// address faces the devices; 127.0.0.1 keeps the initiator on this machine.
+        /// </summary>
+        public static string RouteProbeAddress { get; set; } = "10.0.0.1";
+
         public UdpSessionInitiator()
         {
             serializer = new ProtobufSerializer();
@@ -47,7 +52,7 @@ namespace Milabex.Devices.Windows
         {
             using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP))
             {
-                socket.Connect("10.0.0.1", 11111);
+                socket.Connect(RouteProbeAddress, 11111);
                 var endPoint = socket.LocalEndPoint as IPEndPoint;
                 return endPoint.Address.ToString();
             }
@@ -93,7 +98,15 @@ namespace Milabex.Devices.Windows
             while(running)
             {
                 IPEndPoint remoteEndpoint = new IPEndPoint(System.Net.IPAddress.Any, 0);
-                byte[] data = udpListener.Receive(ref remoteEndpoint);
+                byte[] data;
+                try
+                {
+                    data = udpListener.Receive(ref remoteEndpoint);
+                }
+                catch (Exception) when (!running)
+                {
+                    break;
+                }
                 string request = Encoding.ASCII.GetString(data);
 
                 if (request == CLIENT_REQUEST_SESSION_ADDRESS_TCPIP)
@@ -116,9 +129,25 @@ namespace Milabex.Devices.Windows
         {
             while (running)
             {
-                TcpClient tcpClient = sessionListener.AcceptTcpClient();
+                TcpClient tcpClient;
+                try
+                {
+                    tcpClient = sessionListener.AcceptTcpClient();
+                }
+                catch (Exception) when (!running)
+                {
+                    break;
+                }
 
-                StartTcpSession(tcpClient);
+                try
+                {
+                    StartTcpSession(tcpClient);
+                }
+                catch (Exception)
+                {
+                    // A client that does not introduce itself as a device gets no session.
+                    tcpClient.Close();
+                }
 
                 Thread.Sleep(10);
             }
@@ -139,6 +168,7 @@ namespace Milabex.Devices.Windows
         {
             NamedPipeSessionHandler pipeSession = new NamedPipeSessionHandler(pipeName);
             namedPipeSessions.Add(pipeName, pipeSession);
+            pipeSession.SessionStarted += SharedMemorySessionHandler_SessionStarted;
         }
 
         /// <summary>
@@ -161,9 +191,16 @@ namespace Milabex.Devices.Windows
             }
         }
 
+        public void StartProcess(string path)
+        {
+            System.Diagnostics.Process.Start(path);
+        }
+
         public void Stop()
         {
+            running = false;
             this.sessionListener.Stop();
+            this.udpListener.Close();
         }
     }
 }

@@ -6,14 +6,11 @@ namespace Milabex.Devices.DeviceCommands
 {
     using ProtoBuf;
 
-    namespace Milabex.Devices.DeviceMessages
+    [ProtoContract]
+    public class DeviceCommandHeader 
     {
-        [ProtoContract]
-        public class DeviceCommandHeader 
-        {
 
-            [ProtoMember(1)]
-            public DeviceCommandType CommandType { get; set; }
-        }
+        [ProtoMember(1)]
+        public DeviceCommandType CommandType { get; set; }
     }
 }

@@ -8,6 +8,7 @@ namespace Milabex.Devices.DeviceCommands
     using Milabex.Devices.Common;
     using System;
 
+    [ProtoContract]
     public class SetDeviceOrientationRelativeCommand : IDeviceCommand
     {
 

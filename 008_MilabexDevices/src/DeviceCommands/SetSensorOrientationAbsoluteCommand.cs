@@ -16,7 +16,7 @@ namespace Milabex.Devices.DeviceCommands
         {
             get
             {
-                return DeviceCommandType.SetDeviceOrientationRelative;
+                return DeviceCommandType.SetDeviceOrientationAbsolute;
             }
         }
 

@@ -272,7 +272,14 @@ namespace MilaBex.Controls
             // TopMost is set again and the window asks for the foreground when it loads, so the
             // dialog is not left hidden behind other windows.
             this.TopMost = true;
-            SetForegroundWindow(this.Handle);
+            try
+            {
+                SetForegroundWindow(this.Handle);
+            }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+            {
+                // Not every platform has user32; TopMost still brings the dialog up.
+            }
         }
     }
 }

@@ -71,7 +71,7 @@ namespace MilaBex.Forms {
             // pictureBox1
             // 
             resources.ApplyResources(this.pictureBox1, "pictureBox1");
-            this.pictureBox1.Image = global::MilaBex.Properties.Icons.fm3_sims;
+            this.pictureBox1.Image = global::MilaBex.Icons.fm3_sims;
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.TabStop = false;
             // 

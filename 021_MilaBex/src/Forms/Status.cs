@@ -8,7 +8,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using MilaBex.Properties;
 
 namespace MilaBex.Forms
 {

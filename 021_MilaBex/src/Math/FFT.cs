@@ -5,7 +5,7 @@
 using System;
 using System.Threading.Tasks;
 
-namespace MilaBex.Math
+namespace MilaBex.Maths
 {
     /// <summary>
     /// Alterd class that allows for the implimentation of different

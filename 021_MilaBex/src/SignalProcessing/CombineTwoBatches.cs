@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Generic_Conveyors_Sim;
-using Generic_Conveyors_Sim.File_Handling;
 
 
 namespace MilaBex.SignalProcessing

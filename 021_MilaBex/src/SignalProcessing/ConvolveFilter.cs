@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MilaBex.Tools;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 

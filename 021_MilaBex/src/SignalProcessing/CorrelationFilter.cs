@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AForge.Math;
-using MilaBex.Tools;
 
 namespace MilaBex.SignalProcessing
 {

@@ -335,7 +335,11 @@ namespace MilaBex.SignalProcessing
             // One threshold per entry.
             double[] thresholds = { 0.7, 0.7, 0.7, 0.7 };
             // BatchALL applies the modulating filter with all four batch flags set.
-            FilterList.Add(new ModulatingFilter("BSF", "FFT", BatchALL, 2.0, false));
+            FilterList.Add(new ModulatingFilter("BSF", "FFT", BatchALL, 2.0, false)
+            {
+                AlongFilters = { HighPassValuesBFIR_Along, LowPassValuesBFIR_Along },
+                AcrossFilters = { LowPassValuesBFIR_Across, HighPassValuesBFIR_Across }
+            });
             FilterList.Add(new BlobDetectionOrganic("FFT", thresholds));
         }
 

@@ -7,7 +7,6 @@ using System.IO.Pipes;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
-using MilaBex.Properties;
 
 namespace MilaBex.SignalProcessing
 {
@@ -17,6 +16,10 @@ namespace MilaBex.SignalProcessing
         private static MinimumDataLengthDlgt fn;
 
         public static int MinimumFilterLength;
+        /// <summary>
+        /// The top/bottom settings file (TopBottomSettings.xml) the filter chain reads.
+        /// </summary>
+        public static string TopBottomSettingsFile;
 
         public delegate void MinimumDataLengthDlgt(int length);
 
@@ -67,7 +70,7 @@ namespace MilaBex.SignalProcessing
 
                         result.CopyTo(outPipe);
                         outPipe.Flush();
-                        outPipe.WaitForPipeDrain();
+                        try { outPipe.WaitForPipeDrain(); } catch (PlatformNotSupportedException) { } // Mono has no pipe drain
                     }
                 }
             }
@@ -97,7 +100,7 @@ namespace MilaBex.SignalProcessing
                 {
                     if (input.Config != null)
                     {
-                        sandbox.SetCalibrationPeaks(input.Config, input.Config.CalFilename);
+                        sandbox.SetCalibrationPeaks(input.Config, input.TopBottomSettingsFile);
                     }
 
                     sandbox.SetPlateThickness(input.Thickness);
@@ -161,7 +164,7 @@ namespace MilaBex.SignalProcessing
             {
                 if (config != null)
                 {
-                    sandbox.SetCalibrationPeaks(config, config.CalFilename);
+                    sandbox.SetCalibrationPeaks(config, TopBottomSettingsFile);
                 }
 
                 sandbox.SetPlateThickness(thickness);
@@ -178,12 +181,14 @@ namespace MilaBex.SignalProcessing
         {
             var input = new SandboxInput()
             {
+                FileFormatVersion = FileFormat.Version,
                 Config = config,
                 Data = data,
                 OverrideByteSave = overrideByteSave,
                 Thickness = thickness,
                 FilterLength = filterLength,
-                ChannelsToDisable = channelsToRemove
+                ChannelsToDisable = channelsToRemove,
+                TopBottomSettingsFile = TopBottomSettingsFile
             };
 
             try
@@ -195,7 +200,7 @@ namespace MilaBex.SignalProcessing
                 {
                     process = new Process();
                     process.StartInfo.UseShellExecute = false;
-                    process.StartInfo.FileName = "filter.exe";
+                    process.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "filter.exe");
                     process.StartInfo.CreateNoWindow = true;
 
                     process.Start();
@@ -203,7 +208,7 @@ namespace MilaBex.SignalProcessing
                     outPipe.WaitForConnection();
 
                     BinarySerialize.Save(outPipe, input);
-                    outPipe.WaitForPipeDrain();
+                    try { outPipe.WaitForPipeDrain(); } catch (PlatformNotSupportedException) { } // Mono has no pipe drain
 
                     inPipe.WaitForConnection();
 

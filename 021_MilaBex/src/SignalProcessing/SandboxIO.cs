@@ -17,6 +17,7 @@ namespace MilaBex.SignalProcessing
         public decimal Thickness;
         public int FilterLength;
         public int ChannelsToDisable;
+        public string TopBottomSettingsFile;
 
         public SandboxInput()
         {
@@ -55,6 +56,7 @@ namespace MilaBex.SignalProcessing
                         }
                         FilterLength = reader.ReadInt32();
                         ChannelsToDisable = reader.ReadInt32();
+                        TopBottomSettingsFile = reader.ReadString();
                         break;
                     default:
                         return;
@@ -91,6 +93,7 @@ namespace MilaBex.SignalProcessing
                 }
                 writer.Write(FilterLength);
                 writer.Write(ChannelsToDisable);
+                writer.Write(TopBottomSettingsFile);
 
                 info.AddValue("data", writer.ToArray());
             }

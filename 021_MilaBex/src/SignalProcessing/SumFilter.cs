@@ -126,6 +126,10 @@ namespace MilaBex.SignalProcessing
         {
         }
 
+        public void GenerateStructure(int sourceLength, int sourceWidth)
+        {
+        }
+
         #endregion
 
 

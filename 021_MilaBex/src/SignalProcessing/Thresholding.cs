@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Generic_Conveyors_Sim;
-using Generic_Conveyors_Sim.File_Handling;
-using LukeSkywalker.IPCReducer.Calibration;
-using Generic_Conveyors_Sim.Sorter_Logic;
-using Generic_Conveyors_Sim.Filters;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using System.Drawing.Imaging;

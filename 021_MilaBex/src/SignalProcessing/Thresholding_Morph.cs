@@ -1,5 +1,4 @@
 using System;
-using MilaBex.Tools;
 using System.Collections.Generic;
 using MilaBex.FileFormats.FMTank;
 using AForge.Imaging;

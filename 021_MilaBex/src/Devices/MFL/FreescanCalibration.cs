@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using FastSerializer.Serialization;
-using MathNet.Numerics.Statistics;
 using MilaBex.SignalProcessing;
 
 namespace MilaBex.Devices.MFL

@@ -381,12 +381,14 @@ namespace MilaBex.Devices.MFL
             else
             {
                 writer.Write(ColourArray.Count);
+                // The reader always takes a palette length after the count, so an empty list
+                // writes a length of 0.
+                writer.Write(ColourArray.Count > 0 ? ColourArray[0].Length : 0);
                 if (ColourArray.Count > 0)
                 {
                     // Every palette is written with the length of the first palette. On read each
                     // one is rebuilt at that length, so all palettes in the list are expected to
                     // be the same size.
-                    writer.Write(ColourArray[0].Length);
                     for (var i = 0; i < ColourArray.Count; i++)
                     {
                         var temp = new int[ColourArray[0].Length];
@@ -409,9 +411,9 @@ namespace MilaBex.Devices.MFL
             else
             {
                 writer.Write(GreyScaleArray.Count);
+                writer.Write(GreyScaleArray.Count > 0 ? GreyScaleArray[0].Length : 0);
                 if (GreyScaleArray.Count > 0)
                 {
-                    writer.Write(GreyScaleArray[0].Length);
                     for (var i = 0; i < GreyScaleArray.Count; i++)
                     {
                         var temp = new int[GreyScaleArray[0].Length];

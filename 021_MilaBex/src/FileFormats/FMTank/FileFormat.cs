@@ -1,5 +1,4 @@
 using System;
-using MilaBex.ExtensionMethods;
 
 namespace MilaBex.FileFormats.FMTank
 {
@@ -12,6 +11,7 @@ namespace MilaBex.FileFormats.FMTank
         public static FileFormatVersion Version;
         static FileFormat()
         {
+            Version = FileFormatVersion.V1;
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
 using FastSerializer.Serialization;
-using MilaBex.ExtensionMethods;
 
 namespace MilaBex.FileFormats.FMTank
 {
@@ -61,9 +60,7 @@ namespace MilaBex.FileFormats.FMTank
                             this.Points[i].X = (float) reader.ReadDouble();
                             this.Points[i].Y = (float) reader.ReadDouble();
                         }
-                        // FillMode is read as one value here, while GetObjectData writes it as a
-                        // string, so both sides must agree when either changes.
-                        this.FillMode = (FillMode) reader.Read();
+                        this.FillMode = (FillMode) reader.ReadInt32();
                         break;
                     }
                 }
@@ -93,7 +90,8 @@ namespace MilaBex.FileFormats.FMTank
                   writer.Write((double)point.Y);
               }
 
-              writer.Write(this.FillMode.ToString());
+              writer.Write((int) this.FillMode);
+              info.AddValue("data", writer.ToArray());
         }
 
         public static GraphicsPath GetGraphicsPath(GraphicsPathData gpd)

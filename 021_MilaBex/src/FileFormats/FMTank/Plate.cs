@@ -9,9 +9,9 @@ using System.Xml.Serialization;
 using System.Linq;
 using System.Diagnostics;
 using MilaBex;
-using MilaBex.SignalProcessing.FilterSandbox;
+using static MilaBex.SignalProcessing.FilterSandbox;
+using MilaBex.SignalProcessing;
 using MilaBex.Devices.MFL;
-using MilaBex.SignalProcessing.MilaBex.SignalProcessing;
 
 namespace MilaBex.FileFormats.FMTank
 {

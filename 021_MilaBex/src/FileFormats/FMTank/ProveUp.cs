@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
 using FastSerializer.Serialization;
-using MilaBex.ExtensionMethods;
 
 namespace MilaBex.FileFormats.FMTank
 {
@@ -58,9 +57,7 @@ namespace MilaBex.FileFormats.FMTank
                         Location = GraphicsPathData.GetGraphicsPath((GraphicsPathData)reader.ReadObject());
                         Number = reader.ReadInt32();
                         Operator = reader.ReadString();
-                        // Percentage is read as an int while GetObjectData writes a double, so
-                        // reader and writer have to change together.
-                        Percentage = reader.ReadInt32();
+                        Percentage = (float)reader.ReadDouble();
                         break;
                     }
                 }
@@ -79,6 +76,7 @@ namespace MilaBex.FileFormats.FMTank
                 writer.Write(Number);
                 writer.Write(Operator);
                 writer.Write((double)Percentage);
+                info.AddValue("data", writer.ToArray());
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Point = System.Drawing.Point;
 
 namespace MilaBex.FileFormats.FMTank
 {

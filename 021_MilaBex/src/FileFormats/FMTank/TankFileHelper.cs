@@ -10,7 +10,7 @@ using NLog;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using MilaBex.FileFormats.ReportingTank;
-using MilaBex.SignalProcessing.FilterSandbox;
+using static MilaBex.SignalProcessing.FilterSandbox;
 
 
 namespace MilaBex.FileFormats.FMTank
@@ -89,7 +89,7 @@ namespace MilaBex.FileFormats.FMTank
             string filename;
             foreach (DirectoryInfo d in source.GetDirectories())
             {
-                filename = d.FullName + @"\" + d.FullName.Substring(d.FullName.LastIndexOfAny(@"\".ToCharArray()), d.FullName.Length - d.FullName.LastIndexOfAny(@"\".ToCharArray()));
+                filename = Path.Combine(d.FullName, d.Name);
                 
                 // checks if file exists and then adds it to the list acording te the filetypes of their extention
                 if (File.Exists(filename + FileExtAnnular)) returnfiles.Add(filename + FileExtAnnular);
@@ -268,7 +268,7 @@ namespace MilaBex.FileFormats.FMTank
             {
                 var plateFilenameWithoutExtension = plateFilename.Substring(0, plateFilename.Length - fileextension.Length);
 
-                var plateFilenameFullName = plateFilenameWithoutExtension + "\\" + plateFilenameWithoutExtension.Substring(plateFilenameWithoutExtension.LastIndexOf("\\") + 1);
+                var plateFilenameFullName = Path.Combine(plateFilenameWithoutExtension, Path.GetFileName(plateFilenameWithoutExtension));
                 
                 if (plate is AnnularPlate)
                 {
@@ -309,7 +309,7 @@ namespace MilaBex.FileFormats.FMTank
                 // saving the prove ups
                 foreach (var proveup in plate.ProveUps)
                 {
-                    ProveUp.XmlSerializer(plateFilenameWithoutExtension + "\\ProveUp_" + proveup.Number + TankFileHelper.FileExtProveUp, proveup);
+                    ProveUp.XmlSerializer(Path.Combine(plateFilenameWithoutExtension, "ProveUp_" + proveup.Number + TankFileHelper.FileExtProveUp), proveup);
                 }
             }
         }
@@ -457,7 +457,7 @@ namespace MilaBex.FileFormats.FMTank
                         }
                         else
                         {
-                            ap = new AnnularReportPlate(plate as AnnularPlate, dataSet, 0, tank.Overlap);
+                            ap = new AnnularReportPlate(plate as AnnularPlate, dataSet, 0, plate.Overlap);
                         }
 
                         _test.Restart();
@@ -490,7 +490,7 @@ namespace MilaBex.FileFormats.FMTank
                     }
                     else
                     {
-                        rp = new AnnularReportPlate(plate as AnnularPlate, dataSet, 0, tank.Overlap);
+                        rp = new AnnularReportPlate(plate as AnnularPlate, dataSet, 0, plate.Overlap);
                     }
 
                     _test.Restart();
@@ -615,6 +615,11 @@ namespace MilaBex.FileFormats.FMTank
             {
                 return f[0];
             }
+            f = di.GetFiles("*" + FileExtSketch);
+            if (f.Length > 0)
+            {
+                return f[0];
+            }
             return null;
         }
 
@@ -635,6 +640,11 @@ namespace MilaBex.FileFormats.FMTank
             if (file.Extension.Equals(FileExtAnnular))
             {
                 return typeof(AnnularPlate);
+            }
+
+            if (file.Extension.Equals(FileExtSketch))
+            {
+                return typeof(SketchPlate);
             }
 
             return null;
@@ -847,6 +857,11 @@ namespace MilaBex.FileFormats.FMTank
             if (type == typeof(RectangularPlate))
             {
                 return LoadPlate<RectangularPlate>(path, loadTracks);
+            }
+
+            if (type == typeof(SketchPlate))
+            {
+                return LoadPlate<SketchPlate>(path, loadTracks);
             }
 
             return null;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using MilaBex.FileFormats.FMTank;
 using System.Linq;
 
-namespace MilaBex.SignalProcessing.MilaBex.SignalProcessing
+namespace MilaBex.SignalProcessing
 {
     /// <summary>
     /// Removes a per-row DC level from the first 64 columns of each selected batch, with the rule

@@ -1,0 +1,14 @@
+namespace MilaBex
+{
+    public enum GateType
+    {
+        Amplitude,
+        TimeOfFlight
+    }
+
+    public enum TrackingGate
+    {
+        No,
+        Yes
+    }
+}
