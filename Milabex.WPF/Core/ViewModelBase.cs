@@ -4,7 +4,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Windows.Input;
 
-namespace ZENRITIX.Framework
+namespace Milabex.WPF.Core
 {
     using System;
     using System.Collections.Generic;
@@ -17,7 +17,7 @@ namespace ZENRITIX.Framework
     /// This class provides an implementation for INotifyPropertyChanged and can be utilized for simple properties
     /// on a viewmodel.
     /// </summary>
-    public abstract class ScriptViewModel : INotifyPropertyChanged, INotifyPropertyChanging
+    public abstract class ViewModelBase : INotifyPropertyChanged, INotifyPropertyChanging
     {
         #region Events
 
@@ -34,7 +34,7 @@ namespace ZENRITIX.Framework
 
         #region Constructors
 
-        public ScriptViewModel()
+        public ViewModelBase()
         {
             this.BindCommands();
         }
@@ -72,6 +72,16 @@ namespace ZENRITIX.Framework
             {
                 this.PropertyChanged(this, new PropertyChangedEventArgs(name));
             }
+        }
+
+        public void RaisePropertyChanged(string name)
+        {
+            NotifyPropertyChanged(name);
+        }
+
+        public void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression)
+        {
+            NotifyPropertyChanged(propertyExpression);
         }
 
         /// <summary>

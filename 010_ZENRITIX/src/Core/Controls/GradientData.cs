@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using System.Globalization;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Milabex.WPF.Core;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.Core.Maths
 {

@@ -59,7 +59,7 @@ namespace ZENRITIX.Core.Scripting
                 this.projectAssembly.AssemblyReferences.Add("WindowsBase");
                 this.projectAssembly.AssemblyReferences.Add("ZENRITIX.Core");
                 this.projectAssembly.AssemblyReferences.Add("ZENRITIX.Framework");
-                this.projectAssembly.AssemblyReferences.Add("Milabex.Devices.Common");                
+                this.projectAssembly.AssemblyReferences.Add("Milabex.Devices");                
                 this.projectAssembly.AssemblyReferences.Add("OxyPlot");
                 this.projectAssembly.AssemblyReferences.Add("OxyPlot.Wpf");
             });

@@ -58,7 +58,7 @@ namespace ZENRITIX.Core.Scripting
                 try
                 {
                     // Load the compiled assembly and execute the package.
-                    Assembly assembly = Assembly.Load(ms.GetBuffer());
+                    Assembly assembly = Assembly.Load(ms.ToArray());
                     return ExecutePackageAssembly(assembly);
                 }
                 catch (Exception ex)
@@ -134,17 +134,25 @@ namespace ZENRITIX.Core.Scripting
             return new List<MetadataReference>()
             {
                 MetadataReference.CreateFromFile(typeof(object).Assembly.Location),
-                MetadataReference.CreateFromFile("ZENRITIX.Core.dll"),
-                MetadataReference.CreateFromFile("ZENRITIX.Framework.dll"),
-                MetadataReference.CreateFromFile("Milabex.Devices.Common.dll"),
-                MetadataReference.CreateFromFile("OxyPlot.dll"),
-                MetadataReference.CreateFromFile("OxyPlot.Wpf.dll"),
+                MetadataReference.CreateFromFile(ProgramFile("ZENRITIX.Core.dll")),
+                MetadataReference.CreateFromFile(ProgramFile("ZENRITIX.Framework.dll")),
+                MetadataReference.CreateFromFile(ProgramFile("Milabex.Devices.dll")),
+                MetadataReference.CreateFromFile(ProgramFile("OxyPlot.dll")),
+                MetadataReference.CreateFromFile(ProgramFile("OxyPlot.Wpf.dll")),
                 MetadataReference.CreateFromFile(typeof(System.Windows.Point).Assembly.Location),
                 MetadataReference.CreateFromFile(typeof(System.Data.DataTable).Assembly.Location),
                 MetadataReference.CreateFromFile(typeof(System.Windows.Input.Cursors).Assembly.Location),
                 MetadataReference.CreateFromFile(typeof(System.Linq.Enumerable).Assembly.Location),
                 MetadataReference.CreateFromFile(typeof(System.Windows.Input.ICommand).Assembly.Location),                
             };
+        }
+
+        /// <summary>
+        /// The assemblies that scripts reference lie beside the program, whatever the current directory.
+        /// </summary>
+        private static string ProgramFile(string fileName)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
         }
 
         public IEnumerable<MetadataReference> CreateEmbeddedReferences(InternalScriptPackage package)

@@ -10,7 +10,9 @@ namespace ZENRITIX.Core.Services
     public enum ShowInfoResult
     {
         Ok,
-        DoNotShowAgain
+        DoNotShowAgain,
+        // Callers test Yes for "do not show again".
+        Yes = DoNotShowAgain
     }
 
     public interface IWindowManagerService

@@ -206,7 +206,7 @@ namespace ZENRITIX.Core.Services
         /// </summary>
         /// <param name="ex">The ex.</param>
         /// <param name="verbose">if set to <c>true</c> show verbose.</param>
-        public void ShowException(Exception ex , bool verbose = false)
+        public void ShowException(Exception ex , bool verbose = true)
         {
             MessageBox.Show(String.Format("Something went wrong.\r\n\"{0}\"\r\n{1}", ex.Message, this.GetStackTrace(ex, verbose)), "Error", MessageBoxButton.OK,MessageBoxImage.Error);
         }
@@ -216,7 +216,7 @@ namespace ZENRITIX.Core.Services
         /// </summary>
         /// <param name="ex">The ex.</param>
         /// <param name="verbose">if set to <c>true</c> show verbose.</param>
-        public void ShowException(string title, Exception ex, bool verbose = false)
+        public void ShowException(string title, Exception ex, bool verbose = true)
         {
             MessageBox.Show(String.Format("{0}\r\nSomething went wrong.\r\n\"{1}\"\r\n{2}", title, ex.Message, this.GetStackTrace(ex, verbose)), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }

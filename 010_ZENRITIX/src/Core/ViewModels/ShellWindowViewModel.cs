@@ -298,9 +298,9 @@ namespace ZENRITIX.Core.ViewModels
 				{
 					waitMessageOutputText = waitMessageOutputText.Substring(waitMessageOutputText.Length - 20000);
 				}
-				if (overwrite && this.waitMessageOutputText.Contains("\r\n"))
+				if (overwrite && waitMessageOutputText.Contains("\r\n"))
 				{
-					waitMessageOutputText = this.WaitMessageOutputText.Substring(0, this.WaitMessageOutputText.LastIndexOf("\r\n"));
+					waitMessageOutputText = waitMessageOutputText.Substring(0, waitMessageOutputText.LastIndexOf("\r\n"));
 				}
 				this.WaitMessageOutputText = waitMessageOutputText + "\r\n";
 			}

@@ -4,6 +4,7 @@ using SharpDX.Direct3D11;
 using SharpDX.Toolkit;
 using SharpDX.Toolkit.Content;
 using SharpDX.Toolkit.Graphics;
+using Texture2D = SharpDX.Toolkit.Graphics.Texture2D;
 
 namespace ZENRITIX.Core.Graphics.Filters
 {
@@ -35,6 +36,11 @@ namespace ZENRITIX.Core.Graphics.Filters
             {
                 this.gradientData = value;
             }
+        }
+
+        public override Filter New()
+        {
+            return new ColorizeFilter();
         }
 
         public override void LoadContent(ContentManager contentManager)

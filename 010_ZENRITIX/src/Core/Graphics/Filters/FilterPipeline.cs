@@ -30,6 +30,11 @@ namespace ZENRITIX.Core.Graphics.Filters
 {
     public class FilterPipeline
     {
+        private GraphicsDevice graphicsDevice;
+        private ContentManager contentManager;
+        private int width;
+        private int height;
+
         #region Constructors
 
         /// <summary>

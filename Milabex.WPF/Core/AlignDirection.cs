@@ -1,0 +1,10 @@
+namespace Milabex.WPF.Core
+{
+    public enum AlignDirection
+    {
+        Left,
+        Right,
+        Top,
+        Bottom
+    }
+}
