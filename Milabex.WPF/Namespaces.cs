@@ -20,7 +20,6 @@ namespace Milabex.WPF.Messages { internal static class NamespaceMarker { } }
 namespace Milabex.WPF.Messaging { internal static class NamespaceMarker { } }
 namespace Milabex.WPF.Mvvm { internal static class NamespaceMarker { } }
 namespace Milabex.WPF.Services.Items { internal static class NamespaceMarker { } }
-namespace Milabex.WPF.Theme { internal static class NamespaceMarker { } }
 namespace Milabex.WPF.Theming { internal static class NamespaceMarker { } }
 namespace Milabex.WPF.UI { internal static class NamespaceMarker { } }
 namespace Milabex.WPF.VectorDrawing.UndoRedo { internal static class NamespaceMarker { } }

@@ -15,11 +15,6 @@ namespace Milabex.WPF.Bootstrap
     {
         private readonly List<IModule> modules = new List<IModule>();
 
-        public IEnumerable<IModule> Modules
-        {
-            get { return modules.AsReadOnly(); }
-        }
-
         /// <summary>
         /// Creates every public, non-abstract <see cref="IModule"/> type found in the *.dll and *.exe files of the folder
         /// (and of its subfolders when <paramref name="recursive"/> is set) and calls its Initialize().
@@ -63,15 +58,6 @@ namespace Milabex.WPF.Bootstrap
         {
             foreach (var module in modules)
                 RunOnUIThread(module.Load);
-        }
-
-        /// <summary>
-        /// Calls Unload() of each module, in reverse order.
-        /// </summary>
-        public void Shutdown()
-        {
-            for (int i = modules.Count - 1; i >= 0; i--)
-                RunOnUIThread(modules[i].Unload);
         }
 
         private static void RunOnUIThread(Action action)

@@ -13,8 +13,6 @@ namespace Milabex.WPF.Core
 
         public DelegateCommand(Action<object> execute, Func<object, bool> canExecute = null)
         {
-            if (execute == null)
-                throw new ArgumentNullException("execute");
             this.execute = execute;
             this.canExecute = canExecute;
         }

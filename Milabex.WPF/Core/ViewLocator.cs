@@ -26,9 +26,6 @@ namespace Milabex.WPF.Core
         /// </summary>
         public static Control GetViewForViewModel(object viewModel)
         {
-            if (viewModel == null)
-                throw new ArgumentNullException("viewModel");
-
             Type viewModelType = viewModel.GetType();
             Type viewType = null;
             for (Type type = viewModelType; viewType == null && type != null && type != typeof(object); type = type.BaseType)

@@ -18,11 +18,6 @@ namespace Milabex.WPF.Services
         /// </summary>
         public static void AddService(Type serviceType, object service, ServiceLifetime lifetime = ServiceLifetime.Singleton)
         {
-            if (serviceType == null)
-                throw new ArgumentNullException("serviceType");
-            if (service != null && !serviceType.IsInstanceOfType(service))
-                throw new ArgumentException(String.Format("{0} is not a {1}", service.GetType(), serviceType), "service");
-
             lock (sync)
             {
                 services.RemoveAll(s => s.Key == serviceType);

@@ -1,14 +1,15 @@
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 
 namespace Milabex.WPF.Controls.GraphEditor
 {
     /// <summary>
-    /// A node-graph editor: the items (nodes) lie on a canvas and can be selected; ConnectionsSource holds the
-    /// connections. Connectors inside the node templates (<see cref="GraphConnector"/>) start connection drags,
-    /// which the control reports through its routed events.
+    /// A node-graph editor: the items (nodes) lie on a canvas at their X, Y and can be selected; the connections
+    /// of ConnectionsSource are drawn under them with ConnectionTemplate. Connectors inside the node templates
+    /// (<see cref="GraphConnector"/>) start connection drags, which the control reports through its routed events.
     /// </summary>
     public class GraphControl : ListBox
     {
@@ -23,11 +24,34 @@ namespace Milabex.WPF.Controls.GraphEditor
 
         public static readonly DependencyProperty ConnectionsSourceProperty = DependencyProperty.Register(
             "ConnectionsSource", typeof(IEnumerable), typeof(GraphControl));
+        public static readonly DependencyProperty ConnectionTemplateProperty = DependencyProperty.Register(
+            "ConnectionTemplate", typeof(DataTemplate), typeof(GraphControl));
 
         public GraphControl()
         {
             SelectionMode = SelectionMode.Extended;
             ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(Canvas)));
+
+            var itemStyle = new Style(typeof(ListBoxItem));
+            itemStyle.Setters.Add(new Setter(Canvas.LeftProperty, new Binding("X")));
+            itemStyle.Setters.Add(new Setter(Canvas.TopProperty, new Binding("Y")));
+            ItemContainerStyle = itemStyle;
+
+            var connections = new FrameworkElementFactory(typeof(ItemsControl));
+            connections.SetValue(ItemsControl.ItemsPanelProperty, new ItemsPanelTemplate(new FrameworkElementFactory(typeof(Canvas))));
+            connections.SetValue(ItemsControl.ItemsSourceProperty, new TemplateBindingExtension(ConnectionsSourceProperty));
+            connections.SetValue(ItemsControl.ItemTemplateProperty, new TemplateBindingExtension(ConnectionTemplateProperty));
+            var layers = new FrameworkElementFactory(typeof(Grid));
+            layers.SetValue(Panel.BackgroundProperty, new TemplateBindingExtension(BackgroundProperty));
+            layers.AppendChild(connections);
+            layers.AppendChild(new FrameworkElementFactory(typeof(ItemsPresenter)));
+            Template = new ControlTemplate(typeof(GraphControl)) { VisualTree = layers };
+        }
+
+        public DataTemplate ConnectionTemplate
+        {
+            get { return (DataTemplate)GetValue(ConnectionTemplateProperty); }
+            set { SetValue(ConnectionTemplateProperty, value); }
         }
 
         public IEnumerable ConnectionsSource

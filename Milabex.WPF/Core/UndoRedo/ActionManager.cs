@@ -47,9 +47,6 @@ namespace Milabex.WPF.Core.UndoRedo
         /// </summary>
         public void RecordAction(IAction action)
         {
-            if (action == null)
-                throw new ArgumentNullException("action");
-
             if (currentAction != null)
             {
                 action.Execute();
@@ -84,8 +81,6 @@ namespace Milabex.WPF.Core.UndoRedo
 
         private void Run(Action move, IAction action)
         {
-            if (currentAction != null)
-                throw new InvalidOperationException("Cannot undo or redo while an action runs.");
             currentAction = action;
             try
             {

@@ -18,7 +18,7 @@ namespace Milabex.WPF.Core.UndoRedo
         /// <summary>
         /// How many times the action stands executed: 0 before it ran and after it was undone, 1 after.
         /// </summary>
-        public int ExecuteCount { get; private set; }
+        protected int ExecuteCount { get; private set; }
 
         public bool AllowToMergeWithPrevious { get; set; }
 

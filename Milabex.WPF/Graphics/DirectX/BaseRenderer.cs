@@ -1,5 +1,6 @@
 using SharpDX.Toolkit.Content;
 using SharpDX.Toolkit.Graphics;
+using Milabex.WPF.Controls;
 
 namespace Milabex.Graphics.DirectX
 {

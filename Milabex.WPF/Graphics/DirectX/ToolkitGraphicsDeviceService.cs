@@ -1,5 +1,6 @@
 using System;
 using SharpDX.Toolkit.Graphics;
+using Milabex.WPF.Controls;
 
 namespace Milabex.Graphics.DirectX
 {

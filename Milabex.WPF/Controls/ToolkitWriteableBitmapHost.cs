@@ -2,8 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Milabex.Graphics.DirectX;
 
-namespace Milabex.Graphics.DirectX
+namespace Milabex.WPF.Controls
 {
     /// <summary>
     /// Shows a renderer on screen: sizes the renderer to the control and renders a frame on each WPF frame.

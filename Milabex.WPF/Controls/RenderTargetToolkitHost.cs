@@ -1,4 +1,6 @@
-namespace Milabex.Graphics.DirectX
+using Milabex.Graphics.DirectX;
+
+namespace Milabex.WPF.Controls
 {
     /// <summary>
     /// An off-screen host: renderers attached to it draw into their own render target on the shared device
