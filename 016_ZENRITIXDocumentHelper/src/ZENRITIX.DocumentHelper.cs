@@ -51,6 +51,7 @@ namespace ZENRITIX.DocumentHelper
             DbConfiguration.SetConfiguration(new ZenritixConfiguration());
             zenritixConnection = new SqlCeConnection(connectionString);
             zenritixConnection.Open();
+            Milabex.WPF.Services.ServiceManager.AddService(typeof(System.Data.Common.DbConnection), zenritixConnection, Milabex.WPF.Services.ServiceLifetime.Singleton);
 
             RemoveTempFiles(tempPath, false);
 

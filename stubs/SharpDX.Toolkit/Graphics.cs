@@ -78,7 +78,9 @@ namespace SharpDX.Toolkit.Graphics
         }
     }
 
-    public class Texture2D : GraphicsResource
+    public class Texture2DBase : GraphicsResource { }
+
+    public class Texture2D : Texture2DBase
     {
         protected Texture2D(GraphicsDevice device, int width, int height, PixelFormat format, TextureFlags flags)
         {

@@ -4,6 +4,7 @@ using System.Linq;
 using Milabex.WPF;
 using Milabex.WPF.Services; 
 using ZENRITIX.Data.EF;
+using ZENRITIX.Data.Model;
 using System.Data.Entity;
 using ZENRITIX.Core.Services;
 
@@ -69,13 +70,12 @@ namespace ZENRITIX.Data.Controllers
             using (LayoutController layoutController = new LayoutController())            
             using (ConfigurationController configController = new ConfigurationController())
             {
-                // remove the attributes
+                // remove each scan with its layers, layout links, markers, measurements, attributes, settings, attachments and files
                 foreach (var scan in scanController.ListScans(inspection))
                 {
-                    configController.RemoveUserSettings(scan.Id, (int)ObjectType.Scan);
-                    fileManager.RemoveScanFiles(scan);                    
-                    Entities.Database.ExecuteSqlCommand("delete from AttributeTags where ParentId = @p0 and ParentType = @p1", scan.Id, (int)ObjectType.Scan);
+                    scanController.RemoveScan(scan);
                 }
+                scanController.SaveChanges();
                 Entities.Database.ExecuteSqlCommand("delete from Scans where InspectionId = @p0", inspection.Id);
                 foreach (var plan in layoutController.ListLayouts(inspection))
                 {

@@ -4,6 +4,7 @@ using System.Linq;
 using Milabex.WPF;
 using Milabex.WPF.Services;
 using ZENRITIX.Data.EF;
+using ZENRITIX.Data.Model;
 using System.Data.Entity;
 
 namespace ZENRITIX.Data.Controllers

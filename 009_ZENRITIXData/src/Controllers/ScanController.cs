@@ -110,7 +110,7 @@ namespace ZENRITIX.Data.Controllers
             Entities.Database.ExecuteSqlCommand("delete from ScanLayers where ScanId= @p0", scan.Id);
             Entities.Database.ExecuteSqlCommand("delete from AttributeTags where ParentID = @p0 and ParentType = @p1", scan.Id, (int)ObjectType.Scan);
             using (ConfigurationController controller = new ConfigurationController())
-                controller.RemoveUserSettings(scan.Id, ObjectType.Scan);
+                controller.RemoveUserSettings(scan.Id, (int)ObjectType.Scan);
             using (AttachmentController controller = new AttachmentController())
             {
                 foreach (var attachment in controller.ListAttachments(scan.Id, ObjectType.Scan))

@@ -244,7 +244,7 @@ namespace ZENRITIX.Data.EF {
                 Vector2 shapePoint = p + r;
 
                 // Check if the area bounds contain this point
-                if(selectedBounds.Contains(shapePoint)) {
+                if(selectedBounds.Contains(shapePoint.X, shapePoint.Y)) {
                     // yes? we're done
                     return true;
                 }

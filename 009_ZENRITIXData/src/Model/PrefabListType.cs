@@ -1,0 +1,9 @@
+namespace ZENRITIX.Data.Model
+{
+    // Values as 015 writes them: prefab entries 0, category folders 700 (ObjectType.Category).
+    public enum PrefabListType
+    {
+        CriteriaList = 0,
+        Category = 700
+    }
+}
