@@ -2,6 +2,7 @@ using ZENRITIX.Core.Scripting;
 using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;
 using ZENRITIX.Data.Model;
+using ZENRITIX.Framework.Scripting;
 using System;
 
 namespace ZENRITIX.Framework
@@ -54,7 +55,7 @@ namespace ZENRITIX.Framework
         {
             if (sourceType == typeof(DateTime))
             {
-                return TagDataType.Date;
+                return TagDataType.DateTime;
             }
             else if (sourceType == typeof(Double))
             {
@@ -62,7 +63,7 @@ namespace ZENRITIX.Framework
             }
             else if (sourceType == typeof(Int32))
             {
-                return TagDataType.Int;
+                return TagDataType.Integer;
             }
             else if (sourceType == typeof(String))
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
@@ -86,6 +87,7 @@ namespace ZENRITIX.Reporting
 
         private void ShellWindowClosed(object sender, EventArgs e)
         {
+            Shutdown();
         }
 
         public void DoRegisterLicense()
@@ -101,7 +103,7 @@ namespace ZENRITIX.Reporting
             using (var configCon = new ConfigurationController())
             {
                 var licenseKey = configCon.GetGlobalSettingValueOrDefault<string>("License Key", 0, 999, string.Empty);
-                if (licenseKey != null)
+                if (!string.IsNullOrEmpty(licenseKey))
                 {
                     try
                     {
@@ -148,6 +150,7 @@ namespace ZENRITIX.Reporting
         {
             eventAggregator = new EventAggregator();
             ServiceManager.AddService(typeof(IEventAggregator), eventAggregator, Milabex.WPF.Services.ServiceLifetime.Singleton);
+            eventAggregator.GetEvent<ShellWindowClosedEvent>().Subscribe(args => ShellWindowClosed(this, args), true);
             configurationCache = new Services.ConfigurationCache();
             ServiceManager.AddService(typeof(IConfigurationCache), configurationCache, Milabex.WPF.Services.ServiceLifetime.Singleton);
 
@@ -186,6 +189,12 @@ namespace ZENRITIX.Reporting
             }
         }
 
+        private void StartDocumentHelper()
+        {
+            var arguments = String.Format("\"{0}\" \"{1}\" \"{2}\"", fileManager.TempPath, fileManager.DocumentPath, fileManager.DatabasePath);
+            Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZENRITIX.DocumentHelper.exe"), arguments) { UseShellExecute = false, CreateNoWindow = true });
+        }
+
         private void LoadSystemAsync()
         {
             try
@@ -203,6 +212,7 @@ namespace ZENRITIX.Reporting
                 DatabaseUpdater.CheckUpdateDatabase();
 
                 bootStrapViewModel.Status = TranslationManager.Instance.Translate("Starting_document_helper");
+                StartDocumentHelper();
 
                 bootStrapViewModel.Status = TranslationManager.Instance.Translate("Starting_application");
             }
@@ -218,7 +228,6 @@ namespace ZENRITIX.Reporting
             {
                 moduleLoader.Startup();
                 windowManagerService.LaunchShell();
-                bootstrapView.Close();
                 windowManagerService.AddDocument(new HomePageViewModel());
                 windowManagerService.WindowTitle = TranslationManager.Instance.Translate("ZENRITIX_Reporting");
                 var uriSource = new System.Uri(@"pack://application:,,,/ZENRITIX.Reporting;component/Images/milabex-white-spike_32x32.png");
@@ -233,6 +242,7 @@ namespace ZENRITIX.Reporting
                     bootStrapViewModel.Status = TranslationManager.Instance.Translate("Awaiting_user_registration");
                     DoRegisterLicense();
                 }
+                bootstrapView.Close();
                 DispatcherHelper.DoEvents();
                 var eventAggregator = ServiceManager.GetService<IEventAggregator>();
                 eventAggregator.GetEvent<ApplicationStartupEvent>().Publish(new ApplicationEventArgs());

@@ -514,7 +514,8 @@ namespace FloormapVS
             is_5x6,
             is_10x10,
             is_15x15,
-            is_20x20
+            is_20x20,
+            Normal = is_5x6 // files that stored no resolution (the default)
         }
 
 
@@ -562,7 +563,9 @@ namespace FloormapVS
         public enum MachineType
         {
             VS2,
-            FM3D
+            FM3D,
+            VS1 = VS2,   // the 250 mm VS machine, as the importers name it
+            VS3D = FM3D  // the 300 mm 3D machine
         }
 
 

@@ -64,40 +64,65 @@ public class ApplicationCoreModule : IModule
             ForceToolkitWriteableBitmapHostInstance();
 
             graphicsDeviceService = new GraphicsDeviceService();
-            ServiceManager.AddService(typeof(INewGraphicsDeviceService), graphicsDeviceService, ServiceLifetime.SINGLETON);
+            ServiceManager.AddService(typeof(INewGraphicsDeviceService), graphicsDeviceService, ServiceLifetime.Singleton);
 
             locationExplorerService = new LocationExplorerService();
-            ServiceManager.AddService(typeof(ILocationExplorerService), locationExplorerService, ServiceLifetime.SINGLETON);
+            ServiceManager.AddService(typeof(ILocationExplorerService), locationExplorerService, ServiceLifetime.Singleton);
             locationExplorerService.CreateWindow();
 
             propertyEditorService = new PropertyEditorService();
-            ServiceManager.AddService(typeof(IPropertyEditorService), propertyEditorService, ServiceLifetime.SINGLETON);
+            ServiceManager.AddService(typeof(IPropertyEditorService), propertyEditorService, ServiceLifetime.Singleton);
             propertyEditorService.CreateWindow();
 
             gradientEditorService = new GradientEditorService();
-            ServiceManager.AddService(typeof(IGradientEditorService), gradientEditorService, ServiceLifetime.SINGLETON);
+            ServiceManager.AddService(typeof(IGradientEditorService), gradientEditorService, ServiceLifetime.Singleton);
             gradientEditorService.CreateWindow();
 
             filterPipelineService = new FilterPipelineService();
-            ServiceManager.AddService(typeof(IFilterPipelineService), filterPipelineService, ServiceLifetime.SINGLETON);
+            ServiceManager.AddService(typeof(IFilterPipelineService), filterPipelineService, ServiceLifetime.Singleton);
             filterPipelineService.RegisterCoreFilters();
             filterPipelineService.CreateWindow();
 
             attachmentViewerService = new AttachmentViewerService();
-            ServiceManager.AddService(typeof(IAttachmentViewerService), attachmentViewerService, ServiceLifetime.SINGLETON);
+            ServiceManager.AddService(typeof(IAttachmentViewerService), attachmentViewerService, ServiceLifetime.Singleton);
             attachmentViewerService.CreateWindow();
 
             importManagerService = new ImportManagerService();
-            ServiceManager.AddService(typeof(IImportManagerService), importManagerService, ServiceLifetime.SINGLETON);
+            ServiceManager.AddService(typeof(IImportManagerService), importManagerService, ServiceLifetime.Singleton);
      
             ascanViewerService = new AScanViewerService();
-            ServiceManager.AddService(typeof(IAScanViewerService), ascanViewerService, ServiceLifetime.SINGLETON);
+            ServiceManager.AddService(typeof(IAScanViewerService), ascanViewerService, ServiceLifetime.Singleton);
             ascanViewerService.CreateWindow();
+
+            prefabPickerService = new PrefabPickerService();
+            ServiceManager.AddService(typeof(IPrefabPickerService), prefabPickerService, ServiceLifetime.Singleton);
+            prefabPickerService.CreateWindow();
+
+            helpTutorialService = new HelpTutorialService();
+            ServiceManager.AddService(typeof(IHelpTutorialService), helpTutorialService, ServiceLifetime.Singleton);
+            helpTutorialService.CreateWindow();
+
+            webcamViewerService = new WebcamManagerService();
+            ServiceManager.AddService(typeof(IWebcamManagerService), webcamViewerService, ServiceLifetime.Singleton);
+            webcamViewerService.CreateWindow();
+
+            layoutComparerService = new LayoutComparerService();
+            ServiceManager.AddService(typeof(ILayoutComparerService), layoutComparerService, ServiceLifetime.Singleton);
+            layoutComparerService.CreateWindow();
+
+            compassViewerService = new CompassViewerService();
+            ServiceManager.AddService(typeof(ICompassViewerService), compassViewerService, ServiceLifetime.Singleton);
+            compassViewerService.CreateWindow();
+
+            scriptHostService = new ScriptHostService();
+            ServiceManager.AddService(typeof(IScriptHostService), scriptHostService, ServiceLifetime.Singleton);
+            scriptHostService.Startup();
+            scriptHostService.Install();
 
             LicensingClient.ModuleAvailable("Developer");
 
             ImageImportService imageImportService = new ImageImportService();
-            ServiceManager.AddService(typeof(ImageImportService), imageImportService, ServiceLifetime.SINGLETON);
+            ServiceManager.AddService(typeof(ImageImportService), imageImportService, ServiceLifetime.Singleton);
 
             windowManagerService = ServiceManager.GetService<IWindowManagerService>();
                         

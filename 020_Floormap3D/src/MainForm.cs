@@ -14,7 +14,7 @@ using Floormap3D.Forms;
 using MilaBex;
 using MilaBex.Controls;
 using MilaBex.Controls.Forms;
-using MilaBex.ColourSettings;
+using static MilaBex.ColourSettings;
 using MilaBex.Devices.MFL;
 using MilaBex.FileFormats.FMTank;
 using MilaBex.SignalProcessing;
@@ -198,6 +198,7 @@ namespace Floormap3D
 			STARS,
 			Realtime,
 			RealtimeBinary,
+			Dynamic,
 		};
 
 		public enum ProgramMode
@@ -860,6 +861,7 @@ namespace Floormap3D
 
 				boxes.Show(string.Format("Folder missing!\n{0}", sb.ToString()), Properties.Resources.Dialog_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				Application.Exit();
+				return;
 			}
 
 			RatioFilename = Path.Combine(DataLocation2, "TopBottomSettings.xml");
@@ -942,6 +944,7 @@ namespace Floormap3D
 				FrmMessageBox boxes = new FrmMessageBox();
 				boxes.Show(string.Format("No license for '{0}'!", Product), Properties.Resources.Dialog_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				Application.Exit();
+				return;
 			}
 
 			Text = Product;
@@ -1051,6 +1054,7 @@ namespace Floormap3D
 				ColourSettings.Add(ColourMaps.MFL.ToString(), dummy);
 				ColourSettings.Add(ColourMaps.STARS.ToString(), dummy);
 				ColourSettings.Add(ColourMaps.MFLi.ToString(), dummy);
+				ColourSettings.Add(ColourMaps.Dynamic.ToString(), dummy);
 
 				ColourSettingsList calibratedColumns = new ColourSettingsList();
 
@@ -1253,7 +1257,7 @@ namespace Floormap3D
 
 			splashForm.Close();
 			splashForm.Dispose();
-			pnlScan.plateDisplay1.TopBottomBoth = FilterSandbox.FilteredSet.Both;
+			pnlScan.plateDisplay1.TopBottomBoth = FilterSandbox.FilteredSet.TOPBOTTOM;
 
 			#endregion attempt to reload previous inspection
 

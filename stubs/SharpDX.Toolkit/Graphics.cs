@@ -12,7 +12,7 @@ namespace SharpDX.Toolkit
 
 namespace SharpDX.Toolkit.Content
 {
-    public class ContentManager
+    public partial class ContentManager
     {
         private readonly Dictionary<string, object> assets = new Dictionary<string, object>();
 
@@ -117,7 +117,7 @@ namespace SharpDX.Toolkit.Graphics
         }
     }
 
-    public class Buffer : GraphicsResource
+    public partial class Buffer : GraphicsResource
     {
     }
 
@@ -141,7 +141,7 @@ namespace SharpDX.Toolkit.Graphics
         public void Draw() { }
     }
 
-    public class GraphicsDevice : IDisposable
+    public partial class GraphicsDevice : IDisposable
     {
         public BlendStateCollection BlendStates { get; } = new BlendStateCollection();
         public DepthStencilStateCollection DepthStencilStates { get; } = new DepthStencilStateCollection();

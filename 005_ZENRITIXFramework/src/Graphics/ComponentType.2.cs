@@ -7,7 +7,7 @@ namespace ZENRITIX.Framework.Graphics
     /// a new one with ComponentTypeManager only when the manager has none for T, so every use of T
     /// shares one Id and one bit.
     /// </summary>
-    internal static class ComponentType<T> where T : IComponent
+    internal static partial class ComponentType<T> where T : IComponent
     {
         static ComponentType()
         {

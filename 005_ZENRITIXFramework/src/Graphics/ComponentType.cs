@@ -9,7 +9,7 @@ using ZENRITIX.Framework.Graphics.Interface;
 namespace ZENRITIX.Framework.Graphics
 {
     [DebuggerDisplay("Id:{Id}, Bit:{Bit}")]
-    public sealed class ComponentType
+    public sealed partial class ComponentType
     {
         private static BigInteger nextBit;
         private static int nextId;

@@ -2,6 +2,7 @@
  * Pooled per-entity draw settings: lighting, shadow casting and the default material are on, while
  * vertex colours and texturing are off until set.
  */
+using Milabex.Graphics;
 using ZENRITIX.Framework.Graphics.Interface;
 
 namespace ZENRITIX.Framework.Graphics

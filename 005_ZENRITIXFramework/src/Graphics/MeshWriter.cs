@@ -10,7 +10,7 @@ public static class MeshWriter
 		byte[] header = new byte[80];
 		byte[] attributeByteCount = new byte[2];
 
-		using (FileStream fileStream = File.OpenWrite(path))
+		using (FileStream fileStream = File.Create(path))
 		{
 			using (BinaryWriter binaryWriter = new BinaryWriter(fileStream))
 			{
@@ -30,9 +30,9 @@ public static class MeshWriter
 					uint index1 = mesh.Indices[linearIndex + 1];
 					uint index2 = mesh.Indices[linearIndex + 2];
 
-					// Normal
+					// Normal (negated back: the reader negates it)
 					uint normalIndex = index0;
-					binaryWriter.Write(Vector3ToBytes(mesh.Normals[(int)normalIndex]));
+					binaryWriter.Write(Vector3ToBytes(-mesh.Normals[(int)normalIndex]));
 
 					// Vertices
 					binaryWriter.Write(Vector3ToBytes(mesh.Vertices[(int)index0]));

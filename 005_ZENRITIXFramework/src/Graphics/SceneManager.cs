@@ -64,6 +64,7 @@ public class SceneManager
 		Scene = new EntityWorld(false, true, false);
 		Scene.SystemManager.SetSystem<PhysicsProcessingSystem>(new PhysicsProcessingSystem(), GameLoopType.Update, 0, ExecutionType.Synchronous);
 		Scene.SystemManager.SetSystem<BehaviorProcessingSystem>(new BehaviorProcessingSystem(), GameLoopType.Update, 0, ExecutionType.Synchronous);
+		Scene.SystemManager.SetSystem<ShadowMapRenderingSystem>(new ShadowMapRenderingSystem(this), GameLoopType.Draw, 0, ExecutionType.Synchronous);
 		Scene.SystemManager.SetSystem<MeshRenderingSystem>(new MeshRenderingSystem(this), GameLoopType.Draw, 0, ExecutionType.Synchronous);
 		Scene.InitializeAll(false);
 	}

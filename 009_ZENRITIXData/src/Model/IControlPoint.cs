@@ -7,6 +7,7 @@ namespace ZENRITIX.Data.Model
         Position,
         Parameter,
         Rotation,
+        Notation,
     }
 
     public interface IControlPoint

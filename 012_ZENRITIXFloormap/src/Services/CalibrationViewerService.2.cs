@@ -8,7 +8,7 @@ using System.Windows;
 
 namespace ZENRITIX.Floormap.Services
 {
-    public class CalibrationViewerService
+    public partial class CalibrationViewerService
     {
         #region Public Methods
         public void CreateWindow()

@@ -24,7 +24,7 @@ namespace ZENRITIX.Floormap.Services
         public List<Point[]> CalibrationViewData { get; set; }
     }
 
-    public class CalibrationViewerService : Service
+    public partial class CalibrationViewerService : Service
     {
         #region Constants -------------------------------------------------------
 

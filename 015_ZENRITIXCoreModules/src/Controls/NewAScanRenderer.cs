@@ -13,17 +13,17 @@ namespace ZENRITIX.CoreModules.Controls
 
 		#region Dependency properties
 
-		static readonly DependencyProperty FontSizeProperty = DependencyProperty.Register("FontSize", typeof(double), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(20.0d));
+		public static readonly DependencyProperty FontSizeProperty = DependencyProperty.Register("FontSize", typeof(double), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(20.0d));
 
-		static readonly DependencyProperty RenderCountProperty = DependencyProperty.Register("RenderCount", typeof(long), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(0L, FrameworkPropertyMetadataOptions.AffectsRender));
-		static readonly DependencyProperty SampleDataProperty = DependencyProperty.Register("SampleData", typeof(byte[]), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
-		static readonly DependencyProperty GatesProperty = DependencyProperty.Register("Gates", typeof(ReadOnlyObservableCollection<GateInfo>), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.None));
-		static readonly DependencyProperty SelectedGateProperty = DependencyProperty.Register("SelectedGate", typeof(GateInfo), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.None));
-		static readonly DependencyProperty SampleRateProperty = DependencyProperty.Register("SampleRate", typeof(double), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(50.0));
-		static readonly DependencyProperty MaterialVelocityProperty = DependencyProperty.Register("MaterialVelocity", typeof(double), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(4.96));
-		static readonly DependencyProperty ShowScaleProperty = DependencyProperty.Register("ShowScale", typeof(bool), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(true));
+		public static readonly DependencyProperty RenderCountProperty = DependencyProperty.Register("RenderCount", typeof(long), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(0L, FrameworkPropertyMetadataOptions.AffectsRender));
+		public static readonly DependencyProperty SampleDataProperty = DependencyProperty.Register("SampleData", typeof(byte[]), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+		public static readonly DependencyProperty GatesProperty = DependencyProperty.Register("Gates", typeof(ReadOnlyObservableCollection<GateInfo>), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.None));
+		public static readonly DependencyProperty SelectedGateProperty = DependencyProperty.Register("SelectedGate", typeof(GateInfo), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.None));
+		public static readonly DependencyProperty SampleRateProperty = DependencyProperty.Register("SampleRate", typeof(double), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(50.0));
+		public static readonly DependencyProperty MaterialVelocityProperty = DependencyProperty.Register("MaterialVelocity", typeof(double), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(4.96));
+		public static readonly DependencyProperty ShowScaleProperty = DependencyProperty.Register("ShowScale", typeof(bool), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(true));
 
-		static readonly DependencyProperty MeasurementUnitProperty = DependencyProperty.Register("MeasurementUnit", typeof(Milabex.Core.MeasurementUnit), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(null, OnMeasurementUnitChanged));
+		public static readonly DependencyProperty MeasurementUnitProperty = DependencyProperty.Register("MeasurementUnit", typeof(Milabex.Core.MeasurementUnit), typeof(NewAScanRenderer), new FrameworkPropertyMetadata(null, OnMeasurementUnitChanged));
 
 		static object OnMeasurementUnitChanged(DependencyObject d, object baseValue)
 		{
@@ -193,7 +193,7 @@ namespace ZENRITIX.CoreModules.Controls
 					end = start + (gate.End - gate.Start);
 				}
 
-				level = 255.0 - level;
+				level = 255 - level;
 
 				var gateColor = gate.Color;
 				var isSelected = gate == SelectedGate;

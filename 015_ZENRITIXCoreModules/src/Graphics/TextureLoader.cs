@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using Texture2D = SharpDX.Toolkit.Graphics.Texture2D;
 
 namespace ZENRITIX.CoreModules.Graphics
 {

@@ -443,7 +443,7 @@ namespace ZENRITIX.CoreModules.Reanalysis
 					layer.MeasurementType = (int)measurementType;
 					gateGroupLayer.MeasurementType = (int)measurementType;
 				}
-				else if( layer.MeasurementType == (int)MeasurementDataType.ERROR )
+				else if( layer.MeasurementType == (int)MeasurementDataType.Unknown )
 				{
 					var mType = ReacalculateViewLayerMeasurementType( layer );
 					layer.MeasurementType = (int)mType;
@@ -451,8 +451,8 @@ namespace ZENRITIX.CoreModules.Reanalysis
 				}
 				else if( !MeasurementDataTypeHelper.AreEquivalent( (MeasurementDataType)measurementType, (MeasurementDataType)layer.MeasurementType ) )
 				{
-					layer.MeasurementType = (int)MeasurementDataType.ERROR;
-					gateGroupLayer.MeasurementType = (int)MeasurementDataType.ERROR;
+					layer.MeasurementType = (int)MeasurementDataType.Unknown;
+					gateGroupLayer.MeasurementType = (int)MeasurementDataType.Unknown;
 				}
 
 				lc.UpdateScanGroupLayer( gateGroupLayer );
@@ -476,12 +476,12 @@ namespace ZENRITIX.CoreModules.Reanalysis
 						if( !groupMeasurementType.HasValue )
 							groupMeasurementType = mType;
 						else if( !MeasurementDataTypeHelper.AreEquivalent( groupMeasurementType.Value, mType ) )
-							groupMeasurementType = MeasurementDataType.ERROR;
+							groupMeasurementType = MeasurementDataType.Unknown;
 					}
 				}
 			}
 			if( !groupMeasurementType.HasValue )
-				groupMeasurementType = MeasurementDataType.ERROR;
+				groupMeasurementType = MeasurementDataType.Unknown;
 			return groupMeasurementType.Value;
 		}
 
@@ -496,17 +496,17 @@ namespace ZENRITIX.CoreModules.Reanalysis
 			switch( dataType )
 			{
 				case ConnectionDataType.Distance:
-					return MeasurementDataType.Thickness;
+					return MeasurementDataType.Distance;
 				case ConnectionDataType.Percentage:
-					return MeasurementDataType.Porosity;
+					return MeasurementDataType.Amplitude;
 				case ConnectionDataType.Error:
 				case ConnectionDataType.IntMessage:
 				case ConnectionDataType.IntMessageCommand:
 				case ConnectionDataType.ProcedureCall:
 				case ConnectionDataType.Unknown:
-					return MeasurementDataType.ERROR;
+					return MeasurementDataType.Unknown;
 			}
-			return MeasurementDataType.ERROR;
+			return MeasurementDataType.Unknown;
 		}
 
 #pragma warning disable 168
@@ -522,7 +522,7 @@ namespace ZENRITIX.CoreModules.Reanalysis
 						groupMeasurementType = (MeasurementDataType)viewLayer.MeasurementType;
 					} else {
 						if( !MeasurementDataTypeHelper.AreEquivalent( groupMeasurementType.Value, (MeasurementDataType)viewLayer.MeasurementType ) ) {
-							groupMeasurementType = MeasurementDataType.ERROR;
+							groupMeasurementType = MeasurementDataType.Unknown;
 						}
 					}
 				}
@@ -532,7 +532,7 @@ namespace ZENRITIX.CoreModules.Reanalysis
 				originalView.MeasurementTypeUnits = view.MeasurementTypeUnits;
 				lc.UpdateView( view );
 
-				if( groupMeasurementType == MeasurementDataType.ERROR ) {
+				if( groupMeasurementType == MeasurementDataType.Unknown ) {
 					ServiceManager.GetService<IWindowManagerService>().ShowWarning( "Unable to determine measurement type for view!\r\nYou have created inconsistent measurements within the same view" );
 				}
 			}
@@ -548,10 +548,10 @@ namespace ZENRITIX.CoreModules.Reanalysis
 				var viewLayer = lc.GetViewLayer( view.Id, scanGroup.Id );
 				if( viewLayer == null )
 				{
-					viewLayer = new ViewLayer() { ScanGroupId = scanGroup.Id, GateName = view.Name, ViewId = view.Id, MeasurementType = (int)MeasurementDataType.Thickness };
+					viewLayer = new ViewLayer() { ScanGroupId = scanGroup.Id, GateName = view.Name, ViewId = view.Id, MeasurementType = (int)MeasurementDataType.Distance };
 					lc.AddViewLayer( viewLayer );
 
-					var layer = new ScanGroupLayer() { ScanGroupId = scanGroup.Id, LayerName = view.Name, MeasurementType = (int)MeasurementDataType.Thickness, ImportedLayer = false };
+					var layer = new ScanGroupLayer() { ScanGroupId = scanGroup.Id, LayerName = view.Name, MeasurementType = (int)MeasurementDataType.Distance, ImportedLayer = false };
 					lc.AddScanGroupLayer( layer );
 
 					view.ViewLayers.Add( viewLayer );
@@ -568,11 +568,11 @@ namespace ZENRITIX.CoreModules.Reanalysis
 				case ConnectionDataType.Unknown:
 				case ConnectionDataType.Distance:
 				case ConnectionDataType.Error:
-					return MeasurementDataType.Thickness;
+					return MeasurementDataType.Distance;
 				case ConnectionDataType.Percentage:
-					return MeasurementDataType.Porosity;
+					return MeasurementDataType.Amplitude;
 			}
-			return MeasurementDataType.Thickness;
+			return MeasurementDataType.Distance;
 		}
 
 		public void ApplyMeasurementToScan( OpenCLGateInfo[] openCLGates )

@@ -37,6 +37,7 @@ using ZENRITIX.CoreModules.Controls.LayoutView;
 using ZENRITIX.CoreModules.Controls.LayoutView.LayoutManager;
 using ZENRITIX.CoreModules.Controls.Tools.DXFLibrary;
 using ZENRITIX.Core.Graphics.Filters;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.CoreModules.Reporting
 {
@@ -229,7 +230,7 @@ namespace ZENRITIX.CoreModules.Reporting
             double width = 0, height = 0;
             switch ((PlateType)plateInfo.PlateType)
             {
-                case PlateType.Rectangle:
+                case PlateType.Rectangular:
                     width = plateInfo.RectangularPlateSizeX;
                     height = plateInfo.RectangularPlateSizeY;
                     break;
@@ -253,7 +254,7 @@ namespace ZENRITIX.CoreModules.Reporting
             var plateReferencePoint = (PlateReferencePoint)plateInfo.PlateReference;
             switch ((PlateType)plateInfo.PlateType)
             {
-                case PlateType.Rectangle:
+                case PlateType.Rectangular:
                     if(plateReferencePoint == PlateReferencePoint.S4 ||
                         plateReferencePoint == PlateReferencePoint.S2)
                     {
@@ -406,7 +407,7 @@ namespace ZENRITIX.CoreModules.Reporting
         {
             for (int i = 0; i < results.Length; i++)
             {
-                if (float.IsInfinity(results[i]))
+                if (float.IsInfinity(results[i]) || results[i] == float.MaxValue || results[i] == float.MinValue)
                 {
                     results[i] = 0;
                 }
@@ -452,7 +453,7 @@ namespace ZENRITIX.CoreModules.Reporting
             Point pointOnPlate;
             switch ((PlateType)plateInfo.PlateType)
             {
-                case PlateType.Rectangle:
+                case PlateType.Rectangular:
                     pointOnPlate = new Point(rectangularPlateSize.Width / 2.0, rectangularPlateSize.Height / 2.0);
                     break;
                 case PlateType.Annular:

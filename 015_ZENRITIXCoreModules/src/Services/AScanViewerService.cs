@@ -99,7 +99,7 @@ namespace ZENRITIX.CoreModules.Services
       var multiplier = ReanalysisSession.GetDataMultiplier(scan);
       OpenCLGateInfo[] openCLGates;
       byte[] ascanData;
-      float[] result;
+      float[] result = null;
 
       if (this.ReprocessedGatesAvailable(scan, view))
       {
@@ -114,9 +114,9 @@ namespace ZENRITIX.CoreModules.Services
         {
           var signalBuffer = new SignalBuffer1D<byte>(newAScanViewViewModel.AScanData);
           List<DataPoint1D<byte>> maximaPoints, minimaPoints;
-          signalBuffer.PeakDetect(ThreshHoldPercent.Percent50, true, false, out maximaPoints, out minimaPoints);
+          signalBuffer.PeakDetect(ThreshHoldPercent.Percent50, true, false, out minimaPoints, out maximaPoints);
           var gates = activeDataReader.AScanDataHeader.Gates;
-          originalGateCalculator.CalculateGates(gates, signalBuffer, maximaPoints, minimaPoints, activeDataReader.AScanDataHeader.SampleRate);
+          originalGateCalculator.CalculateGates(gates, signalBuffer, minimaPoints, maximaPoints, activeDataReader.AScanDataHeader.SampleRate.ToHz());
           newAScanViewViewModel.ClearGates();
           CreateGates(view, scan);
         }
@@ -129,7 +129,7 @@ namespace ZENRITIX.CoreModules.Services
         }
       }
 
-      return null;
+      return result;
 
      }
 
@@ -552,13 +552,13 @@ namespace ZENRITIX.CoreModules.Services
         var gateInfoArray = this.CreateOpenCLGates();
         switch (options)
         {
-          case ReanalysisOptionType.CurrentOnly:
+          case ReanalysisOptionType.JustThisScan:
             reanalysisSession.ApplyMeasurementToScan(gateInfoArray);
             break;
-          case ReanalysisOptionType.AllInGroup:
+          case ReanalysisOptionType.AllScansInGroup:
             reanalysisSession.ApplyMeasurementToAllScansInGroup(gateInfoArray);
             break;
-          case ReanalysisOptionType.AllInSelection:
+          case ReanalysisOptionType.GroupScansInSelection:
             reanalysisSession.ApplyMeasurementToGroupScansInSelection(gateInfoArray);
             break;
         }

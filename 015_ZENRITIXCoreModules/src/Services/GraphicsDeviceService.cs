@@ -1,3 +1,4 @@
+using ZENRITIX.Core.Services;
 using System.Windows;
 using System.Windows.Interop;
 using SharpDX.Direct3D11;

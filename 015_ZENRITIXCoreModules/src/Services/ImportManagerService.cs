@@ -73,7 +73,8 @@ namespace ZENRITIX.CoreModules.Services
                 SelectedImporter = activeDataWizardDialogViewModel.SelectedImporter,
                 TargetInspection = inspection,
                 TargetLayout = layout,
-                SourceFiles = activeDataWizardDialogViewModel.SourceFiles
+                SourceFiles = activeDataWizardDialogViewModel.SourceFiles,
+                SourceFolder = activeDataWizardDialogViewModel.SourceFolder
             };
 
             if (activeDataWizardDialogViewModel.LayoutCustomOrigin && layout != null)

@@ -228,10 +228,10 @@ namespace ZENRITIX.CoreModules.Services
         public bool EnableAntialiasing { get; set; } = true;
 
         [UserSetting("Scan background colour")]
-        public SharpDX.Color ScanBackgroundColor { get; set; } = ((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(DEFAULT_SCAN_FILL_COLOR)).ToSharpDXColor4();
+        public SharpDX.Color ScanBackgroundColor { get; set; } = (SharpDX.Color)((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(DEFAULT_SCAN_FILL_COLOR)).ToSharpDXColor4();
 
         [UserSetting("Plate background colour")]
-        public SharpDX.Color PlateBackgroundColor { get; set; } = ((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(DEFAULT_PLATE_FILL_COLOR)).ToSharpDXColor4();
+        public SharpDX.Color PlateBackgroundColor { get; set; } = (SharpDX.Color)((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(DEFAULT_PLATE_FILL_COLOR)).ToSharpDXColor4();
 
         [UserSetting("DXFAttachmentID", true)]
         public int DXFAttachmentId { get; set; }
@@ -331,10 +331,10 @@ namespace ZENRITIX.CoreModules.Services
                             {
                                 var intColor = (SharpDX.Color)prop.GetValue(this);
                                 var hexColor = $"#{intColor.A:x2}{intColor.R:x2}{intColor.G:x2}{intColor.B:x2}";
-                                var color = (string)controller.GetUserSettingValueOrDefault(ZENRITIX.Data.Controllers.UserContext.ActiveUser, settingName, layoutManager.Layout.Id, (int)ObjectType.Layout, typeof(string), hexColor);
+                                var color = (string)controller.GetGlobalSettingValueOrDefault(settingName, layoutManager.Layout.Id, (int)ObjectType.Layout, typeof(string), hexColor);
                                 if (color.StartsWith("#"))
                                 {
-                                    var converted = ((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color)).ToSharpDXColor4();
+                                    var converted = (SharpDX.Color)((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color)).ToSharpDXColor4();
                                     prop.SetValue(this, converted);
                                 }
                             }
@@ -355,12 +355,12 @@ namespace ZENRITIX.CoreModules.Services
                                 {
                                     if (color.Length < 9)
                                     {
-                                        color = color.PadRight(9, '0');
+                                        color = color.Length == 7 ? "#FF" + color.Substring(1) : color.PadRight(9, '0');
                                     }
 
                                     try
                                     {
-                                        var converted = ((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color)).ToSharpDXColor4();
+                                        var converted = (SharpDX.Color)((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color)).ToSharpDXColor4();
                                         prop.SetValue(this, converted);
                                     }
                                     catch

@@ -1,3 +1,4 @@
+using ZENRITIX.CoreModules.Services.Properties;
 using ZENRITIX.CoreModules.Controls;
 using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;

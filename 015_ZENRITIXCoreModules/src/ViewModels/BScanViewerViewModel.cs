@@ -1,3 +1,4 @@
+using ZENRITIX.CoreModules.Graphics.Rendering;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using ZENRITIX.Core.Events;
@@ -145,7 +146,7 @@ namespace ZENRITIX.CoreModules.ViewModels
         private void ConfigureWindow()
         {
             SetWindowTitle();
-            DefaultDock = Milabex.WPF.Core.DockLocation.Float;
+            DefaultDock = Milabex.WPF.Core.DockLocation.Floating;
             DockGroup = "FLOATING";
         }
 

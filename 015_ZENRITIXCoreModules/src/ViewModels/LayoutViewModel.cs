@@ -647,7 +647,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 			}
 			else
 			{
-				LocationHelper.ViewLayout(this);
+				LocationHelper.ViewLayout(this, null);
 			}
 
 

@@ -8,6 +8,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using ZENRITIX.Core.ViewModels;
+using ZENRITIX.Core.Services;
+using ZENRITIX.Core.Events;
 using ZENRITIX.CoreModules.Commands;
 using ZENRITIX.CoreModules.Events;
 using ZENRITIX.CoreModules.Services;

@@ -34,7 +34,7 @@ namespace ZENRITIX.CoreModules.ViewModels
             get { return ObjectType.PackageFolder; }
         }
 
-        public PackageFolderViewModel(InternalScriptPackage package, PackageFolderViewModel parent) : base(parent)
+        public PackageFolderViewModel(InternalScriptPackage package, PackageFolderViewModel parent) : base(parent, true)
         {
             this.ScriptPackage = package;
         }
@@ -53,7 +53,7 @@ namespace ZENRITIX.CoreModules.ViewModels
     {
         public ScriptFile ScriptFile { get; private set; }
 
-        public PackageScriptFileViewModel(ScriptFile scriptFile, PackageFolderViewModel parent) : base(parent)
+        public PackageScriptFileViewModel(ScriptFile scriptFile, PackageFolderViewModel parent) : base(parent, false)
         {
             ScriptFile = scriptFile;
             SubscribeEvents();

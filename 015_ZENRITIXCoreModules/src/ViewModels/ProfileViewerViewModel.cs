@@ -1,3 +1,4 @@
+using ZENRITIX.CoreModules.Graphics.Rendering;
 using System;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -100,7 +101,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 		private void ConfigureWindow()
 		{
 			SetWindowTitle();
-			DefaultDock = DockLocation.FLOATING;
+			DefaultDock = DockLocation.Floating;
 			DockGroup = "FLOATING";
 		}
 		#endregion

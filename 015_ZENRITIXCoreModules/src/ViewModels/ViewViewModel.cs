@@ -59,5 +59,12 @@ namespace ZENRITIX.CoreModules.ViewModels
         }
 
         public ICommand EditViewsCommand { get; private set; }
+        public void DoEditViews(object parameter)
+        {
+            // Opens the layout on this view, then its view editor (LayoutHomeViewModel.DoEditViews).
+            var layout = Parent as LayoutViewModel;
+            layout.ShowDocument(View);
+            (layout.ViewDocument as Documents.LayoutHome.LayoutHomeViewModel)?.DoEditViews(parameter);
+        }
     }
 }

@@ -294,7 +294,14 @@ namespace Floormap3D.Forms
         {
             TopMost = true;
             // Pushes the dialog to the front on load, alongside TopMost.
-            SetForegroundWindow(this.Handle);
+            try
+            {
+                SetForegroundWindow(this.Handle);
+            }
+            catch (EntryPointNotFoundException)
+            {
+                // Mono's user32 has no SetForegroundWindow; TopMost alone brings the dialog forward.
+            }
         }
 
         private void tbUpdatedDistance_TextChanged(object sender, EventArgs e)

@@ -16,6 +16,8 @@ using MilaBex.FileFormats.FMTank;
 
 namespace Floormap3D.Forms
 {
+    public delegate void ProveUpResponse(string response, ProveUpType type, int percentage);
+
     public partial class FrmProveUp : Form
     {
         /// <summary>
@@ -183,7 +185,14 @@ namespace Floormap3D.Forms
 
         private void FrmProveUp_Load(object sender, EventArgs e)
         {
-            SetForegroundWindow(Handle);
+            try
+            {
+                SetForegroundWindow(Handle);
+            }
+            catch (EntryPointNotFoundException)
+            {
+                // Mono's user32 has no SetForegroundWindow.
+            }
         }
     }
 }

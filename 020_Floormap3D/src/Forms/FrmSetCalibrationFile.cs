@@ -28,6 +28,9 @@ namespace Floormap3D.Forms
     using MilaBex.Controls.Universal;
     using MilaBex.Devices.MFL;
 
+    public delegate void ThicknessCoatingAccept(double thickness, double coating, MFLConfig config);
+    public delegate void ThicknessCoatingCancel();
+
     public partial class FrmSetCalibrationFile : Form
     {
         public FrmSetCalibrationFile()
@@ -303,9 +306,9 @@ namespace Floormap3D.Forms
                 try
                 {
                     mflCon.FileName = string.Empty;
-                    mflCon.Config.Gain[1] = int.Parse(txtBxMFL.Text);
-                    mflCon.Config.Gain[3] = int.Parse(txtBxSTARS.Text);
-                    mflCon.Config.Gain[2] = int.Parse(txtBxMFL.Text);
+                    mflCon.Config.Gain[1] = ushort.Parse(txtBxMFL.Text);
+                    mflCon.Config.Gain[3] = ushort.Parse(txtBxSTARS.Text);
+                    mflCon.Config.Gain[2] = ushort.Parse(txtBxMFL.Text);
                 }
                 catch (Exception exc)
                 {

@@ -13,12 +13,14 @@ using System.Windows.Forms;
 using MilaBex;
 using MilaBex.Controls.NumericKeyboard;
 using MilaBex.FileFormats.FMTank;
-using MilaBex.SystemConfig;
 using Floormap3D.Properties;
 
 
 namespace Floormap3D.Forms
 {
+    public delegate void TransverseResponse(PointF start, PointF finish);
+    public delegate void TransverseCancel();
+
     public partial class FrmTransverse : Form
     {
         /// <summary>

@@ -2,10 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using MilaBex.Devices.MFL;
-using MilaBex.Devices.STARS;
 using MilaBex;
 using ZedGraph;
-using Floormap3D.Scanning;
 
 namespace Floormap3D.Panels
 {

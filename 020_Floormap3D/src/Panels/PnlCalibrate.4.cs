@@ -22,18 +22,14 @@ using System.Windows.Forms;
 using Floormap3D.Forms;
 using Floormap3D.Properties;
 using MilaBex;
-using MilaBex.BitMaps;
 using MilaBex.Controls;
-using MilaBex.CustomDataTypes;
 using MilaBex.Devices.MFL;
-using MilaBex.Factories;
 using MilaBex.FileFormats.FMTank;
 using MilaBex.SignalProcessing;
 using ZedGraph;
 using Floormap3D;
 using MilaBex.Controls.Universal;
 using MilaBex.Devices;
-using MilaBex.FileFormats.PPTank;
 using Point = System.Drawing.Point;
 
 namespace Floormap3D.Panels
@@ -741,7 +737,7 @@ namespace Floormap3D.Panels
         private void GenerateFreeMFLi()
         {
             
-            DrawSideView(zedFreeMFLi.GraphPane, Freecal.CalDate, Freecal.Sandbox.GetSideView(FilterSandbox.FilteredSet.Combined, 0), Resources.PnlCalibrate_Graph_Freescan_MFLiThresholdSetup,
+            DrawSideView(zedFreeMFLi.GraphPane, Freecal.CalDate, Freecal.Sandbox.GetSideView(FilterSandbox.FilteredSet.TOPBOTTOM, 0), Resources.PnlCalibrate_Graph_Freescan_MFLiThresholdSetup,
                 Freecal.Name, Resources.PnlCalibrate_Graph_Freescan_MFLi_Sensor, Color.Red, Resources.PnlCalibrate_Graph_Freescan_MFLiThreshold,
                 threshMFLi.Value,
                 Color.Green);
@@ -778,14 +774,14 @@ namespace Floormap3D.Panels
         /// </summary>
         private void DrawFreescanImage()
         {
-            Bitmap finalBitmap = new Bitmap(192, Freecal.Sandbox.GetData(FilterSandbox.FilteredSet.Combined).GetLength(0));
+            Bitmap finalBitmap = new Bitmap(192, Freecal.Sandbox.GetData(FilterSandbox.FilteredSet.TOPBOTTOM).GetLength(0));
             using (var finalGraph = Graphics.FromImage(finalBitmap))
             {
-                finalGraph.DrawImage(Freecal.Sandbox.GetBatchBitmap(FilterSandbox.FilteredSet.Combined, 0, null), 0, 0);
+                finalGraph.DrawImage(Freecal.Sandbox.GetBatchBitmap(FilterSandbox.FilteredSet.TOPBOTTOM, 0, null), 0, 0);
 
                 finalGraph.DrawImage(Freecal.GetYImage(), 64, 0);
 
-                finalGraph.DrawImage(Freecal.Sandbox.GetBatchBitmap(FilterSandbox.FilteredSet.Combined, 3, null), 128, 0);
+                finalGraph.DrawImage(Freecal.Sandbox.GetBatchBitmap(FilterSandbox.FilteredSet.TOPBOTTOM, 3, null), 128, 0);
 
                 // Only the Graphics is disposed when the using ends; the bitmap stays with the
                 // picture box.

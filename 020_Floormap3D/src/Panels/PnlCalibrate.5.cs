@@ -34,7 +34,7 @@ namespace Floormap3D.Panels
             MFLScannerCalibration oldCal = null;
             if (_cal != null)
             {
-                oldCal = _cal.DeepClone();
+                oldCal = BinarySerialize.DeepClone(_cal);
             }
             _cal = new MFLScannerCalibration {ScannerConfiguration = ScannerBase.Config, CalType = CalibrationType.MFLAxial};
             var thickCoat = new FrmSetCalibrationFile();
@@ -301,7 +301,7 @@ namespace Floormap3D.Panels
                 mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 if (oldcal != null)
                 {
-                    _cal = oldcal.DeepClone();
+                    _cal = BinarySerialize.DeepClone(oldcal);
                     mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
                 }
                 else
@@ -334,7 +334,7 @@ namespace Floormap3D.Panels
             _cal.ColourArray = _cal.GenerateColourScheme(mainFrm.ColourSettings[MainForm.ColourMaps.Calibrated.ToString()],0.2f);
             _cal.GreyScaleArray = _cal.GenerateRawColourScheme(mainFrm.ColourSettings[MainForm.ColourMaps.MFL.ToString()],0.0f);
 
-            MFLScannerCalibration calCopy = _cal.DeepClone();
+            MFLScannerCalibration calCopy = BinarySerialize.DeepClone(_cal);
             inputData = _cal.ConvertRawDataToFilterVersion(calCopy.TopScan);
             FilterSandbox newTopData = SandboxHelper.RunExternal(ref sandboxConfig, ref inputData, true, (decimal) _cal.Thickness,MainForm.MultiplyFilterLength(), calCopy.ScannerConfiguration.ChannelsToRemove());
             if (newTopData == null)
@@ -342,7 +342,7 @@ namespace Floormap3D.Panels
                 mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 if (oldcal != null)
                 {
-                    _cal = oldcal.DeepClone();
+                    _cal = BinarySerialize.DeepClone(oldcal);
                     mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
                 }
                 else
@@ -365,7 +365,7 @@ namespace Floormap3D.Panels
                 mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 if (oldcal != null)
                 {
-                    _cal = oldcal.DeepClone();
+                    _cal = BinarySerialize.DeepClone(oldcal);
                     mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
                 }
                 else
@@ -412,14 +412,14 @@ namespace Floormap3D.Panels
         }
 
 
-        private void BtnLoadCalibration_Clickold(object sender, EventArgs e)
+        private void BtnLoadCalibration_Click(object sender, EventArgs e)
         {
             mainFrm.BtnScan.Enabled = false;
 
             MFLScannerCalibration oldcal = null;
             if (_cal != null)
             {
-                oldcal = _cal.DeepClone();
+                oldcal = BinarySerialize.DeepClone(_cal);
             }
             _cal = new MFLScannerCalibration {ScannerConfiguration = ScannerBase.Config};
             var fs = new MilaBex.Controls.Forms.FrmLoadFile
@@ -478,7 +478,7 @@ namespace Floormap3D.Panels
                     }
                     if (oldcal != null)
                     {
-                        _cal = oldcal.DeepClone();
+                        _cal = BinarySerialize.DeepClone(oldcal);
                         mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
                     }
                     else
@@ -523,7 +523,7 @@ namespace Floormap3D.Panels
         }
 
         
-        private void UValueTable(MFLScannerCalibration peakCal, DataGridView dgv, Label lbl)
+        private void UValueTable(MFLScannerCalibration peakCal, DataGridView dgv, System.Windows.Forms.Label lbl)
         {
             dgv.ColumnCount = 4;
             dgv.Columns[0].Name = "Peak";

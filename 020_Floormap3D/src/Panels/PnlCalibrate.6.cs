@@ -87,14 +87,5 @@ namespace Floormap3D.Panels
                 db.Save( calDbPath );
             }
         }
-
-        protected override void Dispose( bool disposing )
-        {
-            if ( disposing && ( components != null ) )
-            {
-                components.Dispose();
-            }
-            base.Dispose( disposing );
-        }
     }
 }

@@ -9,12 +9,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using Floormap3D.Classes;
 using Floormap3D.Forms;
 using Floormap3D.Properties;
-using CommonTools.BlobStorage;
 using MilaBex.Devices.MFL;
-using MilaBex.Graphics;
 using ZedGraph;
 
 namespace Floormap3D.Panels

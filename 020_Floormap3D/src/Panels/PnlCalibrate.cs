@@ -25,7 +25,6 @@ using MilaBex.Controls;
 using MilaBex.Controls.Universal;
 using MilaBex.Devices.MFL;
 using MilaBex.FileFormats.FMTank;
-using MilaBex.Graphing;
 using MilaBex.SignalProcessing;
 using ZedGraph;
 
@@ -77,7 +76,6 @@ namespace Floormap3D.Panels
         private MFLScannerCalibration oldCal;
         private int windowSizing = 40;
 
-        private IContainer components;
         private TableLayoutPanel tableLayoutPanel1;
         private ScreenTitle screenTitle1;
         private TableLayoutPanel tableLayoutPanel2;
@@ -126,10 +124,10 @@ namespace Floormap3D.Panels
         private LocalisedButton BtnExportCurve;
         private TabPage tpFreeScan;
         private TableLayoutPanel tableLayoutPanel3;
-        private Thresholding threshReporting;
+        private MilaBex.Controls.Thresholding threshReporting;
         private ZedGraphControl zedFreeY;
         private ZedGraphControl zedFreeMFLi;
-        private Thresholding threshMFLi;
+        private MilaBex.Controls.Thresholding threshMFLi;
         private TabPage tabHidden;
         private TableLayoutPanel tableLayoutPanel4;
         private TableLayoutPanel tableLayoutPanel5;
@@ -634,7 +632,7 @@ namespace Floormap3D.Panels
         /// result means failure: the previous calibration is restored and true is returned so the
         /// caller stops.
         /// </summary>
-        private bool GenerateCalibrationPrinorex(FrmMessageBox mb, MFLScannerCalibration oldcal)
+        private bool GenerateCalibration1(FrmMessageBox mb, MFLScannerCalibration oldcal)
         {
             ConfigDetails detailz = null;
             var filterData = _cal.ConvertRawDataToFilterVersion(_cal.TopScan);

@@ -15,7 +15,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Floormap3D.Properties;
 using MilaBex.FileFormats.FMTank;
-using MilaBex.FileHelpers;
 
 namespace Floormap3D.Panels
 {

@@ -16,7 +16,7 @@ using MilaBex.Controls;
 using MilaBex.Controls.Forms;
 using MilaBex.Controls.NumericKeyboard;
 using MilaBex.FileFormats.FMTank;
-using MilaBex.SignalProcessing.FilterSandbox;
+using static MilaBex.SignalProcessing.FilterSandbox;
 using Floormap3D.Controls;
 using Plate = MilaBex.FileFormats.FMTank.Plate;
 
@@ -246,9 +246,9 @@ namespace Floormap3D.Panels
             pltReferenceSketched.SetColourArray(mainFrm.activeTank.Calibration[mainFrm.activeTank.CurrentlySelectedCalibration].GenerateColourScheme(mainFrm.ColourSettings[MainForm.ColourMaps.Calibrated.ToString()], 0.2f));
 
             // All previews show the Top filtered set of the data.
-            pltReferenceAnnular.TopBottomBoth = FilteredSet.Top;
-            pltReferenceRectangle.TopBottomBoth = FilteredSet.Top;
-            pltReferenceSketched.TopBottomBoth = FilteredSet.Top;
+            pltReferenceAnnular.TopBottomBoth = FilteredSet.TOP;
+            pltReferenceRectangle.TopBottomBoth = FilteredSet.TOP;
+            pltReferenceSketched.TopBottomBoth = FilteredSet.TOP;
             // Shows the selected calibration's name with the .fm3cal extension. The rebuilds later
             // rewrite the label from the plate's own calibration index.
             lblCalibrationName.Text = mainFrm.activeTank.Calibration[mainFrm.activeTank.CurrentlySelectedCalibration].Name + ".fm3cal";
@@ -422,7 +422,7 @@ namespace Floormap3D.Panels
                 // With no active plate, default annular, rectangular and sketch plates are built
                 // so every tab has something to preview.
                 Plate one = new AnnularPlate(0, 2000, 1000, 3000, 1500);
-                Plate two = new RectangularPlate(1, 1, 2000, 1000);
+                Plate two = new RectangularPlate(1, 1, 2000, 1000, Plate.PlateOrientation.Horizontal, Plate.PlateReference.TopLeft);
                 Plate thr = new SketchPlate(1, 1, 1, 1500, 2000);
                 // The scan width must be chosen before DefaultTrackWidth is copied into the plates
                 // below. Example: preferred width 250 gives all three defaults 250; any other
@@ -532,7 +532,7 @@ namespace Floormap3D.Panels
                 // Default rectangular plate built with the same arguments as in
                 // InitialiseTheControl and in the no-active-plate branch of OnParentChanged,
                 // taking the current track width.
-                Plate activePlate = new RectangularPlate(1, 1, 2000, 1000);
+                Plate activePlate = new RectangularPlate(1, 1, 2000, 1000, Plate.PlateOrientation.Horizontal, Plate.PlateReference.TopLeft);
                 activePlate.DefaultTrackWidth = this._defaultTrackWidth;
                 pltReferenceRectangle.SetPlate(activePlate, (int)mainFrm.activeTank.Calibration[mainFrm.activeTank.CurrentlySelectedCalibration].Thickness);
                 var plate = (RectangularPlate)activePlate;
@@ -736,7 +736,7 @@ namespace Floormap3D.Panels
                     progressFrm.SetText(Properties.Resources.PnlNewPlate_UpdateAnnularPlate_Loading_Annular_Plate___);
                     progressFrm.SetMarkers(1, 3, 1);
                     mainFrm.activeTank.ClearPlateTrackData();
-                    plate = TankFileHelper.LoadPlate<AnnularPlate>(MilaBex.FileFormats.FMTank.TankFileHelper.GetPlateFileName(MainForm.DataLocation, mainFrm.activeTank, plate));
+                    plate = TankFileHelper.LoadPlate<AnnularPlate>(MilaBex.FileFormats.FMTank.TankFileHelper.GetPlateFileName(MainForm.DataLocation, mainFrm.activeTank, plate), true);
 
                     if (!plate.Tracks.Any(trk => trk.Segments.Count > 0))
                     {
@@ -865,7 +865,7 @@ namespace Floormap3D.Panels
                 plate.Orientation = rBOrientHorizontalSk.Checked
                                         ? Plate.PlateOrientation.Horizontal
                                         : Plate.PlateOrientation.Vertical;
-                plate.Mode = rBScanParallelSk.Checked ? Plate.ScanMode.ParallelScan : Plate.ScanMode.RasterScan;
+                plate.Mode = rBScanParallelSk.Checked ? Plate.ScanMode.Parallel : Plate.ScanMode.Raster;
                 plate.AssociatedCalibrationIndex = mainFrm.activeTank.CurrentlySelectedCalibration;
 
                 var config = new ConfigDetails
@@ -893,7 +893,7 @@ namespace Floormap3D.Panels
                     mainFrm.activeTank.ClearPlateTrackData();
 
 
-                    plate = TankFileHelper.LoadPlate<SketchPlate>(MilaBex.FileFormats.FMTank.TankFileHelper.GetPlateFileName(MainForm.DataLocation, mainFrm.activeTank, plate));
+                    plate = TankFileHelper.LoadPlate<SketchPlate>(MilaBex.FileFormats.FMTank.TankFileHelper.GetPlateFileName(MainForm.DataLocation, mainFrm.activeTank, plate), true);
                     if (!plate.Tracks.Any(trk => trk.Segments.Count > 0))
                     {
                         Graphics g = this.CreateGraphics();
@@ -1045,7 +1045,7 @@ namespace Floormap3D.Panels
                     // so it survives every rebuild.
                     plate.Reference = pltReferenceRectangle.GetPlate().Reference;
 
-                    plate.Mode = rBScanParallel.Checked ? Plate.ScanMode.ParallelScan : Plate.ScanMode.RasterScan;
+                    plate.Mode = rBScanParallel.Checked ? Plate.ScanMode.Parallel : Plate.ScanMode.Raster;
 
                     //Generate track and create data
                     if (TankFileHelper.PlateExists(MainForm.DataLocation, mainFrm.activeTank, plate))
@@ -1058,7 +1058,7 @@ namespace Floormap3D.Panels
                         mainFrm.activeTank.ClearPlateTrackData();
                         try
                         {
-                            plate = TankFileHelper.LoadPlate<RectangularPlate>(MilaBex.FileFormats.FMTank.TankFileHelper.GetPlateFileName(MainForm.DataLocation, mainFrm.activeTank, plate));
+                            plate = TankFileHelper.LoadPlate<RectangularPlate>(MilaBex.FileFormats.FMTank.TankFileHelper.GetPlateFileName(MainForm.DataLocation, mainFrm.activeTank, plate), true);
                         }
                         catch (Exception ex)
                         {
@@ -1088,8 +1088,8 @@ namespace Floormap3D.Panels
                         rBScanWidth300.Enabled = false;
                         rBOrientHorizontal.Checked = plate.Orientation == Plate.PlateOrientation.Horizontal;
                         rBOrientVertical.Checked = plate.Orientation == Plate.PlateOrientation.Vertical;
-                        rBScanParallel.Checked = plate.Mode == Plate.ScanMode.ParallelScan;
-                        rbScanRaster.Checked = plate.Mode == Plate.ScanMode.RasterScan;
+                        rBScanParallel.Checked = plate.Mode == Plate.ScanMode.Parallel;
+                        rbScanRaster.Checked = plate.Mode == Plate.ScanMode.Raster;
                     }
                     else
                     {
@@ -1387,7 +1387,7 @@ namespace Floormap3D.Panels
                 plate.Overlap = mainFrm.activeTank.Overlap;
                 plate.DefaultTrackWidth = this._defaultTrackWidth;
                 plate.Orientation = rBOrientHorizontal.Checked ? Plate.PlateOrientation.Horizontal : Plate.PlateOrientation.Vertical;
-                plate.Mode = rBScanParallel.Checked ? Plate.ScanMode.ParallelScan : Plate.ScanMode.RasterScan;
+                plate.Mode = rBScanParallel.Checked ? Plate.ScanMode.Parallel : Plate.ScanMode.Raster;
                 plate.Reference = pltReferenceRectangle.GetPlate().Reference;
                 plate.AssociatedCalibrationIndex = mainFrm.activeTank.CurrentlySelectedCalibration;
                 plate.Thickness = (int)mainFrm.activeTank.Calibration[mainFrm.activeTank.CurrentlySelectedCalibration].Thickness;
@@ -1453,7 +1453,7 @@ namespace Floormap3D.Panels
                 plate.Width = int.Parse(UnitConverter.ConvertFrom(int.Parse(TxtBxWidthSk.Text)).ToString());
                 plate.Overlap = mainFrm.activeTank.Overlap;
                 plate.Orientation = rBOrientHorizontalSk.Checked ? Plate.PlateOrientation.Horizontal : Plate.PlateOrientation.Vertical;
-                plate.Mode = rBScanParallelSk.Checked ? Plate.ScanMode.ParallelScan : Plate.ScanMode.RasterScan;
+                plate.Mode = rBScanParallelSk.Checked ? Plate.ScanMode.Parallel : Plate.ScanMode.Raster;
                 plate.AssociatedCalibrationIndex = mainFrm.activeTank.CurrentlySelectedCalibration;
 
                 var config = new ConfigDetails
@@ -1518,7 +1518,7 @@ namespace Floormap3D.Panels
                 plate.Overlap = mainFrm.activeTank.Overlap;
                 plate.DefaultTrackWidth = this._defaultTrackWidth;
                 plate.Orientation = Plate.PlateOrientation.Horizontal;
-                plate.Mode = Plate.ScanMode.ParallelScan;
+                plate.Mode = Plate.ScanMode.Parallel;
                 plate.AssociatedCalibrationIndex = mainFrm.activeTank.CurrentlySelectedCalibration;
                 plate.Reference = reference;
 
@@ -1602,9 +1602,9 @@ namespace Floormap3D.Panels
             _processing = true;
 
             //Set the filtering setting so it displays data in the selected Filter mode
-            pltReferenceAnnular.TopBottomBoth = FilteredSet.Top;
-            pltReferenceRectangle.TopBottomBoth = FilteredSet.Top;
-            pltReferenceSketched.TopBottomBoth = FilteredSet.Top;
+            pltReferenceAnnular.TopBottomBoth = FilteredSet.TOP;
+            pltReferenceRectangle.TopBottomBoth = FilteredSet.TOP;
+            pltReferenceSketched.TopBottomBoth = FilteredSet.TOP;
 
             // All three defaults share one ConfigDetails snapshot of the selected calibration.
             var config = new ConfigDetails
@@ -1615,7 +1615,7 @@ namespace Floormap3D.Panels
             };
 
             var annularPlate = new AnnularPlate(0, 2000, 1000, 3000, 1500);
-            var rectangularPlate = new RectangularPlate(1, 1, 2000, 1000);
+            var rectangularPlate = new RectangularPlate(1, 1, 2000, 1000, Plate.PlateOrientation.Horizontal, Plate.PlateReference.TopLeft);
             var sketchPlate = new SketchPlate(1, 1, 1, 1500, 2000);
             // Boxes use TargetFormat on every tab. The overlap boxes show each default plate's own
             // overlap, though tracks are generated with the tank overlap.

@@ -22,6 +22,7 @@ using MilaBex.Devices.MFL;
 using MilaBex.FileFormats.FMTank;
 using MilaBex.Controls;
 using MilaBex.Controls.NumericKeyboard;
+using MilaBex.Controls.Forms;
 
 namespace Floormap3D.Panels
 {
@@ -196,7 +197,7 @@ namespace Floormap3D.Panels
             frmMain.activeTank.TankID = "Tank 03";
 
             // Default plate.
-            frmMain.activePlate = new RectangularPlate(4, 2, 2000, 1000, Plate.PlateOrientation.TopToLeft, Plate.PlateReference.BOTTOMRIGHT);
+            frmMain.activePlate = new RectangularPlate(4, 2, 2000, 1000, Plate.PlateOrientation.TopToLeft, Plate.PlateReference.BottomRight);
             frmMain.activeTank.Plates.Add(frmMain.activePlate);
 
             //Default track generation

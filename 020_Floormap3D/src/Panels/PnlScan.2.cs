@@ -15,13 +15,9 @@ using MilaBex.Devices;
 using MilaBex.Devices.MFL;
 using MilaBex.FileFormats.FMTank;
 using System.Drawing;
-using MilaBex.Devices.MFL.SR9000;
 using Floormap3D.Properties;
 using Microsoft.Xna.Framework;
 using ZENRITIX.LicenseServer.Data;
-using GroupRemote;
-using Message = GroupRemote.Message;
-using MessageType = GroupRemote.MessageType;
 using NLog.Targets;
 
 #endregion

@@ -9,8 +9,6 @@ using Floormap3D.Controls;
 using MilaBex.Controls;
 using MilaBex.Devices.MFL;
 using MilaBex.FileFormats.FMTank;
-using Floormap3D.AlarmServer;
-using MilaBex.Controls.Plotting;
 using MilaBex.Controls.Universal;
 using ZENRITIX.LicenseServer.Data;
 

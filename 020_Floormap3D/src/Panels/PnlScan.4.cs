@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using CommonScan2006;
 using Floormap3D.Controls;
-using Floormap3D.Devices;
 using Floormap3D.Forms;
 using MilaBex.Controls;
 using MilaBex.Controls.Universal;
 using MilaBex.Devices.MFL;
 using MilaBex.FileFormats.FMTank;
-using MilaBex.SignalProcessing.FilterSandbox;
-using ColourConversion = Floormap3D.Converters.ColourConversion;
+using static MilaBex.SignalProcessing.FilterSandbox;
 
 namespace Floormap3D.Panels
 {
@@ -443,7 +440,7 @@ namespace Floormap3D.Panels
             plateDisplay1.Invalidate();
 
             MainForm.ColourMaps mapType = GetColourMap();
-            if (mapType == MainForm.ColourMaps.Measured)
+            if (mapType == MainForm.ColourMaps.Calibrated)
             {
                 CtlThresholding.Maximum = 100;
                 CtlThresholding.Value = thresholdMeasured;
@@ -666,7 +663,7 @@ namespace Floormap3D.Panels
             {
                 return;
             }
-            if (map == MainForm.ColourMaps.Measured)
+            if (map == MainForm.ColourMaps.Calibrated)
             {
                 // The measured threshold is a percentage from 0 to 100, scaled to 0..1; 20 gives
                 // 0.2.
@@ -705,7 +702,7 @@ namespace Floormap3D.Panels
 
                 plateDisplay1.GreyScale = false;
                 plateDisplay1.DataType = DisplayType.Measured;
-                ApplyTopBottomBoth(FilteredSet.Both);
+                ApplyTopBottomBoth(FilteredSet.TOPBOTTOM);
 
                 _processing = false;
             }
@@ -730,7 +727,7 @@ namespace Floormap3D.Panels
                 _processing = true;
 
                 plateDisplay1.GreyScale = false;
-                ApplyTopBottomBoth(FilteredSet.Top);
+                ApplyTopBottomBoth(FilteredSet.TOP);
                 plateDisplay1.DataType = DisplayType.Top;
                 plateDisplay1.UpdateThePlateImage = true;
                 plateDisplay1.Invalidate();
@@ -754,7 +751,7 @@ namespace Floormap3D.Panels
 
                 plateDisplay1.GreyScale = false;
                 plateDisplay1.DataType = DisplayType.Bottom;
-                ApplyTopBottomBoth(FilteredSet.Lower);
+                ApplyTopBottomBoth(FilteredSet.BOTTOM);
                 plateDisplay1.UpdateThePlateImage = true;
                 plateDisplay1.Invalidate();
 

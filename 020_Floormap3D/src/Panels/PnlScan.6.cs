@@ -21,9 +21,7 @@ using Floormap3D.Forms;
 using MilaBex;
 using MilaBex.Controls.Forms;
 using MilaBex.Devices.MFL;
-using MilaBex.Devices.MFL.Events;
 using MilaBex.FileFormats.FMTank;
-using MilaBex.FileFormats.FMTank.EventClasses;
 using MilaBex.SignalProcessing;
 
 namespace Floormap3D.Panels

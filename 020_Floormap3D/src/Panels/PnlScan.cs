@@ -5,14 +5,10 @@ using System.Management;
 using System.Threading;
 using System.Windows.Forms;
 using Floormap3D.Controls;
-using MilaBex.Components;
 using MilaBex.Controls;
 using MilaBex.Controls.Universal;
-using MilaBex.Data;
 using MilaBex.Devices.MFL;
-using MilaBex.SignalProcessing.FilterSandbox;
-using Floormap3D.Data;
-using Floormap3D.BaseClasses;
+using static MilaBex.SignalProcessing.FilterSandbox;
 
 namespace Floormap3D.Panels
 {
@@ -104,7 +100,7 @@ namespace Floormap3D.Panels
             
 			plateDisplay1.GreyScale = false;
 			plateDisplay1.DataType = FilteredDisplayType.Compare;
-            ApplyTopBottomBoth(FilteredSet.Combined);
+            ApplyTopBottomBoth(FilteredSet.TOPBOTTOM);
 
             _processing = false;
             // A track with no segments cannot be resumed, and a missing track index also forces a

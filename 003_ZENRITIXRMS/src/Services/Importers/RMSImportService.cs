@@ -437,7 +437,7 @@ namespace ZENRITIX.RMS.Services.Importers
 
         private string GetColorFromInt(int rgba)
         {
-            Color color = new Color(rgba);
+            Color color = Color.FromBgra(rgba);
             return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", color.A, color.R, color.G, color.B);
         }
 

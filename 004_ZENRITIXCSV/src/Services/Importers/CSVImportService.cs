@@ -4,10 +4,12 @@ using System.IO;
 using System.Windows.Controls;
 using ZENRITIX.Core.Events;
 using ZENRITIX.CoreModules.Events;
+using ZENRITIX.CoreModules.Graphics;
 using ZENRITIX.CoreModules.Helpers;
 using ZENRITIX.CoreModules.Services;
 using ZENRITIX.CoreModules.Services.Importers;
 using ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards;
+using ZENRITIX.Data;
 using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;
 using ZENRITIX.Data.Model;
@@ -212,7 +214,7 @@ namespace ZENRITIX.CSV.Services.Importers
             }
             catch (Exception ex)
             {
-                WriteProgressMessage(ex.Message, ProgressMessageType.Failed);
+                WriteProgressMessage(ex.Message, ProgressMessageType.Error);
                 WriteProgressMessage("!!");
                 return;
             }
@@ -377,8 +379,8 @@ namespace ZENRITIX.CSV.Services.Importers
                 {
                     Name = "Material Thickness",
                     LayoutId = layout.Id,
-                    CompositionMode = (int)MipCompositionMode.Minimum,
-                    MeasurementTypeUnits = (int)MeasurementTypeUnit.MaterialThickness,
+                    CompositionMode = (int)BlendMode.Minimum,
+                    MeasurementTypeUnits = (int)MeasurementDataTypeUnits.mm_in,
                 };
                 controller.AddView(defaultMaterialThicknessView);
 

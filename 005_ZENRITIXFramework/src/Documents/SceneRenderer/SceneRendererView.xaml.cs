@@ -23,9 +23,42 @@ namespace ZENRITIX.Framework.Documents.SceneRenderer
     /// </summary>
     public partial class SceneRendererView : UserControl
     {
+        private readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        private long lastTicks;
+
         public SceneRendererView()
         {
             InitializeComponent();
+
+            // The host's mouse input goes to the view model's commands, and while the view is shown
+            // each WPF frame asks it for a frame (when AutoRefresh is on).
+            dxHost.MouseMove += (s, e) => Execute(vm => vm.MouseMoveCommand, e);
+            dxHost.MouseDown += (s, e) => Execute(vm => vm.MouseDownCommand, e);
+            dxHost.MouseUp += (s, e) => Execute(vm => vm.MouseUpCommand, e);
+            dxHost.MouseWheel += (s, e) => Execute(vm => vm.MouseWheelCommand, e);
+            Loaded += (s, e) => System.Windows.Media.CompositionTarget.Rendering += OnRendering;
+            Unloaded += (s, e) => System.Windows.Media.CompositionTarget.Rendering -= OnRendering;
+        }
+
+        private void OnRendering(object sender, System.EventArgs e)
+        {
+            SceneRendererViewModel viewModel = DataContext as SceneRendererViewModel;
+            long ticks = clock.Elapsed.Ticks;
+            if (viewModel != null && viewModel.AutoRefresh)
+            {
+                Execute(vm => vm.RenderCommand, new RenderParams(dxHost.RenderSize, ticks, ticks - lastTicks));
+            }
+
+            lastTicks = ticks;
+        }
+
+        private void Execute(System.Func<SceneRendererViewModel, ICommand> command, object parameter)
+        {
+            SceneRendererViewModel viewModel = DataContext as SceneRendererViewModel;
+            if (viewModel != null && command(viewModel) != null)
+            {
+                command(viewModel).Execute(parameter);
+            }
         }
     }
 

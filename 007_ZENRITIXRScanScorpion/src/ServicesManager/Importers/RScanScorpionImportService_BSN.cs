@@ -133,6 +133,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                     resultdata2[i] = value2 == null ? 0 : (float)value2;
 
                 }
+                ascanImporter.Close();
 
 
                 for (int i = 0; i < scanCount; i++)
@@ -163,7 +164,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                     tc.AddTag(newscan, "Client", xpsHeader.Client);
                     tc.AddTag(newscan, "Location", xpsHeader.Location);
                     tc.AddTag(newscan, "Component", xpsHeader.Component);
-                    tc.AddTag(newscan, "Op erator", xpsHeader.Operator);
+                    tc.AddTag(newscan, "Operator", xpsHeader.Operator);
                     tc.AddTag(newscan, "Test Date", xpsHeader.TestDate);
                     tc.AddTag(newscan, "Scanner", xpsHeader.Scanner);
                     tc.AddTag(newscan, "Probe", xpsHeader.Probe);

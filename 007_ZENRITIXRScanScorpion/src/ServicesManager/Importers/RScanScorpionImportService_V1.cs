@@ -79,8 +79,10 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers {
 				using (var scanController = new ScanController()) {
 					XPSHeader header = XPSHeader.Load(filePath);
 
+					var fileId = ImportAScanData(inspection.Id, header, filePath);
+
 					RScanScorpionAscanReader xpsAscanReader = new RScanScorpionAscanReader();
-					var scanPath = fileManager.GetAScanPath(inspection.Id, scan.AScanId);
+					var scanPath = fileManager.GetAScanPath(inspection.Id, fileId);
 					xpsAscanReader.OpenAScanFile(scanPath);
 
 					long length = fileInfo.Length - 552; // XPS Header is 552 bytes
@@ -89,7 +91,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers {
 					int dataWidth = 1;
 					int dataHeight = header.DataLength;
 
-					int segmentCount = CalculateSegmentCount((int)length, 8192);
+					int segmentCount = CalculateSegmentCount(dataHeight, 8192);
 					GateCalculator calc = new GateCalculator();
 					float[] gateData1 = new float[dataHeight];
 					float[] gateData2 = new float[dataHeight];
@@ -97,15 +99,13 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers {
 					for (int y = 0; y < dataHeight; y++) {
 						location = new Point(0, y);
 						SignalBuffer1D<byte> buffer = xpsAscanReader.GetAscanBuffer(scanPath, location, dataWidth, 0);
-						buffer.PeakDetect(5, false, ref peaks, ref valleys);
+						buffer.PeakDetect(5, false, out peaks, out valleys);
 						calc.CalculateGates(xpsAscanReader.AScanDataHeader.Gates, buffer, peaks, valleys, SAMPLE_RATE);
 						var gate1 = xpsAscanReader.AScanDataHeader.Gates[0].GateDistance * 1000;
 						var gate2 = xpsAscanReader.AScanDataHeader.Gates[1].GateDistance * 1000;
 						gateData1[y] = gate1.HasValue ? (float)gate1.Value : 0;
 						gateData2[y] = gate2.HasValue ? (float)gate2.Value : 0;
 					}
-
-					var fileId = ImportAScanData(scan, header, filePath);
 
 					for (int segment = 0; segment < segmentCount; segment++) {
 						scan = new Scan() {
@@ -202,20 +202,19 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers {
 						importedScans.Add(scan);
 						scanController.UpdateScan(scan);
                     }
-                    result.ImportedScans.Add(scan);
 				}
 			}
 
 			return importedScans;
 		}
 
-		private string ImportAScanData(Scan scan, XPSHeader xpsHeader, string sourcePath) {
+		private string ImportAScanData(int inspectionId, XPSHeader xpsHeader, string sourcePath) {
 			// For now, just store in standard ZENRITIX AScan format.
 
 			WriteProgressMessage($"Importing AScan data");
 			var fileManager = ServiceManager.GetService<IFileManagerService>();
 			var id = Guid.NewGuid().ToString();
-			var filename = fileManager.GetAScanPath(scan.InspectionId, id);
+			var filename = fileManager.GetAScanPath(inspectionId, id);
 
 			using (FileStream sourceStream = File.OpenRead(sourcePath))
 			using (FileStream destinationStream = File.Open(filename, FileMode.Create))

@@ -126,7 +126,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
 
         private int CalculateSegmentCount(int sampleCount)
         {
-            return (sampleCount / MAXTEXTURESIZE) + 1;
+            return CalculateSegmentCount(sampleCount, MAXTEXTURESIZE);
         }
 
         struct Sample
@@ -149,7 +149,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                     //Load the header from the XPS file
                     Milabex.IO.XPS.XPSHeader xpsHeader = Milabex.IO.XPS.XPSHeader.Load(filePath);
 
-                    string csvPath = string.Format("{0}\\{1}.csv", Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath));
+                    string csvPath = Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath) + ".CSV");
                     Dictionary<string, string> csvHeader = new Dictionary<string, string>();
 
                     //Load the meta data from the associated CSV file
@@ -337,7 +337,6 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                     }
                 }
             }
-            result.ImportedScans.Add(scan);
 
             return retValue;
         }

@@ -1,4 +1,4 @@
-using FloormapVS.DataStruct;
+using static FloormapVS.DataStruct;
 using SharpDX.Toolkit.Graphics;
 
 namespace ZENRITIX.Floormap.Services.Importers

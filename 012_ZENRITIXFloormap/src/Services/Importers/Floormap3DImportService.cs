@@ -4,7 +4,6 @@ using ZENRITIX.Data.EF;
 using ZENRITIX.Floormap.Common;
 using ZENRITIX.Floormap.Services.Importers;
 using ZENRITIX.Floormap.Tools.ParameterManager.ViewModels;
-using FloormapVS.DataStruct;
 using Milabex.WPF.Services;
 using MilaBex.FileFormats.FMTank;
 using System;

@@ -516,7 +516,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                             else
                             {
 
-                                if (halfScannedLength <= 0 || startX <= 0) continue;
+                                if (halfScannedLength <= 0 || startX < 0) continue;
                             }
                             
 

@@ -1,7 +1,7 @@
 using ZENRITIX.CoreModules.Events;
 using ZENRITIX.CoreModules.Services.Importers;
 using FloormapVS;
-using FloormapVS.DataStruct;
+using static FloormapVS.DataStruct;
 using SharpDX;
 using SharpDX.Toolkit.Graphics;
 using MilaBex.FileFormats.FMTank;
@@ -15,6 +15,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using Plate = MilaBex.FileFormats.FMTank.Plate;
 using Track = MilaBex.FileFormats.FMTank.Track;
+using Tank = MilaBex.FileFormats.FMTank.Tank;
 using Point = System.Drawing.Point;
 using ZENRITIX.Core.Events;
 using ZENRITIX.Core.Services;
@@ -568,7 +569,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                     SourceType = "CSCAN",
                     Name = scanName,
                     LastWriteTime = DateTime.Now,
-                    DeviceId = 3, // Tank device is 3
+                    DeviceId = 9997, // the SIMS tank importer's device
                     DataWidth = dataSize.Width,
                     DataHeight = dataSize.Height,
                     Width = segmentSize.Width,

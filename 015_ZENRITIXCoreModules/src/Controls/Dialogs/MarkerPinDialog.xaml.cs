@@ -36,10 +36,10 @@ namespace ZENRITIX.CoreModules.Controls.Dialogs
         public MarkerPinDialog()
         {
             InitializeComponent();
-            colourCombo.Items.Add(new MarkerPinComboItem(MarkerType.Red));
-            colourCombo.Items.Add(new MarkerPinComboItem(MarkerType.Yellow));
-            colourCombo.Items.Add(new MarkerPinComboItem(MarkerType.Green));
-            colourCombo.Items.Add(new MarkerPinComboItem(MarkerType.Custom));
+            colourCombo.Items.Add(new MarkerPinComboItem(MarkerType.RedPin));
+            colourCombo.Items.Add(new MarkerPinComboItem(MarkerType.YellowPin));
+            colourCombo.Items.Add(new MarkerPinComboItem(MarkerType.GreenPin));
+            colourCombo.Items.Add(new MarkerPinComboItem(MarkerType.BluePin));
         }
 
         public MarkerType MarkerType

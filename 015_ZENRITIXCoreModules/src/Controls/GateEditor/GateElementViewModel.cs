@@ -12,14 +12,6 @@ namespace ZENRITIX.CoreModules.Controls.GateEditor
     using Milabex.Core;
     using Milabex.WPF.Core;
 
-    public enum ConnectionDataType
-    {
-        Unknown,
-        Distance,
-        Percentage,
-        Error
-    }
-
     public static class GateColorHelper
     {
         public static Color GetColorForDataType(ConnectionDataType dataType)

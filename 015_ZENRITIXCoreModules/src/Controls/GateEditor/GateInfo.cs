@@ -291,7 +291,7 @@ namespace ZENRITIX.CoreModules.Controls.GateEditor
             if (IsFloating)
             {
                 gate.MinFloatPercentage = MinFloatPercentage;
-                gate.GateFlags |= OpenCLGateFlags.FloatingCalculation;
+                gate.GateFlags |= OpenCLGateFlags.Floating;
             }
 
             return gate;

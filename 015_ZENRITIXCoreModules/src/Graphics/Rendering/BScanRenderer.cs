@@ -12,6 +12,7 @@ using ZENRITIX.Core.Graphics.Framework;
 using Milabex.WPF.Controls;
 using ZENRITIX.Data.Model;
 using ZENRITIX.Data.EF;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.CoreModules.Graphics.Rendering
 {

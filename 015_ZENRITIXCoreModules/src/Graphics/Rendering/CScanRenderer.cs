@@ -10,6 +10,7 @@ using ZENRITIX.Core.Graphics.Framework;
 using Milabex.WPF.Controls;
 using ZENRITIX.Data.EF;
 using ZENRITIX.Data.Model;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.CoreModules.Graphics.Rendering
 {

@@ -10,6 +10,7 @@ using Milabex.Core;
 using Milabex.Graphics.Direct2D;
 using System.Collections.Generic;
 using System.Windows;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.CoreModules.Graphics.Rendering {
     public class LayoutRenderManager {

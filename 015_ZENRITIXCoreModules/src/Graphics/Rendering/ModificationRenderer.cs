@@ -10,6 +10,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using Buffer = SharpDX.Toolkit.Graphics.Buffer;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.CoreModules.Graphics.Rendering
 {

@@ -20,7 +20,7 @@ using Texture = ZENRITIX.Framework.Graphics.Texture;
 using Vector2 = ZENRITIX.Framework.Graphics.Vector2;
 using Vector3 = ZENRITIX.Framework.Graphics.Vector3;
 using Matrix = ZENRITIX.Framework.Graphics.Matrix;
-using OrthographicCamera = ZENRITIX.Framework.Graphics.OrthographicCamera;
+using OrthographicCamera = Milabex.Graphics.Cameras.OrthographicCamera;
 
 namespace ZENRITIX.CoreModules.Graphics.Rendering {
     public class ScanRenderStage : ILayoutRenderStage, IDisposable {

@@ -5,6 +5,7 @@ using SharpDX.Toolkit.Content;
 using SharpDX.Toolkit.Graphics;
 using Milabex.Core;
 using System.Windows;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.CoreModules.Graphics.Scans
 {

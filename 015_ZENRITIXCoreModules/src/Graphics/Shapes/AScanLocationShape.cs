@@ -19,7 +19,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         private void InitShape()
         {
             Scale = new SharpDX.Vector2(1);
-            ObjectType = ObjectType.Shape_AScan;
+            ObjectType = ObjectType.AScanLocation;
             RenderLayer = RenderLayer.AlwaysBelow;
         }
 

@@ -24,6 +24,7 @@ using ZENRITIX.Core.Utils;
 using ZENRITIX.CoreModules.Controls.GateEditor;
 using ZENRITIX.CoreModules.Reanalysis;
 using RectExt = Milabex.Core.RectExtensions;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.CoreModules.Graphics.Shapes
 {
@@ -46,7 +47,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
             switch (shapeEntity.Type)
             {
-                case MarkerType.AScan:
+                case MarkerType.AScanPin:
                     base.ObjectType = ObjectType.AScanPin;
                     CreateAScanPinGeometry();
                     Paths = ascanPinGeometryPaths;
@@ -68,11 +69,11 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
             switch (shapeEntity.Type)
             {
-                case MarkerType.Area: originalFillColor = Color.Blue; break;
-                case MarkerType.Porosity: originalFillColor = Color.Green; break;
-                case MarkerType.Crack: originalFillColor = Color.Red; break;
-                case MarkerType.LackOfFusion: originalFillColor = Color.Yellow; break;
-                case MarkerType.AScan: originalFillColor = Color.White; break;
+                case MarkerType.BluePin: originalFillColor = Color.Blue; break;
+                case MarkerType.GreenPin: originalFillColor = Color.Green; break;
+                case MarkerType.RedPin: originalFillColor = Color.Red; break;
+                case MarkerType.YellowPin: originalFillColor = Color.Yellow; break;
+                case MarkerType.AScanPin: originalFillColor = Color.White; break;
             }
 
             SubscribeEvents();
@@ -177,7 +178,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         {
             switch (Marker.Type)
             {
-                case MarkerType.AScan:
+                case MarkerType.AScanPin:
                     base.ObjectType = ObjectType.AScanPin;
                     CreateAScanPinGeometry();
                     break;

@@ -16,6 +16,7 @@ using ZENRITIX.Data.Controllers;
 using Milabex.WPF.Services;
 using ZENRITIX.CoreModules.Services.Attributes;
 using ZENRITIX.CoreModules.Services.Properties;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.CoreModules.Graphics.Shapes
 {

@@ -5,6 +5,7 @@ using Milabex.Graphics.Direct2D;
 using SharpDX.Direct3D11;
 using SharpDX.DXGI;
 using SharpDX;
+using Bool = SharpDX.Mathematics.Interop.RawBool;
 using System.Windows;
 
 namespace ZENRITIX.CoreModules.Graphics.Shapes

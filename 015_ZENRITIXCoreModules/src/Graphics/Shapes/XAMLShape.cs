@@ -52,7 +52,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
             StrokeWidth = 2;
 
-            ObjectType = ObjectType.XamlShape;
+            ObjectType = ObjectType.XAMLShape;
 
             Position = Vector2.Zero;
             Scale = Vector2.One;

@@ -12,6 +12,8 @@ using Milabex.Core;
 using Milabex.DSP.UT;
 using Application = System.Windows.Application;
 using Orientation = System.Windows.Controls.Orientation;
+using View = ZENRITIX.Data.EF.View;
+using Marker = ZENRITIX.Data.EF.Marker;
 
 namespace ZENRITIX.CoreModules.Reporting.Model
 {
@@ -100,10 +102,10 @@ namespace ZENRITIX.CoreModules.Reporting.Model
 
                     if(startGate != null)
                     {
-                        start = -GateCalculator.ConvertBufferSamplesToDistance(startGate.GateResult.FlankPosition, (double)rateHz, velocity);
+                        start = -GateCalculator.ConvertBufferSamplesToDistance(startGate.GateResult.FlankPosition, velocity, (double)rateHz);
                     }
 
-                    depth = GateCalculator.ConvertBufferSamplesToDistance(ascanInfo.DataHeight, (double)rateHz, velocity);
+                    depth = GateCalculator.ConvertBufferSamplesToDistance(ascanInfo.DataHeight, velocity, (double)rateHz);
                 }
                 else if (ascanInfo.Gates != null)
                 {

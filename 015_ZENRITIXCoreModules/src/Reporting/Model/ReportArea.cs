@@ -9,6 +9,7 @@ using ZENRITIX.Data.Model;
 using ZENRITIX.Framework;
 using Milabex.Core;
 using Size = System.Windows.Size;
+using View = ZENRITIX.Data.EF.View;
 
 namespace ZENRITIX.CoreModules.Reporting.Model
 {

@@ -10,6 +10,7 @@ using SharpDX;
 using Milabex.Core;
 using Milabex.DSP.UT;
 using Application = System.Windows.Application;
+using View = ZENRITIX.Data.EF.View;
 
 namespace ZENRITIX.CoreModules.Reporting.Model
 {

@@ -284,7 +284,7 @@ namespace ZENRITIX.CoreModules.Services.Exporters
                     PackagePart bscanPart = package.SerializeToPartXML<BScan>(bscan, string.Format("/bscan{0}.xml", bscan.Id));
                     package.CreateLink(layoutPart, bscanPart, "bscan");
 
-                    ExportLinkedData(package, bscan.Id, ObjectType.Measurement, bscanPart);
+                    ExportLinkedData(package, bscan.Id, ObjectType.BScan, bscanPart);
                 }
 
                 foreach (Shape shape in shapeController.ListShapes(layout))

@@ -82,7 +82,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
                         throw new Exception("This export file was written by a newer version of ZENRITIX and cannot be imported into this version");
                     }
 
-                    CheckFreeDiskSpace(exportInfo, "C:\\");
+                    CheckFreeDiskSpace(exportInfo, ServiceManager.GetService<IFileManagerService>().AttachmentPath);
 
                     IFileManagerService fileService = ServiceManager.GetService<IFileManagerService>();
 
@@ -109,11 +109,12 @@ namespace ZENRITIX.CoreModules.Services.Importers
             }
         }
 
-        private void CheckFreeDiskSpace(ExportInfo exportInfo, string targetDriveName)
+        private void CheckFreeDiskSpace(ExportInfo exportInfo, string targetPath)
         {
-            foreach (var d in DriveInfo.GetDrives())
+            string fullTargetPath = Path.GetFullPath(targetPath);
+            foreach (var d in DriveInfo.GetDrives().OrderByDescending(drive => drive.Name.Length))
             {
-                if (d.Name == targetDriveName)
+                if (fullTargetPath.StartsWith(d.Name, StringComparison.OrdinalIgnoreCase))
                 {
                     if (d.TotalFreeSpace < exportInfo.DataSize)
                     {
@@ -334,7 +335,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
                     ImportDocumentData(package, document, origId);
                     document.Id = 0;
                     controller.AddDocument(document);
-                    idMapper.MapID(ObjectType.ManagedDocument, origId, document.Id);
+                    idMapper.MapID(ObjectType.Document, origId, document.Id);
                 }             
             }
         }

@@ -3,6 +3,7 @@ using Milabex.WPF.Localization;
 using Milabex.WPF.PropertyGrid;
 using System.ComponentModel;
 using System.Windows.Media;
+using Color = System.Windows.Media.Color;
 
 namespace ZENRITIX.CoreModules.Services.Properties
 {
@@ -322,7 +323,7 @@ namespace ZENRITIX.CoreModules.Services.Properties
 			get { return layoutManager.Settings.PlateBackgroundColor.ToWpfColor(); }
 			set
 			{
-				layoutManager.Settings.PlateBackgroundColor = value.ToSharpDXColor4();
+				layoutManager.Settings.PlateBackgroundColor = (SharpDX.Color)value.ToSharpDXColor4();
 				layoutManager.ForceDraw();
 			}
 		}
@@ -334,7 +335,7 @@ namespace ZENRITIX.CoreModules.Services.Properties
 			get { return layoutManager.Settings.ScanBackgroundColor.ToWpfColor(); }
 			set
 			{
-				layoutManager.Settings.ScanBackgroundColor = value.ToSharpDXColor4();
+				layoutManager.Settings.ScanBackgroundColor = (SharpDX.Color)value.ToSharpDXColor4();
 				layoutManager.ForceDraw();
 			}
 		}

@@ -1,3 +1,4 @@
+using Milabex.WPF.Core;
 using ZENRITIX.Data.EF;
 using Milabex.WPF.Core.UndoRedo;
 using System.ComponentModel;

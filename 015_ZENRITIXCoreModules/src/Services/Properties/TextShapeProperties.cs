@@ -8,6 +8,7 @@ using Milabex.WPF.Localization;
 using Milabex.WPF.PropertyGrid;
 using System.ComponentModel;
 using System.Windows.Media;
+using Color = System.Windows.Media.Color;
 
 namespace ZENRITIX.CoreModules.Services.Properties
 {

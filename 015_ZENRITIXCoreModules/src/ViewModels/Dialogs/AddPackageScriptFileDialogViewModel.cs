@@ -73,11 +73,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
             ScriptFileTypes = new List<ScriptFileTypeWrapper>();
 
             ScriptFileTypes.Add(new ScriptFileTypeWrapper(
-                "CSharp class", ScriptFileType.CSharpScript,
+                "CSharp class", ScriptFileType.CSharp,
                 "(Class(?<index>[0-9]+?).cs)", "Class{0}.cs"));
 
             ScriptFileTypes.Add(new ScriptFileTypeWrapper(
-                "XAML view", ScriptFileType.XAMLScript,
+                "XAML view", ScriptFileType.XAML,
                 "(View(?<index>[0-9]+?).xaml)", "View{0}.xaml"));
 
             this.SelectedFileType = ScriptFileTypes[0];

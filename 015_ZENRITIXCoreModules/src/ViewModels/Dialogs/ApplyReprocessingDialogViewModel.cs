@@ -11,8 +11,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
     {
         public ReanalysisOption[] ApplyReanalysisOptions { get; } = new ReanalysisOption[] {
             new ReanalysisOption() { ReanalysisOptionType = ReanalysisOptionType.JustThisScan, Name = "Just this scan"},
-            new ReanalysisOption() { ReanalysisOptionType = ReanalysisOptionType.AllScansInDataGroup, Name = "All scans in data group"},
-            new ReanalysisOption() { ReanalysisOptionType = ReanalysisOptionType.AllDataGroupScansInSelection, Name = "All data group scans in selection"},
+            new ReanalysisOption() { ReanalysisOptionType = ReanalysisOptionType.AllScansInGroup, Name = "All scans in data group"},
+            new ReanalysisOption() { ReanalysisOptionType = ReanalysisOptionType.GroupScansInSelection, Name = "All data group scans in selection"},
         };
 
         private ReanalysisOption selectedReanalysisOption;

@@ -374,9 +374,9 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
 
         private void CreateCompositionModes()
         {
-            CompositionModes.Add(new CompositionMode((int)Data.CompositionMode.MIN, "Show Minimum Value"));
-            CompositionModes.Add(new CompositionMode((int)Data.CompositionMode.MAX, "Show Maximum Value"));
-            CompositionModes.Add(new CompositionMode((int)Data.CompositionMode.OVERLAY, "Overlay"));
+            CompositionModes.Add(new CompositionMode((int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum, "Show Minimum Value"));
+            CompositionModes.Add(new CompositionMode((int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum, "Show Maximum Value"));
+            CompositionModes.Add(new CompositionMode((int)ZENRITIX.CoreModules.Graphics.BlendMode.Overlay, "Overlay"));
         }
 
       

@@ -20,6 +20,18 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
 
         public ICommand ImportCommand { get; private set; }
 
+        public ICommand BrowseCommand { get; private set; }
+
+        public void DoBrowse(object param)
+        {
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
+            dialog.Filter = "AutoCad files (*.DXF, *.DWG)|*.dxf;*.dwg";
+            if (dialog.ShowDialog() == true)
+            {
+                DXFPath = dialog.FileName;
+            }
+        }
+
         public string DXFPath
         {
             get { return dxfPath; }

@@ -40,6 +40,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
 
         public ICommand BrowseCommand { get; private set; }
         public ICommand ImportCommand { get; private set; }
+        public ICommand CancelCommand { get; private set; }
 
         public string Filename
         {

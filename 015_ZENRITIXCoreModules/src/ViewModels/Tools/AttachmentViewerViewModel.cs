@@ -149,8 +149,16 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             ServiceManager.GetService<IEventAggregator>().GetEvent<ToolItemActivatedEvent>().Subscribe(OnToolItemActivated);
         }
 
+        private bool snapshotSubscribed;
+
         private void OnToolItemActivated(ToolItemEventArgs obj)
         {
+            // The webcam service starts after this tool: its snapshots are taken in once a tool is activated.
+            if (!snapshotSubscribed && ServiceManager.HasService<IWebcamManagerService>())
+            {
+                ServiceManager.GetService<IWebcamManagerService>().NewSnapshot += WebcamManagerService_NewSnapshot;
+                snapshotSubscribed = true;
+            }
             // Set the status bar
             if (obj.ViewModel == this)
             {

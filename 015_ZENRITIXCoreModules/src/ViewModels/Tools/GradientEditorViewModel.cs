@@ -890,6 +890,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
                 }
             }
 
+            if (index < 0)
+                return;
             Presets.RemoveAt(index);
             if (Presets.Count > 0)
             {

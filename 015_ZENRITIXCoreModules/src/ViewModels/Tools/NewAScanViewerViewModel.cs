@@ -470,10 +470,16 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
 
     public ICommand RemoveSelectedElementsCommand { get; set; }
 
+    private void DoRemoveSelectedElements(object param)
+    {
+      DoRemoveElement(param);
+    }
+
     #endregion
 
     #region RemoveGateCommand
 
+    public ICommand RemoveGateCommand { get; set; }
 
     private void DoRemoveGate(object param)
     {

@@ -147,7 +147,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Treeview
             {
                 ItemName = inspection.Name
             };
-            if (ServiceManager.GetService<IWindowManagerService>().ShowDialog(TranslationManager.Instance.Translate("Rename_Layout"),
+            if (ServiceManager.GetService<IWindowManagerService>().ShowDialog(TranslationManager.Instance.Translate("Rename_Inspection"),
                 "Views/Images/document.png", dialog) ?? false)
             {
                 using (var provider = new InspectionController())

@@ -32,7 +32,10 @@ namespace ZENRITIX.CoreModules.Views.Documents
 
             if (scriptEditorViewModel != null)
             {
-                scriptEditorViewModel.EditorDocument = editor.Document;
+                if (scriptEditorViewModel.EditorDocument != null)
+                    editor.Document = scriptEditorViewModel.EditorDocument;
+                else
+                    scriptEditorViewModel.EditorDocument = editor.Document;
             }
         }
     }

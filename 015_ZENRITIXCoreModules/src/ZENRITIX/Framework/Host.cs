@@ -1,3 +1,4 @@
+using ZENRITIX.Framework.Scripting;
 using ZENRITIX.CoreModules;
 using ZENRITIX.CoreModules.Scripting;
 using ZENRITIX.Core.Events;

@@ -491,6 +491,7 @@ namespace ZENRITIX.Minoza.Services.Importers
 
         public void Reset()
         {
+            SetLayout(importDataWizardDialogViewModel.SelectedLayout);
             CreatePreview();
         }
         #endregion

@@ -468,7 +468,7 @@ namespace ZENRITIX.Minoza.Services.Importers
                     Name = "Material Thickness",
                     LayoutId = layout.Id,
                     CompositionMode = 1,
-                    MeasurementTypeUnits = (int)ZENRITIX.Core.WPF.MeasurementTypeUnits.DCSL,
+                    MeasurementTypeUnits = (int)MeasurementDataTypeUnits.mm_in,
                 };
                 layoutController.AddView(milslDCView);
                 views.Add(milslDCView);
@@ -478,7 +478,7 @@ namespace ZENRITIX.Minoza.Services.Importers
                     Name = "Surface",
                     LayoutId = layout.Id,
                     CompositionMode = 1,
-                    MeasurementTypeUnits = (int)ZENRITIX.Core.WPF.MeasurementTypeUnits.DCSL,
+                    MeasurementTypeUnits = (int)MeasurementDataTypeUnits.mm_in,
                 };
                 layoutController.AddView(milslDCSurfaceView);
                 views.Add(milslDCSurfaceView);
@@ -488,7 +488,7 @@ namespace ZENRITIX.Minoza.Services.Importers
                     Name = "Amplitude",
                     LayoutId = layout.Id,
                     CompositionMode = 1,
-                    MeasurementTypeUnits = (int)ZENRITIX.Core.WPF.MeasurementTypeUnits.Amplitude,
+                    MeasurementTypeUnits = (int)MeasurementDataTypeUnits.percent,
                 };
                 layoutController.AddView(amplitudeView);
                 views.Add(amplitudeView);

@@ -156,7 +156,7 @@ namespace ZENRITIX.Minoza.Services.Importers
 
             try
             {
-                tagController.AddTag(scan, "Pulser Voltage", DataFile.Channels.PulserVoltage, TagGroup.ScanProcess, TagDataType.Integer);
+                tagController.AddTag(scan, "Pulser Voltage", DataFile.Channels[1].PulserVoltage, TagGroup.ScanProcess, TagDataType.Integer);
             }
             catch(NotImplementedException)
             {

@@ -222,7 +222,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                     // Get the scan count up front
                     foreach (var entry in zipArchive.Entries)
                     {
-                        if (entry.Name.ToLower().EndsWith(".fm3insp"))
+                        if (entry.Name.ToLower().EndsWith(".fsdata"))
                             scanCount++;
 
                     }
@@ -263,7 +263,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                                         DeviceId = 101,
                                         SegmentCount = segmentCount,
                                         SegmentIndex = segmentIndex,
-                                        ScanDirection = ScanDirection.Inward
+                                        ScanDirection = (int)ScanDirection.Inward
                                     };
 
                                     if (segmentCount == 1)
@@ -285,9 +285,9 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                                     tagController.AddTag(scan, "Source Type", "MFLi3000", TagGroup.System, TagDataType.Text, true);
                                     tagController.AddTag(scan, "SegmentIndex", segmentIndex, TagGroup.System, TagDataType.Integer, true);
 
-                                    ImportLayerFromArchive(scanController, scan, segmentCount, segmentIndex, zipArchive, root + filename + "-MFL.png", "MFL", MeasurementDataType.GridCorrosionDefectsMap, 0, gradientData["MFL"]);
-                                    ImportLayerFromArchive(scanController, scan, segmentCount, segmentIndex, zipArchive, root + filename + "-MFLi.png", "MFLi", MeasurementDataType.MFLIndex, 1, gradientData["MFLi"]);
-                                    ImportLayerFromArchive(scanController, scan, segmentCount, segmentIndex, zipArchive, root + filename + "-STARS.png", "STARS", MeasurementDataType.StarsFeatureMap, 2, gradientData["STARS"]);
+                                    ImportLayerFromArchive(scanController, scan, segmentCount, segmentIndex, zipArchive, root + filename + "-MFL.png", "MFL", MeasurementDataType.MFL, 0, gradientData["MFL"]);
+                                    ImportLayerFromArchive(scanController, scan, segmentCount, segmentIndex, zipArchive, root + filename + "-MFLi.png", "MFLi", MeasurementDataType.MFLi, 1, gradientData["MFLi"]);
+                                    ImportLayerFromArchive(scanController, scan, segmentCount, segmentIndex, zipArchive, root + filename + "-STARS.png", "STARS", MeasurementDataType.STARS, 2, gradientData["STARS"]);
 
 
                                     importedScans.Add(scan);
@@ -398,7 +398,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
 
 
             // Upload texture for mip creation.
-            Texture2DBase currentData = Texture2D.New(mipRenderer.GraphicsDevice, (SharpDX.Direct3D11.Texture2D)texture);
+            Texture2DBase currentData = texture;
 
             // Create the ScanLayer EF object
             var scanLayer = new ScanLayer
@@ -560,7 +560,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                     ViewLayer MFLLayer = new ViewLayer
                     {
                         GateName = "MFL",
-                        MeasurementType = (int)MeasurementDataType.GridCorrosionDefectsMap,
+                        MeasurementType = (int)MeasurementDataType.MFL,
                         ScanGroupId = scanGroup.Id,
                         ViewId = MFL.Id
                     };
@@ -570,7 +570,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                     ViewLayer MFLiLayer = new ViewLayer
                     {
                         GateName = "MFLi",
-                        MeasurementType = (int)MeasurementDataType.MFLIndex,
+                        MeasurementType = (int)MeasurementDataType.MFLi,
                         ScanGroupId = scanGroup.Id,
                         ViewId = MFLi.Id
                     };
@@ -580,7 +580,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                     ViewLayer StarsLayer = new ViewLayer
                     {
                         GateName = "STARS",
-                        MeasurementType = (int)MeasurementDataType.StarsFeatureMap,
+                        MeasurementType = (int)MeasurementDataType.STARS,
                         ScanGroupId = scanGroup.Id,
                         ViewId = Stars.Id
                     };

@@ -10,9 +10,8 @@ using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using ZENRITIX.Framework.Lib;
 using static ZENRITIX.CoreModules.Graphics.Shapes.PathGeometryShape;
-using Milabex.Math;
-using ExpressionExtensions = ZENRITIX.Framework.Lib.ExpressionExtensions;
 using SharpDX.Direct2D1;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.CoreModules.Graphics.Shapes.Items
 {

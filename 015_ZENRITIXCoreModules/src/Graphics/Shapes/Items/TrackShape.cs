@@ -5,6 +5,7 @@ using System.Windows;
 using ZENRITIX.Data.Model;
 using SharpDX;
 using ZENRITIX.Data.EF;
+using Point = System.Windows.Point;
 
 namespace ZENRITIX.CoreModules.Graphics.Shapes.Items
 {

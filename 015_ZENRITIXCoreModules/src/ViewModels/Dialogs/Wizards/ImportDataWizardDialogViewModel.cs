@@ -175,6 +175,26 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards
             ServiceManager.GetService<Core.Events.IEventAggregator>().GetEvent<LayoutViewsModifiedEvent>().Publish(new LayoutViewEventArgs(ImportResult.Layout, null));
         }
 
+        /// <summary>
+        /// Asks for a name and adds a new view with it to the layout the data was imported into.
+        /// </summary>
+        public View CreateNewView()
+        {
+            if (ImportResult == null || ImportResult.Layout == null)
+                return null;
+
+            var dialog = new ViewModels.Dialogs.RenameItemDialogViewModel();
+            if (ServiceManager.GetService<Core.Services.IWindowManagerService>().ShowDialog("New view", "", dialog) != true)
+                return null;
+
+            using (LayoutController lc = new LayoutController())
+            {
+                View view = new View() { LayoutId = ImportResult.Layout.Id, Name = dialog.ItemName, CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum };
+                lc.AddView(view);
+                return view;
+            }
+        }
+
         public ImportResult ImportResult
         {
             get { return importResult; }

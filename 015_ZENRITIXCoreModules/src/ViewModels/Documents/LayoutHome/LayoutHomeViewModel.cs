@@ -1399,8 +1399,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
             IWindowManagerService wm = ServiceManager.GetService<IWindowManagerService>();
             EditLayoutViewDialogViewModel vm = new EditLayoutViewDialogViewModel(this.LayoutManager, this.ActiveView, true);
             wm.ShowDialog("Edit Views", "Views/Images/document.png", vm);
-            int selectedViewId = vm.SelectedView.Id;
-            this.SetActiveView(selectedViewId);
+            if (vm.SelectedView != null)
+            {
+                int selectedViewId = vm.SelectedView.Id;
+                this.SetActiveView(selectedViewId);
+            }
         }
         /// <summary>
         /// Gets the group command
@@ -1857,7 +1860,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
             if (LayoutManager.Selection.Count > 0)
             {
                 this.LayoutManager.ActionManager.Execute((IAction)new StackSelectionAction(this.LayoutManager, this.LayoutManager.Selection,
-                     TileDirection.Horizontally), true);
+                     TileDirection.Horizontal), true);
             }
         }
         /// <summary>
@@ -1873,7 +1876,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
             if (LayoutManager.Selection.Count > 0)
             {
                 LayoutManager.ActionManager.Execute((IAction)new StackSelectionAction(LayoutManager, LayoutManager.Selection,
-                                                    TileDirection.Vertically), true);
+                                                    TileDirection.Vertical), true);
             }
         }
         /// <summary>

@@ -40,7 +40,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
                         string connection = Path.GetExtension(path).ToLower() == ".dwg" ? "DWGAttachment" : "DXFAttachment";
 
                         var attachment = ServiceManager.GetService<IFileManagerService>()
-                            .AddAttachment(connection, path, Data.Model.AttachmentType.Diagram, LayoutManager.Layout.Id, Data.Model.ObjectType.Layout);
+                            .AddAttachment(connection, path, Data.Model.AttachmentType.DXFModel, LayoutManager.Layout.Id, Data.Model.ObjectType.Layout);
                         ctl.AddAttachment(attachment);
                         LayoutManager.Settings.DXFAttachmentId = attachment.Id;
                         LayoutManager.Settings.DXFScale = dialogViewModel.DXFScale;

@@ -30,7 +30,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 
       private void LoadCursor()
       {
-         StreamResourceInfo info = App.GetResourceStream(new Uri("/ZENRITIX.CoreModules;component/Views/Images/Cursors/marker.cur", UriKind.Relative));
+         StreamResourceInfo info = System.Windows.Application.GetResourceStream(new Uri("/ZENRITIX.CoreModules;component/Views/Images/Cursors/marker.cur", UriKind.Relative));
          notePinCursor = new Cursor(info.Stream);
       }
 
@@ -78,7 +78,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
                   Index = LayoutManager.Renderer.ShapeManager.GetNextMarkerIndex(),
                };
                //view specific?
-               if (shapeDisplayMode == ShapeDisplayMode.ViewSpecific)
+               if (shapeDisplayMode == ShapeDisplayMode.View)
                {
                   marker.ViewId = ViewModel.ActiveView.Id;
                }

@@ -87,7 +87,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 
         area = new Area() { Name = "Inspection Area", StartX = worldPos.X, StartY = -worldPos.Y, EndX = worldPos.X, EndY = -worldPos.Y, LayoutId = this.LayoutManager.Layout.Id };
 
-        if (shapeDisplayMode == ShapeDisplayMode.Local)
+        if (shapeDisplayMode == ShapeDisplayMode.View)
         {
           area.ViewId = ViewModel.ActiveView.Id;
         }

@@ -26,7 +26,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 
       private void LoadCursor()
       {
-         StreamResourceInfo info = App.GetResourceStream(new Uri("/ZENRITIX.CoreModules;component/Views/Images/Cursors/ruler.cur", UriKind.Relative));
+         StreamResourceInfo info = System.Windows.Application.GetResourceStream(new Uri("/ZENRITIX.CoreModules;component/Views/Images/Cursors/ruler.cur", UriKind.Relative));
          rulerCursor = new Cursor(info.Stream);
       }
 
@@ -72,7 +72,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
                LayoutId= LayoutManager.Layout.Id,
             };
             //if view specific than assgin view if
-            if (shapeDisplayMode == ShapeDisplayMode.ViewSpecific)
+            if (shapeDisplayMode == ShapeDisplayMode.View)
             {
                measurement.ViewId = ViewModel.ActiveView.Id;
             }

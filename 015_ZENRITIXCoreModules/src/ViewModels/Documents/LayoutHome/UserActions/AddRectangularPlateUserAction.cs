@@ -24,7 +24,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 
       private void LoadCursor()
       {
-         StreamResourceInfo info = App.GetResourceStream(new Uri("/ZENRITIX.CoreModules;component/Views/Images/Cursors/cross.cur", UriKind.Relative));
+         StreamResourceInfo info = System.Windows.Application.GetResourceStream(new Uri("/ZENRITIX.CoreModules;component/Views/Images/Cursors/cross.cur", UriKind.Relative));
          crossCursor = new Cursor(info.Stream);
       }
 

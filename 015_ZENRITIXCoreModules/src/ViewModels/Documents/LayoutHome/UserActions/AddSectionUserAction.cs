@@ -100,7 +100,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
           Type = (int)bscanType
         };
 
-        if (shapeDisplayMode == ShapeDisplayMode.PerViewTransform)
+        if (shapeDisplayMode == ShapeDisplayMode.View)
           section.ViewId = ViewModel.ActiveView.Id;
         
         sectionShape = new SectionShape(section, LayoutManager);

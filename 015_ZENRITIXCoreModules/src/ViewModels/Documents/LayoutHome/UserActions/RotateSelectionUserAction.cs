@@ -8,6 +8,7 @@ using Milabex.WPF.Core.UndoRedo;
 using ZENRITIX.Data.Model;
 using ZENRITIX.Data.EF;
 using ZENRITIX.CoreModules.Graphics.Shapes.Items;
+using ZENRITIX.CoreModules.Graphics.Shapes;
 using Milabex.Core;
 
 namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
