@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using Xunit;
 using ZENRITIX.Framework.Graphics;
 
@@ -95,23 +96,36 @@ namespace ZENRITIX.Framework.Tests
         }
 
         [Fact]
-        public void Normals_generated_for_a_cube_with_shared_corners_point_outward()
+        public void Xml_mesh_file_gives_its_vertices_colours_and_triangles_with_outward_normals()
         {
-            Mesh mesh = new Mesh(PrimitiveType.TriangleList);
+            // A unit cube: 8 shared corners, triangles counter-clockwise seen from outside.
+            StringBuilder xml = new StringBuilder("<Mesh><Vertices>");
             for (int i = 0; i < 8; i++)
             {
-                mesh.Vertices.Add(new Vector3(i & 1, (i >> 1) & 1, (i >> 2) & 1));
+                xml.AppendFormat("<Vertex X=\"{0}\" Y=\"{1}\" Z=\"{2}\" C=\"#{3:X2}0000\" />", i & 1, (i >> 1) & 1, (i >> 2) & 1, i * 16);
             }
 
-            // Clockwise seen from outside: the winding the mesh readers produce for outward faces.
-            uint[] indices = { 0,1,3, 0,3,2,  4,6,7, 4,7,5,  0,4,5, 0,5,1,  2,3,7, 2,7,6,  0,2,6, 0,6,4,  1,5,7, 1,7,3 };
-            mesh.Indices.AddRange(indices);
+            xml.Append("</Vertices><Triangles>");
+            uint[] indices = { 0,3,1, 0,2,3,  4,7,6, 4,5,7,  0,5,4, 0,1,5,  2,7,3, 2,6,7,  0,6,2, 0,4,6,  1,7,5, 1,3,7 };
+            for (int t = 0; t < indices.Length; t += 3)
+            {
+                xml.AppendFormat("<Triangle I1=\"{0}\" I2=\"{1}\" I3=\"{2}\" />", indices[t], indices[t + 1], indices[t + 2]);
+            }
 
-            mesh.GenerateNormals();
+            xml.Append("</Triangles></Mesh>");
+            string path = Path.Combine(directory, "cube.mesh");
+            File.WriteAllText(path, xml.ToString());
 
+            Mesh mesh = MeshReader.ReadMeshFile(path);
+
+            Assert.Equal(8, mesh.VertexCount);
+            Assert.Equal(new Vector3(1, 1, 0), mesh.Vertices[3]);
+            Assert.Equal(new byte[] { 48, 0, 0, 255 }, new[] { mesh.Colors[3].R, mesh.Colors[3].G, mesh.Colors[3].B, mesh.Colors[3].A });
+            Assert.Equal(new uint[] { 0, 1, 3 }, mesh.Indices.GetRange(0, 3));
             Vector3 centre = new Vector3(0.5f, 0.5f, 0.5f);
             for (int i = 0; i < 8; i++)
             {
+                // Each corner sums the normals of its triangles, so it points out of the cube.
                 Vector3 outward = mesh.Vertices[i] - centre;
                 Vector3 normal = mesh.Normals[i];
                 Assert.Equal(Math.Sign(outward.X), Math.Sign(normal.X));
