@@ -43,7 +43,7 @@ namespace SharpDX.Toolkit.Graphics
         UnorderedAccess = 4,
     }
 
-    public struct PixelFormat
+    public partial struct PixelFormat
     {
         private readonly SharpDX.DXGI.Format format;
 
@@ -78,9 +78,13 @@ namespace SharpDX.Toolkit.Graphics
         }
     }
 
-    public class Texture2DBase : GraphicsResource { }
+    public partial class Texture2DBase : GraphicsResource
+    {
+        public int Width { get; protected set; }
+        public int Height { get; protected set; }
+    }
 
-    public class Texture2D : Texture2DBase
+    public partial class Texture2D : Texture2DBase
     {
         protected Texture2D(GraphicsDevice device, int width, int height, PixelFormat format, TextureFlags flags)
         {
@@ -91,8 +95,6 @@ namespace SharpDX.Toolkit.Graphics
             Flags = flags;
         }
 
-        public int Width { get; }
-        public int Height { get; }
         public PixelFormat Format { get; }
         public TextureFlags Flags { get; }
 
@@ -103,7 +105,7 @@ namespace SharpDX.Toolkit.Graphics
         }
     }
 
-    public class RenderTarget2D : Texture2D
+    public partial class RenderTarget2D : Texture2D
     {
         private RenderTarget2D(GraphicsDevice device, int width, int height, PixelFormat format, TextureFlags flags)
             : base(device, width, height, format, flags)
@@ -121,16 +123,16 @@ namespace SharpDX.Toolkit.Graphics
     {
     }
 
-    public class BlendState { }
+    public partial class BlendState { }
     public class DepthStencilState { }
     public class RasterizerState { }
     public class SamplerState { }
 
-    public class BlendStateCollection { public BlendState Default { get; } = new BlendState(); }
-    public class DepthStencilStateCollection { public DepthStencilState Default { get; } = new DepthStencilState(); }
+    public partial class BlendStateCollection { public BlendState Default { get; } = new BlendState(); }
+    public partial class DepthStencilStateCollection { public DepthStencilState Default { get; } = new DepthStencilState(); }
     public class RasterizerStateCollection { public RasterizerState CullNone { get; } = new RasterizerState(); }
 
-    public class SamplerStateCollection
+    public partial class SamplerStateCollection
     {
         public SamplerState LinearClamp { get; } = new SamplerState();
         public SamplerState PointClamp { get; } = new SamplerState();
@@ -161,7 +163,7 @@ namespace SharpDX.Toolkit.Graphics
         public void Dispose() { }
     }
 
-    public class EffectParameter
+    public partial class EffectParameter
     {
         public object Resource { get; private set; }
         public object Value { get; private set; }
@@ -199,7 +201,7 @@ namespace SharpDX.Toolkit.Graphics
         public IList<EffectPass> Passes { get; } = new List<EffectPass> { new EffectPass() };
     }
 
-    public class Effect : GraphicsResource
+    public partial class Effect : GraphicsResource
     {
         public Effect(string name)
         {

@@ -23,6 +23,7 @@ namespace ZENRITIX.Data.Model
         int ZIndex { get; set; }
 
         Rect Bounds { get; }
+        Rect WorldBounds { get; }
         bool InActualBounds(System.Windows.Point position, double displayZoom);
         List<IControlPoint> ControlPoints { get; }
         IShapeEntity Entity { get; }

@@ -4,6 +4,7 @@ namespace ZENRITIX.Data.Model
     {
         Rectangular = 1,
         Annular = 2,
-        Sketch = 3
+        Sketch = 3,
+        Track = 4
     }
 }

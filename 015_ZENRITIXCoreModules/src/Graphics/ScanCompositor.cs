@@ -437,7 +437,7 @@ namespace ZENRITIX.CoreModules.Graphics
             }
         }
 
-        public void Draw(ZENRITIX.Data.EF.Scan scan, Texture2D texture, float dataMultiplier, float rangeMin, float rangeMax, double xpos, double ypos)
+        public void Draw(ZENRITIX.Data.EF.Scan scan, Texture2D texture, float dataMultiplier, float rangeMin, float rangeMax, double xpos = 0, double ypos = 0)
         {
             Vector3 position = new Vector3((float)xpos, -(float)ypos, 0);
             float zoom = (float)(1.0 / DisplayZoom);

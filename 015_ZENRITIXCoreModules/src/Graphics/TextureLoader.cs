@@ -327,7 +327,7 @@ mipLevel);
             return this.LoadImageFromZENRITIX(path);
         }
 
-        public Texture2D NonAsyncLoadImageFromZENRITIX(ScanLayoutInfo layoutInfo, int inspectionId, int mipLevel)
+        public Texture2D NonAsyncLoadImageFromZENRITIX(ScanLayoutInfo layoutInfo, int inspectionId, int mipLevel = 0)
         {
             string path = string.Format(@"{0}\{1}_{2}_{3}.zenritix",
 fileManager.GetScansPath(inspectionId),

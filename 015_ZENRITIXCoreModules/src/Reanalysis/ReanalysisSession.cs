@@ -500,9 +500,6 @@ namespace ZENRITIX.CoreModules.Reanalysis
 				case ConnectionDataType.Percentage:
 					return MeasurementDataType.Amplitude;
 				case ConnectionDataType.Error:
-				case ConnectionDataType.IntMessage:
-				case ConnectionDataType.IntMessageCommand:
-				case ConnectionDataType.ProcedureCall:
 				case ConnectionDataType.Unknown:
 					return MeasurementDataType.Unknown;
 			}
@@ -720,7 +717,7 @@ namespace ZENRITIX.CoreModules.Reanalysis
 				var groupScans = sc.ListScans( group );
 
 				double i = 1;
-				wm.ShowWaitMessage( string.Format( "Reprocessing {0} scans", groupScans.Count ), false, true );
+				wm.ShowWaitMessage( string.Format( "Reprocessing {0} scans", groupScans.Count ), false, true, false );
 				DispatcherHelper.DoEvents();
 				foreach( var s in groupScans )
 				{
@@ -772,7 +769,7 @@ namespace ZENRITIX.CoreModules.Reanalysis
 				if( groupScans.Count > 0 )
 				{
 					double i = 1;
-					wm.ShowWaitMessage( string.Format( "Reprocessing {0} scans", groupScans.Count() ), false, true );
+					wm.ShowWaitMessage( string.Format( "Reprocessing {0} scans", groupScans.Count() ), false, true, false );
 					DispatcherHelper.DoEvents();
 					foreach( var s in groupScans )
 					{

@@ -19,7 +19,7 @@ namespace ZENRITIX.CoreModules.Reanalysis
 	{
         public static void CheckCreateScanGroupLayers(Scan scan)
         {
-			using (ILayoutController layoutController = new LayoutController())
+			using (LayoutController layoutController = new LayoutController())
 			{
 				var scanGroup = layoutController.GetScanGroup(scan.ScanGroupId);
 				if (!String.IsNullOrWhiteSpace(scanGroup.LayerNames))
@@ -45,7 +45,7 @@ namespace ZENRITIX.CoreModules.Reanalysis
 
         public static void CreateScanGroup(Layout layout, View view, ViewLayer viewLayer, List<Scan> scans, string scanGroupName, Milabex.Core.DeviceType deviceType, ZENRITIX.Data.MeasurementDataType measurementType)
 		{
-			using (ILayoutController layoutController = new LayoutController())
+			using (LayoutController layoutController = new LayoutController())
 			{
 				ScanGroup scanGroup = new ScanGroup()
 				{

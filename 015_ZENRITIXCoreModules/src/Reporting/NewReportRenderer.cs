@@ -162,7 +162,7 @@ namespace ZENRITIX.CoreModules.Reporting
 
             using (var controller = new ZENRITIX.Data.Controllers.ConfigurationController())
             {
-                var xml = controller.GetGlobalSettingValueOrDefault<String>(String.Format("Layout Gradient Layer {0}", layer), layoutID, 101);
+                var xml = controller.GetGlobalSettingValueOrDefault<String>(String.Format("Layout Gradient Layer {0}", layer), layoutID, 101, null);
                 if (!String.IsNullOrWhiteSpace(xml))
                 {
                     gradient = ZENRITIX.Core.Controls.GradientData.FromXml(xml);
@@ -182,7 +182,7 @@ namespace ZENRITIX.CoreModules.Reporting
 
             using (var controller = new ZENRITIX.Data.Controllers.ConfigurationController())
             {
-                var xml = controller.GetGlobalSettingValueOrDefault<String>(String.Format("Scan Gradient Layer {0}", layer), scanId, 102);
+                var xml = controller.GetGlobalSettingValueOrDefault<String>(String.Format("Scan Gradient Layer {0}", layer), scanId, 102, null);
                 if (!String.IsNullOrWhiteSpace(xml))
                 {
                     gradient = ZENRITIX.Core.Controls.GradientData.FromXml(xml);

@@ -75,9 +75,9 @@ namespace ZENRITIX.CoreModules.Reporting
             return layoutManager.Renderer.ShapeManager.ListShapes(areaBounds);
         }
 
-        public List<IShape> ListShapes<T>(Rect areaBounds)
+        public List<T> ListShapes<T>(Rect areaBounds)
         {
-            return layoutManager.Renderer.ShapeManager.ListShapes(areaBounds).Where(s => s is T).ToList();
+            return layoutManager.Renderer.ShapeManager.ListShapes(areaBounds).OfType<T>().ToList();
         }
 
         public ZENRITIX.CoreModules.Services.LayoutSettings LayoutSettings { get { return layoutManager.Settings; } }
@@ -136,7 +136,7 @@ namespace ZENRITIX.CoreModules.Reporting
 
         private void LoadLayout()
         {
-            layoutManager.ActionManager.Execute(new LoadLayoutAction(layoutManager, handleAsLayoutFile: false));
+            layoutManager.ActionManager.Execute(new LoadLayoutAction(layoutManager, loadDXF: false));
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace ZENRITIX.CoreModules.Reporting
             {
                 string filterName = filter.Attribute("name").Value;
                 var filterService = ServiceManager.GetService<ZENRITIX.Core.Services.IFilterPipelineService>();
-                Filter pipelineFilter = filterService.FindFilter(filterName);
+                ZENRITIX.Core.Graphics.Filters.Filter pipelineFilter = filterService.FindFilter(filterName);
                 if (pipelineFilter != null)
                 {
                     var pipelineFilterInstance = pipelineFilter.New();
@@ -255,20 +255,20 @@ namespace ZENRITIX.CoreModules.Reporting
             switch ((PlateType)plateInfo.PlateType)
             {
                 case PlateType.Rectangular:
-                    if(plateReferencePoint == PlateReferencePoint.S4 ||
-                        plateReferencePoint == PlateReferencePoint.S2)
+                    if(plateReferencePoint == PlateReferencePoint.BottomRight ||
+                        plateReferencePoint == PlateReferencePoint.TopRight)
                     {
                         actualX = plateInfo.RectangularPlateSizeX - point.X;
                     }
 
-                    if (plateReferencePoint == PlateReferencePoint.S1 ||
-                        plateReferencePoint == PlateReferencePoint.S2)
+                    if (plateReferencePoint == PlateReferencePoint.TopLeft ||
+                        plateReferencePoint == PlateReferencePoint.TopRight)
                     {
                         actualY = plateInfo.RectangularPlateSizeY - point.Y;
                     }
                     break;
                 case PlateType.Annular:
-                    if (plateReferencePoint == PlateReferencePoint.S4)
+                    if (plateReferencePoint == PlateReferencePoint.BottomRight)
                     {
                         actualX = plateInfo.AnnularPlateLength - point.X;
                     }
@@ -491,7 +491,7 @@ namespace ZENRITIX.CoreModules.Reporting
             //4. Use this to perform the scan - using a world size limited to the bounds of the plate
             var plateWorldBounds = GetPlateWorldBounds(plateInfo);
             RenderTarget2D renderTarget = layoutManager.Renderer.CreateRenderTarget((int)imageSize.Width, (int)imageSize.Height);
-            layoutManager.Renderer.Render(plateWorldBounds, renderTarget, rotationMatrix, orthographicMatrix, useSafeSize: true, measuringGridlines: false);
+            layoutManager.Renderer.Render(plateWorldBounds, renderTarget, rotationMatrix, orthographicMatrix, enableNonAsync: true);
 
             //5. Save the rendered image to a stream
             MemoryStream memoryStream = new MemoryStream();
@@ -555,7 +555,7 @@ namespace ZENRITIX.CoreModules.Reporting
             //4. Use this to perform the scan - using a world size limited to the bounds of the Scan
 
             RenderTarget2D renderTarget = layoutManager.Renderer.CreateRenderTarget((int)imageSize.Height, (int)imageSize.Width);
-            layoutManager.Renderer.Render(slInfo.WorldBounds, renderTarget, rotationMatrix, orthographicMatrix, useSafeSize: true, measuringGridlines: false);
+            layoutManager.Renderer.Render(slInfo.WorldBounds, renderTarget, rotationMatrix, orthographicMatrix, enableNonAsync: true);
 
             //5. Save the rendered image to a stream
             MemoryStream memoryStream = new MemoryStream();
@@ -585,7 +585,7 @@ namespace ZENRITIX.CoreModules.Reporting
             //3. Position the list of rendered shapes so they appear in exactly the right place for this overlay image
             //assumes there is a layout renderer running behind this overlay, rendering the shapes using the layout view properties
             layoutManager.Renderer.ActiveView = view;
-            layoutManager.Renderer.SafeResize((int)imageSize.Width, (int)imageSize.Height, useSafeBounds: false);
+            layoutManager.Renderer.SafeResize((int)imageSize.Width, (int)imageSize.Height);
             layoutManager.Renderer.DisplayCenter = area.GetCenter().InvertY();
             layoutManager.Renderer.DisplayZoom = (1.0 / zoomLevel);
             layoutManager.Renderer.Wireframe = wireFrame;
@@ -601,7 +601,7 @@ namespace ZENRITIX.CoreModules.Reporting
                 this.layoutManager.Renderer.DesignShape.Build();
             }
 
-            layoutManager.Renderer.Render(area, renderTarget, 0, Vector2.Zero, useSafeSize: true, measuringGridlines: trackGradient);
+            layoutManager.Renderer.Render(area, renderTarget, 0, Vector2.Zero, enableNonAsync: true);
             
             layoutManager.Renderer.DesignShape = null;
             
@@ -716,7 +716,7 @@ namespace ZENRITIX.CoreModules.Reporting
             bscanInfo.MinHeight = layoutManager.Renderer.GradientData.LowerBound;
             bscanInfo.MaxHeight = layoutManager.Renderer.GradientData.UpperBound;
 
-            var texture = profileRenderHelper.GenerateTexture(size.Height, bscan, layoutManager.Renderer, clone: false);
+            var texture = profileRenderHelper.GenerateTexture(size.Height, bscan, layoutManager.Renderer, returnClone: false);
             var renderTarget = RenderTarget2D.New(layoutManager.Renderer.GraphicsDevice, (int)size.Width, (int)size.Height, SharpDX.Toolkit.Graphics.PixelFormat.B8G8R8A8.UNorm, TextureFlags.RenderTarget | TextureFlags.ShaderResource, 1);
             layoutManager.Renderer.GraphicsDevice.SetRenderTargets(renderTarget);
             layoutManager.Renderer.GraphicsDevice.Clear(SharpDX.Color.Transparent);

@@ -596,7 +596,7 @@ namespace ZENRITIX.CoreModules.Services
 
     private void LoadReaders()
     {
-      ascanDataReaders = ServiceManager.GetServices<IAScanDataReader>();
+      ascanDataReaders = ServiceManager.GetServices<IAScanDataReader>().ToList();
     }
 
     public IAScanDataReader GetDataReader(int deviceId)

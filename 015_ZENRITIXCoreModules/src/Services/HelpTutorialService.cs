@@ -22,6 +22,7 @@ namespace ZENRITIX.CoreModules.Services
         private Assembly assembly;
         private ResourceManager helpResources;
         private Dictionary<string, string> helpFiles = new Dictionary<string, string>();
+        private string currentPage;
 
         public HelpTutorialService()
         {
@@ -45,8 +46,15 @@ namespace ZENRITIX.CoreModules.Services
             helpResources = new ResourceManager("ZENRITIX.CoreModules.Resources.HelpFiles", assembly);
         }
 
+        public void Refresh()
+        {
+            if (helpTutorialViewModel != null && currentPage != null)
+                helpTutorialViewModel.MyHtmlString = GetResHelpPage(currentPage);
+        }
+
         private string GetResHelpPage(string page)
         {          
+            currentPage = page;
             assembly = Assembly.Load("ZENRITIX.Reporting");
             string resFile = "<html><body>Help file not found.</body></html>";
             string helpFile = helpResources.GetString(page);

@@ -82,9 +82,9 @@ namespace ZENRITIX.CoreModules.Services
                 using (var cc = new ConfigurationController())
                 {
                     double x = cc.GetGlobalSettingValueOrDefault<double>("CustomOriginX", layout.Id,
-                                                     (int)ConfigurationItemType.Layout, 0);
+                                                     (int)ZENRITIX.Data.Model.ObjectType.Layout, 0);
                     double y = cc.GetGlobalSettingValueOrDefault<double>("CustomOriginY", layout.Id,
-                                                     (int)ConfigurationItemType.Layout, 0);
+                                                     (int)ZENRITIX.Data.Model.ObjectType.Layout, 0);
                     importOptions.ImportOffset = new Point(x,-y);
                 }
             }
@@ -280,7 +280,7 @@ namespace ZENRITIX.CoreModules.Services
                         List<View> newViews = standardOptions.SelectedImporter.CreateDefaultViews(result.Layout, result.ScanGroups);
                         if (newViews == null || newViews.Count == 0)
                         {
-                            var defaultView = new View() { LayoutId = result.Layout.Id, Name = "Default View", CompositionMode = (int)BlendMode.Add };
+                            var defaultView = new View() { LayoutId = result.Layout.Id, Name = "Default View", CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum };
                             lc.AddView(defaultView);
                         }
                     }    

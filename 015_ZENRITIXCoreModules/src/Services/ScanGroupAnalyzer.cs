@@ -114,7 +114,7 @@ namespace ZENRITIX.CoreModules.Services
                     {
                         View view = new View()
                         {
-                            CompositionMode = (int)ViewCompositionModeEnum.Single,
+                            CompositionMode = (int)BlendMode.Minimum,
                             LayoutId = layout.Id,
                             Name = ViewNameHelper.MakeSafeName(scanLayer.GateName),
                             MeasurementTypeUnits = 999

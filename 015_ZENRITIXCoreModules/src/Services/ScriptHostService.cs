@@ -187,7 +187,7 @@ namespace ZENRITIX.CoreModules.Services
         private void LoadInstalledPackages()
         {
             // Look through the packages folder and execute each package found
-            List<InternalScriptPackage> packages = PackageLoader.EnumeratePackages(ServiceManager.GetService<IFileManagerService>().PackagesPath);
+            List<InternalScriptPackage> packages = PackageLoader.EnumeratePackages(ServiceManager.GetService<IFileManagerService>().PackagesPath).ToList();
 
             foreach (InternalScriptPackage package in packages)
             {
@@ -206,7 +206,7 @@ namespace ZENRITIX.CoreModules.Services
 
             using (LocationController controller = new LocationController())
             {
-                Location location = controller.GetRootLocation();
+                ZENRITIX.Data.EF.Location location = controller.GetRootLocation();
 
                 foreach (string folder in folders)
                 {

@@ -61,7 +61,7 @@ namespace ZENRITIX.CoreModules.Services
         {
             switch ( tag.DataType )
             {
-                case ( int )TagObjectType.LONG_TEXT:
+                case ( int )TagDataType.LongString:
                     return new Attribute[] { new EditorAttribute( typeof( LongTextEditor ), typeof( LongTextEditor ) ) };
             }
 

@@ -2,6 +2,7 @@ using Milabex.DSP.UT;
 using Milabex.WPF.Services;
 using ZENRITIX.CoreModules.Views.Tools;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ZENRITIX.CoreModules.Utils;
 public static class AScanHelper
@@ -11,11 +12,13 @@ public static class AScanHelper
 
     static AScanHelper()
     {
-            DataReaders = ServiceManager.GetServices<IAScanDataReader>();
+            DataReaders = ServiceManager.GetServices<IAScanDataReader>().ToList();
     }
 
     public static IAScanDataReader GetDataReader(int deviceId)
     {
+            if (DataReaders.Count == 0)
+                DataReaders = ServiceManager.GetServices<IAScanDataReader>().ToList();
             foreach (IAScanDataReader dataReader in DataReaders)
             {
                 if (dataReader.SupportsDevice(deviceId))

@@ -8,7 +8,6 @@ using ZENRITIX.CoreModules.Graphics.Shapes;
 using ZENRITIX.CoreModules.Scripting;
 using ZENRITIX.CoreModules.Views;
 using ZENRITIX.Data.EF;
-using ZENRITIX.Data.Utilities;
 using Milabex.DSP;
 using Milabex.WPF.Localization;
 using Milabex.WPF.Services;

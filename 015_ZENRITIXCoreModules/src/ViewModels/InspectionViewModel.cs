@@ -14,6 +14,8 @@ using ZENRITIX.Data.EF;
 using ZENRITIX.Data.Model;
 using ZENRITIX.Data.Services;
 using ZENRITIX.Framework;
+using Inspection = ZENRITIX.Data.EF.Inspection;
+using Scan = ZENRITIX.Data.EF.Scan;
 using Milabex.WPF.Core;
 using Milabex.WPF.Services;
 

@@ -2,7 +2,6 @@ using ZENRITIX.CoreModules.Graphics.Rendering;
 using System;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using ZENRITIX.Core.Correlation;
 using ZENRITIX.Core.Events;
 using ZENRITIX.Core.Graphics.Filters;
 using ZENRITIX.Core.Services;

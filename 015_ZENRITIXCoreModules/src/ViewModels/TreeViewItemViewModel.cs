@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZENRITIX.Core.Configuration;
 using Milabex.WPF.Services;
 using ZENRITIX.Core.Services;
 using ZENRITIX.CoreModules.Services;

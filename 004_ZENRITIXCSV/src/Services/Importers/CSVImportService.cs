@@ -161,7 +161,7 @@ namespace ZENRITIX.CSV.Services.Importers
                         {
                             ScanId = scan.Id,
                             ScanFileId = scan.FileId,
-                            GateName = csvOptions.NewLayerName,
+                            GateName = csvOptions.ImportIntoExistingLayer ? csvOptions.SelectedScanLayer.GateName : csvOptions.NewLayerName,
                             GateType = 9,
                             LayerNumber = 1
                         };

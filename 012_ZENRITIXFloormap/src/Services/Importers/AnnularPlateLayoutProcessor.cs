@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
-using MilaBex.Units;
 using System.Windows.Media.TextFormatting;
 using MilaBex.FileFormats.FMTank;
 using SharpDX;

@@ -1,9 +1,7 @@
 using ZENRITIX.Core.Services;
 using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;
-using ZENRITIX.Floormap.Common;
 using ZENRITIX.Floormap.Services.Importers;
-using ZENRITIX.Floormap.Tools.ParameterManager.ViewModels;
 using Milabex.WPF.Services;
 using MilaBex.FileFormats.FMTank;
 using System;

@@ -11,7 +11,6 @@ using ZENRITIX.Data.Models.Layouts;
 using ZENRITIX.Data.EF;
 using System.Reflection;
 using ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards;
-using MilaBex.Core;
 using Milabex.Core;
 using MilaBex.FileFormats.FMTank;
 using System.Windows.Media;

@@ -3,7 +3,6 @@ using System.Linq;
 using ZENRITIX.CoreModules.Services;
 using ZENRITIX.CoreModules.Services.Importers;
 
-using Milabex.FileFormats;
 using MilaBex.FileFormats.FMTank;
 using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.Models.Layouts;

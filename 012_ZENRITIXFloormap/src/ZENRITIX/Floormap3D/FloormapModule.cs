@@ -1,5 +1,4 @@
 using ZENRITIX.Data.Controllers;
-using ZENRITIX.Floormap.BIL;
 using ZENRITIX.Floormap.Services;
 using ZENRITIX.Floormap.Services.Importers;
 using Milabex.WPF.Bootstrap;

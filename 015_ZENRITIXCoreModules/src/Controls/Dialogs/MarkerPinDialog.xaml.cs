@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using ZENRITIX.Data.Model;
-using ZENRITIX.Data.Model.Adornments;
 
 namespace ZENRITIX.CoreModules.Controls.Dialogs
 {

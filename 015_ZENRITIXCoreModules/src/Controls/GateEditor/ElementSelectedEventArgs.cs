@@ -1,6 +1,5 @@
 using System;
 using Milabex.WPF.Core;
-using ZENRITIX.CoreModules.Controls.AScanViewer;
 using Milabex.WPF.Controls.GraphEditor;
 
 namespace ZENRITIX.CoreModules.Controls.GateEditor

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ZENRITIX.CoreModules.Controls.AScanViewer;
 using Milabex.WPF.Controls.GraphEditor;
 using Milabex.WPF.DragDrop;
 using Milabex.WPF.Services;

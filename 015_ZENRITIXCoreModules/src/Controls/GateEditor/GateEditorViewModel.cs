@@ -1,5 +1,4 @@
 using ZENRITIX.CoreModules.Events;
-using ZENRITIX.Data.Models.Scree;
 using Milabex.WPF.Commands;
 using System;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using System.Windows;
 using System.Windows.Input;
 using Milabex.WPF.DragDrop;
 using Milabex.WPF.Core;
-using ZENRITIX.CoreModules.Controls.AScanViewer;
 using Milabex.WPF.Controls.GraphEditor;
 using Milabex.WPF.Services;
 using ZENRITIX.Core.Services;

@@ -1,6 +1,4 @@
-using ZENRITIX.CoreModules.Controls.AScanViewer;
 using ZENRITIX.CoreModules.Utilities;
-using ZENRITIX.Data.Models.Scree;
 using Milabex.DSP.UT;
 using Milabex.Graphics;
 using Milabex.IO.AScan;

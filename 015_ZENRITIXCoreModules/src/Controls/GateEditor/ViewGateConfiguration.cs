@@ -1,7 +1,5 @@
 namespace ZENRITIX.CoreModules.Controls.GateEditor
 {
-    using ZENRITIX.Data.Domain.Scope;
-    using ZENRITIX.Data.Domain.Scope.Configuration;
     using Milabex.IO.AScan;
     using System;
     using System.Collections.Generic;

@@ -20,5 +20,10 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
     public partial class DXFRenderStage : ILayoutRenderStage
     {
         public bool IsDataStage => false;
+
+        public void Render(LayoutRenderContext context)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

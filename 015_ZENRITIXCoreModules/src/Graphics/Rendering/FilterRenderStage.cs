@@ -24,5 +24,10 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
     public partial class FilterRenderStage : ILayoutRenderStage
     {
         public bool IsDataStage => false;
+
+        public void Render(LayoutRenderContext context)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

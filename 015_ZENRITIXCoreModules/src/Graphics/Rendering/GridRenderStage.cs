@@ -11,5 +11,10 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
     public partial class GridRenderStage : ILayoutRenderStage
     {
         public bool IsDataStage => false;
+
+        public void Render(LayoutRenderContext context)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

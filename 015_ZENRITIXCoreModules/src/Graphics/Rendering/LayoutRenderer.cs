@@ -34,6 +34,7 @@ using System.Windows;
 using Color = SharpDX.Color;
 using Color4 = SharpDX.Color4;
 using Matrix = SharpDX.Matrix;
+using SpriteBatch = SharpDX.Toolkit.Graphics.SpriteBatch;
 using ZENRITIX.CoreModules.Graphics.Scans.Items;
 
 namespace ZENRITIX.CoreModules.Graphics.Rendering
@@ -830,7 +831,7 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
                     if (shape is PinShape)
                     {
                         var pinShape = shape as PinShape;
-                        if (pinShape.ObjectType == PinType.Scan)
+                        if (pinShape.ObjectType == ObjectType.AScanPin)
                         {
                             pinShape.RemoveContentWindow();
                         }
@@ -955,7 +956,7 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
         {
             Area area = (Area)areaShape.Entity;
 
-            Rect bounds = areaShape.WorldBounds;
+            Rect bounds = ((ISelectable)areaShape).WorldBounds;
             SharpDX.Matrix d3dTransform = Matrix.Identity;
 
             System.Windows.Point displayCenter = bounds.GetCenter();

@@ -15,5 +15,10 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
     public partial class ModificationRenderStage : ILayoutRenderStage
     {
         public bool IsDataStage => true;
+
+        public void Render(LayoutRenderContext context)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

@@ -81,10 +81,10 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
 
         private void CreateTextures()
         {
-            CreateTexture(ZENRITIX.Data.Model.MaskType.CircleGradient, @"Masks\circle_gradient");
-            CreateTexture(ZENRITIX.Data.Model.MaskType.CircleSolid, @"Masks\circle_solid");
-            CreateTexture(ZENRITIX.Data.Model.MaskType.RectangleGradient, @"Masks\rect_gradient");
-            CreateTexture(ZENRITIX.Data.Model.MaskType.RectangleSolid, @"Masks\rect_solid");
+            CreateTexture(ZENRITIX.Data.Model.MaskType.GradientCircle, @"Masks\circle_gradient");
+            CreateTexture(ZENRITIX.Data.Model.MaskType.SolidCircle, @"Masks\circle_solid");
+            CreateTexture(ZENRITIX.Data.Model.MaskType.GradientRect, @"Masks\rect_gradient");
+            CreateTexture(ZENRITIX.Data.Model.MaskType.SolidRect, @"Masks\rect_solid");
         }
 
         private void CreateTexture(ZENRITIX.Data.Model.MaskType maskType, string path)
@@ -140,18 +140,18 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
             // Setup blend mode dependent state.
             switch ((ZENRITIX.Data.Model.ModificationType)modificationShape.Modification.ModificationType)
             {
-                case ZENRITIX.Data.Model.ModificationType.Additive:
+                case ZENRITIX.Data.Model.ModificationType.Add:
                     this.graphicsDevice.SetBlendState(additiveBlendState);
                     this.modificationEffect.Parameters["IgnoreZero"].SetValue(0f);
                     break;
 
-                case ZENRITIX.Data.Model.ModificationType.Subtractive:
+                case ZENRITIX.Data.Model.ModificationType.Subtract:
                     this.graphicsDevice.SetBlendState(additiveBlendState);
                     this.modificationEffect.Parameters["IgnoreZero"].SetValue(0f);
                     dataModifier = -dataModifier;
                     break;
 
-                case ZENRITIX.Data.Model.ModificationType.Replacement:
+                case ZENRITIX.Data.Model.ModificationType.Set:
                     this.modificationEffect.Parameters["IgnoreZero"].SetValue(1f);
                     this.graphicsDevice.SetBlendState(graphicsDevice.BlendStates.Default);
                     break;

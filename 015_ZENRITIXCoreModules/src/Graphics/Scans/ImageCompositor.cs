@@ -65,7 +65,7 @@ namespace ZENRITIX.CoreModules.Graphics.Scans
             Draw(scan, texture, position.X, position.Y);
         }
 
-        public void Draw(Scan scan, Texture2D texture, double xpos, double ypos)
+        public void Draw(Scan scan, Texture2D texture, double xpos = 0, double ypos = 0)
         {
             var pos = new SharpDX.Vector3((float)xpos, -(float)ypos, 0);
             float scale = (float)(1 / DisplayZoom);

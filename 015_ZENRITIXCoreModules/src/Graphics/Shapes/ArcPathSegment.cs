@@ -2,6 +2,7 @@ using ZENRITIX.Data.Model;
 using SharpDX.Direct2D1;
 using Milabex.Core;
 using System;
+using System.Collections.Generic;
 using System.Windows;
 
 namespace ZENRITIX.CoreModules.Graphics.Shapes
@@ -95,6 +96,57 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         public string GenerateOriginXAML(Point origin, SharpDX.Matrix3x2 world)
         {
             return "";
+        }
+
+        /// <summary>
+        /// Samples the arc that CreateGeometry draws (small arc, counter-clockwise in the Y-inverted
+        /// drawing space, no axis rotation) at parameter steps of <paramref name="step"/> from Start to End.
+        /// </summary>
+        public IList<Point> GetPoints(double step)
+        {
+            var points = new List<Point>();
+
+            // Work in the drawing space (Y inverted), as the geometry does.
+            double x1 = start.X, y1 = -start.Y, x2 = end.X, y2 = -end.Y;
+            double rx = Math.Abs(radius.Width), ry = Math.Abs(radius.Height);
+
+            if (rx == 0 || ry == 0 || (x1 == x2 && y1 == y2))
+            {
+                points.Add(start);
+                points.Add(end);
+                return points;
+            }
+
+            // Endpoint to centre parameterisation (small arc, negative sweep).
+            double hx = (x1 - x2) / 2.0, hy = (y1 - y2) / 2.0;
+            double lambda = (hx * hx) / (rx * rx) + (hy * hy) / (ry * ry);
+            if (lambda > 1)
+            {
+                rx *= Math.Sqrt(lambda);
+                ry *= Math.Sqrt(lambda);
+            }
+
+            double num = rx * rx * ry * ry - rx * rx * hy * hy - ry * ry * hx * hx;
+            double den = rx * rx * hy * hy + ry * ry * hx * hx;
+            double coef = -Math.Sqrt(Math.Max(0, num / den));
+            double cxp = coef * rx * hy / ry;
+            double cyp = coef * -ry * hx / rx;
+            double cx = cxp + (x1 + x2) / 2.0;
+            double cy = cyp + (y1 + y2) / 2.0;
+
+            double theta1 = Math.Atan2((hy - cyp) / ry, (hx - cxp) / rx);
+            double theta2 = Math.Atan2((-hy - cyp) / ry, (-hx - cxp) / rx);
+            double sweep = theta2 - theta1;
+            while (sweep > 0) sweep -= 2 * Math.PI;
+            while (sweep <= -2 * Math.PI) sweep += 2 * Math.PI;
+
+            for (double t = 0.0; t <= 1.0; t += step)
+            {
+                double angle = theta1 + sweep * t;
+                points.Add(new Point(cx + rx * Math.Cos(angle), -(cy + ry * Math.Sin(angle))));
+            }
+
+            return points;
         }
 
         public object Clone()

@@ -45,7 +45,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes {
         #region Constructors
 
         public BaseShape(LayoutManager layoutManager) {
-            StrokeRenderingMode = StrokeRenderingMode.FixedWidth;
+            StrokeRenderingMode = StrokeRenderingMode.Fixed;
             LayoutManager = layoutManager;
         }
 
@@ -122,18 +122,18 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes {
         public virtual StrokeRenderingMode StrokeRenderingMode {
             get {
                 if (Entity == null) {
-                    return StrokeRenderingMode.FixedWidth;
+                    return StrokeRenderingMode.Fixed;
                 }
 
-                return Entity.StrokeScaling ? StrokeRenderingMode.ScaleWithZoom : StrokeRenderingMode.FixedWidth;
+                return Entity.StrokeScaling ? StrokeRenderingMode.Scaled : StrokeRenderingMode.Fixed;
             }
             set {
                 if (Entity != null) {
                     switch (value) {
-                        case StrokeRenderingMode.FixedWidth:
+                        case StrokeRenderingMode.Fixed:
                             Entity.StrokeScaling = false;
                             break;
-                        case StrokeRenderingMode.ScaleWithZoom:
+                        case StrokeRenderingMode.Scaled:
                             Entity.StrokeScaling = true;
                             break;
                     }
@@ -332,7 +332,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes {
         }
 
         protected float GetRenderingStrokeWidth(float scaleFactor) {
-            if (StrokeRenderingMode != StrokeRenderingMode.FixedWidth) {
+            if (StrokeRenderingMode != StrokeRenderingMode.Fixed) {
                 return (float) StrokeWidth;
             }
             return (float) (StrokeWidth / scaleFactor);

@@ -190,7 +190,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes {
             float renderZoom = (float)(1.0 / displayZoom);
             float lineWidth = (float)(2.0 / renderZoom);
 
-            var strokeBrush = surface.GetBrush(Colors.Red);
+            SharpDX.Direct2D1.Brush strokeBrush = surface.GetBrush(Colors.Red);
             var labelBrush = GetLabelBrush(surface, inverted);
             var textBrush = GetDefaultTextBrush(surface, inverted);
 
@@ -258,6 +258,11 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes {
             Position = Matrix3x2.TransformPoint(mat, Position);
             Rotation += (float) deltaAngle;
             CalculateBounds();
+        }
+
+        public bool AllowRotate()
+        {
+            return true;
         }
 
         public void SetRotation(double rotation)

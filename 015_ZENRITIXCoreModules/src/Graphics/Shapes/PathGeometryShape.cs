@@ -179,7 +179,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         {
             if (shapeGeometry != null)
             {
-                RectangleF rect = shapeGeometry.GetBounds(WorldMatrix);
+                RectangleF rect = shapeGeometry.GetBounds(WorldMatrix).ToRectangleF();
                 if (rect.Width == 0 || rect.Height == 0)
                 {
                     var size = new Vector2(rect.Width == 0 ? MIN_BOUNDS_SIZE : rect.Width, rect.Height == 0 ? MIN_BOUNDS_SIZE : rect.Height);

@@ -45,7 +45,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         {
             RenderLayer = RenderLayer.TopLayer;
 
-            switch (shapeEntity.Type)
+            switch ((MarkerType)shapeEntity.Type)
             {
                 case MarkerType.AScanPin:
                     base.ObjectType = ObjectType.AScanPin;
@@ -67,7 +67,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
             Rotation = 0;
             StrokeOverrideColor = null;
 
-            switch (shapeEntity.Type)
+            switch ((MarkerType)shapeEntity.Type)
             {
                 case MarkerType.BluePin: originalFillColor = Color.Blue; break;
                 case MarkerType.GreenPin: originalFillColor = Color.Green; break;
@@ -176,7 +176,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
         public override void Build()
         {
-            switch (Marker.Type)
+            switch ((MarkerType)Marker.Type)
             {
                 case MarkerType.AScanPin:
                     base.ObjectType = ObjectType.AScanPin;
@@ -280,7 +280,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
                                 ascanViewerViewModel.Scan = currentPinScan;
                                 ascanViewerViewModel.ScanLayoutInfo = scanLayoutInfo;
                                 ascanViewerViewModel.AScanInfo = pinAScanInfo;
-                                var dataReader = AScanHelper.GetDataReader((Guid)currentPinScan.DeviceId);
+                                var dataReader = AScanHelper.GetDataReader(currentPinScan.DeviceId.Value);
 
                                 Milabex.DSP.SignalBuffer1D<Byte> scannedData = dataReader.GetAscanBuffer(ascanPath, pinAScanInfo.DataPosition, pinAScanInfo.DataWidth);
 

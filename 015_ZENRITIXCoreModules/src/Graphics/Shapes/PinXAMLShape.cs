@@ -41,7 +41,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
             Rect bounds = new Rect();
             foreach (var path in Paths)
             {
-                var pathBounds = path.PathGeometry.GetBounds();
+                var pathBounds = path.PathGeometry.GetBounds().ToRectangleF();
                 bounds.Union(new Rect(pathBounds.Left, pathBounds.Top, pathBounds.Width, pathBounds.Height));
             }
 

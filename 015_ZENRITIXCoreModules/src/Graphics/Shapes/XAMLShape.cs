@@ -67,13 +67,13 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         public override void CalculateBounds()
         {
             Rect bounds = new Rect();
-            Bool hasInitialBounds = true;
+            bool hasInitialBounds = true;
 
             if (Paths != null)
             {
                 foreach (Path path in Paths)
                 {
-                    RectangleF pathBounds = path.PathGeometry.GetBounds(WorldMatrix);
+                    RectangleF pathBounds = path.PathGeometry.GetBounds(WorldMatrix).ToRectangleF();
 
                     if (hasInitialBounds)
                     {

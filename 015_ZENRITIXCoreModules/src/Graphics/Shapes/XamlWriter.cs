@@ -245,11 +245,11 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
             if (shape.FillColor.HasValue)
             {
-                writer.WriteLine(string.Format("<Path xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\" Name=\"{0}\" StrokeThickness=\"{1}\" Stroke=\"{2}\" Fill=\"{3}\" StrokeLineJoin=\"Miter\" StrokeStartLineCap=\"Flat\" StrokeEndLineCap=\"Flat\">", pathName, shape.StrokeWidth, shape.StrokeColor.Value.ToHTMLFormattedString(), shape.FillColor.Value.ToHTMLFormattedString()));
+                writer.WriteLine(string.Format("<Path xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\" Name=\"{0}\" StrokeThickness=\"{1}\" Stroke=\"{2}\" Fill=\"{3}\" StrokeLineJoin=\"Miter\" StrokeStartLineCap=\"Flat\" StrokeEndLineCap=\"Flat\">", pathName, shape.StrokeWidth, ColorHelper.ToHTMLFormattedString(shape.StrokeColor.Value), ColorHelper.ToHTMLFormattedString(shape.FillColor.Value)));
             }
             else
             {
-                writer.WriteLine(string.Format("<Path xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\" Name=\"{0}\" StrokeThickness=\"{1}\" Stroke=\"{2}\" StrokeLineJoin=\"Miter\" StrokeStartLineCap=\"Flat\" StrokeEndLineCap=\"Flat\">", pathName, shape.StrokeWidth, shape.StrokeColor.Value.ToHTMLFormattedString()));
+                writer.WriteLine(string.Format("<Path xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\" Name=\"{0}\" StrokeThickness=\"{1}\" Stroke=\"{2}\" StrokeLineJoin=\"Miter\" StrokeStartLineCap=\"Flat\" StrokeEndLineCap=\"Flat\">", pathName, shape.StrokeWidth, ColorHelper.ToHTMLFormattedString(shape.StrokeColor.Value)));
             }
 
             writer.WriteLine("<Path.Data>");

@@ -74,7 +74,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
             }
             else
             {
-                return (gateMeasurementInfo.GateMeasurementDiagram.Elements.Single(e => e is OutputElement) as OutputElement).GetGateCodeAsName();
+                return (gateMeasurementInfo.GateMeasurementDiagram.Elements.Single(e => e is OutputElement) as OutputElement).GetGateCodeAsName(null);
             }
         }
 

@@ -68,7 +68,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
             AreaImage = ReportLayout.RenderContext.RenderAreaToStream(View, flipped, new Size(REPORT_AREA_SIZE, REPORT_AREA_SIZE));
 
             Rect renderBounds2 = ReportLayout.RenderContext.LayoutBounds.InvertY();
-            LocationImage = ReportLayout.RenderContext.RenderAreaToStream(View, renderBounds2, new Size(REPORT_WIREFRAME_SIZE, REPORT_WIREFRAME_SIZE), true, preTranslate: renderBounds.GetCenter().InvertY());
+            LocationImage = ReportLayout.RenderContext.RenderAreaToStream(View, renderBounds2, new Size(REPORT_WIREFRAME_SIZE, REPORT_WIREFRAME_SIZE), true, markerPosition: renderBounds.GetCenter().InvertY());
 
             double largestSide = System.Math.Max(flipped.Width, flipped.Height);
             Rect rulerBounds = new Rect(0, 0, largestSide, largestSide);
@@ -107,7 +107,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
                     }
                 case "LocationImage":
                     {
-                        image = ReportLayout.RenderContext.RenderAreaToStream(View, renderBounds2, new Size(REPORT_WIREFRAME_SIZE, REPORT_WIREFRAME_SIZE), true, preTranslate: renderBounds.GetCenter().InvertY());
+                        image = ReportLayout.RenderContext.RenderAreaToStream(View, renderBounds2, new Size(REPORT_WIREFRAME_SIZE, REPORT_WIREFRAME_SIZE), true, markerPosition: renderBounds.GetCenter().InvertY());
                         break;
                     }
                 case "GradientImage":
@@ -153,7 +153,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
 
             float[] rawData = ReportLayout.RenderContext.AnalyseArea(this);
 
-            if(ReportView.View.MeasurementTypeUnits == (int)MeasurementDataTypeUnits.Distance)
+            if(ReportView.View.MeasurementTypeUnits == (int)MeasurementDataTypeUnits.mm_in)
             {
                 Min = ReportLayout.MeasurementUnit.ToSmallUnitFromMM(rawData[0], 0);
                 Max = ReportLayout.MeasurementUnit.ToSmallUnitFromMM(rawData[1], 0);

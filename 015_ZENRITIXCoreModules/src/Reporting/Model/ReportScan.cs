@@ -76,7 +76,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
 			//min,max,avg
 			float[] data = ReportLayout.RenderContext.AnalyseScan(this);
 
-			if (ReportView.View.MeasurementTypeUnits == (int)MeasurementDataTypeUnits.ThresholdOvershootUndershoot)
+			if (ReportView.View.MeasurementTypeUnits == (int)MeasurementDataTypeUnits.mm_in)
 			{
 				Min = ReportLayout.MeasurementUnit.ToSmallUnitFromMM(data[0]);
 				Max = ReportLayout.MeasurementUnit.ToSmallUnitFromMM(data[1]);
@@ -108,7 +108,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
 
 			var worldInverted = ReportLayout.RenderContext.LayoutBounds.InvertY();
 			LocationImage = ReportLayout.RenderContext.RenderAreaToStream(View, worldInverted, 
-				new Size(REPORT_WIREFRAME_SIZE, REPORT_WIREFRAME_SIZE), true, referencePointPosition: scanBounds.GetCenter());
+				new Size(REPORT_WIREFRAME_SIZE, REPORT_WIREFRAME_SIZE), true, markerPosition: scanBounds.GetCenter());
 
 			double max = Math.Max(scanBounds.Width, scanBounds.Height);
 			Rect rulerBounds = new Rect(0, 0, max, max);
@@ -180,7 +180,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
 
 				case nameof(LocationImage):
 					image = ReportLayout.RenderContext.RenderAreaToStream(View, worldInverted, 
-						new Size(REPORT_WIREFRAME_SIZE, REPORT_WIREFRAME_SIZE), true, referencePointPosition: scanBounds.GetCenter());
+						new Size(REPORT_WIREFRAME_SIZE, REPORT_WIREFRAME_SIZE), true, markerPosition: scanBounds.GetCenter());
 					break;
 			}
 

@@ -62,7 +62,7 @@ namespace ZENRITIX.CoreModules.Scripting.Facades
             {
                 this.LayoutManager.Renderer.ActiveView = view;
                 var gradientConfigurationId = view.GetGradientConfigurationId();
-                var gradientConfigurationXml = configController.GetGlobalSettingValueOrDefault(gradientConfigurationId, view.LayoutId, Data.Model.ConfigurationType.Gradient, "");
+                var gradientConfigurationXml = configController.GetGlobalSettingValueOrDefault(gradientConfigurationId, view.LayoutId, (int)Data.Model.ObjectType.Layout, "");
 
                 var gradientData = Core.Controls.GradientData.FromDefault();
                 if (!string.IsNullOrWhiteSpace(gradientConfigurationXml))

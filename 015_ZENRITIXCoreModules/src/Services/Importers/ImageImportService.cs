@@ -142,7 +142,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
 
                             // Add tags
                             tagController.AddTag(scan, "Notes", "", TagGroup.Information, TagDataType.String);
-                            tagController.AddTag(scan, "Source Type", "Image", TagGroup.Information, TagDataType.Int32);
+                            tagController.AddTag(scan, "Source Type", "Image", TagGroup.Information, TagDataType.String);
 
                             // Load image into a texture
                             Texture2D imageTexture = mipRenderer.Content.Load<Texture2D>(filePath);
@@ -155,7 +155,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
                                 ScanId = scan.Id,
                                 ScanFileId = scan.FileId,
                                 GateName = "Image",
-                                GateType = (int)ScanLayerType.Image,
+                                GateType = (int)ZENRITIX.Data.MeasurementDataType.Image,
 
                             };
 

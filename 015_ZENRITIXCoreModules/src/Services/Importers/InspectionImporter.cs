@@ -360,7 +360,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
         {
             using (var controller = new GroupController())
             {
-                List<Group> groups = package.DeserializeListFromPartXML<Group>(sourceLayoutUri, "group");
+                List<ZENRITIX.Data.EF.Group> groups = package.DeserializeListFromPartXML<ZENRITIX.Data.EF.Group>(sourceLayoutUri, "group");
 
                 // Save the groups without regard to their parent group setting
                 foreach (var group in groups)

@@ -36,7 +36,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
                         using (BinaryWriter writer = new BinaryWriter(bufferedStream))
                         {
                             byte[] bytes = new byte[textureData.Length * 4];
-                            Buffer.BlockCopy(textureData, 0, bytes, 0, bytes.Length);
+                            System.Buffer.BlockCopy(textureData, 0, bytes, 0, bytes.Length);
 
                             writer.Write(MAGIC);
                             writer.Write(textureWidth);

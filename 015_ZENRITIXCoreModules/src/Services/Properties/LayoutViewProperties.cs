@@ -1,4 +1,5 @@
 using SharpDX;
+using Milabex.Core;
 using Milabex.WPF.Localization;
 using Milabex.WPF.PropertyGrid;
 using System.ComponentModel;

@@ -1,5 +1,4 @@
 using ZENRITIX.Core.ViewModels;
-using ZENRITIX.LayoutEditor.ViewModels;
 using Milabex.WPF.Core;
 using Milabex.WPF.Localization;
 using Milabex.WPF.Services;

@@ -2,7 +2,6 @@ using ZENRITIX.Core.ViewModels;
 using ZENRITIX.Data;
 using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;
-using ZENRITIX.LayoutEditor.ViewModels;
 using Milabex.Text;
 using Milabex.WPF.Core;
 using Milabex.WPF.Services;

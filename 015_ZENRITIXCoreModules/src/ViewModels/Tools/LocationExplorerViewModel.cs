@@ -1,4 +1,3 @@
-using ZENRITIX.Common;
 using ZENRITIX.Core.Events;
 using ZENRITIX.Core.Services;
 using ZENRITIX.Core.ViewModels;

@@ -22,7 +22,6 @@ using Milabex.DSP.UT;
 using Milabex.IO.AScan;
 using Milabex.WPF.Core;
 using Milabex.WPF.Services;
-using Milabex.Devices.Core;
 using SharpDX.Toolkit.Graphics;
 using System.IO;
 using SharpDX.Direct3D11;

@@ -93,7 +93,7 @@ public class Host : IApplicationHost
             {
                 using (var layoutController = new LayoutController())
                 {
-                    Inspection inspection = inspectionController.GetInspection(asset.Id, paths[paths.Length - 2]);
+                    ZENRITIX.Data.EF.Inspection inspection = inspectionController.GetInspection(asset.Id, paths[paths.Length - 2]);
                     ZENRITIX.Data.EF.Layout layout = layoutController.GetLayout(inspection, paths[paths.Length - 1]);
                     LayoutManager layoutManager = LayoutManager.GetInstance(inspection, layout);
                     layoutManager.LoadLayout();
@@ -112,10 +112,10 @@ public class Host : IApplicationHost
                 foreach (string p in paths)
                 {
                     currentLocation = locationController.GetLocation(currentLocation, p);
-                    if (currentLocation == null || (currentLocation.Type != (int)LocationType.Equipment && 
-                                                    currentLocation.Type != (int)LocationType.Job && 
-                                                    currentLocation.Type != (int)LocationType.AssetType && 
-                                                    currentLocation.Type != (int)LocationType.AssetGroup))
+                    if (currentLocation == null || (currentLocation.Type != (int)ZENRITIX.Data.Model.ObjectType.Equipment && 
+                                                    currentLocation.Type != (int)ZENRITIX.Data.Model.ObjectType.Folder && 
+                                                    currentLocation.Type != (int)ZENRITIX.Data.Model.ObjectType.Asset && 
+                                                    currentLocation.Type != (int)ZENRITIX.Data.Model.ObjectType.Assembly))
                         throw new FrameworkException("Invalid asset path");
                 }
 
@@ -131,10 +131,10 @@ public class Host : IApplicationHost
                 foreach (string p in paths)
                 {
                     currentLocation = locationController.GetLocation(currentLocation, p);
-                    if (currentLocation == null || (currentLocation.Type != (int)LocationType.Equipment &&
-                                                    currentLocation.Type != (int)LocationType.Job &&
-                                                    currentLocation.Type != (int)LocationType.AssetType &&
-                                                    currentLocation.Type != (int)LocationType.AssetGroup))
+                    if (currentLocation == null || (currentLocation.Type != (int)ZENRITIX.Data.Model.ObjectType.Equipment &&
+                                                    currentLocation.Type != (int)ZENRITIX.Data.Model.ObjectType.Folder &&
+                                                    currentLocation.Type != (int)ZENRITIX.Data.Model.ObjectType.Asset &&
+                                                    currentLocation.Type != (int)ZENRITIX.Data.Model.ObjectType.Assembly))
                         throw new FrameworkException("Invalid component path");
                 }
 
@@ -150,8 +150,8 @@ public class Host : IApplicationHost
                 foreach (string p in paths)
                 {
                     currentLocation = locationController.GetLocation(currentLocation, p);
-                    if (currentLocation == null || (currentLocation.Type != (int)LocationType.Equipment &&
-                                                    currentLocation.Type != (int)LocationType.Job))
+                    if (currentLocation == null || (currentLocation.Type != (int)ZENRITIX.Data.Model.ObjectType.Equipment &&
+                                                    currentLocation.Type != (int)ZENRITIX.Data.Model.ObjectType.Folder))
                         throw new FrameworkException("Invalid location path");
                 }
 

@@ -111,8 +111,8 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                                     Rotation = 0,
                                     ScaleX = scan.Width,
                                     ScaleY = scan.Height,
-                                    SizeX = (int)scan.Width,
-                                    SizeY = (int)scan.Height,
+                                    SizeX = scan.DataWidth,
+                                    SizeY = scan.DataHeight,
                                     SourceType = scan.SourceType,
                                     Direction = scan.ScanDirection,
                                     ScanLastWriteTime = fileInfo.LastWriteTime,
@@ -420,6 +420,8 @@ namespace ZENRITIX.MFLi3000.Services.Importers
             // Update the scan size now that we've read in the data.
             scan.Width = (int)(texture.Description.Width * 300 / 64);
             scan.Height = (int)(texture.Description.Height * 2);
+            scan.DataWidth = texture.Description.Width;
+            scan.DataHeight = texture.Description.Height;
 
             scanController.UpdateScan(scan);
 

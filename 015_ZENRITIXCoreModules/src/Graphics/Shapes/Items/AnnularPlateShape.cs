@@ -132,7 +132,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes.Items
 
                     var brush = surface.GetBrush(Color.Orange);
                     Point point = new Point(0, 0);
-                    switch (PlateInfo.PlateReference) {
+                    switch ((PlateReference)PlateInfo.PlateReference) {
                         case PlateReference.FwdUpperFlange:
                             point = PathSegments[1].Start;
                             break;

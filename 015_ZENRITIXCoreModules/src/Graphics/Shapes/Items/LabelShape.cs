@@ -18,6 +18,10 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes.Items
             this.RenderLayer = RenderLayer.Text;
         }
 
+        public override void Draw(Direct2DSurface surface, double displayZoom, Matrix3x2 globalTransform, RenderLayer renderLayer, bool invert) {
+            // A label has no content of its own to draw.
+        }
+
         public override void CalculateBounds() {
             WorldBounds = new System.Windows.Rect(Position.X, Position.Y, 1.0, 1.0);
             Bounds = new System.Windows.Rect(0.0, 0.0, WorldBounds.Width, WorldBounds.Height);

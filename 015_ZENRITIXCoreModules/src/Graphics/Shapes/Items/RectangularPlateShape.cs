@@ -114,7 +114,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes.Items
 
                     var brush = surface.GetBrush(Color.Orange);
                     Point point = new Point(0, 0);
-                    switch (PlateInfo.PlateReference) {
+                    switch ((PlateReference)PlateInfo.PlateReference) {
                         case PlateReference.FwdUpperFlange:
                             point = corners[0];
                             break;

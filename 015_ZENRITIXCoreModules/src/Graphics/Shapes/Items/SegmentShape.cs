@@ -454,7 +454,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes.Items
             var referenceTrianglePath = new SharpDX.Direct2D1.PathGeometry(surface.D2DFactory);
             var sink = referenceTrianglePath.Open();
             sink.BeginFigure(blCorner, SharpDX.Direct2D1.FigureBegin.Filled);
-            sink.AddLines(new[] { blCorner + new SharpDX.Vector2(REFERENCE_TRIANGLE_SIZE / scaleFactor, -REFERENCE_TRIANGLE_SIZE * 2 / scaleFactor), blCorner + new SharpDX.Vector2(REFERENCE_TRIANGLE_SIZE * 2 / scaleFactor, 0) });
+            sink.AddLines(new SharpDX.Mathematics.Interop.RawVector2[] { blCorner + new SharpDX.Vector2(REFERENCE_TRIANGLE_SIZE / scaleFactor, -REFERENCE_TRIANGLE_SIZE * 2 / scaleFactor), blCorner + new SharpDX.Vector2(REFERENCE_TRIANGLE_SIZE * 2 / scaleFactor, 0) });
             sink.EndFigure(SharpDX.Direct2D1.FigureEnd.Closed);
             sink.Close();
             surface.FillGeometry(referenceTrianglePath, fillBrush);

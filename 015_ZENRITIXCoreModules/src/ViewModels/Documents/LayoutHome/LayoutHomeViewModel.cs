@@ -22,6 +22,7 @@ using ZENRITIX.Data.EF;
 using ZENRITIX.Data.Helpers;
 using ZENRITIX.Data.Model;
 using ZENRITIX.Framework;
+using View = ZENRITIX.Data.EF.View;
 using ZENRITIX.Framework.Events;
 using SharpDX.Toolkit.Graphics;
 using Milabex;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;
 using ZENRITIX.Data.Model;
-using ZENRITIX.Database;
 using ZENRITIX.CoreModules.Graphics.Shapes;
 using ZENRITIX.CoreModules.Graphics.Shapes.Items;
 using Milabex.WPF.Localization;
@@ -13,7 +12,6 @@ using Milabex.WPF.Services;
 using ZENRITIX.Core.Services;
 using Milabex.WPF.Core.UndoRedo;
 
-using ZENRITIX.Data.Json;
 using ZENRITIX.Core.Events;
 using ZENRITIX.CoreModules.Events;
 

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;
 using ZENRITIX.Data.Model;
-using ZENRITIX.Database;
 using ZENRITIX.CoreModules.Graphics.Shapes;
 using ZENRITIX.CoreModules.Graphics.Shapes.Items;
 using Milabex.WPF.Localization;

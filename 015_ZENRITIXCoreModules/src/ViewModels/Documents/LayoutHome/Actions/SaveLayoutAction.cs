@@ -9,7 +9,6 @@ using ZENRITIX.CoreModules.Graphics.Shapes.Items;
 using Milabex.Collections;
 using ZENRITIX.Data.Model;
 using ZENRITIX.CoreModules.Graphics.Shapes;
-using ZENRITIX.Core.Tools;
 using ZENRITIX.CoreModules.Graphics.Renderers;
 using Milabex.Wpf.Presentation.Renderers;
 using ZENRITIX.Core.Events;

@@ -13,7 +13,6 @@ using Milabex.Collections;
 using ZENRITIX.Data.Model;
 using ZENRITIX.CoreModules.Graphics.Shapes;
 using ZENRITIX.Data.EF;
-using ZENRITIX.Core.Tools;
 using Milabex.WPF.Localization;
 
 namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions

@@ -2,7 +2,6 @@ using ZENRITIX.CoreModules.Rendering;
 using ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Generators;
 using ZENRITIX.Data.EF;
 using ZENRITIX.Devices;
-using ZENRITIX.Devices.CScan;
 using System.Windows;
 using SW = Milabex.Graphics.DirectX;
 using SWC = Milabex.Core.Graphics;

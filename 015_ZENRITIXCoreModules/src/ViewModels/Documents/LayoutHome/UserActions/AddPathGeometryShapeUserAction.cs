@@ -4,6 +4,7 @@ using SharpDX;
 using Milabex.WPF.Core.UndoRedo;
 using System;
 using System.Windows;
+using Point = System.Windows.Point;
 using System.Windows.Input;
 using System.Windows.Resources;
 using Color = SharpDX.Color;

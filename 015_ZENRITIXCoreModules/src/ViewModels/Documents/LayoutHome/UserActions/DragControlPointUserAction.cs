@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using Point = System.Windows.Point;
 using System.Windows.Input;
 using System.Windows.Resources;
 using ZENRITIX.CoreModules.Graphics.Shapes;

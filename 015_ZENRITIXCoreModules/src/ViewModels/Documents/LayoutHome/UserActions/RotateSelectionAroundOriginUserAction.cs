@@ -2,6 +2,7 @@ using SharpDX;
 using System;
 using System.Linq;
 using System.Windows;
+using Point = System.Windows.Point;
 using System.Windows.Input;
 using ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions;
 using Milabex.WPF.Core.UndoRedo;

@@ -6,6 +6,7 @@ using Milabex.Core;
 using System;
 using System.Linq;
 using System.Windows;
+using Point = System.Windows.Point;
 using System.Windows.Input;
 
 namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {

@@ -20,6 +20,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Point = System.Windows.Point;
 using System.Windows.Controls;
 
 using WPF = System.Windows;
