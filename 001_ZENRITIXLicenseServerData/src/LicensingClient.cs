@@ -293,9 +293,9 @@ namespace ZENRITIX.LicenseServer.Data
         /// Sends the contact e-mail registered for the licence key to the service
         /// (LicenseRepository.RegisterContact on its side).
         /// </summary>
-        public static void RegisterLicenseContact(string key, string contactEmail)
+        public static void RegisterLicenseContact(string key, string contactEmail, string serialNumber = null)
         {
-            RegisterContactRequest request = new RegisterContactRequest() { Key = key, ContactEmail = contactEmail };
+            RegisterContactRequest request = new RegisterContactRequest() { Key = key, ContactEmail = contactEmail, SerialNumber = serialNumber };
             HttpResponseMessage response = httpClient.PostAsJsonAsync("api/licenses/registercontact", request).Result;
             if (!response.IsSuccessStatusCode)
                 ErrorMessage = response.Content.ReadAsStringAsync().Result;

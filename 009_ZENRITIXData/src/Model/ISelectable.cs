@@ -10,5 +10,6 @@ namespace ZENRITIX.Data.Model
         event EventHandler BoundsChanged;
         bool InActualBounds(Point point, double zoom);
         int ZIndex { get; set; }
+        int? GroupId { get; set; }
     }
 }

@@ -20,7 +20,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 
         public override ObjectType ObjectType
         {
-            get { return ZENRITIX.Data.Model.ObjectType.DOCUMENT_FOLDER; }
+            get { return ZENRITIX.Data.Model.ObjectType.DocumentFolder; }
         }
 
         public override string Name

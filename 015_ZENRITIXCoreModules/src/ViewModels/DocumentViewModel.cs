@@ -62,7 +62,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 
         public override ObjectType ObjectType
         {
-            get { return ZENRITIX.Data.Model.ObjectType.DOCUMENT; }
+            get { return ZENRITIX.Data.Model.ObjectType.Document; }
         }
 
         public override string Name

@@ -40,7 +40,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 
         public override ObjectType ObjectType
         {
-            get { return ObjectType.DOCUMENTFOLDER; }
+            get { return ObjectType.DocumentFolder; }
         }
 
         public override string Name => "Documents";

@@ -49,7 +49,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 
         public override ObjectType ObjectType
         {
-            get { return ObjectType.LAYOUTFOLDER; }
+            get { return ObjectType.InspectionLayoutFolder; }
         }
 
         public override string Name

@@ -47,7 +47,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 
         public override ObjectType ObjectType
         {
-            get { return ObjectType.SCANFOLDER; }
+            get { return ObjectType.InspectionScanFolder; }
         }
 
         public override string Name

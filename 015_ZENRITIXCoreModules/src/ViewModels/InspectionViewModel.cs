@@ -338,7 +338,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 
         public override ObjectType ObjectType
         {
-            get { return ObjectType.INSPECTION; }
+            get { return ObjectType.Inspection; }
         }
 
         #endregion

@@ -18,6 +18,7 @@ using ZENRITIX.CoreModules.ViewModels.Treeview;
 using ZENRITIX.Data;
 using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;
+using Group = ZENRITIX.Data.EF.Group;
 using ZENRITIX.Data.Model;
 
 using Milabex.Core;
@@ -259,7 +260,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 					newDoc.Id = 0;
 					newDoc.FileId = DuplicateDocumentData(doc);
 					documentController.AddDocument(newDoc);
-					idMapper.MapID(ObjectType.ManagedDocument, doc.Id, newDoc.Id);
+					idMapper.MapID(ObjectType.Document, doc.Id, newDoc.Id);
 
 				}
 			}

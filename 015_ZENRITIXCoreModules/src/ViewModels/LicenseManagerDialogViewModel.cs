@@ -254,7 +254,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 
                         if (licenseXML != null)
                         {
-                            LicensingClient.RegisterLicenseContact(LicenseKey, ContactEmail);
+                            LicensingClient.RegisterLicenseContact(LicenseKey, ContactEmail, SerialNumber);
                             IFileManagerService fileManager = ServiceManager.GetService<IFileManagerService>();
                             File.WriteAllText(fileManager.LicensePath, licenseXML);
                             LicensingClient.LoadLicense(fileManager.LicensePath, "ZENRITIX Reporting");

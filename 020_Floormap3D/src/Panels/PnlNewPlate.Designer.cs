@@ -180,7 +180,6 @@ namespace Floormap3D.Panels
             // tabPgPlate
             // 
             this.tabPgPlate.Controls.Add(this.tableLayoutPanel3);
-            this.tabPgPlate.ImageKey = global::Floormap3D.Properties.Resources.PnlScan_UpdateProgress_Scanning_in_Progress;
             resources.ApplyResources(this.tabPgPlate, "tabPgPlate");
             this.tabPgPlate.Name = "tabPgPlate";
             this.tabPgPlate.ToolTipText = global::Floormap3D.Properties.Resources.PnlScan_UpdateProgress_Scanning_in_Progress;
@@ -442,7 +441,6 @@ namespace Floormap3D.Panels
             // tabPgSketched
             // 
             this.tabPgSketched.Controls.Add(this.tableLayoutPanel7);
-            this.tabPgSketched.ImageKey = global::Floormap3D.Properties.Resources.PnlScan_UpdateProgress_Scanning_in_Progress;
             resources.ApplyResources(this.tabPgSketched, "tabPgSketched");
             this.tabPgSketched.Name = "tabPgSketched";
             this.tabPgSketched.ToolTipText = global::Floormap3D.Properties.Resources.PnlScan_UpdateProgress_Scanning_in_Progress;
@@ -677,7 +675,6 @@ namespace Floormap3D.Panels
             // tabPgAnnular
             // 
             this.tabPgAnnular.Controls.Add(this.tableLayoutPanel4);
-            this.tabPgAnnular.ImageKey = global::Floormap3D.Properties.Resources.PnlScan_UpdateProgress_Scanning_in_Progress;
             resources.ApplyResources(this.tabPgAnnular, "tabPgAnnular");
             this.tabPgAnnular.Name = "tabPgAnnular";
             this.tabPgAnnular.ToolTipText = global::Floormap3D.Properties.Resources.PnlScan_UpdateProgress_Scanning_in_Progress;

@@ -21,6 +21,7 @@ namespace ZENRITIX.ThetaScan.Services.Importers
     using ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards;
     using SharpDX.Toolkit;
     using SharpDX.Direct3D11;
+    using Texture2D = SharpDX.Toolkit.Graphics.Texture2D;
 #pragma warning disable RECS0165
 	public class ThetaScanImportService  : BaseImportService
     {

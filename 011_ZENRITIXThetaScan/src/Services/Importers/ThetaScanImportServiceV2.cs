@@ -18,6 +18,7 @@ namespace ZENRITIX.ThetaScan.Services.Importers
     using ZENRITIX.Data.Model;
     using SharpDX.Direct3D11;
     using SharpDX.Toolkit.Graphics;
+    using Texture2D = SharpDX.Toolkit.Graphics.Texture2D;
     using Milabex.IO;
     using Milabex.IO.Delphi;
     using Milabex.IO.AScan;

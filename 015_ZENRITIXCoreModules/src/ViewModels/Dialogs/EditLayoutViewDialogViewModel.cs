@@ -251,9 +251,9 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
                             MeasurementDataTypeUnits viewUnits = MeasurementDataTypeHelper.GetUnitsForMeasurementType((MeasurementDataType)viewLayer.MeasurementType);
                             if (viewUnits != units)
                             {
-                                units = MeasurementDataTypeUnits.Unknown;
+                                units = MeasurementDataTypeUnits.Indeterminate;
                             }
-                            if (units == MeasurementDataTypeUnits.Unknown)
+                            if (units == MeasurementDataTypeUnits.Indeterminate)
                             {
                                 break;
                             }
@@ -263,7 +263,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
             }
             else
             {
-                return MeasurementDataTypeUnits.Unknown;
+                return MeasurementDataTypeUnits.Indeterminate;
             }
         }
 
@@ -399,7 +399,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
             AvailableMeasurementTypes.Clear();
             foreach(MeasurementDataTypeUnits unit in Enum.GetValues(typeof(MeasurementDataTypeUnits)))
             {
-                if(unit != MeasurementDataTypeUnits.Unknown)
+                if(unit != MeasurementDataTypeUnits.Indeterminate)
                 {
                     AvailableMeasurementTypes.Add(new MeasurementTypeUnitsWrapper(unit));
                 }

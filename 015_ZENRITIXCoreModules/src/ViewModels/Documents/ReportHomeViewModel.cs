@@ -145,7 +145,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents
             bool? result = dialog.ShowDialog();
             if (result == true)
             {
-                var extension = Path.GetExtension(dialog.FileName).ToUpper();
+                var extension = System.IO.Path.GetExtension(dialog.FileName).ToUpper();
                 var index = dialog.FilterIndex;
                 string fileName = dialog.FileName;
                 switch (index)
@@ -245,7 +245,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents
             Bitmap bitmap = new Bitmap(pageSize.Width, pageSize.Height);
             bitmap.SetResolution(ScreenResolution, ScreenResolution);
 
-            using (Graphics graphics = Graphics.FromImage(bitmap))
+            using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
             {
                 graphics.Clear(System.Drawing.Color.White);
                 this.ReportDocument.RenderToScale(currentPage, graphics, 0, 0, PrintScale);

@@ -25,6 +25,7 @@ using Milabex.WPF.Services;
 using SharpDX.Toolkit.Graphics;
 using System.IO;
 using SharpDX.Direct3D11;
+using Texture2D = SharpDX.Toolkit.Graphics.Texture2D;
 
 namespace ZENRITIX.CoreModules.ViewModels.Tools
 {
@@ -1026,7 +1027,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
       var max = ServiceManager.GetService<IAScanViewerService>().GetAmplitude(floatingGate.Start, floatingGate.End, floatingGate.Level, ref aScanData);
       if (max == 0)
       {
-        max = 255f;
+        max = 255;
       }
       float level = floatingGate.Level;
       floatingGate.Level = (int)((level / max) * 255f);

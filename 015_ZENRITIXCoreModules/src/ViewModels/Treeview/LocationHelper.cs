@@ -288,7 +288,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Treeview
             {
                 using (var provider = new DocumentController())
                 {
-                    var folder = new DocumentFolder() { ParentId = parent.Id, ParentType = (int)Enums.AssociationType.DocumentFolder, Name = dialog.LocationName };
+                    var folder = new DocumentFolder() { ParentId = parent.Id, ParentType = (int)ObjectType.DocumentFolder, Name = dialog.LocationName };
                     provider.AddFolder(folder);
                     AddChildToTree(parent, new DocumentFolderViewModel(parent, folder));
                 }
@@ -303,7 +303,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Treeview
             {
                 using (var provider = new DocumentController())
                 {
-                    var folder = new DocumentFolder() { ParentId = parent.Id, ParentType = (int)Enums.AssociationType.Folder, Name = dialog.LocationName };
+                    var folder = new DocumentFolder() { ParentId = parent.Id, ParentType = (int)ObjectType.Inspection, Name = dialog.LocationName };
                     provider.AddFolder(folder);
                     AddChildToTree(parent, new DocumentFolderViewModel(parent, folder));
                 }
@@ -416,7 +416,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Treeview
             {
                 if (dialog.ImportSuccesfull)
                 {
-                    var doc = new ManagedDocument() { FileId = dialog.ImportedFileId, Name = dialog.ImportedFileName, ParentId = parent.Id, ParentType = (int)Enums.AssociationType.DocumentFolder };
+                    var doc = new ManagedDocument() { FileId = dialog.ImportedFileId, Name = dialog.ImportedFileName, ParentId = parent.Id, ParentType = (int)ObjectType.DocumentFolder };
                     using (var provider = new DocumentController())
                     {
                         provider.AddDocument(doc);
@@ -438,7 +438,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Treeview
             {
                 if (dialog.ImportSuccesfull)
                 {
-                    var doc = new ManagedDocument() { FileId = dialog.ImportedFileId, Name = dialog.ImportedFileName, ParentId = parent.Id, ParentType = (int)Enums.AssociationType.Folder };
+                    var doc = new ManagedDocument() { FileId = dialog.ImportedFileId, Name = dialog.ImportedFileName, ParentId = parent.Id, ParentType = (int)ObjectType.Inspection };
                     using (var provider = new DocumentController())
                     {
                         provider.AddDocument(doc);

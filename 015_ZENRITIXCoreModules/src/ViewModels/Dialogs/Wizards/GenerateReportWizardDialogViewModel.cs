@@ -746,7 +746,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards
                 IEnumerable<Layout> layouts = alc.ListLayouts(inspection);
                 foreach (Layout layout in layouts)
                 {
-                    ReportLayout reportLayout = new ReportLayout(rootInspection, layout);
+                    ReportLayout reportLayout = new ReportLayout(rootInspection, layout, null);
                     rootInspection.Layouts.AddItem(reportLayout);
 
                     IEnumerable<View> views = alc.ListViews(layout);
@@ -783,7 +783,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards
                 IEnumerable<Layout> ws = alc.ListLayouts(inspection);
                 foreach (Layout w in ws)
                 {
-                    ReportLayout nwsd = new ReportLayout(rootInspection, w);
+                    ReportLayout nwsd = new ReportLayout(rootInspection, w, null);
                     layouts.Add(nwsd);
                 }
             }

@@ -1972,7 +1972,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoTestGenerator(object parameter)
         {
-            GeneratorBase gb = new TankShellGenerator();
+            BaseLayoutGenerator gb = new TankShellGenerator();
             gb.Execute(this.LayoutManager);
             ForceDraw();
         }
@@ -2079,7 +2079,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoAddBScan(object parameter)
         {
             ShapeDisplayMode displayMode = (ShapeDisplayMode)Enum.Parse(typeof(ShapeDisplayMode), (string)parameter);
-            this.ActiveUserAction = new AddSectionUserAction(this.LayoutManager, this, BScanType.BScan, displayMode);
+            this.ActiveUserAction = new AddSectionUserAction(this.LayoutManager, this, BScanType.Amplitude, displayMode);
             this.ActiveUserAction.Start();
         }
         /// <summary>

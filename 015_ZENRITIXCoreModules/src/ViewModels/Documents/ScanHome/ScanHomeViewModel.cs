@@ -556,7 +556,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.ScanHome
         private const string BSCAN_GRADIENT_FILENAME = "BScanGradient.FixedColourSettings";
         private void LoadBScanGradient()
         {
-            string filename = Path.Combine(ServiceManager.GetService<IFileManagerService>().GradientsPath, BSCAN_GRADIENT_FILENAME);
+            string filename = System.IO.Path.Combine(ServiceManager.GetService<IFileManagerService>().GradientsPath, BSCAN_GRADIENT_FILENAME);
             ColorSettings settings = new ColorSettings();
             settings.Load(filename);
 

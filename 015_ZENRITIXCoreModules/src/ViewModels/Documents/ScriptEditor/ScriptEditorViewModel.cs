@@ -24,7 +24,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.ScriptEditor
         {
             // Only the file-name part of the URI's original string is used, so "C:\scripts\a.py"
             // becomes the title "a.py".
-            this.Title = Path.GetFileName(scriptFile.Uri.OriginalString);
+            this.Title = System.IO.Path.GetFileName(scriptFile.Uri.OriginalString);
             // The document exists before the view does: the script host fills it right after AddDocument.
             editorDocument = new ActiproSoftware.Windows.Controls.SyntaxEditor.EditorDocument();
             SubscribeEvents();

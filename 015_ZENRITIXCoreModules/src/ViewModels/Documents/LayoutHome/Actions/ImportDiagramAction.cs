@@ -26,7 +26,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
 
             if (result.HasValue && result.Value == true && !string.IsNullOrWhiteSpace(dialogViewModel.DXFPath))
             {
-                ServiceManager.GetService<IWindowManagerService>().ShowWaitMessage("Loading CAD drawing", false);
+                ServiceManager.GetService<IWindowManagerService>().ShowWaitMessage("Loading CAD drawing", false, false, true);
 
                 await Task.Run(() =>
                 {

@@ -3,6 +3,7 @@ using ZENRITIX.CoreModules.Graphics.Shapes;
 using ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions;
 using ZENRITIX.CoreModules.ViewModels.Dialogs;
 using ZENRITIX.Data.EF;
+using ZENRITIX.Data.Model;
 using Milabex.Core;
 using Milabex.WPF.Core.UndoRedo;
 using Milabex.WPF.Localization;
@@ -69,7 +70,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
             {
                Marker marker = new Marker()
                {
-                  Type = (int)ShapeType.AScanMarker,
+                  Type = (int)MarkerType.AScanPin,
                   CreatedDate = DateTime.Now,
                   X = p.X,
                   Y = p.Y,

@@ -93,7 +93,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
          {
             switch(patchPlateType)
             {
-               case PatchPlateType.LeftRight:
+               case PatchPlateType.Rectangular:
                   {
                      shape.RadiusTopX = 0;
                      shape.RadiusTopY = 0;
@@ -101,7 +101,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
                      shape.RadiusBottomY = 0;
                   }
                   break;
-               case PatchPlateType.TopBottom:
+               case PatchPlateType.Tombstone:
                   {
                      shape.RadiusTopX = shape.Width / DEFAULT_ROUND_RATIO;
                      shape.RadiusTopY = shape.Height / DEFAULT_ROUND_RATIO;

@@ -88,7 +88,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 
       public override void MouseUp(MouseButtonEventArgs args)
       {
-         RoundedRectangleGeometryShape rectangle = rectangleGeometryShape as RoundedRectangleGeometryShape;
+         NewRoundedRectangleGeometryShape rectangle = rectangleGeometryShape as NewRoundedRectangleGeometryShape;
          if (rectangle != null)
          {
             rectangle.RadiusX = rectangle.Width / DEFAULT_ROUND_RATIO;

@@ -6,6 +6,7 @@ using System.Windows.Resources;
 using ZENRITIX.CoreModules.Graphics.Shapes;
 using ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions;
 using SharpDX;
+using Milabex.WPF.Core.UndoRedo;
 
 namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 {

@@ -6,6 +6,7 @@ using ZENRITIX.CoreModules.Graphics.Shapes.Items;
 using ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions;
 using ZENRITIX.Data.EF;
 using ZENRITIX.Data.Model;
+using Milabex.WPF.Core.UndoRedo;
 
 namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 {

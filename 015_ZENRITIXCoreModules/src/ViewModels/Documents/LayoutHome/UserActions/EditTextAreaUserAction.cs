@@ -6,6 +6,7 @@ using ZENRITIX.CoreModules.Graphics.Shapes;
 using System.Text;
 using System.Windows.Threading;
 using ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions;
+using Milabex.WPF.Core.UndoRedo;
 
 namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 {
@@ -169,7 +170,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
       // Determine the position relative to the text area.
       Point p = new Point(Math.Abs(textAreaShape.X - worldPosition.X), Math.Abs(textAreaShape.Y - worldPosition.Y));
 
-      SharpDX.Bool isTrailingHit;
+      SharpDX.Mathematics.Interop.RawBool isTrailingHit;
       var hit = textAreaShape.HitTestPoint(p, out isTrailingHit);
 
       if(hit.HasValue)

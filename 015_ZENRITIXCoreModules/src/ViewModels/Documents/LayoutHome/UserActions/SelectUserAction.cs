@@ -132,7 +132,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
             this.ViewModel.CursorQueryData.LayoutYPosition = ViewModel.ActiveMeasurementUnit.ToLargeUnitFromMM(worldPos.Y);
             this.ViewModel.CursorQueryData.PositionUnit = ViewModel.ActiveMeasurementUnit.LargeUnitName;
 
-            if ((MeasurementDataTypeUnits)this.ViewModel.ActiveView.MeasurementTypeUnits == MeasurementDataTypeUnits.THICKNESS) {
+            if ((MeasurementDataTypeUnits)this.ViewModel.ActiveView.MeasurementTypeUnits == MeasurementDataTypeUnits.mm_in) {
                 this.ViewModel.CursorQueryData.Measurement = ViewModel.ActiveMeasurementUnit.ToSmallUnitFromMM(measurement);
             } else {
                 this.ViewModel.CursorQueryData.Measurement = Math.Round(measurement, 2);
@@ -251,7 +251,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 
                                     CaptureMouse(args.Source);
                                     var mat = Matrix3x2.Rotation(((BaseShape)shape).Rotation);
-                                    var dragControlAction = new DragControlPointUserAction(this.LayoutManager, this.ViewModel, pt, worldPos, mat);
+                                    var dragControlAction = new DragControlPointUserAction(this.LayoutManager, this.ViewModel, (ControlPoint)pt, worldPos, mat);
                                     dragControlAction.MouseDown(args);
 
                                     this.ViewModel.StartUserAction(dragControlAction);
@@ -405,7 +405,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
                         foreach (BaseShape shape in shapeCollection) {
                             if (IsVisible(shape)) {
                                 if (shape.RenderLayer.HasFlag(RenderLayer.Marker)) {
-                                    if (shape is ISelectable && shape.InActualBounds(worldPos, this.ViewModel.LayoutManager.Settings.DisplayZoom) && shape.ObjectType != ParsedObjectType.VisualMarker) {
+                                    if (shape is ISelectable && shape.InActualBounds(worldPos, this.ViewModel.LayoutManager.Settings.DisplayZoom) && shape.ObjectType != ObjectType.Group) {
                                         if (shape is ISelectable selectableShape) {
                                             var parent = selectableShape;
                                             while (parent.GroupId != null && parent.GroupId != 0) {
@@ -743,7 +743,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
                     var marker = selection as PinShape;
 
                     switch (marker.Marker.Type) {
-                        case MarkerTypes.AScan:
+                        case (int)MarkerType.AScanPin:
 
 
                             this.ViewModel.ContextMenuItems.Add(new LayoutContextMenuItem() {
