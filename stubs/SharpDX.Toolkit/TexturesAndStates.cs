@@ -25,13 +25,16 @@ namespace SharpDX.Toolkit.Graphics
             data = (T[])toData.Clone();
         }
 
-        /// <summary>The texel data last set (asked as another element type: a zeroed array).</summary>
+        /// <summary>The texel data last set; asked as another element type, its bytes read as that type.</summary>
         public T[] GetData<T>() where T : struct
         {
             var stored = data as T[];
             if (stored != null)
                 return (T[])stored.Clone();
-            return new T[Math.Max(0, Width * Height)];
+            var result = new T[Math.Max(0, Width * Height)];
+            if (data != null)
+                System.Buffer.BlockCopy(data, 0, result, 0, Math.Min(System.Buffer.ByteLength(data), System.Buffer.ByteLength(result)));
+            return result;
         }
 
         public T[] GetData<T>(int arraySlice, int mipSlice) where T : struct

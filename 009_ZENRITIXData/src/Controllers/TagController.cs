@@ -32,7 +32,7 @@ namespace ZENRITIX.Data.Controllers
             Entities.AttributeTags.Add(tag);
         }
 
-        public void AddTag(Scan scan, string name, object value, TagGroup tagGroup, TagDataType dataType, bool readOnly = false)
+        public void AddTag(Scan scan, string name, object value, TagGroup tagGroup = TagGroup.ScanProcess, TagDataType dataType = TagDataType.String, bool readOnly = false)
         {
             var tag = new AttributeTag()
             {

@@ -66,7 +66,7 @@ namespace Floormap3D.Forms
 
             // Each reference corner gets its own set of six pictures so that the drawn track
             // matches the corner the operator sees.
-            if (plate.Orientation == Plate.PlateOrientation.Default)
+            if (plate.Orientation == Plate.PlateOrientation.Horizontal)
             {
                 switch (plate.Reference)
                 {

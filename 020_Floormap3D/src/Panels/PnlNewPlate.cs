@@ -1495,9 +1495,9 @@ namespace Floormap3D.Panels
                                    Properties.Resources.PnlNewPlate_BtnClearPlate_Click_Warning, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
             if (result == DialogResult.Yes)
             {
-                // Middle is kept as the reference when the preview plate's reference cannot be
+                // Centre is kept as the reference when the preview plate's reference cannot be
                 // read, for instance when the preview holds no plate.
-                Plate.PlateReference reference = Plate.PlateReference.Middle;
+                Plate.PlateReference reference = Plate.PlateReference.Centre;
                 try
                 {
                     reference = pltReferenceAnnular.GetPlate().Reference;

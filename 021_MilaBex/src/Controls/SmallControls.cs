@@ -121,6 +121,11 @@ namespace MilaBex.Controls
 
         private LogoE logo;
 
+        public FloormapLogo()
+        {
+            SetStyle(ControlStyles.SupportsTransparentBackColor, true);
+        }
+
         public LogoE Logo
         {
             get { return logo; }

@@ -266,8 +266,8 @@ namespace ZENRITIX.RMS.Services.Importers
                     };
                     sc.AddScan(scan);
 
-                    tc.AddTag(scan, "Source Type", "RMS", Data.Model.TagGroup.Scan, Data.Model.TagDataType.Text, true);
-                    tc.AddTag(scan, "Notes", "", Data.Model.TagGroup.Scan, Data.Model.TagDataType.Memo, false);
+                    tc.AddTag(scan, "Source Type", "RMS", Data.Model.TagGroup.Scan, Data.Model.TagDataType.String, true);
+                    tc.AddTag(scan, "Notes", "", Data.Model.TagGroup.Scan, Data.Model.TagDataType.LongString, false);
 
                     WriteProgressMessage("Processing Gates file");
                     gateInfos = new List<AScanGateInfo>();

@@ -152,7 +152,7 @@ namespace ZENRITIX.CSV.Services.Importers
                        
                         tagController.AddTag(scan, "Source Type", csvOptions.NewLayerName, TagGroup.General, TagDataType.String, true);
                         tagController.AddTag(scan, "Source Filename", Path.GetFileName(filePath), TagGroup.General, TagDataType.String, true);
-                        tagController.AddTag(scan, "Notes", "", TagGroup.General, TagDataType.Text, false);
+                        tagController.AddTag(scan, "Notes", "", TagGroup.General, TagDataType.String, false);
 
                         result.ImportedScans.Add(scan);
 

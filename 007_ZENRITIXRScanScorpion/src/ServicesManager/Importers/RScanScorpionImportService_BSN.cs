@@ -170,7 +170,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                     tc.AddTag(newscan, "Probe", xpsHeader.Probe);
                     tc.AddTag(newscan, "Source Type", "Milabex BScan");
                     tc.AddTag(newscan, "Source Filename", Path.GetFileName(filePath));
-                    tc.AddTag(newscan, "Notes", "", TagGroup.General, TagDataType.MMA_Textbox, false);
+                    tc.AddTag(newscan, "Notes", "", TagGroup.General, TagDataType.LongString, false);
 
 
                     // Both scans will be rendered in the same orientation (Y scans)

@@ -133,7 +133,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers {
 						tagController.AddTag(scan, "Probe", header.Probe, ZENRITIX.Data.Model.TagGroup.System, ZENRITIX.Data.Model.TagDataType.String, true);
 						tagController.AddTag(scan, "Source Type", "Milabex BScan", ZENRITIX.Data.Model.TagGroup.System, ZENRITIX.Data.Model.TagDataType.String, true);
 						tagController.AddTag(scan, "Source Filename", Path.GetFileName(filePath), ZENRITIX.Data.Model.TagGroup.System, ZENRITIX.Data.Model.TagDataType.String, true);
-						tagController.AddTag(scan, "Notes", "", ZENRITIX.Data.Model.TagGroup.System, ZENRITIX.Data.Model.TagDataType.Notes, false);
+						tagController.AddTag(scan, "Notes", "", ZENRITIX.Data.Model.TagGroup.System, ZENRITIX.Data.Model.TagDataType.LongString, false);
 
 						scan.DataWidth = dataWidth;
 						scan.Width = SCANWIDTH;

@@ -244,7 +244,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                         tagController.AddTag(scan, "Probe", xpsHeader.Probe, TagGroup.FileProperties, TagDataType.String);
                         tagController.AddTag(scan, "Source Type", "Milabex BScan", TagGroup.FileProperties, TagDataType.String);
                         tagController.AddTag(scan, "Source Filename", Path.GetFileName(filePath), TagGroup.FileProperties, TagDataType.String);
-                        tagController.AddTag(scan, "Notes", "", TagGroup.FileProperties, TagDataType.Text, false);
+                        tagController.AddTag(scan, "Notes", "", TagGroup.FileProperties, TagDataType.String, false);
 
                         tagController.AddTag(scan, "Resolution", csvHeader["Resolution"], TagGroup.FileProperties, TagDataType.Double, false);
                         tagController.AddTag(scan, "Velocity", csvHeader["Velociy"], TagGroup.FileProperties, TagDataType.Double, false);

@@ -318,7 +318,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                         scanController.AddScan(scan);
                         ImportedScans.Add(scan);
                         tagController.AddTag(scan, "Source Type", "Floormap3D", TagGroup.Scan, TagDataType.String, true);
-                        tagController.AddTag(scan, "Notes", "", TagGroup.Scan, TagDataType.Text, false);
+                        tagController.AddTag(scan, "Notes", "", TagGroup.Scan, TagDataType.String, false);
 
                         segment.FileId = scan.FileId;
                         segment.ScanId = scan.Id;

@@ -182,7 +182,7 @@ namespace ZENRITIX.Floormap.Services.Importers
 
                             ImportedScans.Add(scan);
 
-                            tagController.AddTag(scan, "Source Type", "FloormapVS2i", Data.Model.TagGroup.System, Data.Model.TagDataType.Readonly, true);
+                            tagController.AddTag(scan, "Source Type", "FloormapVS2i", Data.Model.TagGroup.System, Data.Model.TagDataType.String, true);
                             tagController.AddTag(scan, "Notes", "", Data.Model.TagGroup.System, Data.Model.TagDataType.String, false);
 
                             segment.FileId = scan.FileId;

@@ -139,7 +139,7 @@ namespace ZENRITIX.Minoza.Services.Importers
             tagController.AddTag(scan, "Source Type", "Omniscan (CScan)");
             tagController.AddTag(scan, "Source Filename", System.IO.Path.GetFileName(filePath));
 
-            tagController.AddTag(scan, "Notes", "", TagGroup.ScanProcess, TagDataType.MultiLineString, false);
+            tagController.AddTag(scan, "Notes", "", TagGroup.ScanProcess, TagDataType.LongString, false);
 
             tagController.AddTag(scan, "Digitizing Frequency", DataFile.Channels[1].DigitizingFrequency.ToString());
             tagController.AddTag(scan, "Compression", DataFile.Channels[1].Compression.ToString());

@@ -282,7 +282,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                                     string notesValue = scanInfoDoc.Root.Element("Description").Value;
 
                                     tagController.AddTag(scan, "Notes", notesValue, TagGroup.System, TagDataType.String, false);
-                                    tagController.AddTag(scan, "Source Type", "MFLi3000", TagGroup.System, TagDataType.Text, true);
+                                    tagController.AddTag(scan, "Source Type", "MFLi3000", TagGroup.System, TagDataType.String, true);
                                     tagController.AddTag(scan, "SegmentIndex", segmentIndex, TagGroup.System, TagDataType.Integer, true);
 
                                     ImportLayerFromArchive(scanController, scan, segmentCount, segmentIndex, zipArchive, root + filename + "-MFL.png", "MFL", MeasurementDataType.MFL, 0, gradientData["MFL"]);

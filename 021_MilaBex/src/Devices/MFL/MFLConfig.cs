@@ -32,6 +32,18 @@ namespace MilaBex.Devices.MFL
             return Math.Min(batchSize / 2, ChannelStart % batchSize);
         }
 
+        /// <summary>
+        /// Sensors left out at each edge of every batch for a track narrower than the 300 mm
+        /// scan head: those outside the track, at least ChannelsToRemove().
+        /// </summary>
+        public int ChannelsToRemove(int trackWidth)
+        {
+            const int scanheadWidth = 300;
+            var batchSize = BatchSize.Length > 0 && BatchSize[0] > 0 ? BatchSize[0] : 64;
+            var outside = Math.Max(0, scanheadWidth - trackWidth) * batchSize / (2 * scanheadWidth);
+            return Math.Min(batchSize / 2, Math.Max(ChannelsToRemove(), outside));
+        }
+
         public byte[] ToBytes()
         {
             using (var stream = new MemoryStream())

@@ -53,7 +53,7 @@ namespace MilaBex.Devices.MFL
         /// <summary>
         /// The geometry last sent to a scanner.
         /// </summary>
-        public static ScannerConfiguration Config;
+        public static MFLConfig Config;
 
         public delegate void StateChangedHandler(State state);
         public delegate void PositionHandler(int position);
@@ -81,7 +81,7 @@ namespace MilaBex.Devices.MFL
 
         public abstract string GetSerial();
         public abstract void SetConfig(MFLConfig config);
-        public abstract void SendConfig(ref ScannerConfiguration config);
+        public abstract void SendConfig(ref MFLConfig config);
         public abstract void Reset();
         public abstract void StartCapture(Stream target, bool autoStop, int autoStopThreshold = 0);
         public abstract void SetAutoStop(bool autoStop, int threshold);

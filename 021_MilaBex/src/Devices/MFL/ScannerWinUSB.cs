@@ -22,7 +22,7 @@ namespace MilaBex.Devices.MFL
         {
         }
 
-        public override void SendConfig(ref ScannerConfiguration config)
+        public override void SendConfig(ref MFLConfig config)
         {
         }
 

@@ -35,12 +35,13 @@ namespace MilaBex.Devices.MFL
         public override void SetConfig(MFLConfig config)
         {
             this.config = config;
+            Config = config;
             SetState(config == null ? State.Idle : State.Ready);
         }
 
-        public override void SendConfig(ref ScannerConfiguration configuration)
+        public override void SendConfig(ref MFLConfig configuration)
         {
-            Config = configuration;
+            SetConfig(configuration);
         }
 
         public override void Reset()

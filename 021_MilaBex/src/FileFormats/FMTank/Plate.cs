@@ -694,6 +694,8 @@ namespace MilaBex.FileFormats.FMTank
         {
             Horizontal = 0,
             Vertical = 1,
+            Longitudinal = 2,
+            TopToLeft = 3,
         }
 
         public enum PlateReference
@@ -702,12 +704,16 @@ namespace MilaBex.FileFormats.FMTank
             TopRight = 1,
             BottomLeft = 2,
             BottomRight = 3,
+            Centre = 4,
         }
 
         public enum ScanMode
         {
             Parallel = 0,
             Raster = 1,
+            Advanced = 2,
+            PipeMode = 3,
+            PlateMode = 4,
         }
     }
 

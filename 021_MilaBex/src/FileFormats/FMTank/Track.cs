@@ -27,6 +27,10 @@ namespace MilaBex.FileFormats.FMTank
         /// Sensors left out at each edge of every 64-channel block of this track's data.
         /// </summary>
         public int EdgeChannelsRemoved;
+        /// <summary>
+        /// The calibration the track was scanned with.
+        /// </summary>
+        public ConfigDetails Calibration;
 
         public bool HasScans()
         {

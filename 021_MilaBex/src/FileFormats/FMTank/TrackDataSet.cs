@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using MilaBex.Devices.MFL;
 using MilaBex.SignalProcessing;
 
 namespace MilaBex.FileFormats.FMTank
@@ -27,6 +28,10 @@ namespace MilaBex.FileFormats.FMTank
         public double EncoderRatio = 1;
         public DateTime ScannedAt = DateTime.Now;
         public FilterSandbox filterSandbox;
+        /// <summary>
+        /// The 64-byte scanner header of each scan line, once SplitHeaderData has run.
+        /// </summary>
+        public byte[,] HeaderData;
         public int MaxDefect;
         public int MinDefect;
 
@@ -93,6 +98,66 @@ namespace MilaBex.FileFormats.FMTank
             foreach (var value in data)
                 result = max ? Math.Max(result, value) : Math.Min(result, value);
             return result;
+        }
+
+        /// <summary>
+        /// Splits 320-byte scanner records into HeaderData (64 bytes a line) and RawData (the
+        /// 256 channels). Data already split is left as it is.
+        /// </summary>
+        public void SplitHeaderData()
+        {
+            if (RawData == null || RawData.GetLength(1) != ScannerBase.LineLength)
+                return;
+            int lines = RawData.GetLength(0), header = ScannerBase.HeaderLength, channels = ScannerBase.LineLength - header;
+            HeaderData = new byte[lines, header];
+            var data = new byte[lines, channels];
+            for (var i = 0; i < lines; i++)
+            {
+                Buffer.BlockCopy(RawData, i * ScannerBase.LineLength, HeaderData, i * header, header);
+                Buffer.BlockCopy(RawData, i * ScannerBase.LineLength + header, data, i * channels, channels);
+            }
+            RawData = data;
+        }
+
+        /// <summary>
+        /// Draws a filtered set as a picture (x = scan line, y = channel) with one palette per
+        /// 64-channel bank, each pixel the highest value of 'scale' lines. Values under the
+        /// threshold take the palette's first colour. The picture is kept until
+        /// ClearTextureCache.
+        /// </summary>
+        public void GenerateTexture(List<Color[]> colours, int scale, FilterSandbox.FilteredSet set, int threshold)
+        {
+            if (filterSandbox == null || colours == null || colours.Count == 0)
+                return;
+            var data = filterSandbox.GetData(set);
+            scale = Math.Max(1, scale);
+            int lines = data.GetLength(0), channels = data.GetLength(1);
+            var bitmap = new Bitmap(Math.Max(1, (lines + scale - 1) / scale), Math.Max(1, channels));
+            for (var x = 0; x < lines; x += scale)
+                for (var y = 0; y < channels; y++)
+                {
+                    var value = 0;
+                    for (var i = x; i < Math.Min(lines, x + scale); i++)
+                        value = Math.Max(value, data[i, y]);
+                    var palette = colours[Math.Min(colours.Count - 1, y / 64)];
+                    bitmap.SetPixel(x / scale, y, palette[value < threshold ? 0 : Math.Min(value, palette.Length - 1)]);
+                }
+            if (textureCache == null)
+                textureCache = new Dictionary<string, Bitmap>();
+            Bitmap old;
+            if (textureCache.TryGetValue(set.ToString(), out old))
+                old.Dispose();
+            textureCache[set.ToString()] = bitmap;
+        }
+
+        /// <summary>
+        /// The picture GenerateTexture last made of a filtered set, or null.
+        /// </summary>
+        public Bitmap GetTexture(FilterSandbox.FilteredSet set)
+        {
+            Bitmap bitmap = null;
+            textureCache?.TryGetValue(set.ToString(), out bitmap);
+            return bitmap;
         }
 
         public void ClearTextureCache()
