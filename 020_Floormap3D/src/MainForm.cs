@@ -624,7 +624,7 @@ namespace Floormap3D
 				}
 				else
 				{
-					if( fi.LastAccessTime>newestFile.LastAccessTime )
+					if( fi.LastWriteTime>newestFile.LastWriteTime )
 						newestFile = fi;
 				}
 			}
@@ -1527,7 +1527,7 @@ namespace Floormap3D
 
 		private void BtnCalibrate_Click(object sender, EventArgs e)
 		{
-			List<MFLScannerCalibration> tempc = activeTank.Calibration;
+			List<MFLScannerCalibration> tempc = activeTank?.Calibration;
 
 			if (activeTank != null)
 			{
@@ -2019,7 +2019,7 @@ namespace Floormap3D
 				}
 
 				// save the tanks local calibration too... absurd but required to find path
-				string file3 = @Path.GetDirectoryName(activeTank.FileLocation) + @"\\" + scf.Name + ".fm3cal";
+				string file3 = Path.Combine(Path.GetDirectoryName(activeTank.FileLocation), scf.Name + ".fm3cal");
 				BinarySerialize.Save<MFLScannerCalibration>(file3, scf);
 			}
 			else
@@ -2043,7 +2043,7 @@ namespace Floormap3D
 				ConfigDetails configDetails2 = new ConfigDetails();
 
 				configDetails2.PeaksList = scf.GetPeaks();
-				configDetails2.CalReference = activeTank.CurrentlySelectedCalibration;
+				configDetails2.CalReference = index;
 				configDetails2.CalFilename = "calrun";
 
 
@@ -2074,7 +2074,7 @@ namespace Floormap3D
 				BinarySerialize.Save<MFLScannerCalibration>(Path.Combine(DataLocation2, @"CalibrationFiles", scf.Name + ".fm3cal"), scf);
 
 				// save the tanks local calibration too... absurd but required to find path
-				BinarySerialize.Save<MFLScannerCalibration>(@Path.GetDirectoryName(activeTank.FileLocation) + @"\\" + scf.Name + ".fm3cal", scf);
+				BinarySerialize.Save<MFLScannerCalibration>(Path.Combine(Path.GetDirectoryName(activeTank.FileLocation), scf.Name + ".fm3cal"), scf);
 			}
 
 			TankFileHelper.SaveTank(DataLocation, activeTank, Mode == ProgramMode.MFLi3000);
@@ -2097,7 +2097,7 @@ namespace Floormap3D
 		{
 			progressBar.Invoke((MethodInvoker)(() =>
 			{
-				progressBar.SetText(string.Format("Compressing {0}%", e.PercentDone, e.FileName));
+				progressBar.SetText(string.Format("Compressing {0}% {1}", e.PercentDone, e.FileName));
 				progressBar.SetProgressValue((int)e.PercentDone);
 			}));
 

@@ -268,7 +268,7 @@ namespace Floormap3D.Panels
             {
                 frmMain.InspectionStat.MFLiInspectionLocation = "";
             }
-            BinarySerialize.Save(MainForm.DataLocation + "\\InspStatus.fm3det", frmMain.InspectionStat);
+            frmMain.InspectionStat.Save(MainForm.DataLocation);
 
             frmMain.ClearInspection(false);
             frmMain.ShowControl(null);

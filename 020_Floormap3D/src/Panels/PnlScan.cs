@@ -67,7 +67,7 @@ namespace Floormap3D.Panels
         {
             // CurrentTrack is one-based; an index outside the plate's tracks disables the scan
             // button instead of scanning.
-            if (CurrentTrack - 1 < 0 || CurrentTrack - 1 > _mainFrm.activePlate.Tracks.Count)
+            if (CurrentTrack - 1 < 0 || CurrentTrack - 1 >= _mainFrm.activePlate.Tracks.Count)
             {
                 BtnScan.Enabled = false;
                 return;
