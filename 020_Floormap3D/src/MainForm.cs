@@ -405,7 +405,7 @@ namespace Floormap3D
 
 		public void FindScanner()
 		{
-			if (ScanButtonActive && (!forceSimulatedScanner))
+			if (ScanButtonActive && (!forceSimulatedScanner) && !(InspectionStat != null && InspectionStat.AllowSimulatedScanner))
 			{
 				Fm3Scanner = new ScannerWinUSB();
 			}
@@ -1025,7 +1025,7 @@ namespace Floormap3D
 
 			// NOTE WE APPEAR TO HAVE GREY COLOURS / SETTINGS IN HERE DESPITE WANTING TO USE THIS ONLY FOR RGB COLOURS
 
-			colourSettingsFile = Path.Combine(DataLocation2, @"ConfigurationFiles\ColourSettings.dat");
+			colourSettingsFile = Path.Combine(DataLocation2, "ConfigurationFiles", "ColourSettings.dat");
 
 			//dummy colour
 			if (File.Exists(colourSettingsFile))

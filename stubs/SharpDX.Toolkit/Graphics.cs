@@ -16,15 +16,18 @@ namespace SharpDX.Toolkit.Content
     {
         private readonly Dictionary<string, object> assets = new Dictionary<string, object>();
 
-        /// <summary>Loads an asset by name; effects load as parameter holders (no shader runs).</summary>
+        /// <summary>Loads an asset by name; effects load as parameter holders (no shader runs), image files as textures.</summary>
         public T Load<T>(string assetName)
         {
             object asset;
             if (!assets.TryGetValue(assetName, out asset))
             {
-                if (typeof(T) != typeof(SharpDX.Toolkit.Graphics.Effect))
-                    throw new NotSupportedException("The renderer stand-in loads effects only: " + assetName);
-                asset = new SharpDX.Toolkit.Graphics.Effect(assetName);
+                if (typeof(SharpDX.Toolkit.Graphics.Texture2DBase).IsAssignableFrom(typeof(T)))
+                    asset = SharpDX.Toolkit.Graphics.Texture2D.Load(null, assetName);
+                else if (typeof(T) != typeof(SharpDX.Toolkit.Graphics.Effect))
+                    throw new NotSupportedException("The renderer stand-in loads effects and image files only: " + assetName);
+                else
+                    asset = new SharpDX.Toolkit.Graphics.Effect(assetName);
                 assets[assetName] = asset;
             }
             return (T)asset;
@@ -101,7 +104,10 @@ namespace SharpDX.Toolkit.Graphics
         public static Texture2D New<T>(GraphicsDevice device, int width, int height, PixelFormat format, T[] textureData,
             TextureFlags flags = TextureFlags.ShaderResource, ResourceUsage usage = ResourceUsage.Immutable) where T : struct
         {
-            return new Texture2D(device, width, height, format, flags);
+            var texture = new Texture2D(device, width, height, format, flags);
+            if (textureData != null)
+                texture.SetData(textureData);
+            return texture;
         }
     }
 

@@ -95,6 +95,24 @@ namespace SharpDX.Toolkit.Graphics
         }
     }
 
+    public partial class Texture2D
+    {
+        /// <summary>An image file as a B8G8R8A8 texture holding its pixels.</summary>
+        public static Texture2D Load(GraphicsDevice device, string fileName)
+        {
+            using (var bitmap = new System.Drawing.Bitmap(fileName))
+            {
+                var bits = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height),
+                    System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                var pixels = new byte[bitmap.Width * bitmap.Height * 4];
+                for (int row = 0; row < bitmap.Height; row++)
+                    Marshal.Copy(bits.Scan0 + row * bits.Stride, pixels, row * bitmap.Width * 4, bitmap.Width * 4);
+                bitmap.UnlockBits(bits);
+                return New(device, bitmap.Width, bitmap.Height, PixelFormat.B8G8R8A8.UNorm, pixels);
+            }
+        }
+    }
+
     public partial class RenderTarget2D
     {
         /// <summary>A render target holding a copy of an existing texture.</summary>

@@ -20,7 +20,9 @@ namespace ZENRITIX.CoreModules.Tests
 
         public void Dispose() => Directory.Delete(folder, true);
 
-        // The parts the exporter writes for an inspection with one scan and its tags.
+        static readonly byte[] ScanData = { 31, 139, 8, 0, 1, 2, 3, 250 };
+
+        // The parts the exporter writes for an inspection with one scan, its tags, a layer and the layer's data.
         string WritePackage()
         {
             string path = Path.Combine(folder, "inspection.zip");
@@ -35,6 +37,11 @@ namespace ZENRITIX.CoreModules.Tests
                     var tagPart = package.SerializeToPartXML<AttributeTag>(new AttributeTag { Id = i + 1, Tag = tags[i, 0], Value = tags[i, 1] }, string.Format("/attribute_{0}.xml", i + 1));
                     package.CreateLink(scanPart, tagPart, "attribute");
                 }
+                var layerPart = package.SerializeToPartXML<ScanLayer>(new ScanLayer { Id = 41, ScanId = 40, GateName = "Thickness" }, "/scanlayer_41.xml");
+                package.CreateLink(scanPart, layerPart, "scanlayer");
+                string mip = Path.Combine(folder, "mip0.zenritix");
+                File.WriteAllBytes(mip, ScanData);
+                package.CreateLink(layerPart, package.AddZENRITIXData(mip, "/zenritix_41_0.dat"), "zenritix");
             }
             return path;
         }
@@ -50,7 +57,11 @@ namespace ZENRITIX.CoreModules.Tests
                 var scans = package.DeserializeListFromPartXML<Scan>("/inspection.xml", "scan");
                 Assert.Equal(new[] { 40 }, scans.ConvertAll(s => s.Id).ToArray());
                 Assert.Equal(4, package.DeserializeListFromPartXML<AttributeTag>("/scan_40.xml", "attribute").Count);
-                Assert.Empty(package.DeserializeListFromPartXML<AttributeTag>("/inspection.xml", "attribute"));
+                Assert.Equal("Thickness", package.DeserializeListFromPartXML<ScanLayer>("/scan_40.xml", "scanlayer")[0].GateName);
+
+                string extracted = Path.Combine(folder, "extracted.zenritix");
+                package.ExtractScanData("/zenritix_41_0.dat", extracted);
+                Assert.Equal(ScanData, File.ReadAllBytes(extracted));
             }
         }
 

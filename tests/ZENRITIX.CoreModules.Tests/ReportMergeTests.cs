@@ -21,7 +21,8 @@ namespace ZENRITIX.CoreModules.Tests
     /// <summary>
     /// Report generation as NewReportRenderer runs it: the context built for an inspection, a template
     /// opened with ImageMergeHandler and the clean-up options BuildReportTemplate sets, merged with regions.
-    /// (Layout, plate and scan images are rendered on the GPU: their items are not built here.)
+    /// Layout, plate and scan images are rendered on the GPU: a table of picture items stands for them,
+    /// merged first (without clean-up, which would drop the regions the root fills).
     /// </summary>
     public class ReportMergeTests : IDisposable
     {
@@ -44,11 +45,9 @@ namespace ZENRITIX.CoreModules.Tests
             }
         }
 
-        [Fact]
-        public void InspectionReport_MergesRegionsImagesAndDropsUnusedRegions()
+        ReportContext BuildContext(out Inspection inspection)
         {
             Location asset;
-            Inspection inspection;
             using (var locations = new LocationController())
             {
                 asset = new Location { Name = "Tank 7", Type = (int)ObjectType.Asset, ParentId = locations.GetRootLocation().Id };
@@ -59,8 +58,56 @@ namespace ZENRITIX.CoreModules.Tests
                 inspection = new Inspection { Name = "Floor survey", LocationId = asset.Id, StartDate = new DateTime(2024, 5, 1) };
                 inspections.AddInspection(inspection);
             }
+            return ReportContextBuilder.BuildContext(new Dictionary<int, List<SelectedReportItemState>>(), inspection, asset);
+        }
 
-            var context = ReportContextBuilder.BuildContext(new Dictionary<int, List<SelectedReportItemState>>(), inspection, asset);
+        static Document OpenTemplate(string path)
+        {
+            var document = new Document(path);
+            document.MailMerge.FieldMergingCallback = new ImageMergeHandler();
+            document.MailMerge.UseNonMergeFields = true;
+            return document;
+        }
+
+        static W.Body SavedBody(Document document, out WordprocessingDocument word)
+        {
+            var output = new MemoryStream();
+            document.Save(output, SaveFormat.Docx);
+            output.Position = 0;
+            word = WordprocessingDocument.Open(output, false);
+            return word.MainDocumentPart.Document.Body;
+        }
+
+        [Fact]
+        public void ShippedTemplate_MergesAnInspection()
+        {
+            Inspection inspection;
+            var context = BuildContext(out inspection);
+            var header = new ReportHeader { AssetName = context.Inspection.Asset.Name, InspectionName = context.Inspection.Name };
+            string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Templates", "Inspection report.docx");
+
+            var document = OpenTemplate(template);
+            document.MailMerge.CleanupOptions = MailMergeCleanupOptions.RemoveUnusedRegions;
+            document.MailMerge.ExecuteWithRegions(new ReportDataSource(header, context));
+
+            WordprocessingDocument word;
+            var body = SavedBody(document, out word);
+            using (word)
+            {
+                string text = string.Concat(body.Descendants<W.Text>().Select(t => t.Text));
+                Assert.Contains("Inspection report: Tank 7 - Floor survey", text);
+                Assert.Contains("Inspection: Floor survey", text);
+                Assert.Contains("Asset: Tank 7", text);
+                Assert.DoesNotContain("Layout:", text);
+                Assert.Empty(body.Descendants<W.SimpleField>());
+            }
+        }
+
+        [Fact]
+        public void InspectionReport_MergesRegionsImagesAndDropsUnusedRegions()
+        {
+            Inspection inspection;
+            var context = BuildContext(out inspection);
             context.Headers.AddItem(new ReportHeader { AssetName = "Second header", InspectionName = inspection.Name });
             var header = new ReportHeader { AssetName = context.Inspection.Asset.Name, InspectionName = context.Inspection.Name };
 
@@ -71,19 +118,15 @@ namespace ZENRITIX.CoreModules.Tests
             string template = Path.Combine(database.Folder, "template.docx");
             WriteTemplate(template);
 
-            var document = new Document(template);
-            document.MailMerge.FieldMergingCallback = new ImageMergeHandler();
-            document.MailMerge.UseNonMergeFields = true;
+            var document = OpenTemplate(template);
+            document.MailMerge.ExecuteWithRegions(pictures);
             document.MailMerge.CleanupOptions = MailMergeCleanupOptions.RemoveUnusedRegions;
             document.MailMerge.ExecuteWithRegions(new ReportDataSource(header, context));
-            document.MailMerge.ExecuteWithRegions(pictures);
 
-            var output = new MemoryStream();
-            document.Save(output, SaveFormat.Docx);
-            output.Position = 0;
-            using (var word = WordprocessingDocument.Open(output, false))
+            WordprocessingDocument word;
+            var body = SavedBody(document, out word);
+            using (word)
             {
-                var body = word.MainDocumentPart.Document.Body;
                 string text = string.Concat(body.Descendants<W.Text>().Select(t => t.Text));
                 Assert.Contains("Asset Tank 7", text);
                 Assert.Contains("Inspection Floor survey " + inspection.StartDate.Value.ToShortDateString(), text);

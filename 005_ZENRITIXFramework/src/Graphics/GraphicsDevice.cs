@@ -16,10 +16,28 @@ namespace ZENRITIX.Framework.Graphics
 
         public RawViewportf Viewport { get; private set; }
         public Texture RenderTarget { get; private set; }
+        public BlendStateCollection BlendStates { get; } = new BlendStateCollection();
+        public BlendState ActiveBlendState { get; private set; }
 
         public Texture CreateTexture(System.Windows.Size size, TextureUsage usage, bool sharedResource = false, bool canDisposeTexture2D = false)
         {
             return new Texture(size);
+        }
+
+        /// <summary>
+        /// A float render target for scan data.
+        /// </summary>
+        public Texture CreateDataTexture(System.Windows.Size size)
+        {
+            return new Texture(size);
+        }
+
+        /// <summary>
+        /// The shader view of a float data texture; without a device there is none to make, so null.
+        /// </summary>
+        public ShaderResourceView CreateDataTexture(int width, int height, byte[] data)
+        {
+            return null;
         }
 
         public void CreateD2DRenderTarget(Texture texture)
@@ -45,6 +63,25 @@ namespace ZENRITIX.Framework.Graphics
         public void SetRenderTarget(Texture renderTarget)
         {
             RenderTarget = renderTarget;
+        }
+
+        public void SetBlendState(BlendState blendState)
+        {
+            ActiveBlendState = blendState;
+        }
+
+        public void BeginScanRendering(Texture renderTarget)
+        {
+            RenderTarget = renderTarget;
+        }
+
+        public void EndScanRendering()
+        {
+            ActiveBlendState = BlendStates.DefaultBlendState;
+        }
+
+        public void DrawScan(ShaderResourceView data, Matrix worldViewProjection, float rangeMin, float rangeMax, int renderRawValues, int hideZeroValues, float dataMultiplier)
+        {
         }
 
         public void BindEffect(IEffect effect, InputElement[] inputElements)
@@ -90,5 +127,16 @@ namespace ZENRITIX.Framework.Graphics
         public void Dispose()
         {
         }
+    }
+
+    /// <summary>
+    /// The blend states scan rendering picks from: minimum, overlay and maximum of the drawn values.
+    /// Without a device they are not created.
+    /// </summary>
+    public class BlendStateCollection
+    {
+        public BlendState MinBlendState { get; internal set; }
+        public BlendState DefaultBlendState { get; internal set; }
+        public BlendState MaxBlendState { get; internal set; }
     }
 }

@@ -8,6 +8,11 @@ namespace ZENRITIX.Data.Model
         Parameter,
         Rotation,
         Notation,
+        Snap,
+        SnapToAxis,
+        Always,
+        Horizontal,
+        Free,
     }
 
     public interface IControlPoint

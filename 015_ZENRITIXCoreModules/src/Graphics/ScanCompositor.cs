@@ -11,6 +11,7 @@ using Texture2D = SharpDX.Toolkit.Graphics.Texture2D;
 using ZENRITIX.Core.Services;
 using Milabex.WPF.Services;
 using ZENRITIX.Data.EF;
+using ZENRITIX.Data.Model;
 using ZENRITIX.Core;
 using ZENRITIX.Core.Controls;
 using SharpDX.Toolkit.Content;

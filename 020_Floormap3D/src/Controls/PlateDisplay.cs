@@ -13,8 +13,8 @@ namespace Floormap3D.Controls
 
 	/// <summary>
 	/// Draws a plate in plate units (mm): its outline, tracks (the selected one and its selected
-	/// segment highlighted), scanned segments, prove-up boxes, transverse line, crosshair and data
-	/// box. A box dragged with the mouse while AddProveUp is set is handed on through DrawnBox.
+	/// segment highlighted), the scan data of each segment as a picture in the colour or grey
+	/// palette, prove-up boxes, transverse line, crosshair and data box. A box dragged with the mouse while AddProveUp is set is handed on through DrawnBox.
 	/// </summary>
 	public class PlateDisplay : UserControl
 	{
@@ -27,6 +27,8 @@ namespace Floormap3D.Controls
 		private PointF _pan;
 		private Point? _dragStart;
 		private Point _mouse;
+		/// <summary>Set when the palettes changed, so the segments' pictures are made again.</summary>
+		private bool _paletteChanged = true;
 
 		public PlateDisplay()
 		{
@@ -125,12 +127,14 @@ namespace Floormap3D.Controls
 		public void SetColourArray(List<Color[]> colours)
 		{
 			_colours = colours;
+			_paletteChanged = true;
 			UpdateThePlateImage = true;
 		}
 
 		public void SetGreyArray(List<Color[]> greys)
 		{
 			_greys = greys;
+			_paletteChanged = true;
 			UpdateThePlateImage = true;
 		}
 
@@ -139,6 +143,60 @@ namespace Floormap3D.Controls
 		{
 			_sensorBank = bank;
 			UpdateThePlateImage = true;
+		}
+
+		/// <summary>The filtered set the scans show: the raw views (DataType 4, 5) show the raw data.</summary>
+		private FilteredSet ShownSet()
+		{
+			return DataType >= 4 ? FilteredSet.RAW : TopBottomBoth;
+		}
+
+		/// <summary>
+		/// Draws a segment's picture (x = scan line, y = channel) over the part of the track it
+		/// covers: line 0 at StartX, going back along the track when Reverse; channel 0 at the
+		/// left edge of the track. The raw views show the selected sensor bank, the others the
+		/// first bank.
+		/// </summary>
+		private void DrawSegmentData(Graphics g, Matrix m, Track t, TrackDataSet seg, bool regenerate)
+		{
+			if (seg.filterSandbox == null) return;
+			FilteredSet set = ShownSet();
+			List<Color[]> palette = GreyScale || DataType >= 4 ? _greys : _colours;
+			Bitmap picture = seg.GetTexture(set);
+			if ((picture == null || regenerate) && palette != null && palette.Count > 0)
+			{
+				try
+				{
+					seg.GenerateTexture(palette, 2, set, 0);
+				}
+				catch (KeyNotFoundException)
+				{
+					return; // the segment holds no data of this set
+				}
+				picture = seg.GetTexture(set);
+			}
+			if (picture == null) return;
+
+			var d = t.GetDirection();
+			float length = d.Length();
+			if (length <= 0) return;
+			PointF dir = new PointF(d.X / length, d.Y / length);
+			PointF side = new PointF(-dir.Y, dir.X);
+			float sign = seg.Reverse ? -1f : 1f;
+			float scanned = seg.ScannedLength > 0 ? (float)seg.ScannedLength : picture.Width * 4f * (float)seg.EncoderRatio;
+			float start = (float)seg.StartX;
+			PointF origin = new PointF(t.Position.X + dir.X * start - side.X * t.Width / 2f, t.Position.Y + dir.Y * start - side.Y * t.Width / 2f);
+			PointF[] corners =
+			{
+				origin,
+				new PointF(origin.X + dir.X * sign * scanned, origin.Y + dir.Y * sign * scanned),
+				new PointF(origin.X + side.X * t.Width, origin.Y + side.Y * t.Width)
+			};
+			m.TransformPoints(corners);
+			int bank = DataType >= 4 ? _sensorBank : 0;
+			int rows = Math.Min(64, picture.Height);
+			int top = Math.Min(bank * 64, picture.Height - rows);
+			g.DrawImage(picture, corners, new RectangleF(0, top, picture.Width, rows), GraphicsUnit.Pixel);
 		}
 
 		private RectangleF PlateBounds()
@@ -179,6 +237,8 @@ namespace Floormap3D.Controls
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
+			bool regenerate = _paletteChanged;
+			_paletteChanged = false;
 			UpdateThePlateImage = false;
 			if (_plate == null) return;
 			Graphics g = e.Graphics;
@@ -205,8 +265,24 @@ namespace Floormap3D.Controls
 						g.DrawLine(pen, ends[0], ends[1]);
 					for (int s = 0; s < t.Segments.Count; s++)
 					{
-						using (var pen = new Pen(i == SelectedTrack && s == SelectedTrackSegment ? Color.DarkOrange : SegmentColour(), Math.Max(1f, w * 0.8f)))
-							g.DrawLine(pen, ends[0], ends[1]);
+						TrackDataSet seg = t.Segments[s];
+						if (seg.filterSandbox == null)
+						{
+							using (var pen = new Pen(SegmentColour(), Math.Max(1f, w * 0.8f)))
+								g.DrawLine(pen, ends[0], ends[1]);
+						}
+						else
+						{
+							g.InterpolationMode = InterpolationMode.NearestNeighbor;
+							g.PixelOffsetMode = PixelOffsetMode.Half;
+							DrawSegmentData(g, m, t, seg, regenerate);
+						}
+						if (i == SelectedTrack && s == SelectedTrackSegment)
+							using (GraphicsPath area = seg.GetScannedArea(t, _plate))
+							{
+								area.Transform(m);
+								g.DrawPath(Pens.DarkOrange, area);
+							}
 					}
 					if (!MiniView)
 						g.DrawString((i + 1).ToString(), Font, Brushes.Black, ends[0]);

@@ -733,7 +733,8 @@ namespace Floormap3D.Panels
         {
             FieldInfo f1 = typeof(Control).GetField("EventClick",
               System.Reflection.BindingFlags.Static |
-              System.Reflection.BindingFlags.NonPublic);
+              System.Reflection.BindingFlags.NonPublic)
+              ?? typeof(Control).GetField("ClickEvent", BindingFlags.Static | BindingFlags.NonPublic); // Mono's name
 
             object obj = f1.GetValue(b);
             PropertyInfo pi = b.GetType().GetProperty("Events",

@@ -112,6 +112,8 @@ namespace Floormap3D.Panels
                 return index;
             }
             list.Add(cal);
+            if (mainFrm.activeTank.CalibrationFile == null)
+                mainFrm.activeTank.CalibrationFile = new System.Collections.Generic.List<string>();
             if (cal.Name != null && !mainFrm.activeTank.CalibrationFile.Contains(cal.Name + ".fm3cal"))
                 mainFrm.activeTank.CalibrationFile.Add(cal.Name + ".fm3cal");
             return list.Count - 1;

@@ -449,7 +449,8 @@ namespace Floormap3D.Panels
 
         /// <summary>
         /// Refuses unless the scanner is idle or in error, and sends MFLi3000 mode to the free-scan
-        /// path. Otherwise it disables the panel around DoCalibration and then copies the resulting
+        /// path. Otherwise it disables the panel around DoOtherCalibration (the
+        /// guided scans, naming, peak check and save) and then copies the resulting
         /// gains into the gain boxes.
         /// </summary>
         private void BtnCalibrate_Click(object sender, EventArgs e)
@@ -469,11 +470,11 @@ namespace Floormap3D.Panels
 
             BtnClose.Enabled = false;
             BtnLoadCalibration.Enabled = false;
-            // Disabling the whole panel while DoCalibration runs blocks further input until it
+            // Disabling the whole panel while DoOtherCalibration runs blocks further input until it
             // returns.
             Enabled = false;
             BtnSaveCalibration.Enabled = true;            
-            DoCalibration();
+            DoOtherCalibration();
 
             Enabled = true;
 

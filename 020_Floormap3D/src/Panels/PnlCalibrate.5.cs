@@ -241,10 +241,10 @@ namespace Floormap3D.Panels
                 {
                     mainFrm.BtnScan.Enabled = true;
                     mainFrm.BtnCalibrate.Visible = false;
-                    if (mainFrm.activeTank.CalibrationFile != null)
+                    if (mainFrm.activeTank.CalibrationFile == null)
+                        mainFrm.activeTank.CalibrationFile = new List<string>();
+                    if (!mainFrm.activeTank.CalibrationFile.Contains(_cal.Name + ".fm3cal"))
                         mainFrm.activeTank.CalibrationFile.Add(_cal.Name + ".fm3cal");
-                    else
-                        mainFrm.activeTank.CalibrationFile = new List<string> {_cal.Name + ".fm3cal"};
                     mainFrm.activeTank.CurrentlySelectedCalibration = SearchCalibrationOrAdd(_cal);
                     mainFrm.Fm3Scanner.SetConfig(
                         mainFrm.activeTank.Calibration[mainFrm.activeTank.CurrentlySelectedCalibration].ScannerConfiguration);

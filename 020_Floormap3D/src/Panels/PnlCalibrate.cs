@@ -401,12 +401,14 @@ namespace Floormap3D.Panels
         }
 
         /// <summary>
-        /// Calibration is offered only while the scanner reports NoCalibration and the program is
+        /// Calibration is offered only while the scanner is idle or in error (the states
+        /// BtnCalibrate_Click accepts) and the program is
         /// not in the desktop mode.
         /// </summary>
         private bool ShouldCalibrateBeEnabled()
         {
-            return mainFrm.Fm3Scanner.GetState() == ScannerBase.State.NoCalibration && MainForm.Mode != MainForm.ProgramMode.FM3DiDesktop;
+            ScannerBase.State state = mainFrm.Fm3Scanner.GetState();
+            return (state == ScannerBase.State.Idle || state == ScannerBase.State.Error) && MainForm.Mode != MainForm.ProgramMode.FM3DiDesktop;
         }
 
         /// <summary>

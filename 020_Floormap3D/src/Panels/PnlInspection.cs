@@ -557,13 +557,13 @@ namespace Floormap3D.Panels
                             {
                                 // The record path is the data location, then a folder and a file
                                 // both named from the tank; a name of T gives
-                                // DataLocation\T\T.fm3insp, stored in the field that belongs to
+                                // DataLocation/T/T.fm3insp, stored in the field that belongs to
                                 // the current mode.
-                                mainFrm.InspectionStat.InspectionLocation = MainForm.DataLocation + "\\" + tempTank.GetName() + "\\" + tempTank.GetName() + ".fm3insp";
+                                mainFrm.InspectionStat.InspectionLocation = Path.Combine(MainForm.DataLocation, tempTank.GetName(), tempTank.GetName() + ".fm3insp");
                             }
                             else
                             {
-                                mainFrm.InspectionStat.MFLiInspectionLocation = MainForm.DataLocation + "\\" + tempTank.GetName() + "\\" + tempTank.GetName() + ".fm3insp";
+                                mainFrm.InspectionStat.MFLiInspectionLocation = Path.Combine(MainForm.DataLocation, tempTank.GetName(), tempTank.GetName() + ".fm3insp");
                             }
 
                             Loaded = true;
@@ -591,11 +591,11 @@ namespace Floormap3D.Panels
 
                                     if (MainForm.Mode != MainForm.ProgramMode.MFLi3000)
                                     {
-                                        mainFrm.InspectionStat.InspectionLocation = MainForm.DataLocation + "\\" + tempTank.GetName() + "\\" + tempTank.GetName() + ".fm3insp";
+                                        mainFrm.InspectionStat.InspectionLocation = Path.Combine(MainForm.DataLocation, tempTank.GetName(), tempTank.GetName() + ".fm3insp");
                                     }
                                     else
                                     {
-                                        mainFrm.InspectionStat.MFLiInspectionLocation = MainForm.DataLocation + "\\" + tempTank.GetName() + "\\" + tempTank.GetName() + ".fm3insp";
+                                        mainFrm.InspectionStat.MFLiInspectionLocation = Path.Combine(MainForm.DataLocation, tempTank.GetName(), tempTank.GetName() + ".fm3insp");
                                     }
                                     mainFrm.ShowControl(null); //back to main page
                                     loop = true;

@@ -82,11 +82,9 @@ namespace Floormap3D.Panels
 	            return;
             }
 
-            // Free space is read only for drive C through WMI; below 512,000,000 bytes, roughly
+            // Free space of the drive that holds the data folder; below 512,000,000 bytes, roughly
             // 488 MB, the scan is refused.
-            var disk = new ManagementObject("win32_logicaldisk.deviceid=\"c:\"");
-            disk.Get();
-            var freeSpace = ulong.Parse(disk["FreeSpace"].ToString());
+            var freeSpace = (ulong)new System.IO.DriveInfo(System.IO.Path.GetFullPath(MainForm.DataLocation2)).AvailableFreeSpace;
             if (freeSpace < 512000000ul)
             {
 	            var fmb = new FrmMessageBox();

@@ -20,14 +20,19 @@ namespace ZENRITIX.Framework.Graphics
         public static Matrix LookAtLH(Vector3 eye, Vector3 target, Vector3 up) { return SharpDX.Matrix.LookAtLH(eye, target, up); }
         public static Matrix OrthoLH(float width, float height, float znear, float zfar) { return SharpDX.Matrix.OrthoLH(width, height, znear, zfar); }
         public static Matrix Scaling(float scale) { return SharpDX.Matrix.Scaling(scale); }
+        public static Matrix Scaling(float x, float y, float z) { return SharpDX.Matrix.Scaling(x, y, z); }
+        public static Matrix Scaling(Vector3 scale) { return SharpDX.Matrix.Scaling(scale); }
         public static Matrix RotationX(float angle) { return SharpDX.Matrix.RotationX(angle); }
         public static Matrix RotationY(float angle) { return SharpDX.Matrix.RotationY(angle); }
+        public static Matrix RotationZ(float angle) { return SharpDX.Matrix.RotationZ(angle); }
         public static Matrix RotationQuaternion(Quaternion rotation) { return SharpDX.Matrix.RotationQuaternion(rotation); }
         public static Matrix Translation(Vector3 value) { return SharpDX.Matrix.Translation(value); }
+        public static Matrix Translation(float x, float y, float z) { return SharpDX.Matrix.Translation(x, y, z); }
         public static Matrix Transpose(Matrix value) { return SharpDX.Matrix.Transpose(value); }
         public static Matrix Invert(Matrix value) { return SharpDX.Matrix.Invert(value); }
         public static Matrix Multiply(Matrix left, Matrix right) { return (SharpDX.Matrix)left * (SharpDX.Matrix)right; }
         public static Matrix operator *(Matrix left, Matrix right) { return Multiply(left, right); }
+        public static Matrix operator *(Matrix left, SharpDX.Matrix right) { return Multiply(left, right); }
 
         public static implicit operator SharpDX.Matrix(Matrix m)
         {

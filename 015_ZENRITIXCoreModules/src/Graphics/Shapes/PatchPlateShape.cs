@@ -137,7 +137,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
                         RadiusBottomX = System.Math.Abs(TopRight.X - value.X);
                         RadiusBottomY = System.Math.Abs(TopRight.Y - value.Y);
                         break;
-                    case PatchPlateType.Notch:
+                    case PatchPlateType.Tombstone:
                         RadiusTopX = System.Math.Abs(TopRight.X - value.X);
                         RadiusTopY = System.Math.Abs(TopRight.Y - value.Y);
                         RadiusBottomX = 0;
@@ -178,7 +178,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
                                 RadiusTopX = Width / 2;
                                 RadiusBottomX = Width / 2;
                                 break;
-                            case PatchPlateType.Notch:
+                            case PatchPlateType.Tombstone:
                                 RadiusTopX = Width / 2;
                                 RadiusBottomX = 0;
                                 break;
@@ -207,7 +207,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
                                 RadiusTopY = Height / 2;
                                 RadiusBottomY = Height / 2;
                                 break;
-                            case PatchPlateType.Notch:
+                            case PatchPlateType.Tombstone:
                                 RadiusBottomY = 0;
                                 RadiusTopY = Height;
                                 break;

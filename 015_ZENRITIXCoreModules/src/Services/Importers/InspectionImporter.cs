@@ -810,6 +810,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
                     
                         shape.Id = 0;
                         controller.AddShape(shape);
+                        ImportLinkedData(package, shape.Id, ObjectType.Shape, uri);
                     }
                 }
                 catch (Exception e)

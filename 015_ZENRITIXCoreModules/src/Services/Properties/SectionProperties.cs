@@ -14,7 +14,7 @@ namespace ZENRITIX.CoreModules.Services.Properties {
     public class SectionProperties : BaseItemProperties, IHasNotes {
         private SectionShape sectionShape;
 
-        public SectionProperties(SectionShape sectionShape, LayoutManager layoutManager) : base(sectionShape, sectionShape.Section.Id, ObjectType.Section, layoutManager) {
+        public SectionProperties(SectionShape sectionShape, LayoutManager layoutManager) : base(sectionShape, sectionShape.Section.Id, ObjectType.BScan, layoutManager) {
             this.sectionShape = sectionShape;
         }
 
@@ -26,7 +26,7 @@ namespace ZENRITIX.CoreModules.Services.Properties {
 
         [Browsable(false)]
         public ObjectType EntityType {
-            get { return ObjectType.Section; }
+            get { return ObjectType.BScan; }
         }
 
         [TranslatableCategoryAttribute("ZENRITIX.CoreModules::Category_general")]

@@ -6,13 +6,14 @@ namespace MilaBex.Devices.MFL
 {
     /// <summary>
     /// A scanner without hardware, for demonstration and training: a capture produces a run of
-    /// RunLength scan lines over sound plate (channels near 128 with a little noise) with a
-    /// defect signal in the middle of the run, at LinesPerSecond. With auto stop the run ends at
+    /// RunLength scan lines over sound plate (channels near 128 with a little noise) crossing
+    /// four flaws like those of a calibration plate, 80, 60, 40 and 20 % deep at one, two, three
+    /// and four fifths of the run, at LinesPerSecond. With auto stop the run ends at
     /// the first line whose strongest channel departs from 128 by more than the threshold.
     /// </summary>
     public class SimulatedScanner : ScannerBase
     {
-        public int RunLength = 2000;
+        public int RunLength = 1000;
         public int LinesPerSecond = 2000;
 
         private MFLConfig config;
@@ -94,14 +95,16 @@ namespace MilaBex.Devices.MFL
             var data = new byte[LineLength];
             BitConverter.GetBytes(line).CopyTo(data, 0);
             var random = new Random(line);
-            var defectLine = RunLength / 2;
+            var flaw = Math.Max(0, Math.Min(3, (line * 5 + RunLength / 2) / RunLength - 1));
+            var defectLine = RunLength * (flaw + 1) / 5;
+            var depth = 80 - 20 * flaw;
             for (var channel = 0; channel < 256; channel++)
             {
                 var value = 128 + random.Next(-3, 4);
                 var sensor = channel % 64;
                 var distance = Math.Abs(line - defectLine) + Math.Abs(sensor - 32);
                 if (distance < 12)
-                    value += (12 - distance) * 8;
+                    value += (12 - distance) * depth / 8;
                 data[HeaderLength + channel] = (byte)Math.Max(0, Math.Min(255, value));
             }
             return data;

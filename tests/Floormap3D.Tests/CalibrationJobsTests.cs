@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Floormap3D.Panels;
+using MilaBex;
+using MilaBex.Devices.MFL;
+using MilaBex.FileFormats.FMTank;
+using MilaBex.SignalProcessing;
+using Xunit;
+
+namespace Floormap3D.Tests
+{
+    /// <summary>
+    /// The calibration and service jobs behind the licence check, with the simulated scanner and
+    /// filter.exe: MainForm is set up as OnLoad leaves it once the check has passed, then the
+    /// panels' own handlers run. Dialogs are answered by a timer, as an operator would.
+    /// </summary>
+    public class CalibrationJobsTests : IDisposable
+    {
+        private readonly string data = Path.Combine(Path.GetTempPath(), "fm3d-cal-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> messages = new List<string>();
+
+        public CalibrationJobsTests()
+        {
+            foreach (string sub in new[] { "Inspections", "ConfigurationFiles", "CalibrationFiles" })
+                Directory.CreateDirectory(Path.Combine(data, sub));
+            var config = new MFLConfig { PreferredScanWidth = 300 };
+            for (int i = 0; i < 256; i++) config.SensorChannels[i] = (byte)i;
+            XmlGeneric.SaveToXml(Path.Combine(data, "ConfigurationFiles", "Plate6mm_Coating0mm.fm3conf"), config);
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(data, true); } catch (IOException) { }
+        }
+
+        private static object Get(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+        }
+
+        private static object Call(object o, string name, params object[] args)
+        {
+            MethodInfo m = o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .First(x => x.Name == name && x.GetParameters().Length == args.Length);
+            return m.Invoke(o, args);
+        }
+
+        private static void Click(object o, string handler)
+        {
+            Call(o, handler, null, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// One timer tick: the settings form takes its first plate; message boxes are read, a name
+        /// is typed where one is asked for, and they are answered Yes/OK; other modal forms close.
+        /// </summary>
+        private void Answer()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+            {
+                string name = form.GetType().Name;
+                if (name == "FrmSetCalibrationFile")
+                {
+                    Click(form, "BtnAccept_Click");
+                }
+                else if (name == "FrmMessageBox")
+                {
+                    messages.Add(((Control)Get(form, "LblText")).Text);
+                    if (((Control)Get(form, "lblQuestion")).Visible)
+                        ((Control)Get(form, "tbResponse")).Text = "Cal" + messages.Count;
+                    Button button = (Button)Get(form, ((Control)Get(form, "Btn2")).Visible ? "Btn2" : "Btn1");
+                    if (((Control)Get(form, "lblQuestion")).Visible) button = (Button)Get(form, "Btn1");
+                    Call(form, button.Name + "_Click", null, EventArgs.Empty);
+                }
+                else if (form.Modal && name != "FrmScanProgress" && name != "FrmScanLive")
+                {
+                    form.DialogResult = DialogResult.Cancel;
+                }
+            }
+        }
+
+        /// <summary>Runs a test body on an STA thread with the answering timer.</summary>
+        private void Run(Action body)
+        {
+            Exception failure = null;
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => File.AppendAllText("/tmp/unh.txt", e.ExceptionObject.ToString());
+            var thread = new Thread(() =>
+            {
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) => Answer();
+                timer.Start();
+                try { body(); }
+                catch (Exception ex) { failure = ex; }
+                timer.Stop();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromMinutes(3)), "the job did not end");
+            if (failure != null) throw new Exception("job failed; messages: " + string.Join(" | ", messages), failure);
+        }
+
+        /// <summary>MainForm as OnLoad leaves it after the licence check gave the mode, with a new tank.</summary>
+        private MainForm Open(MainForm.ProgramMode mode)
+        {
+            MainForm.DataLocation2 = data;
+            MainForm.DataLocation = Path.Combine(data, "Inspections");
+            var form = new MainForm();
+            MainForm.Mode = mode;
+            MainForm.ScanButtonActive = false;
+            form.RatioFilename = Path.Combine(data, "TopBottomSettings.xml");
+            SandboxHelper.TopBottomSettingsFile = form.RatioFilename;
+            form.InspectionStat = new InspectionStatus();
+            form.InspectionStat.Save(MainForm.DataLocation);
+            form.ColourSettings = new Dictionary<string, ColourSettingsList>();
+            foreach (string map in Enum.GetNames(typeof(MainForm.ColourMaps)))
+            {
+                var list = new ColourSettingsList();
+                list.Add(new ColourSettings(0, 0f, 1f, Color.Black, Color.White));
+                form.ColourSettings.Add(map, list);
+            }
+            form.EncoderRatio = 1;
+            Call(form, "InitialisePanels");
+            form.ScanConfig = new ScannerConfiguration { MarginStart = 160, MarginEnd = 80, MarginSide = 25, ScanheadWidth = 300, ADCBits = 8 };
+            form.FindScanner();
+            Call(form, "PopulateFields");
+            IntPtr handle = form.Handle;
+
+            PnlInspection p = form.pnlInspection;
+            form.ShowControl(p);
+            foreach (var box in new Dictionary<string, string> { { "TxtBxCustomer", "Acme" }, { "TxtBxLocation", "Hull" }, { "TxtBxTankID", "T1" },
+                { "TxtBxOperator", "Op" }, { "TxtBxServiceCompany", "Svc" }, { "TxtBxDiameter", "20000" }, { "TxtBxAnnularWidth", "500" },
+                { "TxtBxNumberOfAnnulars", "12" }, { "TxtBxOverlap", "50" } })
+                ((TextBox)Get(p, box.Key)).Text = box.Value;
+            Click(p, "BtnContinue_Click");
+            Assert.NotNull(form.activeTank);
+            return form;
+        }
+
+        [Fact]
+        public void FullCalibrationIsSavedWithItsPeaks()
+        {
+            Run(() =>
+            {
+                MainForm form = Open(MainForm.ProgramMode.FM3Di);
+                form.ShowControl(form.pnlCalibrate);
+                Click(form.pnlCalibrate, "BtnCalibrate_Click");
+
+                string[] files = Directory.GetFiles(Path.Combine(data, "CalibrationFiles"), "*.fm3cal");
+                Assert.Single(files);
+                var cal = BinarySerialize.Load<MFLScannerCalibration>(files[0]);
+                MFLCalibrationPeaks peaks = cal.CalibrationPeaksList[2];
+                Assert.True(peaks.TopPeak80Value > peaks.TopPeak20Value, "80% peak above the 20% one");
+                Assert.True(peaks.BottomPeak80Value > 0);
+                Assert.Contains(Path.GetFileName(files[0]), form.activeTank.CalibrationFile);
+                Assert.True(File.Exists(Path.Combine(TankFileHelper.GetTankDir(MainForm.DataLocation, form.activeTank), Path.GetFileName(files[0]))));
+                Assert.True(form.BtnScan.Enabled);
+                File.WriteAllText("/tmp/calmsg.txt", string.Join("\n", messages) + "\n" + string.Join("\n", cal.CalibrationPeaksList.Select(q => string.Format("T {0}@{1} {2}@{3} {4}@{5} {6}@{7} B {8} {9} {10} {11}", q.TopPeak80Value, q.TopPeak80Position, q.TopPeak60Value, q.TopPeak60Position, q.TopPeak40Value, q.TopPeak40Position, q.TopPeak20Value, q.TopPeak20Position, q.BottomPeak80Value, q.BottomPeak60Value, q.BottomPeak40Value, q.BottomPeak20Value))));
+            });
+        }
+    }
+}
