@@ -68,6 +68,12 @@ namespace Milabex.Core
             return new Vector2((float)point.X, (float)point.Y);
         }
 
+        /// <summary>The vector's direction in radians, anticlockwise from the X axis.</summary>
+        public static double ToAngle(this Vector2 vector)
+        {
+            return Math.Atan2(vector.Y, vector.X);
+        }
+
         public static Vector2 ToVector2WithInvertedY(this Point point)
         {
             return new Vector2((float)point.X, (float)-point.Y);

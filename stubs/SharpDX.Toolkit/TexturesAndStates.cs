@@ -25,6 +25,11 @@ namespace SharpDX.Toolkit.Graphics
             data = (T[])toData.Clone();
         }
 
+        public void SetData<T>(T[] toData, int arraySlice, int mipSlice) where T : struct
+        {
+            SetData(toData);
+        }
+
         /// <summary>The texel data last set; asked as another element type, its bytes read as that type.</summary>
         public T[] GetData<T>() where T : struct
         {
@@ -37,7 +42,7 @@ namespace SharpDX.Toolkit.Graphics
             return result;
         }
 
-        public T[] GetData<T>(int arraySlice, int mipSlice) where T : struct
+        public T[] GetData<T>(int arraySlice, int mipSlice = 0) where T : struct
         {
             return GetData<T>();
         }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Floormap3D.Forms;
 using Floormap3D.Panels;
 using MilaBex;
 using MilaBex.Devices.MFL;
@@ -24,6 +25,8 @@ namespace Floormap3D.Tests
     {
         private readonly string data = Path.Combine(Path.GetTempPath(), "fm3d-cal-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> messages = new List<string>();
+        /// <summary>What the operator types where a name or number is asked for.</summary>
+        private string typed = "Cal1";
 
         public CalibrationJobsTests()
         {
@@ -57,14 +60,16 @@ namespace Floormap3D.Tests
         }
 
         /// <summary>
-        /// One timer tick: the settings form takes its first plate; message boxes are read, a name
-        /// is typed where one is asked for, and they are answered Yes/OK; other modal forms close.
+        /// One timer tick: the settings form takes its first plate; message boxes are read, the
+        /// typed text goes where a name is asked for and the first button (OK/Yes) is pressed; the
+        /// keyboard takes the typed number; the live scan is started, then accepted.
         /// </summary>
         private void Answer()
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
             {
                 string name = form.GetType().Name;
+                File.AppendAllText("/tmp/ans.txt", DateTime.Now.ToString("HH:mm:ss.fff ") + name + "\n");
                 if (name == "FrmSetCalibrationFile")
                 {
                     Click(form, "BtnAccept_Click");
@@ -72,24 +77,38 @@ namespace Floormap3D.Tests
                 else if (name == "FrmMessageBox")
                 {
                     messages.Add(((Control)Get(form, "LblText")).Text);
-                    if (((Control)Get(form, "lblQuestion")).Visible)
-                        ((Control)Get(form, "tbResponse")).Text = "Cal" + messages.Count;
-                    Button button = (Button)Get(form, ((Control)Get(form, "Btn2")).Visible ? "Btn2" : "Btn1");
-                    if (((Control)Get(form, "lblQuestion")).Visible) button = (Button)Get(form, "Btn1");
-                    Call(form, button.Name + "_Click", null, EventArgs.Empty);
+                    ((Control)Get(form, "tbResponse")).Text = typed;
+                    Click(form, "Btn1_Click");
                 }
-                else if (form.Modal && name != "FrmScanProgress" && name != "FrmScanLive")
+                else if (name == "FrmNumericKeyboard")
                 {
-                    form.DialogResult = DialogResult.Cancel;
+                    ((MilaBex.Controls.NumericKeyboard.FrmNumericKeyboard)form).Value = decimal.Parse(typed);
+                    Call(form, "Accept");
+                }
+                else if (name == "FrmScanLive")
+                {
+                    var accept = (Button)Get(form, "BtnAccept");
+                    if (accept.Enabled) accept.PerformClick();
                 }
             }
+        }
+
+        /// <summary>Lets the UI run until the condition holds (at most a minute).</summary>
+        private static void WaitFor(Func<bool> condition)
+        {
+            DateTime until = DateTime.Now.AddMinutes(1);
+            while (!condition() && DateTime.Now < until)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(condition(), "timed out");
         }
 
         /// <summary>Runs a test body on an STA thread with the answering timer.</summary>
         private void Run(Action body)
         {
             Exception failure = null;
-            AppDomain.CurrentDomain.UnhandledException += (s, e) => File.AppendAllText("/tmp/unh.txt", e.ExceptionObject.ToString());
             var thread = new Thread(() =>
             {
                 var timer = new System.Windows.Forms.Timer { Interval = 200 };
@@ -160,8 +179,85 @@ namespace Floormap3D.Tests
                 Assert.Contains(Path.GetFileName(files[0]), form.activeTank.CalibrationFile);
                 Assert.True(File.Exists(Path.Combine(TankFileHelper.GetTankDir(MainForm.DataLocation, form.activeTank), Path.GetFileName(files[0]))));
                 Assert.True(form.BtnScan.Enabled);
-                File.WriteAllText("/tmp/calmsg.txt", string.Join("\n", messages) + "\n" + string.Join("\n", cal.CalibrationPeaksList.Select(q => string.Format("T {0}@{1} {2}@{3} {4}@{5} {6}@{7} B {8} {9} {10} {11}", q.TopPeak80Value, q.TopPeak80Position, q.TopPeak60Value, q.TopPeak60Position, q.TopPeak40Value, q.TopPeak40Position, q.TopPeak20Value, q.TopPeak20Position, q.BottomPeak80Value, q.BottomPeak60Value, q.BottomPeak40Value, q.BottomPeak20Value))));
             });
+        }
+
+        [Fact]
+        public void CalibrationWithPeaksOutOfPlaceIsReportedInvalid()
+        {
+            Run(() =>
+            {
+                MainForm form = Open(MainForm.ProgramMode.FM3Di);
+                // A longer run puts the 80 % flaw beyond the place where the plate holds it.
+                form.Fm3Scanner = new SimulatedScanner { RunLength = 2000 };
+                form.ShowControl(form.pnlCalibrate);
+                Click(form.pnlCalibrate, "BtnCalibrate_Click");
+
+                Assert.Contains("Calibration invalid. Do you still wish to use it for the inspection?", messages);
+            });
+        }
+
+        [Fact]
+        public void FreeScanCalibrationIsSavedWithItsTwoThresholds()
+        {
+            Run(() =>
+            {
+                MainForm form = Open(MainForm.ProgramMode.MFLi3000);
+                PnlCalibrate p = form.pnlCalibrate;
+                form.ShowControl(p);
+                Click(p, "BtnCalibrate_Click");
+                Call(p, "threshMFLi_UpdatePercentage", 35);
+                Call(p, "threshReporting_UpdatePercentage", 20);
+                typed = "Free1";
+                Click(p, "BtnExportCurveSave_Click");
+
+                string tankDir = TankFileHelper.GetTankDir(MainForm.DataLocation, form.activeTank);
+                var freecal = BinarySerialize.LoadGZ<FreescanCalibration>(Path.Combine(tankDir, "Free1.fm3cal.freescan"));
+                Assert.Equal(35, freecal.MFLiThreshold);
+                Assert.Equal(20, freecal.ReportingThreshold);
+                Assert.NotNull(freecal.Scan);
+                Assert.True(File.Exists(Path.Combine(data, "CalibrationFiles", "Free1.fm3cal")));
+                Assert.True(form.BtnFreeScan.Enabled);
+            });
+        }
+
+        [Fact]
+        public void ServicePanelCapturesRawDataAndSetsTheEncoderRatio()
+        {
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = data;
+            try
+            {
+                Run(() =>
+                {
+                    MainForm form = Open(MainForm.ProgramMode.FM3Di);
+                    form.ShowControl(form.pnlOptions);
+                    typed = "5180";
+                    Click(form.pnlOptions, "BtnService_Click");
+                    PnlDebug debug = form.pnlDebug;
+                    Assert.NotNull(debug.Parent);
+
+                    Click(debug, "BtnScanClick");
+                    WaitFor(() => messages.Contains("320000 "));
+                    Click(debug, "BtnStopClick");
+                    Assert.Equal(320000, new FileInfo(Path.Combine(data, "test2.dat")).Length);
+
+                    // The operator measured 2320 mm for the 1000 encoder steps of the run (plus
+                    // the 160 mm head margin): a ratio of 2.
+                    typed = "2320";
+                    var ratio = new FrmEncoderRatio(form);
+                    ratio.Show();
+                    Click(ratio, "BtnScanEncoder_Click");
+                    WaitFor(() => ((Control)Get(ratio, "BtnAcceptNewRatio")).Visible);
+                    Click(ratio, "BtnAcceptNewRatio_Click");
+                    Assert.Equal(2.0, form.EncoderRatio, 3);
+                    Assert.Equal("2", File.ReadAllText(Path.Combine(data, "EncoderRatio.dat")));
+                });
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
         }
     }
 }

@@ -45,7 +45,7 @@ namespace ZENRITIX.CoreModules.Tests
             }
         }
 
-        ReportContext BuildContext(out Inspection inspection)
+        ReportContext BuildContext(out Inspection inspection, params string[] inspectionTag)
         {
             Location asset;
             using (var locations = new LocationController())
@@ -58,6 +58,9 @@ namespace ZENRITIX.CoreModules.Tests
                 inspection = new Inspection { Name = "Floor survey", LocationId = asset.Id, StartDate = new DateTime(2024, 5, 1) };
                 inspections.AddInspection(inspection);
             }
+            if (inspectionTag.Length == 2)
+                using (var tags = new TagController())
+                    tags.AddTag(inspection, inspectionTag[0], inspectionTag[1], TagGroup.User, TagDataType.String);
             return ReportContextBuilder.BuildContext(new Dictionary<int, List<SelectedReportItemState>>(), inspection, asset);
         }
 
@@ -82,7 +85,7 @@ namespace ZENRITIX.CoreModules.Tests
         public void ShippedTemplate_MergesAnInspection()
         {
             Inspection inspection;
-            var context = BuildContext(out inspection);
+            var context = BuildContext(out inspection, "Operator", "J. Smith");
             var header = new ReportHeader { AssetName = context.Inspection.Asset.Name, InspectionName = context.Inspection.Name };
             string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Templates", "Inspection report.docx");
 
@@ -97,6 +100,7 @@ namespace ZENRITIX.CoreModules.Tests
                 string text = string.Concat(body.Descendants<W.Text>().Select(t => t.Text));
                 Assert.Contains("Inspection report: Tank 7 - Floor survey", text);
                 Assert.Contains("Inspection: Floor survey", text);
+                Assert.Contains("Operator: J. Smith", text);
                 Assert.Contains("Asset: Tank 7", text);
                 Assert.DoesNotContain("Layout:", text);
                 Assert.Empty(body.Descendants<W.SimpleField>());

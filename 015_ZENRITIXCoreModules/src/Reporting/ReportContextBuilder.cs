@@ -604,7 +604,7 @@ namespace ZENRITIX.CoreModules.Reporting
         {
             using (var tagController = new TagController())
             {
-                tagController.ListTags(parentId, objectType).ForEach(tag => parent.TagProperties.Add(new ReportTag() { Name = tag.Tag, Value = tag.Value }));
+                tagController.ListTags(parentId, objectType).ForEach(tag => parent.TagProperties.AddItem(new ReportTag() { Name = tag.Tag, Value = tag.Value }));
             }
         }
     }

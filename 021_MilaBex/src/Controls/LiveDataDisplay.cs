@@ -20,7 +20,8 @@ namespace MilaBex.Controls
             set
             {
                 Colors = value;
-                OnResize(EventArgs.Empty);
+                if (Height > 0)
+                    OnResize(EventArgs.Empty);
             }
         }
 

@@ -74,7 +74,7 @@ namespace Milabex.IO.AScan
         public Point? DynamicPeakThreshold { get; set; }
         public double? GateValue { get; set; }
         public double? CalculatedValue { get; set; }
-        public double GateDistance { get; set; }
+        public double? GateDistance { get; set; }
         public double GateTime { get; set; }
         public AScanGateStatus GateStatus { get; set; }
 

@@ -153,7 +153,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers {
 								GateName = "Gate 1",
 								ScanId = scan.Id,
 								ScanFileId = scan.FileId,
-								GateType = (int)ImportActions.Amplitude
+								GateType = (int)ZENRITIX.Data.MeasurementDataType.Amplitude
 							};
 
 							scanController.AddScanLayer(layer);
@@ -179,7 +179,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers {
 								GateName = "Echo to Echo",
 								ScanId = scan.Id,
 								ScanFileId = scan.FileId,
-								GateType = (int)ImportActions.Amplitude
+								GateType = (int)ZENRITIX.Data.MeasurementDataType.Amplitude
 							};
 
 							scanController.AddScanLayer(layer);

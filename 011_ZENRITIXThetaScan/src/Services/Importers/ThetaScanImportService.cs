@@ -194,7 +194,7 @@ namespace ZENRITIX.ThetaScan.Services.Importers
 				}
 
 				// A single-channel 32-bit float texture holds the raw values for level 0.
-				var baseTexture = Texture2D.New(mipRenderer.GraphicsDevice, SCAN_WIDTH, SCAN_HEIGHT, PixelFormat.R32.Float);
+				Texture2DBase baseTexture = Texture2D.New(mipRenderer.GraphicsDevice, SCAN_WIDTH, SCAN_HEIGHT, PixelFormat.R32.Float);
 				baseTexture.SetData(dataArray);
 
 				WriteRenderTargetToFile(mipRenderer.GraphicsDevice, scan, layer, 0, baseTexture);

@@ -234,7 +234,7 @@ namespace ZENRITIX.ThetaScan.Services.Importers
 					}
 
 					var format = PixelFormat.R32.Float;
-					var baseTexture = Texture2D.New(mipRenderer.GraphicsDevice, actualWidth, actualHeight, format);
+					Texture2DBase baseTexture = Texture2D.New(mipRenderer.GraphicsDevice, actualWidth, actualHeight, format);
 					baseTexture.SetData(dataArray);
 
 					// The full-size texture is written as level 0 before any reduced level exists.

@@ -126,7 +126,7 @@ namespace ZENRITIX.Floormap.Services.Importers
             {
                 ServiceManager.GetService<IEventAggregator>().GetEvent<ProgressMessageEvent>()
                     .Publish(new ProgressMessageEventArgs(
-                        $"Error loading calibration '{calibrationFile}' : {ex.Message}"));
+                        $"Error loading calibration '{calibrationFile}' : {ex.Message}", ProgressMessageType.Error));
             }
         }
 
@@ -256,8 +256,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                 foreach (var segment in track.Segments)
                 {
                     segment.RawData = null;
-                    segment.Header.Clear();
-                    segment.Header = null;
+                    segment.HeaderData = null;
                     segment.filterSandbox.ProcessedStoredData.Clear();
                     segment.filterSandbox = null;
                 }
@@ -314,7 +313,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                         }
 
                         ServiceManager.GetService<IEventAggregator>().GetEvent<ProgressMessageEvent>()
-                            .Publish(new ProgressMessageEventArgs($"Importing \"{scan.Name}\""));
+                            .Publish(new ProgressMessageEventArgs($"Importing \"{scan.Name}\"", ProgressMessageType.Information));
                         scanController.AddScan(scan);
                         ImportedScans.Add(scan);
                         tagController.AddTag(scan, "Source Type", "Floormap3D", TagGroup.Scan, TagDataType.String, true);
@@ -331,7 +330,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                                     out height);
                                 CreateScanLayer(scanController, scan, textureData, layerIndex,
                                     rawChannelEntry.Key, width, height,
-                                    MeasurementDataType.FlawDepth);
+                                    MeasurementDataType.Percentage_Loss);
                                 layerIndex++;
                             }
                             else
@@ -351,7 +350,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                                     var textureData = GetTextureData(segment, rawChannelEntry.Key, BYTE_SOURCE_MULTIPLIER, MFLI_DATA_OFFSET, out width,
                                         out height);
                                     CreateScanLayer(scanController, scan, textureData, layerIndex, "MFLi",
-                                        width, height, MeasurementDataType.MFLI);
+                                        width, height, MeasurementDataType.MFLi);
                                     layerIndex++;
                                 }
 
@@ -360,7 +359,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                                     var textureData = GetTextureData(segment, rawChannelEntry.Key, BYTE_SOURCE_MULTIPLIER, STARS_DATA_OFFSET, out width,
                                         out height);
                                     CreateScanLayer(scanController, scan, textureData, layerIndex, "Stars",
-                                        width, height, MeasurementDataType.Stars);
+                                        width, height, MeasurementDataType.STARS);
                                     layerIndex++;
                                 }
                                 

@@ -178,7 +178,7 @@ namespace ZENRITIX.Floormap.Services.Importers
 
                             Milabex.WPF.Services.ServiceManager.GetService<IEventAggregator>()
                                 .GetEvent<ProgressMessageEvent>()
-                                .Publish(new ProgressMessageEventArgs(String.Format("Importing \"{0}\"", scan.Name), ProgressMessageType.Normal));
+                                .Publish(new ProgressMessageEventArgs(String.Format("Importing \"{0}\"", scan.Name), ProgressMessageType.Information));
 
                             ImportedScans.Add(scan);
 

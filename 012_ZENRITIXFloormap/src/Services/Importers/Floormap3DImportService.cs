@@ -10,7 +10,6 @@ using ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards;
 using ZENRITIX.CoreModules.Services;
 using ZENRITIX.CoreModules.Services.ImportExport;
 using ZENRITIX.CoreModules.Services.Importers;
-using ZENRITIX.CoreModules.ViewModels.DockPanes;
 
 namespace ZENRITIX.Floormap.Services.Importers
 {
@@ -43,7 +42,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                 return true;
             }
         }
-        public override int DeviceId { get { return (int)DeviceType.FM3D; } }
+        public override int DeviceId { get { return (int)Milabex.Core.DeviceType.FM3D; } }
 
 
 
@@ -124,27 +123,27 @@ namespace ZENRITIX.Floormap.Services.Importers
             List<View> views = new List<View>();
             using (LayoutController controller = new LayoutController())
             {
-                View topView = new View() { Name = "Top", LayoutId = layout.Id, CompositionMode = (int)CompositionMode.ReplaceIfGreater, MeasurementTypeUnits = (int)ViewMeasurementType.MFLA0 };
+                View topView = new View() { Name = "Top", LayoutId = layout.Id, CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum, MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.percent_loss };
                 controller.AddView(topView);
                 views.Add(topView);
 
-                View bottomView = new View() { Name = "Bottom", LayoutId = layout.Id, CompositionMode = (int)CompositionMode.ReplaceIfGreater, MeasurementTypeUnits = (int)ViewMeasurementType.MFLA0 };
+                View bottomView = new View() { Name = "Bottom", LayoutId = layout.Id, CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum, MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.percent_loss };
                 controller.AddView(bottomView);
                 views.Add(bottomView);
 
-                View topBottomView = new View() { Name = "Top & Bottom", LayoutId = layout.Id, CompositionMode = (int)CompositionMode.ReplaceIfGreater, MeasurementTypeUnits = (int)ViewMeasurementType.MFLA0 };
+                View topBottomView = new View() { Name = "Top & Bottom", LayoutId = layout.Id, CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum, MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.percent_loss };
                 controller.AddView(topBottomView);
                 views.Add(topBottomView);
 
-                View starsView = new View() { Name = "Stars", LayoutId = layout.Id, CompositionMode = (int)CompositionMode.ReplaceIfGreater, MeasurementTypeUnits = (int)ViewMeasurementType.MFLB0 };
+                View starsView = new View() { Name = "Stars", LayoutId = layout.Id, CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum, MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.u };
                 controller.AddView(starsView);
                 views.Add(starsView);
 
-                View mflView = new View() { Name = "MFL", LayoutId = layout.Id, CompositionMode = (int)CompositionMode.ReplaceIfGreater, MeasurementTypeUnits = (int)ViewMeasurementType.MFLB0 };
+                View mflView = new View() { Name = "MFL", LayoutId = layout.Id, CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum, MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.u };
                 controller.AddView(mflView);
                 views.Add(mflView);
 
-                View mflI20View = new View() { Name = "MFLi", LayoutId = layout.Id, CompositionMode = (int)CompositionMode.ReplaceIfGreater, MeasurementTypeUnits = (int)ViewMeasurementType.MFLB0 };
+                View mflI20View = new View() { Name = "MFLi", LayoutId = layout.Id, CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum, MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.u };
                 controller.AddView(mflI20View);
                 views.Add(mflI20View);
 
@@ -159,13 +158,13 @@ namespace ZENRITIX.Floormap.Services.Importers
                     ViewLayer topBottomViewLayer = new ViewLayer { GateName = "TOPBOTTOM", MeasurementType = 10, ScanGroupId = scanGroup.Id, ViewId = topBottomView.Id };
                     controller.AddViewLayer(topBottomViewLayer);
 
-                    ViewLayer starsViewLayer = new ViewLayer { GateName = "Stars", MeasurementType = (int)ViewMeasurementType.MFLB1, ScanGroupId = scanGroup.Id, ViewId = starsView.Id };
+                    ViewLayer starsViewLayer = new ViewLayer { GateName = "Stars", MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.STARS, ScanGroupId = scanGroup.Id, ViewId = starsView.Id };
                     controller.AddViewLayer(starsViewLayer);
 
-                    ViewLayer mflViewLayer = new ViewLayer { GateName = "MFL", MeasurementType = (int)ViewMeasurementType.MFLA1, ScanGroupId = scanGroup.Id, ViewId = mflView.Id };
+                    ViewLayer mflViewLayer = new ViewLayer { GateName = "MFL", MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.MFL, ScanGroupId = scanGroup.Id, ViewId = mflView.Id };
                     controller.AddViewLayer(mflViewLayer);
 
-                    ViewLayer mfliViewLayer = new ViewLayer { GateName = "MFLi", MeasurementType = (int)ViewMeasurementType.MFLA2, ScanGroupId = scanGroup.Id, ViewId = mflI20View.Id };
+                    ViewLayer mfliViewLayer = new ViewLayer { GateName = "MFLi", MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.MFLi, ScanGroupId = scanGroup.Id, ViewId = mflI20View.Id };
                     controller.AddViewLayer(mfliViewLayer);
                 }
             }

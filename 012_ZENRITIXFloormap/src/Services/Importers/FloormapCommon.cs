@@ -7,7 +7,6 @@ using ZENRITIX.Core.Events;
 using ZENRITIX.CoreModules.Events;
 using ZENRITIX.CoreModules.Services;
 using ZENRITIX.Data.Controllers;
-using ZENRITIX.Data.Models.Layouts;
 using ZENRITIX.Data.EF;
 using System.Reflection;
 using ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards;
@@ -148,10 +147,10 @@ namespace ZENRITIX.Floormap.Services.Importers
                         switch (plate.PlateType) // 1 - Rectangular, 2 - Annular
                         {
                             case 1:
-                                group.PrimaryEntityType = (int)LayoutItemParentType.RectangularPlate;
+                                group.PrimaryEntityType = (int)ZENRITIX.Data.Model.ObjectType.RectangularPlate;
                                 break;
                             case 2:
-                                group.PrimaryEntityType = (int)LayoutItemParentType.AnnularPlate;
+                                group.PrimaryEntityType = (int)ZENRITIX.Data.Model.ObjectType.AnnularPlate;
                                 break;
                         }
 
@@ -183,7 +182,7 @@ namespace ZENRITIX.Floormap.Services.Importers
             {
                 Name = string.Format("A{0:D2}", plate.PlateNum),
                 PlateType = 2, // Annular
-                MaterialType = (int)ZENRITIX.CoreModules.MaterialInfoType.Steel,
+                MaterialType = (int)ZENRITIX.Data.Model.MaterialType.Steel,
                 NominalThickness = plate.Thickness,
                 AnnularPlateAnnularLength = plate.AnnularLength,
                 AnnularPlateBaseLength = plate.BaseLength,
@@ -227,7 +226,7 @@ namespace ZENRITIX.Floormap.Services.Importers
             {
                 Name = string.Format("{0:D2}/{1:D2}", plate.Row, plate.PlateNum),
                 PlateType = 1,// Rectangular
-                MaterialType = (int)ZENRITIX.CoreModules.MaterialInfoType.Steel,
+                MaterialType = (int)ZENRITIX.Data.Model.MaterialType.Steel,
                 NominalThickness = plate.Thickness,
                 RectangularPlateNum = plate.PlateNum,
                 RectangularPlateRow = plate.Row,
@@ -424,7 +423,7 @@ namespace ZENRITIX.Floormap.Services.Importers
         private static void WriteImportMessage(string format, params object[] args)
         {
             var message = string.Format(format, args);
-            ServiceManager.GetService<IEventAggregator>().GetEvent<ProgressMessageEvent>().Publish(new ProgressMessageEventArgs(message, ProgressMessageType.None));
+            ServiceManager.GetService<IEventAggregator>().GetEvent<ProgressMessageEvent>().Publish(new ProgressMessageEventArgs(message, ProgressMessageType.Information));
         }
 
 
@@ -464,7 +463,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                         AllowUngroup = false,
                         Type = (int)ZENRITIX.CoreModules.Services.LayoutItemGroupType.ImportItemGroup,
                         PrimaryEntityId = plateGroups[plate].Id,
-                        PrimaryEntityType = (int)ZENRITIX.CoreModules.Services.LayoutItemType.MFLGroup,
+                        PrimaryEntityType = (int)ZENRITIX.Data.Model.ObjectType.Group,
                     };
                     gController.AddGroup(plateScanGroup);
                     result.Add(plate, plateScanGroup);

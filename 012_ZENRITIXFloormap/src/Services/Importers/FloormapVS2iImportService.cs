@@ -5,7 +5,6 @@ using ZENRITIX.CoreModules.Services.Importers;
 
 using MilaBex.FileFormats.FMTank;
 using ZENRITIX.Data.Controllers;
-using ZENRITIX.Data.Models.Layouts;
 
 using MilaBex;
 

@@ -120,8 +120,8 @@ namespace ZENRITIX.Floormap.Services.Importers
 	            {
 	                Name = "Top",
 	                LayoutId = layout.Id,
-	                CompositionMode = ZENRITIX.Data.CompositionMode.DepthBased,
-	                MeasurementTypeUnits = MilaBex.Models.UnitTypes.Inches
+	                CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum,
+	                MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.mm_in
 	            };
 
 	            controller.AddView(topView);
@@ -132,8 +132,8 @@ namespace ZENRITIX.Floormap.Services.Importers
                 {
                     Name = "Bottom",
                     LayoutId = layout.Id,
-                    CompositionMode = ZENRITIX.Data.CompositionMode.DepthBased,
-                    MeasurementTypeUnits = MilaBex.Models.UnitTypes.Inches
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum,
+                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.mm_in
                 };
 
                 controller.AddView(bottomView);
@@ -145,8 +145,8 @@ namespace ZENRITIX.Floormap.Services.Importers
                 {
                     Name = "Top & Bottom",
                     LayoutId = layout.Id,
-                    CompositionMode = ZENRITIX.Data.CompositionMode.DepthBased,
-                    MeasurementTypeUnits = MilaBex.Models.UnitTypes.Inches
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum,
+                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.mm_in
                 };
 
                 controller.AddView(combinedView);
@@ -158,7 +158,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                     ViewLayer viewLayer = new ViewLayer()
                     {
                         GateName = "SIMS MFL - Top",
-                        MeasurementType = MilaBex.Models.MeasurementTypes.Signal,
+                        MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.Percentage_Loss,
                         ScanGroupId = scanGroup.Id,
                         ViewId = topView.Id
                     };
@@ -170,7 +170,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                     ViewLayer bottomViewLayer = new ViewLayer()
                     {
                         GateName = "SIMS MFL - Bottom",
-                        MeasurementType = MilaBex.Models.MeasurementTypes.Signal,
+                        MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.Percentage_Loss,
                         ScanGroupId = scanGroup.Id,
                         ViewId = bottomView.Id
                     };
@@ -182,7 +182,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                     ViewLayer combinedViewLayer = new ViewLayer()
                     {
                         GateName = "SIMS MFL - TopBottom",
-                        MeasurementType = MilaBex.Models.MeasurementTypes.Signal,
+                        MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.Percentage_Loss,
                         ScanGroupId = scanGroup.Id,
                         ViewId = combinedView.Id
                     };

@@ -61,7 +61,7 @@ namespace ZENRITIX.Floormap.Services.Importers
         public Tank Import(Layout targetLayout, string filePath)
         {
             ServiceManager.GetService<IEventAggregator>().GetEvent<ProgressMessageEvent>()
-                .Publish(new ProgressMessageEventArgs(string.Format("Importing tank from file '{0}'", filePath), ProgressMessageType.Info));
+                .Publish(new ProgressMessageEventArgs(string.Format("Importing tank from file '{0}'", filePath), ProgressMessageType.Information));
 
             // Get the uploads folder path from which we initially load files.
             dataFolderPath = ServiceManager.GetService<IFileManagerService>().GetScansPath(targetLayout.InspectionId);
@@ -147,7 +147,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                 annularsTrackedData = (Outer_Annulars_track_data)binaryFormatter.Deserialize(stream);
             }
 
-            tank.Diameter = simsAnnular.InnerDiameter;
+            tank.Diameter = (int)simsAnnular.InnerDiameter;
             int plateIndex = 0;
             bool hasPopulatedDuringImport = false;
             if (annularsTrackedData.Annular != null)
@@ -280,7 +280,7 @@ namespace ZENRITIX.Floormap.Services.Importers
         private void LoadRectangularPlate(Tank tank, Layout targetLayout, string filePath, int rowNum, int plateNum)
         {
             ServiceManager.GetService<IEventAggregator>().GetEvent<ProgressMessageEvent>()
-                .Publish(new ProgressMessageEventArgs(string.Format("Importing Plate {0}{1}", rowNum, plateNum), ProgressMessageType.Info));
+                .Publish(new ProgressMessageEventArgs(string.Format("Importing Plate {0}{1}", rowNum, plateNum), ProgressMessageType.Information));
 
             RectangularPlate plate = new RectangularPlate();
             plate.Tracks = new List<Track>();
@@ -617,7 +617,7 @@ namespace ZENRITIX.Floormap.Services.Importers
         private void WriteImportMessage(string format, params object[] args)
         {
             ServiceManager.GetService<IEventAggregator>().GetEvent<ProgressMessageEvent>()
-                .Publish(new ProgressMessageEventArgs(String.Format(format, args), ProgressMessageType.Info));
+                .Publish(new ProgressMessageEventArgs(String.Format(format, args), ProgressMessageType.Information));
         }
         private void WriteImportError(string format, params object[] args)
         {
@@ -722,9 +722,9 @@ namespace ZENRITIX.Floormap.Services.Importers
         {
             plate.Row = rowNum;
             plate.PlateNum = plateNum;
-            plate.size = new SizeF(simsPlate.PlateWidth, simsPlate.PlateLength);
+            plate.size = new SizeF((float)simsPlate.PlateWidth, (float)simsPlate.PlateLength);
             plate.Orientation = simsPlate.PlateOrientation == "H" ? Plate.PlateOrientation.Horizontal : Plate.PlateOrientation.Vertical;
-            plate.Mode = simsPlate.ScanMethod == "Raster" ? Plate.ScanMode.Raster : Plate.ScanMode.Linear;
+            plate.Mode = simsPlate.ScanMethod == "Raster" ? Plate.ScanMode.Raster : Plate.ScanMode.Parallel;
 
             switch (simsPlate.TankDatum)
             {

@@ -11,7 +11,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
         private string tableName = null;
         private bool loaded = false;
 
-        public IList<ReportTag> TagProperties { get; } = new List<ReportTag>();
+        public ItemList<ReportTag> TagProperties { get; } = new ItemList<ReportTag>("TagProperties");
 
         public BaseDataSource(string tableName)
         {

@@ -22,7 +22,8 @@ namespace MilaBex.Devices.MFL
     /// <summary>
     /// The stream a scanner captures into: it keeps up to bufferSize bytes (more sets Overrun),
     /// raises ScanLineReceived every ScanUpdate bytes, and when the scanner flushes at the end of
-    /// a capture hands the whole data set to DataSetReceived and starts afresh.
+    /// a capture hands the whole data set to DataSetReceived and starts afresh. Reading gives the
+    /// last data set.
     /// </summary>
     public class ScannerAdapter : Stream
     {
@@ -36,6 +37,7 @@ namespace MilaBex.Devices.MFL
         private readonly ScannerBase scanner;
         private readonly long bufferSize;
         private MemoryStream buffer = new MemoryStream();
+        private MemoryStream lastDataSet = new MemoryStream();
         private long sinceUpdate;
         private bool overrun;
 
@@ -53,7 +55,7 @@ namespace MilaBex.Devices.MFL
         public byte[] LastLine { get; private set; }
         public event DataSetHandler DataSetReceived;
 
-        public override bool CanRead { get { return false; } }
+        public override bool CanRead { get { return true; } }
         public override bool CanSeek { get { return false; } }
         public override bool CanWrite { get { return true; } }
         public override long Length { get { return buffer.Length; } }
@@ -87,6 +89,7 @@ namespace MilaBex.Devices.MFL
         public override void Flush()
         {
             var data = buffer.ToArray();
+            lastDataSet = new MemoryStream(data, false);
             buffer = new MemoryStream();
             sinceUpdate = 0;
             overrun = false;
@@ -95,7 +98,7 @@ namespace MilaBex.Devices.MFL
 
         public override int Read(byte[] data, int offset, int count)
         {
-            throw new NotSupportedException();
+            return lastDataSet.Read(data, offset, count);
         }
 
         public override long Seek(long offset, SeekOrigin origin)

@@ -22,6 +22,11 @@ namespace MilaBex.FileFormats.FMTank
     public class Plate : IPlate, ICloneable
     {
         public ConfigDetails Calibration;       //serialize
+        /// <summary>
+        /// Set by an importer: the plate's turn on the layout, in radians.
+        /// </summary>
+        [NonSerialized]
+        public float Rotation;
         [NonSerialized()]
         [XmlIgnore]
         public List<ProveUp> ProveUps = new List<ProveUp>();       //ignore serialize
@@ -714,6 +719,7 @@ namespace MilaBex.FileFormats.FMTank
             Advanced = 2,
             PipeMode = 3,
             PlateMode = 4,
+            MFLOnly = 5,
         }
     }
 
@@ -866,6 +872,11 @@ namespace MilaBex.FileFormats.FMTank
         public int PlateNum;
         public int Row;
         public SizeF size;
+        /// <summary>
+        /// Set by an importer on the placeholder plate of a row the file lacks.
+        /// </summary>
+        [NonSerialized]
+        public bool IsMissing;
 
         public RectangularPlate()
         {

@@ -31,6 +31,13 @@ namespace MilaBex.FileFormats.FMTank
         /// The calibration the track was scanned with.
         /// </summary>
         public ConfigDetails Calibration;
+        /// <summary>
+        /// Set by an importer: the file the track was read from, and its ends on the plate and on the layout.
+        /// </summary>
+        [NonSerialized]
+        public string TrackFilePath;
+        [NonSerialized]
+        public SharpDX.Vector2 PlateStart, PlateEnd, LayoutStart, LayoutEnd;
 
         public bool HasScans()
         {

@@ -37,6 +37,13 @@ namespace MilaBex.FileFormats.FMTank
 
         [NonSerialized]
         private Dictionary<string, Bitmap> textureCache;
+        /// <summary>
+        /// Set by an importer: the scan made from this segment and its file id.
+        /// </summary>
+        [NonSerialized]
+        public int ScanId;
+        [NonSerialized]
+        public Guid FileId;
 
         /// <summary>
         /// Filters the raw data in this process. filterSandbox stays null when the data is
