@@ -248,7 +248,7 @@ namespace Floormap3D.Tests
                     var ratio = new FrmEncoderRatio(form);
                     ratio.Show();
                     Click(ratio, "BtnScanEncoder_Click");
-                    WaitFor(() => ((Control)Get(ratio, "BtnAcceptNewRatio")).Visible);
+                    WaitFor(() => (double)Get(ratio, "_newRatio") != 1);
                     Click(ratio, "BtnAcceptNewRatio_Click");
                     Assert.Equal(2.0, form.EncoderRatio, 3);
                     Assert.Equal("2", File.ReadAllText(Path.Combine(data, "EncoderRatio.dat")));

@@ -24,9 +24,9 @@ namespace Floormap3D.Tests
     /// </summary>
     public class InspectionJobsTests : IDisposable
     {
-        private readonly string data = Path.Combine(Path.GetTempPath(), "fm3d-jobs-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> messages = new List<string>();
-        private Func<Form, bool> dialogAnswer = f => false;
+        internal readonly string data = Path.Combine(Path.GetTempPath(), "fm3d-jobs-" + Guid.NewGuid().ToString("N"));
+        internal readonly List<string> messages = new List<string>();
+        internal Func<Form, bool> dialogAnswer = f => false;
 
         public InspectionJobsTests()
         {
@@ -39,19 +39,19 @@ namespace Floormap3D.Tests
             try { Directory.Delete(data, true); } catch (IOException) { }
         }
 
-        private static object Get(object o, string name)
+        internal static object Get(object o, string name)
         {
             return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
         }
 
-        private static object Call(object o, string name, params object[] args)
+        internal static object Call(object o, string name, params object[] args)
         {
             MethodInfo m = o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                 .First(x => x.Name == name && x.GetParameters().Length == args.Length);
             return m.Invoke(o, args);
         }
 
-        private static void Click(object o, string handler)
+        internal static void Click(object o, string handler)
         {
             Call(o, handler, null, EventArgs.Empty);
         }
@@ -74,7 +74,7 @@ namespace Floormap3D.Tests
         }
 
         /// <summary>Runs a test body on an STA thread with the answering timer.</summary>
-        private void Run(Action body)
+        internal void Run(Action body)
         {
             Exception failure = null;
             var thread = new Thread(() =>
@@ -93,7 +93,7 @@ namespace Floormap3D.Tests
         }
 
         /// <summary>MainForm as OnLoad leaves it after the licence check gave the mode.</summary>
-        private MainForm Open(MainForm.ProgramMode mode)
+        internal MainForm Open(MainForm.ProgramMode mode)
         {
             MainForm.DataLocation2 = data;
             MainForm.DataLocation = Path.Combine(data, "Inspections");
@@ -125,7 +125,7 @@ namespace Floormap3D.Tests
         }
 
         /// <summary>Fills the new-inspection panel and presses Continue; returns the tank file.</summary>
-        private string NewInspection(MainForm form, string tankId)
+        internal string NewInspection(MainForm form, string tankId)
         {
             PnlInspection p = form.pnlInspection;
             form.ShowControl(p);
