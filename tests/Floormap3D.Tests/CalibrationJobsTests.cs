@@ -68,28 +68,36 @@ namespace Floormap3D.Tests
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
             {
-                string name = form.GetType().Name;
-                File.AppendAllText("/tmp/ans.txt", DateTime.Now.ToString("HH:mm:ss.fff ") + name + "\n");
-                if (name == "FrmSetCalibrationFile")
-                {
-                    Click(form, "BtnAccept_Click");
-                }
-                else if (name == "FrmMessageBox")
-                {
-                    messages.Add(((Control)Get(form, "LblText")).Text);
-                    ((Control)Get(form, "tbResponse")).Text = typed;
-                    Click(form, "Btn1_Click");
-                }
-                else if (name == "FrmNumericKeyboard")
-                {
-                    ((MilaBex.Controls.NumericKeyboard.FrmNumericKeyboard)form).Value = decimal.Parse(typed);
-                    Call(form, "Accept");
-                }
-                else if (name == "FrmScanLive")
-                {
-                    var accept = (Button)Get(form, "BtnAccept");
-                    if (accept.Enabled) accept.PerformClick();
-                }
+                // The service panel shows the captured length from the scanner's thread.
+                if (form.InvokeRequired)
+                    form.BeginInvoke((MethodInvoker)(() => Answer(form)));
+                else
+                    Answer(form);
+            }
+        }
+
+        private void Answer(Form form)
+        {
+            string name = form.GetType().Name;
+            if (name == "FrmSetCalibrationFile")
+            {
+                Click(form, "BtnAccept_Click");
+            }
+            else if (name == "FrmMessageBox")
+            {
+                messages.Add(((Control)Get(form, "LblText")).Text);
+                ((Control)Get(form, "tbResponse")).Text = typed;
+                Click(form, "Btn1_Click");
+            }
+            else if (name == "FrmNumericKeyboard")
+            {
+                ((MilaBex.Controls.NumericKeyboard.FrmNumericKeyboard)form).Value = decimal.Parse(typed);
+                Call(form, "Accept");
+            }
+            else if (name == "FrmScanLive")
+            {
+                var accept = (Button)Get(form, "BtnAccept");
+                if (accept.Enabled) accept.PerformClick();
             }
         }
 
@@ -105,11 +113,33 @@ namespace Floormap3D.Tests
             Assert.True(condition(), "timed out");
         }
 
-        /// <summary>Runs a test body on an STA thread with the answering timer.</summary>
+        /// <summary>
+        /// One STA thread with a message loop runs every job of this class: forms and timers of a
+        /// thread that has ended stop Mono's timers on the next one.
+        /// </summary>
+        private static readonly Lazy<Control> UiThread = new Lazy<Control>(() =>
+        {
+            Control control = null;
+            var ready = new ManualResetEvent(false);
+            var thread = new Thread(() =>
+            {
+                control = new Control();
+                IntPtr handle = control.Handle;
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+            return control;
+        });
+
+        /// <summary>Runs a test body on the UI thread with the answering timer.</summary>
         private void Run(Action body)
         {
             Exception failure = null;
-            var thread = new Thread(() =>
+            var done = new ManualResetEvent(false);
+            UiThread.Value.BeginInvoke((MethodInvoker)(() =>
             {
                 var timer = new System.Windows.Forms.Timer { Interval = 200 };
                 timer.Tick += (s, e) => Answer();
@@ -117,10 +147,10 @@ namespace Floormap3D.Tests
                 try { body(); }
                 catch (Exception ex) { failure = ex; }
                 timer.Stop();
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromMinutes(3)), "the job did not end");
+                timer.Dispose();
+                done.Set();
+            }));
+            Assert.True(done.WaitOne(TimeSpan.FromMinutes(3)), "the job did not end");
             if (failure != null) throw new Exception("job failed; messages: " + string.Join(" | ", messages), failure);
         }
 
@@ -179,6 +209,47 @@ namespace Floormap3D.Tests
                 Assert.Contains(Path.GetFileName(files[0]), form.activeTank.CalibrationFile);
                 Assert.True(File.Exists(Path.Combine(TankFileHelper.GetTankDir(MainForm.DataLocation, form.activeTank), Path.GetFileName(files[0]))));
                 Assert.True(form.BtnScan.Enabled);
+            });
+        }
+
+        [Fact]
+        public void ReprocessingRefiltersTheScansOfEveryPlate()
+        {
+            Run(() =>
+            {
+                MainForm form = Open(MainForm.ProgramMode.FM3Di);
+                form.ShowControl(form.pnlCalibrate);
+                Click(form.pnlCalibrate, "BtnCalibrate_Click");
+                form.ShowControl(null);
+
+                // A plate scanned earlier: one track, one pass of raw scanner lines, filtered
+                // without calibration and with no defect values yet.
+                var scanner = new SimulatedScanner();
+                var raw = new byte[scanner.RunLength, ScannerBase.LineLength];
+                for (int line = 0; line < scanner.RunLength; line++)
+                    Buffer.BlockCopy(scanner.MakeLine(line), 0, raw, line * ScannerBase.LineLength, ScannerBase.LineLength);
+                var plate = new RectangularPlate(1, 1, 2000, 1000, Plate.PlateOrientation.Horizontal, Plate.PlateReference.TopLeft)
+                {
+                    AssociatedCalibrationIndex = form.activeTank.CurrentlySelectedCalibration,
+                    Calibration = new ConfigDetails(),
+                    Thickness = 6
+                };
+                var track = new Track { Position = new PointF(0, 150), End = new PointF(2000, 150) };
+                var pass = new TrackDataSet { RawData = raw };
+                pass.GenerateFilterSandbox(null, null, form.RatioFilename, 6, MainForm.MultiplyFilterLength(), 0);
+                track.Segments.Add(pass);
+                plate.Tracks.Add(track);
+                form.activeTank.Plates.Add(plate);
+                TankFileHelper.SavePlate(MainForm.DataLocation, form.activeTank, plate);
+
+                form.ShowControl(form.pnlOptions);
+                Click(form.pnlOptions, "btnReprocess_Click");
+
+                Plate saved = TankFileHelper.LoadAllPlatesWithoutTracks(MainForm.DataLocation, form.activeTank).Single();
+                saved.LoadTracks(Path.Combine(TankFileHelper.GetPlateDir(MainForm.DataLocation, form.activeTank), saved.Name, saved.Name));
+                TrackDataSet segment = saved.Tracks.Single().Segments.Single();
+                Assert.NotNull(segment.filterSandbox);
+                Assert.True(segment.MaxDefect > 0, "defect values set by the reprocessing");
             });
         }
 

@@ -673,8 +673,10 @@ namespace Floormap3D.Panels
 
             UpdateFreeScanControls();
 
-            // The graph metafiles are written last, after the tank and calibration files.
-            SaveFreecalEmf();
+            // The graph metafiles are written last, after the tank and calibration files. Mono's
+            // GDI+ cannot record metafiles on a window's device context.
+            if (Type.GetType("Mono.Runtime") == null)
+                SaveFreecalEmf();
         }
 
         /// <summary>
