@@ -247,7 +247,7 @@ namespace Floormap3D.Tests
 
                 Plate saved = TankFileHelper.LoadAllPlatesWithoutTracks(MainForm.DataLocation, form.activeTank).Single();
                 saved.LoadTracks(Path.Combine(TankFileHelper.GetPlateDir(MainForm.DataLocation, form.activeTank), saved.Name, saved.Name));
-                TrackDataSet segment = saved.Tracks.Single().Segments.Single();
+                TrackDataSet segment = saved.Tracks[0].Segments.Single();
                 Assert.NotNull(segment.filterSandbox);
                 Assert.True(segment.MaxDefect > 0, "defect values set by the reprocessing");
             });

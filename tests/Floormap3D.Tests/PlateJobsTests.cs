@@ -74,11 +74,7 @@ namespace Floormap3D.Tests
             return form;
         }
 
-        // Plate.CreateTrackPaths (021) widens the plate outline and cuts regions of paths: under Mono,
-        // libgdiplus leaves GdipWidenPath unimplemented and refuses path regions over 262144 bytes
-        // of 1-bit mask (about 2 m² at 1 mm a pixel), so the screen's default 3000 x 1500 annular
-        // preview throws OutOfMemoryException in BtnScan_Click. Runs once CreateTrackPaths works there.
-        [Fact(Skip = "libgdiplus: GdipWidenPath unimplemented, path regions over 2 Mpx refused (Plate.CreateTrackPaths)")]
+        [Fact]
         public void RectangularAndAnnularPlatesAreDefinedAndANarrowPlateRefused()
         {
             jobs.Run(() =>
@@ -126,7 +122,7 @@ namespace Floormap3D.Tests
             {
                 MainForm form = jobs.Open(MainForm.ProgramMode.FM3Di);
                 jobs.NewInspection(form, "L1");
-                // A plate as the new-plate screen hands it over (see the skipped test for why it is made here).
+                // A plate as the new-plate screen hands it over.
                 form.activePlate = new RectangularPlate(7, 2, 1400, 1000, Plate.PlateOrientation.Horizontal, Plate.PlateReference.TopLeft);
                 TankFileHelper.SavePlate(MainForm.DataLocation, form.activeTank, form.activePlate);
                 form.ShowControl(form.pnlListPlates);

@@ -403,6 +403,10 @@ namespace MilaBex.FileFormats.FMTank
             }
             System.Drawing.Drawing2D.GraphicsPath normalPathScan = (System.Drawing.Drawing2D.GraphicsPath)normalPath.Clone();
             Overlap = overlap;
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                return CreateTrackPathsOnBitmap(normalPath);
+            }
             normalPathScan.Widen(new Pen(Brushes.Black, (2 * ScanMargin)));
             Region rgn = new Region(normalPath);
             Region leftRegion = new Region(new RectangleF(rgn.GetBounds(g).Location, new SizeF(rgn.GetBounds(g).Width / 2, rgn.GetBounds(g).Height)));
@@ -454,6 +458,56 @@ namespace MilaBex.FileFormats.FMTank
                 if (bounds.Width >= float.Epsilon && bounds.Height >= float.Epsilon)
                 {
                     pth.AddRectangle(bounds);
+                    paths.Add(pth);
+                }
+            }
+            return paths;
+        }
+
+        /// <summary>
+        /// The tracks of CreateTrackPaths worked out on a 1 mm bitmap: under Mono, libgdiplus leaves
+        /// GraphicsPath.Widen undone and refuses path regions over about 2 m².
+        /// </summary>
+        private List<System.Drawing.Drawing2D.GraphicsPath> CreateTrackPathsOnBitmap(System.Drawing.Drawing2D.GraphicsPath normalPath)
+        {
+            List<System.Drawing.Drawing2D.GraphicsPath> paths = new List<System.Drawing.Drawing2D.GraphicsPath>();
+            RectangleF plateBounds = normalPath.GetBounds();
+            int left = (int)Math.Floor(plateBounds.Left), top = (int)Math.Floor(plateBounds.Top);
+            int width = (int)Math.Ceiling(plateBounds.Right) - left + 1, height = (int)Math.Ceiling(plateBounds.Bottom) - top + 1;
+            int[] pixels = new int[width * height];
+            using (Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppArgb))
+            {
+                using (Graphics bg = Graphics.FromImage(bmp))
+                {
+                    bg.Clear(Color.White);
+                    bg.TranslateTransform(-left, -top);
+                    bg.FillPath(Brushes.Black, normalPath);
+                    bg.DrawPath(new Pen(Color.White, 2 * ScanMargin), normalPath);  //the plate less its widened outline
+                }
+                BitmapData data = bmp.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
+                bmp.UnlockBits(data);
+            }
+            Func<int, int, bool> inside = (x, y) => y >= 0 && y < height && (pixels[y * width + x] & 0xFF) < 128;
+            int minX = width, maxX = -1;
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                    if (inside(x, y)) { minX = Math.Min(minX, x); maxX = Math.Max(maxX, x); }
+            float middle = plateBounds.Left + plateBounds.Width / 2 - left;
+            for (int i = 0; i < GetTracksRequired() && maxX >= 0; i++)
+            {
+                float trackY = GetTrackY(i);
+                int from = minX, to = maxX + 1;    //the track less what lies outside on the left and on the right
+                for (int y = (int)Math.Floor(trackY) - top; y < (int)Math.Ceiling(trackY + DefaultTrackWidth) - top; y++)
+                    for (int x = minX; x <= maxX; x++)
+                        if (!inside(x, y))
+                        {
+                            if (x < middle) from = Math.Max(from, x + 1); else to = Math.Min(to, x);
+                        }
+                if (to > from)
+                {
+                    System.Drawing.Drawing2D.GraphicsPath pth = new System.Drawing.Drawing2D.GraphicsPath();
+                    pth.AddRectangle(new RectangleF(from + left, trackY, to - from, DefaultTrackWidth));
                     paths.Add(pth);
                 }
             }
