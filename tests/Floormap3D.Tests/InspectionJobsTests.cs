@@ -251,5 +251,34 @@ namespace Floormap3D.Tests
                     Assert.Contains(read.Entries, e => e.FullName.EndsWith(".fm3insp"));
             });
         }
+
+        [Fact]
+        public void ArchiveIsCopiedByRoboCopyToTheRemovableDrive()
+        {
+            Run(() =>
+            {
+                MainForm form = Open(MainForm.ProgramMode.FM3Di);
+                NewInspection(form, "T5");
+                string usb = Path.Combine(data, "usb");
+                Directory.CreateDirectory(usb);
+                PnlArchive p = form.pnlArchive;
+                form.BtnScan.Enabled = true;
+                form.ShowControl(p);
+                ((CheckBox)Get(p, "cbCompressed")).Checked = false;
+                string copy = Path.Combine(usb, form.activeTank.GetName());
+                ((TextBox)Get(p, "TxtBxDestLocation")).Text = copy;
+                messages.Clear();
+                Click(p, "BtnArchive_Click");
+                DateTime end = DateTime.Now.AddMinutes(1);
+                while (((Thread)Get(p, "backupThread")).IsAlive && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.True(File.Exists(Path.Combine(copy, Path.GetFileName(form.activeTank.FileLocation))), string.Join("|", messages));
+                // The finish handler and, for robocopy's exit code 0 or 1, RunRoboCopy each say "archived to".
+                Assert.Equal(2, messages.Count(m => m == "Successfully archived to " + copy));
+            });
+        }
     }
 }

@@ -683,6 +683,13 @@ namespace Floormap3D.Panels
             UseShellExecute = false
 
                 };
+            // Mono looks for a program in the current folder and $PATH only, not beside this one, and keeps the
+            // working folder's last '\' (so chdir fails): it starts the robocopy stand-in the build puts here.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                pInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, pInfo.FileName);
+                pInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            }
 
             roboProcess = new Process { StartInfo = { CreateNoWindow = true } };
             roboProcess.StartInfo = pInfo;
