@@ -125,7 +125,7 @@ namespace MilaBex.Tests
                 var top = File.ReadAllLines(Path.Combine(output, "R2P1.FM3top"));
                 Assert.Equal("Row:2", top[0]);
                 Assert.Equal("Number:1", top[1]);
-                Assert.Contains("Tracks:1", top);
+                Assert.Contains("Tracks:4", top);   // a 1000 mm wide plate is laid out in four 300 mm tracks
                 Assert.Contains("Total Samples :20", top);
                 Assert.True(File.Exists(Path.Combine(output, "R2P1.FM3bot")));
             }
