@@ -82,9 +82,16 @@ namespace Floormap3D.Panels
 	            return;
             }
 
-            // Free space of the drive that holds the data folder; below 512,000,000 bytes, roughly
-            // 488 MB, the scan is refused.
-            var freeSpace = (ulong)new System.IO.DriveInfo(System.IO.Path.GetFullPath(MainForm.DataLocation2)).AvailableFreeSpace;
+            // Free space is read only for drive C through WMI (under Mono, which has no WMI, for the
+            // drive of the data folder); below 512,000,000 bytes, roughly 488 MB, the scan is refused.
+            ulong freeSpace;
+            try
+            {
+            var disk = new ManagementObject("win32_logicaldisk.deviceid=\"c:\"");
+            disk.Get();
+            freeSpace = ulong.Parse(disk["FreeSpace"].ToString());
+            }
+            catch (NotImplementedException) { freeSpace = (ulong)new System.IO.DriveInfo(System.IO.Path.GetFullPath(MainForm.DataLocation2)).AvailableFreeSpace; }
             if (freeSpace < 512000000ul)
             {
 	            var fmb = new FrmMessageBox();

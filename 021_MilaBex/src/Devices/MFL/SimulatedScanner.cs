@@ -88,12 +88,13 @@ namespace MilaBex.Devices.MFL
         }
 
         /// <summary>
-        /// Scan line number 'line' of a run: header (line number, little endian) and 256 channels.
+        /// Scan line number 'line' of a run: header (position along the run in mm, a line every
+        /// 2 mm, little endian) and 256 channels.
         /// </summary>
         public byte[] MakeLine(int line)
         {
             var data = new byte[LineLength];
-            BitConverter.GetBytes(line).CopyTo(data, 0);
+            BitConverter.GetBytes(line * 2).CopyTo(data, 0);
             var random = new Random(line);
             var flaw = Math.Max(0, Math.Min(3, (line * 5 + RunLength / 2) / RunLength - 1));
             var defectLine = RunLength * (flaw + 1) / 5;

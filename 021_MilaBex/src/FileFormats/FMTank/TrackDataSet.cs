@@ -46,8 +46,8 @@ namespace MilaBex.FileFormats.FMTank
         public Guid FileId;
 
         /// <summary>
-        /// Filters the raw data in this process. filterSandbox stays null when the data is
-        /// shorter than the filter chain needs.
+        /// Filters the raw data through filter.exe, as every filter run of the program does.
+        /// filterSandbox stays null when the data is shorter than the filter chain needs.
         /// </summary>
         public void GenerateFilterSandbox(int[] autoBias, ConfigDetails config, string ratioFile, decimal thickness, int filterLength, int channelsToRemove)
         {
@@ -55,19 +55,8 @@ namespace MilaBex.FileFormats.FMTank
             if (RawData == null)
                 return;
             var data = GetFilterInput();
-            var sandbox = new FilterSandbox(data, config);
-            sandbox.ModulatingFilterLength = filterLength;
-            sandbox.ChannelsToDisable = channelsToRemove;
-            if (data.GetLength(0) <= sandbox.GetMinimumDataLength())
-                return;
-            if (autoBias != null)
-                sandbox.SetAutoBiasValues(autoBias);
-            if (config != null)
-                sandbox.SetCalibrationPeaks(config, ratioFile);
-            sandbox.SetPlateThickness(thickness);
-            sandbox.Filter(128, 4);
-            sandbox.PreSaveProcessing();
-            filterSandbox = sandbox;
+            SandboxHelper.TopBottomSettingsFile = ratioFile;
+            filterSandbox = SandboxHelper.RunExternal(ref config, ref data, false, thickness, filterLength, channelsToRemove);
         }
 
         private double[,] GetFilterInput()
