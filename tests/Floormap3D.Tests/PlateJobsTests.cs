@@ -45,7 +45,7 @@ namespace Floormap3D.Tests
         }
 
         /// <summary>A new inspection whose tank lists a calibration file beside it; Scan opens the new-plate panel.</summary>
-        private MainForm TankWithCalibration(string tankId)
+        internal MainForm TankWithCalibration(string tankId)
         {
             MainForm form = jobs.Open(MainForm.ProgramMode.FM3Di);
             string file = jobs.NewInspection(form, tankId);

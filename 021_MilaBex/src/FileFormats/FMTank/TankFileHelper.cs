@@ -789,6 +789,8 @@ namespace MilaBex.FileFormats.FMTank
                 {
                     plate2.ProveUps.Add(ProveUp.XmlDeserializer(plateName));
                 }
+                // The labelling menu picks ProveUps[Number - 1]; the folder lists files in no set order.
+                plate2.ProveUps.Sort((a, b) => a.Number.CompareTo(b.Number));
             }
             return t;
         }
