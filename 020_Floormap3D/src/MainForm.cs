@@ -865,6 +865,7 @@ namespace Floormap3D
 			}
 
 			RatioFilename = Path.Combine(DataLocation2, "TopBottomSettings.xml");
+			SandboxHelper.TopBottomSettingsFile = RatioFilename;
 
 			CheckLicence(DataLocation2);
 
