@@ -74,6 +74,15 @@ namespace Floormap3D.Tests
             return form;
         }
 
+        /// <summary>Fills in the new-plate panel's rectangular tab and presses Create.</summary>
+        internal static void CreateRectangular(PnlNewPlate p, string length, string width)
+        {
+            ((TabControl)InspectionJobsTests.Get(p, "TabPlates")).SelectedIndex = 0;
+            ((TextBox)InspectionJobsTests.Get(p, "TxtBxLength")).Text = length;
+            ((TextBox)InspectionJobsTests.Get(p, "TxtBxWidth")).Text = width;
+            InspectionJobsTests.Click(p, "BtnCreateRectangular_Click");
+        }
+
         [Fact]
         public void RectangularAndAnnularPlatesAreDefinedAndANarrowPlateRefused()
         {
@@ -81,16 +90,12 @@ namespace Floormap3D.Tests
             {
                 MainForm form = TankWithCalibration("P1");
                 PnlNewPlate p = form.pnlNewPlate;
-                ((TabControl)InspectionJobsTests.Get(p, "TabPlates")).SelectedIndex = 0;
-                ((TextBox)InspectionJobsTests.Get(p, "TxtBxLength")).Text = "2000";
-                ((TextBox)InspectionJobsTests.Get(p, "TxtBxWidth")).Text = "250";
                 jobs.messages.Clear();
-                InspectionJobsTests.Click(p, "BtnCreateRectangular_Click");
+                CreateRectangular(p, "2000", "250");
                 Assert.Contains(jobs.messages, m => m.Contains("smaller than the width of the scanner"));
                 Assert.Null(form.activePlate);
 
-                ((TextBox)InspectionJobsTests.Get(p, "TxtBxWidth")).Text = "1500";
-                InspectionJobsTests.Click(p, "BtnCreateRectangular_Click");
+                CreateRectangular(p, "2000", "1500");
                 var rect = Assert.IsType<RectangularPlate>(form.activePlate);
                 Assert.Equal(2000f, rect.size.Width);
                 Assert.Equal(1500f, rect.size.Height);

@@ -26,7 +26,7 @@ namespace Floormap3D.Tests
 
         public ProveUpJobsTests()
         {
-            jobs = (InspectionJobsTests)InspectionJobsTests.Get(plates, "jobs");
+            jobs = plates.jobs;
             jobs.dialogAnswer = f =>
             {
                 if (!(f is FrmProveUp)) return false;
@@ -46,11 +46,7 @@ namespace Floormap3D.Tests
         private MainForm PlateWithProveUps(string tankId, params string[] comments)
         {
             MainForm form = plates.TankWithCalibration(tankId);
-            PnlNewPlate p = form.pnlNewPlate;
-            ((TabControl)InspectionJobsTests.Get(p, "TabPlates")).SelectedIndex = 0;
-            ((TextBox)InspectionJobsTests.Get(p, "TxtBxLength")).Text = "2000";
-            ((TextBox)InspectionJobsTests.Get(p, "TxtBxWidth")).Text = "1500";
-            InspectionJobsTests.Click(p, "BtnCreateRectangular_Click");
+            PlateJobsTests.CreateRectangular(form.pnlNewPlate, "2000", "1500");
             PlateDisplay display = form.pnlScan.plateDisplay1;
             display.Size = new Size(400, 300);
             InspectionJobsTests.Click(form.pnlScan, "BtnLabellingClick");

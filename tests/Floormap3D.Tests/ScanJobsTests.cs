@@ -40,11 +40,7 @@ namespace Floormap3D.Tests
             jobs.Run(() =>
             {
                 MainForm form = plates.TankWithCalibration("S1");
-                PnlNewPlate p = form.pnlNewPlate;
-                ((TabControl)InspectionJobsTests.Get(p, "TabPlates")).SelectedIndex = 0;
-                ((TextBox)InspectionJobsTests.Get(p, "TxtBxLength")).Text = "2400";
-                ((TextBox)InspectionJobsTests.Get(p, "TxtBxWidth")).Text = "2400";
-                InspectionJobsTests.Click(p, "BtnCreateRectangular_Click");
+                PlateJobsTests.CreateRectangular(form.pnlNewPlate, "2400", "2400");
                 Plate plate = form.activePlate;
                 PnlScan scan = form.pnlScan;
                 var operatorTimer = new Timer { Interval = 200 };
