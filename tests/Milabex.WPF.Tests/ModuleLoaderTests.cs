@@ -2,6 +2,9 @@ using System.IO;
 using Milabex.WPF.Bootstrap;
 using Xunit;
 
+// Mono's test host now and then aborts when these classes load and scan assemblies side by side: one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Milabex.WPF.Tests
 {
     /// <summary>A module as the plug-ins write them.</summary>
