@@ -5,6 +5,10 @@ using System.Runtime.InteropServices;
 using MilaBex.AForgeHelper;
 using Xunit;
 
+// These classes draw bitmaps and make WinForms controls, which Mono's libgdiplus and X11 layer do not guard
+// across threads: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MilaBex.Tests
 {
     public class WatershedTests

@@ -478,11 +478,12 @@ namespace MilaBex.FileFormats.FMTank
             using (Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppArgb))
             {
                 using (Graphics bg = Graphics.FromImage(bmp))
+                using (Pen outline = new Pen(Color.White, 2 * ScanMargin))
                 {
                     bg.Clear(Color.White);
                     bg.TranslateTransform(-left, -top);
                     bg.FillPath(Brushes.Black, normalPath);
-                    bg.DrawPath(new Pen(Color.White, 2 * ScanMargin), normalPath);  //the plate less its widened outline
+                    bg.DrawPath(outline, normalPath);  //the plate less its widened outline
                 }
                 BitmapData data = bmp.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
                 Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
