@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Floormap3D.Forms;
@@ -13,6 +12,7 @@ using MilaBex.Devices.MFL;
 using MilaBex.FileFormats.FMTank;
 using MilaBex.SignalProcessing;
 using Xunit;
+using static Floormap3D.Tests.InspectionJobsTests;
 
 namespace Floormap3D.Tests
 {
@@ -40,23 +40,6 @@ namespace Floormap3D.Tests
         public void Dispose()
         {
             try { Directory.Delete(data, true); } catch (IOException) { }
-        }
-
-        private static object Get(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-        }
-
-        private static object Call(object o, string name, params object[] args)
-        {
-            MethodInfo m = o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-                .First(x => x.Name == name && x.GetParameters().Length == args.Length);
-            return m.Invoke(o, args);
-        }
-
-        private static void Click(object o, string handler)
-        {
-            Call(o, handler, null, EventArgs.Empty);
         }
 
         /// <summary>
