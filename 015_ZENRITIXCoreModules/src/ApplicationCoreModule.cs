@@ -156,6 +156,6 @@ public class ApplicationCoreModule : IModule
 
     void DoMoveDatabase(object param)
     {
-            windowManagerService.ShowWizard(TranslationManager.Instance.Translate("Move Database"), "Views/Images/Toolbar/database_go.png", new ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards.MoveDatabaseWizardDialogViewModel());
+            windowManagerService.ShowWizard(TranslationManager.Instance.Translate("Move_database"), "Views/Images/Toolbar/database_go.png", new ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards.MoveDatabaseWizardDialogViewModel());
     }
 }

@@ -2,12 +2,14 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Milabex.Graphics.DirectX;
 
 namespace Milabex.WPF.Controls
 {
     /// <summary>
-    /// Shows a renderer on screen: sizes the renderer to the control and renders a frame on each WPF frame.
+    /// Shows a renderer on screen: sizes the renderer to the control, renders a frame on each WPF frame
+    /// and copies the render target into the bitmap the image shows.
     /// The first instance creates the device that every renderer shares.
     /// </summary>
     public class ToolkitWriteableBitmapHost : Image
@@ -21,6 +23,8 @@ namespace Milabex.WPF.Controls
         public static readonly object RenderLock = new object();
 
         private static ToolkitGraphicsDeviceService graphicsDeviceService;
+
+        private WriteableBitmap bitmap;
 
         public ToolkitWriteableBitmapHost()
         {
@@ -69,8 +73,18 @@ namespace Milabex.WPF.Controls
         private void OnRendering(object sender, EventArgs e)
         {
             var renderer = Renderer;
-            if (renderer != null)
-                renderer.Render();
+            if (renderer == null || renderer.RenderTarget == null)
+                return;
+            renderer.Render();
+
+            var target = renderer.RenderTarget;
+            if (bitmap == null || bitmap.PixelWidth != target.Width || bitmap.PixelHeight != target.Height)
+            {
+                bitmap = new WriteableBitmap(target.Width, target.Height, 96, 96, PixelFormats.Bgra32, null);
+                Source = bitmap;
+            }
+            lock (RenderLock)
+                bitmap.WritePixels(new Int32Rect(0, 0, target.Width, target.Height), target.GetData<int>(), target.Width * 4, 0);
         }
     }
 }

@@ -16,14 +16,15 @@ namespace SharpDX.Toolkit.Content
     {
         private readonly Dictionary<string, object> assets = new Dictionary<string, object>();
 
-        /// <summary>Loads an asset by name; effects load as parameter holders (no shader runs), image files as textures.</summary>
+        /// <summary>Loads an asset by name; effects load as parameter holders (no shader runs), image files as textures
+        /// (names written with '\' on Windows: System.Drawing opens files natively, where MONO_IOMAP does not map them).</summary>
         public T Load<T>(string assetName)
         {
             object asset;
             if (!assets.TryGetValue(assetName, out asset))
             {
                 if (typeof(SharpDX.Toolkit.Graphics.Texture2DBase).IsAssignableFrom(typeof(T)))
-                    asset = SharpDX.Toolkit.Graphics.Texture2D.Load(null, assetName);
+                    asset = SharpDX.Toolkit.Graphics.Texture2D.Load(null, assetName.Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 else if (typeof(T) != typeof(SharpDX.Toolkit.Graphics.Effect))
                     throw new NotSupportedException("The renderer stand-in loads effects and image files only: " + assetName);
                 else

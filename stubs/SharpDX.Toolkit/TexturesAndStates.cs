@@ -38,7 +38,21 @@ namespace SharpDX.Toolkit.Graphics
                 return (T[])stored.Clone();
             var result = new T[Math.Max(0, Width * Height)];
             if (data != null)
-                System.Buffer.BlockCopy(data, 0, result, 0, Math.Min(System.Buffer.ByteLength(data), System.Buffer.ByteLength(result)));
+            {
+                // Byte-wise, as the element types may be structs (e.g. Color), which Buffer.BlockCopy refuses.
+                var from = System.Runtime.InteropServices.GCHandle.Alloc(data, System.Runtime.InteropServices.GCHandleType.Pinned);
+                var to = System.Runtime.InteropServices.GCHandle.Alloc(result, System.Runtime.InteropServices.GCHandleType.Pinned);
+                try
+                {
+                    Utilities.CopyMemory(to.AddrOfPinnedObject(), from.AddrOfPinnedObject(), Math.Min(
+                        data.Length * System.Runtime.InteropServices.Marshal.SizeOf(data.GetType().GetElementType()), result.Length * Utilities.SizeOf<T>()));
+                }
+                finally
+                {
+                    from.Free();
+                    to.Free();
+                }
+            }
             return result;
         }
 

@@ -1,7 +1,12 @@
 using ZENRITIX.Core.ViewModels;
 using Milabex.Core;
+using System;
 using System.Windows;
+using System.Windows.Automation.Peers;
+using System.Windows.Automation.Provider;
 using System.Windows.Controls;
+using System.Windows.Interop;
+using System.Windows.Media;
 
 namespace Milabex.WPF.Views
 {
@@ -29,6 +34,44 @@ namespace Milabex.WPF.Views
         {
             Left = parentWindow.Left + (parentWindow.Width - ActualWidth) / 2;
             Top = parentWindow.Top + (parentWindow.Height - ActualHeight) / 2;
+        }
+
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(OnWindowMessage);
+        }
+
+        /// <summary>
+        /// The title bar's close, Alt+F4 and the system menu's Close end as the dialog's own close does: they press
+        /// its cancel button (Close, Cancel), and do nothing where that is missing or disabled. So the licence
+        /// manager closed without a licence still ends the program.
+        /// </summary>
+        private IntPtr OnWindowMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+        {
+            const int WM_SYSCOMMAND = 0x0112, SC_CLOSE = 0xF060;
+            if (msg == WM_SYSCOMMAND && (wParam.ToInt64() & 0xFFF0) == SC_CLOSE)
+            {
+                handled = true;
+                var cancelButton = FindCancelButton(this);
+                if (cancelButton != null && cancelButton.IsEnabled)
+                    ((IInvokeProvider)new ButtonAutomationPeer(cancelButton)).Invoke();
+            }
+            return IntPtr.Zero;
+        }
+
+        private static Button FindCancelButton(DependencyObject parent)
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                var child = VisualTreeHelper.GetChild(parent, i);
+                var button = child as Button;
+                if (button == null || !button.IsCancel)
+                    button = FindCancelButton(child);
+                if (button != null)
+                    return button;
+            }
+            return null;
         }
     }
 }
