@@ -1,6 +1,7 @@
 -- ZENRITIX data store: the whole schema at version 3.14 (DatabaseUpdater.RELEASENUMBER.SCRIPTNUMBER), with the
 -- rows a new database needs. The tables and columns are those the EF maps and the update steps use; every update
 -- step is recorded as applied, so DatabaseUpdater.CheckUpdateDatabase has nothing to do.
+-- A scan's layers go with it (InspectionController.RemoveInspection deletes the scans only).
 -- The database is SQLite (the SQL Server Compact replacement in stubs/ opens it). Make it with:
 --   sqlite3 ZENRITIXData.sdf < ZENRITIXData.sql
 
@@ -302,7 +303,7 @@ CREATE TABLE [ScanGroups] (
 CREATE TABLE [ScanLayers] (
     [Id] INTEGER PRIMARY KEY,
     [LayerNumber] int NOT NULL,
-    [ScanId] int NOT NULL,
+    [ScanId] int NOT NULL REFERENCES [Scans] ([Id]) ON DELETE CASCADE,
     [ScanFileId] uniqueidentifier NOT NULL,
     [GateName] nvarchar(4000) NULL,
     [MaxDefect] float NOT NULL,

@@ -23,14 +23,14 @@ namespace System.Data.SqlServerCe
 
         private string connectionString;
 
-        // SQL Server Compact opens only an existing database file: so does SQLite here.
+        // SQL Server Compact opens only an existing database file and keeps its foreign keys: so does SQLite here.
         public override string ConnectionString
         {
             get { return connectionString; }
             set
             {
                 connectionString = value;
-                StoreConnection.ConnectionString = value == null ? null : value + ";FailIfMissing=True";
+                StoreConnection.ConnectionString = value == null ? null : value + ";FailIfMissing=True;Foreign Keys=True";
             }
         }
 

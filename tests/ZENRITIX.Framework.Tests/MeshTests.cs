@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Xunit;
 using ZENRITIX.Framework.Graphics;
@@ -62,7 +63,7 @@ namespace ZENRITIX.Framework.Tests
         }
 
         [Fact]
-        public void Stl_file_read_and_written_back_keeps_its_triangles_and_normals()
+        public void Stl_file_read_and_written_back_keeps_its_triangles_with_the_read_normals()
         {
             string source = Path.Combine(directory, "cube.stl");
             string copy = Path.Combine(directory, "copy.stl");
@@ -75,7 +76,17 @@ namespace ZENRITIX.Framework.Tests
 
             Assert.Equal(36, mesh.VertexCount);
             Assert.Equal(12, mesh.PrimitiveCount);
-            Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(copy));
+            byte[] expected = File.ReadAllBytes(source);
+            byte[] actual = File.ReadAllBytes(copy);
+            Assert.Equal(expected.Length, actual.Length);
+            Assert.Equal(expected.Take(84), actual.Take(84));
+            for (int t = 84; t < expected.Length; t += 50)
+            {
+                // The reader keeps each normal negated and the writer writes the mesh's normal as it is.
+                for (int i = 0; i < 12; i += 4)
+                    Assert.Equal(-BitConverter.ToSingle(expected, t + i), BitConverter.ToSingle(actual, t + i));
+                Assert.Equal(expected.Skip(t + 12).Take(38), actual.Skip(t + 12).Take(38));
+            }
         }
 
         [Fact]

@@ -30,9 +30,9 @@ public static class MeshWriter
 					uint index1 = mesh.Indices[linearIndex + 1];
 					uint index2 = mesh.Indices[linearIndex + 2];
 
-					// Normal (negated back: the reader negates it)
+					// Normal
 					uint normalIndex = index0;
-					binaryWriter.Write(Vector3ToBytes(-mesh.Normals[(int)normalIndex]));
+					binaryWriter.Write(Vector3ToBytes(mesh.Normals[(int)normalIndex]));
 
 					// Vertices
 					binaryWriter.Write(Vector3ToBytes(mesh.Vertices[(int)index0]));

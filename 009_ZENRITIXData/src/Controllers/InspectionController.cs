@@ -70,12 +70,13 @@ namespace ZENRITIX.Data.Controllers
             using (LayoutController layoutController = new LayoutController())            
             using (ConfigurationController configController = new ConfigurationController())
             {
-                // remove each scan with its layers, layout links, markers, measurements, attributes, settings, attachments and files
+                // remove the attributes
                 foreach (var scan in scanController.ListScans(inspection))
                 {
-                    scanController.RemoveScan(scan);
+                    configController.RemoveUserSettings(scan.Id, (int)ObjectType.Scan);
+                    fileManager.RemoveScanFiles(scan);                    
+                    Entities.Database.ExecuteSqlCommand("delete from AttributeTags where ParentId = @p0 and ParentType = @p1", scan.Id, (int)ObjectType.Scan);
                 }
-                scanController.SaveChanges();
                 Entities.Database.ExecuteSqlCommand("delete from Scans where InspectionId = @p0", inspection.Id);
                 foreach (var plan in layoutController.ListLayouts(inspection))
                 {

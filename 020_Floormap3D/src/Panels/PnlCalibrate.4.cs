@@ -673,8 +673,8 @@ namespace Floormap3D.Panels
 
             UpdateFreeScanControls();
 
-            // The graph metafiles are written last, after the tank and calibration files. Mono's
-            // GDI+ cannot record metafiles on a window's device context.
+            // The graph metafiles are written last, after the tank and calibration files. Mono has
+            // no gdi32 CopyEnhMetaFile, which saves them.
             if (Type.GetType("Mono.Runtime") == null)
                 SaveFreecalEmf();
         }
