@@ -32,9 +32,9 @@ namespace Floormap3D.Tests
         {
             foreach (string sub in new[] { "Inspections", "ConfigurationFiles", "CalibrationFiles" })
                 Directory.CreateDirectory(Path.Combine(data, sub));
-            var config = new MFLConfig { PreferredScanWidth = 300 };
-            for (int i = 0; i < 256; i++) config.SensorChannels[i] = (byte)i;
-            XmlGeneric.SaveToXml(Path.Combine(data, "ConfigurationFiles", "Plate6mm_Coating0mm.fm3conf"), config);
+            // The scanner settings shipped with the program, where the start steps put them.
+            foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ConfigurationFiles"), "*.fm3conf"))
+                File.Copy(file, Path.Combine(data, "ConfigurationFiles", Path.GetFileName(file)));
         }
 
         public void Dispose()
@@ -131,18 +131,19 @@ namespace Floormap3D.Tests
                 catch (Exception ex) { failure = ex; }
                 timer.Stop();
                 timer.Dispose();
+                HideMainForms();
                 done.Set();
             }));
             Assert.True(done.WaitOne(TimeSpan.FromMinutes(3)), "the job did not end");
             if (failure != null) throw new Exception("job failed; messages: " + string.Join(" | ", messages), failure);
         }
 
-        /// <summary>MainForm as OnLoad leaves it after the licence check gave the mode, with a new tank.</summary>
+        /// <summary>MainForm as OnLoad leaves it after the licence check gave the mode, shown, with a new tank.</summary>
         private MainForm Open(MainForm.ProgramMode mode)
         {
             MainForm.DataLocation2 = data;
             MainForm.DataLocation = Path.Combine(data, "Inspections");
-            var form = new MainForm();
+            var form = new ShownMainForm();
             MainForm.Mode = mode;
             MainForm.ScanButtonActive = false;
             form.RatioFilename = Path.Combine(data, "TopBottomSettings.xml");
@@ -161,7 +162,7 @@ namespace Floormap3D.Tests
             form.ScanConfig = new ScannerConfiguration { MarginStart = 160, MarginEnd = 80, MarginSide = 25, ScanheadWidth = 300, ADCBits = 8 };
             form.FindScanner();
             Call(form, "PopulateFields");
-            IntPtr handle = form.Handle;
+            form.Show();
 
             PnlInspection p = form.pnlInspection;
             form.ShowControl(p);
@@ -187,7 +188,11 @@ namespace Floormap3D.Tests
                 Assert.Single(files);
                 var cal = BinarySerialize.Load<MFLScannerCalibration>(files[0]);
                 MFLCalibrationPeaks peaks = cal.CalibrationPeaksList[2];
-                Assert.True(peaks.TopPeak80Value > peaks.TopPeak20Value, "80% peak above the 20% one");
+                // The simulated plate's flaws, 80, 60, 40 and 20 % deep at one to four fifths of the run.
+                int run = new SimulatedScanner().RunLength;
+                int[] found = { peaks.TopPeak80Position, peaks.TopPeak60Position, peaks.TopPeak40Position, peaks.TopPeak20Position };
+                for (int flaw = 1; flaw <= 4; flaw++)
+                    Assert.InRange(found[flaw - 1], run * flaw / 5 - 5, run * flaw / 5 + 5);
                 Assert.True(peaks.BottomPeak80Value > 0);
                 Assert.Contains(Path.GetFileName(files[0]), form.activeTank.CalibrationFile);
                 Assert.True(File.Exists(Path.Combine(TankFileHelper.GetTankDir(MainForm.DataLocation, form.activeTank), Path.GetFileName(files[0]))));

@@ -41,14 +41,38 @@ namespace Floormap3D.Tests
 
         internal static object Get(object o, string name)
         {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+            Type type = o.GetType();
+            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null)
+                type = type.BaseType;
+            return type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
         }
 
         internal static object Call(object o, string name, params object[] args)
         {
-            MethodInfo m = o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+            Type type = o.GetType();
+            while (!type.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly).Any(x => x.Name == name))
+                type = type.BaseType;
+            MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                 .First(x => x.Name == name && x.GetParameters().Length == args.Length);
             return m.Invoke(o, args);
+        }
+
+        /// <summary>
+        /// MainForm shown on screen as the program shows it. Its OnLoad (splash, data folder, the
+        /// licence check, then the set-up that Open does) is left out: the jobs begin behind the check.
+        /// </summary>
+        internal class ShownMainForm : MainForm
+        {
+            protected override void OnLoad(EventArgs e)
+            {
+            }
+        }
+
+        /// <summary>Hides the main windows this thread's job showed, so that a later job sees only its own.</summary>
+        internal static void HideMainForms()
+        {
+            foreach (Form form in Application.OpenForms.OfType<ShownMainForm>().Where(f => !f.InvokeRequired).ToList())
+                form.Hide();
         }
 
         internal static void Click(object o, string handler)
@@ -85,6 +109,7 @@ namespace Floormap3D.Tests
                 try { body(); }
                 catch (Exception ex) { failure = ex; }
                 timer.Stop();
+                HideMainForms();
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
@@ -92,12 +117,12 @@ namespace Floormap3D.Tests
             if (failure != null) throw new Exception("job failed; messages: " + string.Join(" | ", messages), failure);
         }
 
-        /// <summary>MainForm as OnLoad leaves it after the licence check gave the mode.</summary>
+        /// <summary>MainForm as OnLoad leaves it after the licence check gave the mode, shown.</summary>
         internal MainForm Open(MainForm.ProgramMode mode)
         {
             MainForm.DataLocation2 = data;
             MainForm.DataLocation = Path.Combine(data, "Inspections");
-            var form = new MainForm();
+            var form = new ShownMainForm();
             MainForm.Mode = mode;
             MainForm.ScanButtonActive = false;
             form.RatioFilename = Path.Combine(data, "TopBottomSettings.xml");
@@ -106,7 +131,7 @@ namespace Floormap3D.Tests
                 form.InspectionStat = InspectionStatus.Load(MainForm.DataLocation);
             else
                 form.InspectionStat.Save(MainForm.DataLocation);
-            form.GetType().GetField("colourSettingsFile", BindingFlags.Instance | BindingFlags.NonPublic)
+            typeof(MainForm).GetField("colourSettingsFile", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(form, Path.Combine(data, "ConfigurationFiles", "ColourSettings.dat"));
             form.ColourSettings = new Dictionary<string, ColourSettingsList>();
             foreach (string map in Enum.GetNames(typeof(MainForm.ColourMaps)))
@@ -120,7 +145,7 @@ namespace Floormap3D.Tests
             form.ScanConfig = new ScannerConfiguration { MarginStart = 160, MarginEnd = 80, MarginSide = 25, ScanheadWidth = 300, ADCBits = 8 };
             form.FindScanner();
             Call(form, "PopulateFields");
-            IntPtr handle = form.Handle;
+            form.Show();
             return form;
         }
 

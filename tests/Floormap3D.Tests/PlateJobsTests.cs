@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Floormap3D.Panels;
 using MilaBex;
+using MilaBex.Controls.Forms;
 using MilaBex.Devices.MFL;
 using MilaBex.FileFormats.FMTank;
 using Xunit;
@@ -44,11 +45,11 @@ namespace Floormap3D.Tests
             return scan;
         }
 
-        /// <summary>A new inspection whose tank lists a calibration file beside it; Scan opens the new-plate panel.</summary>
+        /// <summary>A new inspection given a calibration through the calibration panel's Load Calibration; Scan opens the new-plate panel.</summary>
         internal MainForm TankWithCalibration(string tankId)
         {
             MainForm form = jobs.Open(MainForm.ProgramMode.FM3Di);
-            string file = jobs.NewInspection(form, tankId);
+            jobs.NewInspection(form, tankId);
             var config = new MFLConfig { PreferredScanWidth = 300 };
             for (int i = 0; i < 256; i++) config.SensorChannels[i] = (byte)i;
             var calibration = new MFLScannerCalibration
@@ -63,10 +64,19 @@ namespace Floormap3D.Tests
                 ScannerConfiguration = config
             };
             calibration.GeneratePeaks();
-            BinarySerialize.Save(Path.Combine(Path.GetDirectoryName(file), "plate6.fm3cal"), calibration);
-            form.activeTank.CalibrationFile = new List<string> { "plate6.fm3cal" };
-            form.activeTank.CurrentlySelectedCalibration = 0;
-            form.LoadAllCalibrationFiles();
+            BinarySerialize.Save(Path.Combine(jobs.data, "CalibrationFiles", "plate6.fm3cal"), calibration);
+            Func<Form, bool> answer = jobs.dialogAnswer;
+            jobs.dialogAnswer = f =>
+            {
+                if (!(f is FrmLoadFile)) return answer(f);
+                ((ListBox)InspectionJobsTests.Get(f, "list")).SelectedIndex = 0;
+                InspectionJobsTests.Click(f, "BtnOpen_Click");
+                return true;
+            };
+            form.ShowControl(form.pnlCalibrate);
+            InspectionJobsTests.Click(form.pnlCalibrate, "BtnLoadCalibration_Click");
+            jobs.dialogAnswer = answer;
+            Assert.Equal(new List<string> { "plate6.fm3cal" }, form.activeTank.CalibrationFile);
             form.activePlate = null;
             InspectionJobsTests.Click(form, "BtnScan_Click");
             Assert.NotNull(form.pnlNewPlate);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -24,12 +25,30 @@ namespace Floormap3D.Tests
             plates.Dispose();
         }
 
-        /// <summary>Paints the plate display as the screen would; the display makes the pictures of the shown set.</summary>
-        private static void Paint(PnlScan scan)
+        /// <summary>Paints the plate display on its background as the screen would; the display makes the pictures of the shown set.</summary>
+        private static Bitmap Paint(PnlScan scan)
         {
-            using (var bitmap = new Bitmap(400, 300))
+            var bitmap = new Bitmap(scan.plateDisplay1.Width, scan.plateDisplay1.Height);
             using (Graphics g = Graphics.FromImage(bitmap))
-                InspectionJobsTests.Call(scan.plateDisplay1, "OnPaint", new PaintEventArgs(g, new Rectangle(0, 0, 400, 300)));
+            {
+                g.Clear(scan.plateDisplay1.BackColor);
+                InspectionJobsTests.Call(scan.plateDisplay1, "OnPaint", new PaintEventArgs(g, new Rectangle(Point.Empty, bitmap.Size)));
+            }
+            return bitmap;
+        }
+
+        /// <summary>The bounds of the pixels whose colour passes the test.</summary>
+        private static Rectangle Bounds(Bitmap bitmap, System.Func<Color, bool> test)
+        {
+            int left = bitmap.Width, top = bitmap.Height, right = -1, bottom = -1;
+            for (int x = 0; x < bitmap.Width; x++)
+                for (int y = 0; y < bitmap.Height; y++)
+                    if (test(bitmap.GetPixel(x, y)))
+                    {
+                        left = System.Math.Min(left, x); right = System.Math.Max(right, x);
+                        top = System.Math.Min(top, y); bottom = System.Math.Max(bottom, y);
+                    }
+            return right < 0 ? Rectangle.Empty : Rectangle.FromLTRB(left, top, right + 1, bottom + 1);
         }
 
         [Fact]
@@ -62,8 +81,23 @@ namespace Floormap3D.Tests
                 saved.LoadTracks(System.IO.Path.Combine(TankFileHelper.GetPlateDir(MainForm.DataLocation, form.activeTank), saved.Name, saved.Name));
                 Assert.Single(saved.Tracks[0].Segments);
                 Assert.Same(plate, scan.plateDisplay1.GetPlate());
+                // The offset offered and taken: the scanner's start margin from the track's start.
+                Assert.Equal(form.ScanConfig.MarginStart + plate.Tracks[0].Position.X, segment.StartX);
+                // The filtered values (palette: 0 clear, the rest lime) lie inside the plate outline,
+                // the only dark pixels of the mini view.
+                Color[] lime = Enumerable.Range(0, 256).Select(v => v == 0 ? Color.Transparent : Color.Lime).ToArray();
+                scan.plateDisplay1.SetColourArray(new List<Color[]> { lime, lime, lime, lime });
+                scan.plateDisplay1.MiniView = true;
+                using (Bitmap shown = Paint(scan))
+                {
+                    Rectangle values = Bounds(shown, c => c.G - c.R > 100 && c.G - c.B > 100);
+                    Rectangle outline = Bounds(shown, c => c.R < 100 && c.G < 100 && c.B < 100);
+                    Assert.False(values.IsEmpty, "values drawn");
+                    Assert.True(outline.Contains(values), outline + " holds " + values);
+                }
+                scan.plateDisplay1.MiniView = false;
                 ((RadioButton)InspectionJobsTests.Get(scan, "rBTop")).Checked = true;
-                Paint(scan);
+                Paint(scan).Dispose();
                 Assert.NotNull(segment.GetTexture(FilteredSet.TOP));
 
                 // A transverse track across the plate, placed with FrmTransverse.

@@ -154,8 +154,8 @@ namespace Floormap3D.Controls
 		/// <summary>
 		/// Draws a segment's picture (x = scan line, y = channel) over the part of the track it
 		/// covers: line 0 at StartX, going back along the track when Reverse; channel 0 at the
-		/// left edge of the track. The raw views show the selected sensor bank, the others the
-		/// first bank.
+		/// left edge of the track. The raw views show the selected sensor bank, the filtered sets
+		/// their MFL channels 128–191, where the filter writes them.
 		/// </summary>
 		private void DrawSegmentData(Graphics g, Matrix m, Track t, TrackDataSet seg, bool regenerate)
 		{
@@ -193,15 +193,18 @@ namespace Floormap3D.Controls
 				new PointF(origin.X + side.X * t.Width, origin.Y + side.Y * t.Width)
 			};
 			m.TransformPoints(corners);
-			int bank = DataType >= 4 ? _sensorBank : 0;
+			int bank = DataType >= 4 ? _sensorBank : 2;
 			int rows = Math.Min(64, picture.Height);
 			int top = Math.Min(bank * 64, picture.Height - rows);
-			g.DrawImage(picture, corners, new RectangleF(0, top, picture.Width, rows), GraphicsUnit.Pixel);
+			// The bank's rows are cut out first: libgdiplus scales a source rectangle drawn to three
+			// points by the whole picture's height.
+			using (Bitmap bankRows = picture.Clone(new Rectangle(0, top, picture.Width, rows), picture.PixelFormat))
+				g.DrawImage(bankRows, corners);
 		}
 
 		private RectangleF PlateBounds()
 		{
-			using (GraphicsPath path = _plate.GetPath())
+			using (GraphicsPath path = _plate.GetNormalPath())
 			{
 				RectangleF b = path == null ? RectangleF.Empty : path.GetBounds();
 				foreach (Track t in _plate.Tracks)
@@ -245,7 +248,7 @@ namespace Floormap3D.Controls
 			g.SmoothingMode = SmoothingMode.AntiAlias;
 			using (Matrix m = WorldToScreen())
 			{
-				using (GraphicsPath outline = _plate.GetPath())
+				using (GraphicsPath outline = _plate.GetNormalPath())
 				{
 					if (outline != null)
 					{

@@ -445,6 +445,8 @@ namespace Floormap3D.Panels
                     _cal = BinarySerialize.Load<MFLScannerCalibration>(fs.FileName);
                     if (_cal != null)
                     {
+                        // beside the tank, where LoadAllCalibrationFiles reads the tank's calibrations
+                        BinarySerialize.Save(Path.Combine(Path.GetDirectoryName(mainFrm.activeTank.FileLocation), _cal.Name + ".fm3cal"), _cal);
                         _cal.SetColourArray(mainFrm.ColourSettings[MainForm.ColourMaps.Calibrated.ToString()]);
                         mainFrm.activeTank.CurrentlySelectedCalibration = SearchCalibrationOrAdd(_cal);
                         mainFrm.Fm3Scanner.SetConfig(mainFrm.activeTank.Calibration[mainFrm.activeTank.CurrentlySelectedCalibration].ScannerConfiguration);

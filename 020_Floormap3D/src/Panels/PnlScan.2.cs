@@ -160,21 +160,21 @@ namespace Floormap3D.Panels
                         var enteredOffset = 0.0;
                         var defaultOffset = 0.0;
                         // The suggested start offset is the next free X plus the start margin,
-                        // taken from the track origin. For a pipe-mode rectangular plate scanned
+                        // taken from the track origin. For a raster rectangular plate scanned
                         // toward -X, the track length is also subtracted. Example: a next free X
                         // of 0, a margin of 50, position X of 1000 and length 800 give 250.
                         if (_mainFrm.activePlate.GetType() == typeof (AnnularPlate) ||
                             (_mainFrm.activePlate.GetType() == typeof (RectangularPlate) &&
-                             _mainFrm.activePlate.Mode == Plate.ScanMode.PlateMode) ||
+                             _mainFrm.activePlate.Mode == Plate.ScanMode.Parallel) ||
                             (_mainFrm.activePlate.GetType() == typeof (RectangularPlate) &&
-                             _mainFrm.activePlate.Mode == Plate.ScanMode.PipeMode &&
+                             _mainFrm.activePlate.Mode == Plate.ScanMode.Raster &&
                              _mainFrm.activePlate.Tracks[CurrentTrack - 1].GetDirection().X > 0))
                         {
                             enteredOffset = FindNewStartX(false, 0.0) + _mainFrm.ScanConfig.MarginStart +
                                             _mainFrm.activePlate.Tracks[CurrentTrack - 1].Position.X;
                             defaultOffset = enteredOffset;
                         }
-                        else if (_mainFrm.activePlate.GetType() == typeof (RectangularPlate) && _mainFrm.activePlate.Mode == Plate.ScanMode.PipeMode &&
+                        else if (_mainFrm.activePlate.GetType() == typeof (RectangularPlate) && _mainFrm.activePlate.Mode == Plate.ScanMode.Raster &&
                                  _mainFrm.activePlate.Tracks[CurrentTrack - 1].GetDirection().X < 0)
                         {
                             enteredOffset = FindNewStartX(false, 0.0) + _mainFrm.ScanConfig.MarginStart +

@@ -72,8 +72,10 @@ namespace MilaBex.Devices.MFL
         {
             stopRequested = true;
             var thread = captureThread;
-            if (thread != null && thread != Thread.CurrentThread)
-                thread.Join();
+            // The capture's events may wait for the caller's window thread (Control.Invoke), so
+            // its messages are handled while the capture ends.
+            while (thread != null && thread != Thread.CurrentThread && !thread.Join(10))
+                System.Windows.Forms.Application.DoEvents();
             captureThread = null;
         }
 
@@ -103,9 +105,10 @@ namespace MilaBex.Devices.MFL
             {
                 var value = 128 + random.Next(-3, 4);
                 var sensor = channel % 64;
-                var distance = Math.Abs(line - defectLine) + Math.Abs(sensor - 32);
-                if (distance < 12)
-                    value += (12 - distance) * depth / 8;
+                // A smooth bump (about 6 lines along the run and 4 sensors across) whose height
+                // grows with the depth, 100 at 80 % to 40 at 20 %: each flaw gives one peak after
+                // filtering, the shallowest above the filter's ringing beside the deepest.
+                value += (int)((depth + 20) * Math.Exp(-Math.Pow(line - defectLine, 2) / 72 - Math.Pow(sensor - 32, 2) / 32));
                 data[HeaderLength + channel] = (byte)Math.Max(0, Math.Min(255, value));
             }
             return data;

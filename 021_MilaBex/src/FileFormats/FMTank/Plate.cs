@@ -772,8 +772,6 @@ namespace MilaBex.FileFormats.FMTank
             Parallel = 0,
             Raster = 1,
             Advanced = 2,
-            PipeMode = 3,
-            PlateMode = 4,
             MFLOnly = 5,
         }
     }
