@@ -72,6 +72,30 @@ namespace Milabex.DSP.Tests
         }
 
         [Fact]
+        public void Scorpion_gates_of_option_1_are_evaluated_as_amplitude_and_threshold_gates()
+        {
+            // .bsn: Amplitude gates, the first measured from no gate (-1)
+            var bsn = new List<AScanGateInfo>
+            {
+                Gate("Gate 1", AScanGateType.Amplitude, 50, 150, 100),
+                Gate("Gate 2", AScanGateType.Amplitude, 250, 350, 100, measureFrom: 0)
+            };
+            Calculate(bsn);
+            Assert.Equal(230 / 255.0 * 100, bsn[0].CalculatedValue.Value, 9);
+
+            // V1 .xps: Coincidence gates trigger where the echo first rises over the gate level
+            var v1 = new List<AScanGateInfo>
+            {
+                Gate("Gate 1", AScanGateType.Coincidence, 50, 150, 100),
+                Gate("Gate 2", AScanGateType.Coincidence, 250, 350, 100, measureFrom: 0)
+            };
+            Calculate(v1);
+            Assert.Equal(98, v1[0].TriggerPoint.Value.X);
+            Assert.Equal(299 - 98, v1[1].GateValue);
+            Assert.Equal(Velocity * (201 / SampleRateMHz) / 2, v1[1].CalculatedValue.Value, 9);
+        }
+
+        [Fact]
         public void A_flank_before_the_gate_is_not_counted()
         {
             // the second flank inside the window is asked for, but only one echo lies inside it

@@ -880,10 +880,9 @@ namespace Milabex.DSP.UT
             gateToCalculate.GateStatus = AScanGateStatus.Invalid;
 
 
-            var gateToMeasureFrom = gates[gateToCalculate.IndexOfGateToMeasureFrom];
-
             if (indexOfGateToCalculate != 0)
             {
+                var gateToMeasureFrom = gates[gateToCalculate.IndexOfGateToMeasureFrom];
                 // move the start X of this gate based on it's position relative to the previous gate
                 double deltaStartX = -gateToCalculate.OffsetForPeak;
                 double gateWidth = gateToCalculate.GateEndX - gateToCalculate.GateStartX;

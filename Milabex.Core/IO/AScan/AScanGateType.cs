@@ -2,7 +2,7 @@ namespace Milabex.IO.AScan
 {
     /// <summary>
     /// How a gate finds its trigger point. The names come from the devices whose gates are imported;
-    /// GateCalculator evaluates Level, InterfaceLevel, Fixed, Flank, OmniFlank, Threshold, Peak, OmniPeak and BScanPeakDetect.
+    /// GateCalculator evaluates Level (Amplitude), InterfaceLevel, Fixed, Flank, OmniFlank, Threshold (Coincidence), Peak, OmniPeak and BScanPeakDetect.
     /// Stored by value in A-scan headers: add new names at the end.
     /// </summary>
     public enum AScanGateType
@@ -17,12 +17,10 @@ namespace Milabex.IO.AScan
         Peak,
         OmniPeak,
         BScanPeakDetect,
-        Amplitude,
         AmplitudeTOF,
         AmplitudeFlankTOF,
         FlankTOF,
         FlankToPeak,
-        Coincidence,
         Crest,
         DeadZone,
         Depth,
@@ -63,7 +61,10 @@ namespace Milabex.IO.AScan
         Trough,
         Width,
         Width_And_Sync,
-        Zero
+        Zero,
+        // Other devices' names for the same gate types
+        Amplitude = Level,
+        Coincidence = Threshold
     }
 
     /// <summary>The result of the last evaluation of a gate.</summary>

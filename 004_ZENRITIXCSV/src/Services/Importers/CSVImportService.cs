@@ -141,6 +141,8 @@ namespace ZENRITIX.CSV.Services.Importers
                             DeviceId = 9999,
                             SegmentCount = segmentCount,
                             SegmentIndex = i,
+                            DataWidth = dataWidth,
+                            DataHeight = scanDataHeight,
                             Width = units.ToMMFromSmallUnit(dataWidth*csvOptions.HorizSampleSize),
                             Height = units.ToMMFromSmallUnit(scanDataHeight*csvOptions.VertSampleSize)
                         };

@@ -280,7 +280,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                         int height = (int)segment.ScannedLength / FLOORMAP_DATA_SCALE;
                         int startX = (int)segment.StartX;
 
-                        if (height <= 0 || startX <= 0)
+                        if (height <= 0 || startX < 0)
                             continue;
 
                         var rectangularPlate = plate as RectangularPlate;

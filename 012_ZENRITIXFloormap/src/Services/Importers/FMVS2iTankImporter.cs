@@ -372,6 +372,7 @@ namespace ZENRITIX.Floormap.Services.Importers
             }
 
             segment.RawData = rawData;
+            segment.ScannedLength = data.Count;
             return segment;
         }
 

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using MilaBex.FileFormats.FMTank;
+using MilaBex.SignalProcessing;
+using Milabex.WPF.Services;
+using Xunit;
+using ZENRITIX.Core.Events;
+using ZENRITIX.Core.Services;
+using ZENRITIX.CoreModules.Services;
+using ZENRITIX.Data.Controllers;
+using ZENRITIX.Data.EF;
+using ZENRITIX.Data.Model;
+using ZENRITIX.Data.Tests;
+using ZENRITIX.Floormap.Services.Importers;
+
+namespace ZENRITIX.Importers.Tests
+{
+	// The Floormap import jobs on a database made from the schema script. The import services
+	// cannot load under Mono (their options page is a WPF control), so each test runs the steps
+	// that the service's ImportFiles runs: the tank importer, then FloormapCommon's layout.
+	public class FloormapImportTests : IDisposable
+	{
+		private readonly TestDatabase database = new TestDatabase();
+		private readonly Inspection inspection;
+		private readonly Layout layout;
+
+		public FloormapImportTests()
+		{
+			// The program is an exe and MipRenderer finds its content beside the entry assembly,
+			// which the test host's domain lacks: running this assembly's empty Main makes it that.
+			if (Assembly.GetEntryAssembly() == null)
+				AppDomain.CurrentDomain.ExecuteAssembly(typeof(FloormapImportTests).Assembly.Location);
+			ServiceManager.AddService(typeof(IFileManagerService), new FileManagerService());
+			ServiceManager.AddService(typeof(IEventAggregator), new EventAggregator());
+			Location asset;
+			using (var controller = new LocationController())
+			{
+				asset = new Location { ParentId = controller.GetRootLocation().Id, Name = "Tank 1", Type = (int)ObjectType.Equipment };
+				controller.AddLocation(asset);
+			}
+			inspection = new Inspection { Name = "2024", LocationId = asset.Id, StartDate = new DateTime(2024, 5, 1) };
+			using (var controller = new InspectionController())
+				controller.AddInspection(inspection);
+			layout = new Layout { Name = "Floor", InspectionId = inspection.Id };
+			using (var controller = new LayoutController())
+				controller.AddLayout(layout);
+		}
+
+		public void Dispose() => database.Dispose();
+
+		public static void Main() { }
+
+		private ImportResult PlaceTank(Tank tank)
+		{
+			var result = new ImportResult { Inspection = inspection, Layout = layout };
+			FloormapCommon.GenerateMissingPlates(tank);
+			AnnularPlateLayoutProcessor.Process(tank);
+			RectangularPlateLayoutProcessor.Process(tank);
+			FloormapCommon.CreateTank(layout, tank);
+			var plateGroups = FloormapCommon.CreatePlates(layout, tank);
+			FloormapCommon.CreateTracks(layout, tank, plateGroups);
+			FloormapCommon.CreateSegments(inspection, layout, tank, plateGroups, result, false);
+			return result;
+		}
+
+		private void AssertEveryScanPlaced(List<Scan> scans, ImportResult result)
+		{
+			Assert.Equal(scans.Select(s => s.Id).OrderBy(id => id), result.LayoutItems.Cast<ScanLayoutInfo>().Select(i => i.ScanId).OrderBy(id => id));
+			using (var controller = new LayoutController())
+				Assert.Equal(scans.Count, controller.ListScanLayoutInfos(layout).Count);
+		}
+
+		[Fact]
+		public void Floormap3DTankWrittenBy021_EverySegmentFromTheFirstPassAt0mmIsPlaced()
+		{
+			// One track of two 40 mm passes (20 lines), the first starting at 0 mm as 020 scans it.
+			var plate = new RectangularPlate(1, 1, 2000, 1000, Plate.PlateOrientation.Horizontal, Plate.PlateReference.BottomLeft);
+			var track = new Track { Position = new PointF(0, 500), End = new PointF(2000, 500) };
+			foreach (var startX in new[] { 0, 40 })
+			{
+				var sandbox = new FilterSandbox();
+				sandbox.ProcessedStoredData.Add("BSF", new byte[20, 256]);
+				track.Segments.Add(new TrackDataSet { StartX = startX, ScannedLength = 40, RawData = new byte[20, 256], filterSandbox = sandbox });
+			}
+			plate.Tracks.Add(track);
+			var tank = new Tank { TankID = "T1", Customer = "Acme", Date = new DateTime(2024, 5, 1), Diameter = 20000, CalibrationFile = new List<string>(), Plates = { plate } };
+			TankFileHelper.SaveFullTank(database.Folder, tank, false);
+
+			var importer = new FM3DTankImporter();
+			var result = PlaceTank(importer.Import(layout, tank.FileLocation));
+
+			Assert.Equal(2, importer.ImportedScans.Count);
+			Assert.All(importer.ImportedScans, s => Assert.Equal(20, s.DataHeight));
+			AssertEveryScanPlaced(importer.ImportedScans, result);
+		}
+
+		[Fact]
+		public void VS2iTank_SegmentsArePlacedAlongTheirTrack()
+		{
+			// Plate r1p1: one track from X1 = 100; readings 100..139 and, after a gap, 200..239.
+			string folder = Path.Combine(database.Folder, "vs2i");
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "t.ivs"), "[Setup]\nOperator=A\n");
+			var lines = new List<string> { "Tracks:1", "Transverse Tracks:0", "Width:2000", "Length:6000", "Horizontal:False", "Scan pattern:1", "Start Corner:3",
+				"************ TrackData ************", "X1: 100", "Y1: 125", "Transverse: False", "FromDatum: True", "Readings:" };
+			string row = string.Join(" ", Enumerable.Repeat("7", 15));
+			lines.AddRange(Enumerable.Range(100, 40).Concat(Enumerable.Range(200, 40)).Select(offset => offset + " | " + row));
+			lines.AddRange(new[] { "Total Samples: 80", "" });
+			File.WriteAllLines(Path.Combine(folder, "r1p1.fm2"), lines);
+
+			var importer = new FMVS2iTankImporter();
+			var result = PlaceTank(importer.Import(layout, Path.Combine(folder, "t.ivs")));
+
+			Assert.Equal(2, importer.ImportedScans.Count);
+			Assert.All(importer.ImportedScans, s => Assert.Equal(40, s.DataHeight));
+			AssertEveryScanPlaced(importer.ImportedScans, result);
+		}
+	}
+}
