@@ -1,12 +1,12 @@
 using ZENRITIX.Core.ViewModels;
 using Milabex.Core;
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using System.Windows.Media;
 
 namespace Milabex.WPF.Views
 {
@@ -53,25 +53,11 @@ namespace Milabex.WPF.Views
             if (msg == WM_SYSCOMMAND && (wParam.ToInt64() & 0xFFF0) == SC_CLOSE)
             {
                 handled = true;
-                var cancelButton = FindCancelButton(this);
+                var cancelButton = this.GetVisualDescendents<Button>().FirstOrDefault(button => button.IsCancel);
                 if (cancelButton != null && cancelButton.IsEnabled)
                     ((IInvokeProvider)new ButtonAutomationPeer(cancelButton)).Invoke();
             }
             return IntPtr.Zero;
-        }
-
-        private static Button FindCancelButton(DependencyObject parent)
-        {
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
-            {
-                var child = VisualTreeHelper.GetChild(parent, i);
-                var button = child as Button;
-                if (button == null || !button.IsCancel)
-                    button = FindCancelButton(child);
-                if (button != null)
-                    return button;
-            }
-            return null;
         }
     }
 }
