@@ -36,5 +36,19 @@ namespace ZENRITIX.CoreModules.Tests
             files.RemoveAttachment(attachment);
             Assert.False(File.Exists(stored));
         }
+
+        [Fact]
+        public void Document_IsExportedByItsFileIdToTheChosenPath()
+        {
+            string source = Path.Combine(database.Folder, "report.docx"), chosen = Path.Combine(database.Folder, "exported.docx");
+            File.WriteAllText(source, "report");
+            var files = new FileManagerService();
+
+            string fileId = files.ImportDocument(source);
+            File.Delete(source);
+
+            Assert.Equal(chosen, files.CopyDocumentToPath(fileId, chosen));
+            Assert.Equal("report", File.ReadAllText(chosen));
+        }
     }
 }

@@ -7,6 +7,7 @@ using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;
 using ZENRITIX.Data.Model;
 using Milabex.WPF.Services;
+using Milabex.WPF.Localization;
 using ZENRITIX.CoreModules.Controls.Dialogs;
 using ZENRITIX.Core.Services;
 
@@ -52,8 +53,7 @@ namespace ZENRITIX.CoreModules.ViewModels
             var viewModel = new ExportDocumentDialogViewModel();
             viewModel.Document = Document;
 
-            var dialog = new ExportDocumentDialog(viewModel);
-            dialog.ShowDialog();
+            windowManager.ShowDialog(TranslationManager.Instance.Translate("Export_Document"), "Views/Images/Toolbar/export.png", viewModel);
             if (!string.IsNullOrEmpty(viewModel.ExceptionMessage))
             {
                 MessageBox.Show("Export failed.\r\n" + viewModel.ExceptionMessage, "Export Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
