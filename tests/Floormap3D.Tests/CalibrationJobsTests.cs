@@ -197,6 +197,14 @@ namespace Floormap3D.Tests
                 Assert.Contains(Path.GetFileName(files[0]), form.activeTank.CalibrationFile);
                 Assert.True(File.Exists(Path.Combine(TankFileHelper.GetTankDir(MainForm.DataLocation, form.activeTank), Path.GetFileName(files[0]))));
                 Assert.True(form.BtnScan.Enabled);
+
+                // Save, then Close: the saved calibration is not questioned, the panel is left and Scan is offered.
+                messages.Clear();
+                ((Button)Get(form.pnlCalibrate, "BtnSaveCalibration")).PerformClick();
+                ((Button)Get(form.pnlCalibrate, "BtnClose")).PerformClick();
+                Assert.Empty(messages);
+                Assert.DoesNotContain(form.pnlCalibrate, form.Controls.Cast<Control>());
+                Assert.True(form.BtnScan.Enabled && form.BtnScan.Visible);
             });
         }
 
@@ -277,6 +285,13 @@ namespace Floormap3D.Tests
                 Assert.NotNull(freecal.Scan);
                 Assert.True(File.Exists(Path.Combine(data, "CalibrationFiles", "Free1.fm3cal")));
                 Assert.True(form.BtnFreeScan.Enabled);
+
+                // The operator closes the panel: it is left, and the program keeps running.
+                ((Button)Get(p, "BtnClose")).PerformClick();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Assert.DoesNotContain(p, form.Controls.Cast<Control>());
+                Assert.True(form.BtnFreeScan.Enabled && form.BtnFreeScan.Visible);
             });
         }
 

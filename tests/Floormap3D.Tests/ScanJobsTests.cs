@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
 using Floormap3D.Forms;
@@ -38,12 +39,12 @@ namespace Floormap3D.Tests
         }
 
         /// <summary>The bounds of the pixels whose colour passes the test.</summary>
-        private static Rectangle Bounds(Bitmap bitmap, System.Func<Color, bool> test)
+        private static Rectangle Bounds(Bitmap bitmap, System.Func<Point, Color, bool> test)
         {
             int left = bitmap.Width, top = bitmap.Height, right = -1, bottom = -1;
             for (int x = 0; x < bitmap.Width; x++)
                 for (int y = 0; y < bitmap.Height; y++)
-                    if (test(bitmap.GetPixel(x, y)))
+                    if (test(new Point(x, y), bitmap.GetPixel(x, y)))
                     {
                         left = System.Math.Min(left, x); right = System.Math.Max(right, x);
                         top = System.Math.Min(top, y); bottom = System.Math.Max(bottom, y);
@@ -83,15 +84,19 @@ namespace Floormap3D.Tests
                 Assert.Same(plate, scan.plateDisplay1.GetPlate());
                 // The offset offered and taken: the scanner's start margin from the track's start.
                 Assert.Equal(form.ScanConfig.MarginStart + plate.Tracks[0].Position.X, segment.StartX);
-                // The filtered values (palette: 0 clear, the rest lime) lie inside the plate outline,
-                // the only dark pixels of the mini view.
-                Color[] lime = Enumerable.Range(0, 256).Select(v => v == 0 ? Color.Transparent : Color.Lime).ToArray();
-                scan.plateDisplay1.SetColourArray(new List<Color[]> { lime, lime, lime, lime });
+                // The filtered values, in the palette's colours that the scan leaves on the display (the
+                // calibration's: 0 clear), show in the pass's scanned area inside the plate outline, the
+                // only dark pixels of the mini view besides them.
+                var palette = new HashSet<int>(form.activeTank.Calibration[form.activeTank.CurrentlySelectedCalibration].ColourArray.SelectMany(p => p).Where(c => c.A == 255).Select(c => c.ToArgb()));
                 scan.plateDisplay1.MiniView = true;
                 using (Bitmap shown = Paint(scan))
+                using (Matrix toScreen = scan.plateDisplay1._TransformScreen2World)
+                using (GraphicsPath area = segment.GetScannedArea(plate.Tracks[0], plate))
                 {
-                    Rectangle values = Bounds(shown, c => c.G - c.R > 100 && c.G - c.B > 100);
-                    Rectangle outline = Bounds(shown, c => c.R < 100 && c.G < 100 && c.B < 100);
+                    toScreen.Invert();
+                    area.Transform(toScreen);
+                    Rectangle values = Bounds(shown, (p, c) => area.IsVisible(p) && palette.Contains(c.ToArgb()));
+                    Rectangle outline = Bounds(shown, (p, c) => c.R < 100 && c.G < 100 && c.B < 100);
                     Assert.False(values.IsEmpty, "values drawn");
                     Assert.True(outline.Contains(values), outline + " holds " + values);
                 }

@@ -240,7 +240,7 @@ namespace Floormap3D.Controls
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			bool regenerate = _paletteChanged;
+			bool regenerate = _paletteChanged || UpdateThePlateImage;
 			_paletteChanged = false;
 			UpdateThePlateImage = false;
 			if (_plate == null) return;

@@ -211,6 +211,7 @@ namespace Floormap3D.Panels
             BinarySerialize.Save(Path.Combine(MainForm.DataLocation2, "CalibrationFiles", _cal.Name + ".fm3cal"), _cal);
             if (mainFrm.activeTank != null)
                 BinarySerialize.Save(Path.Combine(MilaBex.FileFormats.FMTank.TankFileHelper.GetTankDir(MainForm.DataLocation, mainFrm.activeTank), _cal.Name + ".fm3cal"), _cal);
+            BtnSaveCalibration.Enabled = false;
         }
 
         private void TxtBxShowNumericKeyboard(object sender, EventArgs e)

@@ -673,10 +673,8 @@ namespace Floormap3D.Panels
 
             UpdateFreeScanControls();
 
-            // The graph metafiles are written last, after the tank and calibration files. Mono has
-            // no gdi32 CopyEnhMetaFile, which saves them.
-            if (Type.GetType("Mono.Runtime") == null)
-                SaveFreecalEmf();
+            // The graph metafiles are written last, after the tank and calibration files.
+            SaveFreecalEmf();
         }
 
         /// <summary>
@@ -686,6 +684,9 @@ namespace Floormap3D.Panels
         /// </summary>
         private void SaveFreecalEmf()
         {
+            // Mono has no gdi32 CopyEnhMetaFile, which saves the metafiles.
+            if (Type.GetType("Mono.Runtime") != null)
+                return;
             var files = new Dictionary<string, GraphPane>();
             files.Add(_cal.Name + "_Y.emf", zedFreeY.GraphPane);
             files.Add(_cal.Name + "_MFLi.emf", zedFreeMFLi.GraphPane);
