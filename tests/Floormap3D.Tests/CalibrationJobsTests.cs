@@ -286,10 +286,13 @@ namespace Floormap3D.Tests
                 Assert.True(File.Exists(Path.Combine(data, "CalibrationFiles", "Free1.fm3cal")));
                 Assert.True(form.BtnFreeScan.Enabled);
 
-                // The operator closes the panel: it is left, and the program keeps running.
+                // The operator closes the panel: the saved calibration is not questioned, the panel is
+                // left, and the program keeps running.
+                messages.Clear();
                 ((Button)Get(p, "BtnClose")).PerformClick();
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
+                Assert.Empty(messages);
                 Assert.DoesNotContain(p, form.Controls.Cast<Control>());
                 Assert.True(form.BtnFreeScan.Enabled && form.BtnFreeScan.Visible);
             });
