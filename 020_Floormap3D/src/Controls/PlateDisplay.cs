@@ -27,8 +27,6 @@ namespace Floormap3D.Controls
 		private PointF _pan;
 		private Point? _dragStart;
 		private Point _mouse;
-		/// <summary>Set when the palettes changed, so the segments' pictures are made again.</summary>
-		private bool _paletteChanged = true;
 
 		public PlateDisplay()
 		{
@@ -44,7 +42,7 @@ namespace Floormap3D.Controls
 
 		public event BoxDrawn DrawnBox;
 
-		/// <summary>Set when the plate image must be drawn again on the next paint.</summary>
+		/// <summary>Set when the plate image must be drawn again on the next paint: the segments' pictures are made again.</summary>
 		public bool UpdateThePlateImage { get; set; }
 
 		public bool ShowCrosshair { get; set; }
@@ -127,14 +125,12 @@ namespace Floormap3D.Controls
 		public void SetColourArray(List<Color[]> colours)
 		{
 			_colours = colours;
-			_paletteChanged = true;
 			UpdateThePlateImage = true;
 		}
 
 		public void SetGreyArray(List<Color[]> greys)
 		{
 			_greys = greys;
-			_paletteChanged = true;
 			UpdateThePlateImage = true;
 		}
 
@@ -240,8 +236,7 @@ namespace Floormap3D.Controls
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			bool regenerate = _paletteChanged || UpdateThePlateImage;
-			_paletteChanged = false;
+			bool regenerate = UpdateThePlateImage;
 			UpdateThePlateImage = false;
 			if (_plate == null) return;
 			Graphics g = e.Graphics;
