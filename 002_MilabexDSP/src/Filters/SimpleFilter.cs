@@ -21,7 +21,7 @@ namespace Milabex.DSP.Filters
             for (int i = 0; i < targetBuffer.Length; i++)
             {
                 byte value = sourceBuffer[i];
-                targetBuffer[i] = (byte)(value + Offset);
+                targetBuffer[i] = (byte)System.Math.Min(value + Offset, byte.MaxValue);
             }
         }
     }
