@@ -150,5 +150,18 @@ namespace Milabex.DSP.Tests
             Assert.Equal(gates[0].TriggerPoint.Value.Y, results[OpenCLGateCalculator.MAX_AMPLITUDE]);
             Assert.Equal(1, results[size + OpenCLGateCalculator.TRIGGERED]);
         }
+
+        [Fact]
+        public void Kernel_simulator_gives_the_dps_peak_amplitude_as_a_percentage()
+        {
+            // an echo of 200 just before the highest (240): within 20 % of it, so the DPS peak is the earlier one
+            byte[] data = SignalTests.EchoTrain(512, 90, 200, 100, 240);
+            var gates = new[] { new OpenCLGateInfo { Level = 100, Start = 50, End = 150, FlankIndex = 1, DPSPercentage = 20 } };
+
+            float[] results = new OpenCLGateCalculator().CalculateGatesKernel_CPU(gates, 1, ref data);
+
+            Assert.Equal(90, results[OpenCLGateCalculator.PEAK_IDX]);
+            Assert.Equal(200 / 255.0 * 100, results[OpenCLGateCalculator.PEAK_AMPLITUDE], 3);
+        }
     }
 }

@@ -130,7 +130,7 @@ namespace Milabex.DSP.UT
                                     if(calcDPS <= dpsPercentage)
                                     {
                                         gateResults[gateIndex * GATE_RESULT_SIZE + PEAK_IDX] = dpsidx;
-                                        gateResults[gateIndex * GATE_RESULT_SIZE + PEAK_AMPLITUDE] = dataValue;
+                                        gateResults[gateIndex * GATE_RESULT_SIZE + PEAK_AMPLITUDE] = (dataValue / MAX_DATA_RANGE) * 100;
                                     }
                                 }
 
@@ -171,7 +171,11 @@ namespace Milabex.DSP.UT
 
         public void Dispose()
         {
-  
+            ClearData();
+            if (reprocessKernel != null) { reprocessKernel.Dispose(); reprocessKernel = null; }
+            if (program != null) { program.Dispose(); program = null; }
+            if (commands != null) { commands.Dispose(); commands = null; }
+            if (context != null) { context.Dispose(); context = null; }
         }
 
         public List<OpenCLDeviceInfo> GetDevices()
@@ -369,6 +373,10 @@ namespace Milabex.DSP.UT
             {
                 string buildLog = testProgram != null ? testProgram.GetBuildLog(device) : string.Empty;
                 return ex.Message + "\r\n" + buildLog;
+            }
+            finally
+            {
+                if (testProgram != null) testProgram.Dispose();
             }
         }
 

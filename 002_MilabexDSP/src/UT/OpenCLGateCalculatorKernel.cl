@@ -111,7 +111,7 @@ void AnalysePeak(int gateIndex, int gateStart, int gateEnd, int gateLevel, __glo
                         if (calcDPS <= dpsPercentage)
                         {
                             gateResults[gateIndex * GATE_RESULT_SIZE + PEAK_IDX] = dpsidx;
-                            gateResults[gateIndex * GATE_RESULT_SIZE + PEAK_AMPLITUDE] = dataValue;
+                            gateResults[gateIndex * GATE_RESULT_SIZE + PEAK_AMPLITUDE] = (dataValue / MAX_DATA_RANGE) * 100;
                         }
                     }
                     value = desc;
