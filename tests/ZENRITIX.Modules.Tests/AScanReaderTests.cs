@@ -50,6 +50,18 @@ namespace ZENRITIX.Modules.Tests
         }
 
         [Fact]
+        public void RmsReaderRereadsThePointForAnotherOffset()
+        {
+            var header = new AScanDataHeader { DataPointSize = 8, DataDimensionCount = 2, DataDimensionSizes = new[] { 2, 3 }, DisplayWindow = 3 };
+            string path = WriteAScan(header, new byte[] { 0, 64, 128, /**/ 1, 2, 3, /**/ 128, 0, 0, /**/ 0, 0, 64 });
+
+            var reader = new RMSAScanReader();
+            Assert.Equal(new byte[] { 0, 128, 255 }, reader.GetAscanBuffer(path, new Point(0, 0), 2, 0).GetBuffer());
+            Assert.Equal(new byte[] { 128, 255, 2 }, reader.GetAscanBuffer(path, new Point(0, 0), 2, 1).GetBuffer());
+            reader.Close();
+        }
+
+        [Fact]
         public void OmniScanReaderReadsIndexRowsOfScanPoints()
         {
             // {index, samples, scan}: 2 index rows of 3 scan points, 2 samples each.

@@ -17,6 +17,7 @@ namespace ZENRITIX.RMS.Services.Importers
         private string activeAScanPath;
         private Point activeDataPosition = new Point(-1, -1);
         private int activeDataWidth;
+        private int activeOffset;
         private FileStream activeAScanDataStream;
         private FileStream activeAScanHeaderStream;
         private byte[] dataBuffer;
@@ -62,14 +63,15 @@ namespace ZENRITIX.RMS.Services.Importers
             }
 
 
-            if ((dataBuffer == null) || (activeDataPosition != dataPosition))
+            if ((dataBuffer == null) || (activeDataPosition != dataPosition) || (activeOffset != offset))
             {
                 activeDataPosition = dataPosition;
                 activeDataWidth = dataWidth;
+                activeOffset = offset;
 
                 var index = GetDataIndex(dataPosition);
 
-                if (index >= 0 && (index <= activeAScanDataStream.Length - dataBuffer.Length))
+                if (index >= 0 && (index + offset <= activeAScanDataStream.Length - dataBuffer.Length))
                 {
                     activeAScanDataStream.Seek(index + offset, SeekOrigin.Begin);
                     activeAScanDataStream.Read(dataBuffer, 0, header.DataDimensionSizes[1]);

@@ -15,6 +15,7 @@ namespace ZENRITIX.Minoza.Services.Importers
         private string activeAScanPath;
         private Point activeDataPosition = new Point(-1, -1);
         private int activeDataWidth;
+        private int activeOffset;
         private FileStream activeAScanDataStream;
         private FileStream activeAScanHeaderStream;
         private byte[] dataBuffer;
@@ -61,12 +62,13 @@ namespace ZENRITIX.Minoza.Services.Importers
                 OpenAScanFile(ascanPath);
                 activeAScanPath = ascanPath;
             }
-            if (dataBuffer == null || activeDataPosition != dataPosition)
+            if (dataBuffer == null || activeDataPosition != dataPosition || activeOffset != offset)
             {
                 activeDataPosition = dataPosition;
+                activeOffset = offset;
                 activeDataWidth = dataWidth;
                 long index = GetDataIndex(dataPosition);
-                if (index >= 0 && index <= activeAScanDataStream.Length - dataBuffer.Length)
+                if (index >= 0 && index + offset <= activeAScanDataStream.Length - dataBuffer.Length)
                 {
                     activeAScanDataStream.Seek(index + offset, SeekOrigin.Begin);
                     activeAScanDataStream.Read(dataBuffer, 0, dataBuffer.Length);
