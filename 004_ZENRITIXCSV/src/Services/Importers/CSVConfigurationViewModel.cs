@@ -87,9 +87,9 @@ namespace ZENRITIX.CSV.Services.Importers
             LoadAvailableSeparators();
             LoadAvailableLayers();
             LoadAvailableMeasurementUnits();
+            SetDefaults();
             LoadAvailablePresets();
             LoadAvailableDownscaleFilterTypes();
-            SetDefaults();
             CreatePreviewData();
         }
 
@@ -217,7 +217,8 @@ namespace ZENRITIX.CSV.Services.Importers
                     createPreviewDataCancellationTokenSource.Cancel();
                 }
                 createPreviewDataCancellationTokenSource = new CancellationTokenSource();
-                Task t = new Task(() => { CreatePreviewDataAsync(); }, createPreviewDataCancellationTokenSource.Token);
+                CancellationToken token = createPreviewDataCancellationTokenSource.Token;
+                Task t = new Task(() => { CreatePreviewDataAsync(token); }, token);
                 t.Start();
             }
         }
@@ -267,7 +268,7 @@ namespace ZENRITIX.CSV.Services.Importers
             return source;
         }
 
-        private void CreatePreviewDataAsync() {
+        private void CreatePreviewDataAsync(CancellationToken token) {
             DataTable dataTable = new DataTable();
             int errorCount = 0;
 
@@ -279,6 +280,10 @@ namespace ZENRITIX.CSV.Services.Importers
                     using (StreamReader sr = new StreamReader(sourceFiles[0])) {
                         int totalLines = CountRows(sr);
                         sr.BaseStream.Seek(0, SeekOrigin.Begin);
+                        sr.DiscardBufferedData();
+                        if (sr.Peek() == '\uFEFF') {
+                            sr.Read();
+                        }
                         int rowCount = totalLines - HeaderRowsToSkip - FooterRowsToSkip;
                         if (rowCount < 1) {
                             throw new Exception("Invalid number of rows");
@@ -355,6 +360,9 @@ namespace ZENRITIX.CSV.Services.Importers
                                 errorCount++;
                             }
                         }
+                        if (token.IsCancellationRequested) {
+                            return;
+                        }
                         PreviewData = dataTable;
                         if (rowIndex == 0) {
                             errorCount++;
@@ -363,6 +371,9 @@ namespace ZENRITIX.CSV.Services.Importers
                     }
                 }
                 catch (Exception ex) {
+                    if (token.IsCancellationRequested) {
+                        return;
+                    }
                     if (ex.Message.StartsWith("The process cannot")) {
                         PreviewExceptionMessage = "Cannot access selected file";
                     }
@@ -372,6 +383,9 @@ namespace ZENRITIX.CSV.Services.Importers
                     errorCount++;
                     PreviewExceptionVisible = true;
                 }
+            }
+            if (token.IsCancellationRequested) {
+                return;
             }
             previewErrorCount = errorCount;
             Validate();
