@@ -85,7 +85,7 @@ namespace ZENRITIX.CSV.Services.Importers
                     ImportFile(inspection, layout, options, customOptions, filePath, mipRenderer, result);
 
                     // Send updated import progress event
-                    double progress = (double)fileIndex / (double)filePaths.Length;
+                    double progress = (double)(fileIndex + 1) / (double)filePaths.Length;
                     var publisher = ServiceManager.GetService<IEventAggregator>().GetEvent<ImportProgressEvent>();
                     publisher.Publish(new ProgressEventArgs(progress));
                     fileIndex++;
@@ -360,6 +360,8 @@ namespace ZENRITIX.CSV.Services.Importers
                 count++;
             }
             sr.BaseStream.Seek(0, SeekOrigin.Begin);
+            sr.DiscardBufferedData();
+            if (sr.Peek() == 0xFEFF) sr.Read();
             return count;
         }
 
