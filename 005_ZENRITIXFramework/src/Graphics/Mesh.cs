@@ -43,9 +43,11 @@ public class Mesh
 	{
 		if (vertexBuffer != null)
 			vertexBuffer.Dispose();
+		vertexBuffer = null;
 
 		if (indexBuffer != null)
 			indexBuffer.Dispose();
+		indexBuffer = null;
 
 		if (Vertices.Count > 0)
 		{
