@@ -68,7 +68,7 @@ public static class MeshReader
         {
             var doc = System.Xml.Linq.XDocument.Load(fileStream);
             var vertices = doc.Descendants("Vertex")
-                              .Select(s => new Vector3(float.Parse(s.Attribute("X").Value), float.Parse(s.Attribute("Y").Value), float.Parse(s.Attribute("Z").Value)));
+                              .Select(s => new Vector3(float.Parse(s.Attribute("X").Value, System.Globalization.CultureInfo.InvariantCulture), float.Parse(s.Attribute("Y").Value, System.Globalization.CultureInfo.InvariantCulture), float.Parse(s.Attribute("Z").Value, System.Globalization.CultureInfo.InvariantCulture)));
             var triangles = doc.Descendants("Triangle")
                               .Select(s => new Triangle(uint.Parse(s.Attribute("I1").Value), uint.Parse(s.Attribute("I2").Value), uint.Parse(s.Attribute("I3").Value)));
             var colors = doc.Descendants("Vertex")
