@@ -101,7 +101,7 @@ namespace ZENRITIX.Framework.Systems
 
                 while (parentTransform != null)
                 {
-                    world = parentTransform.WorldMatrix * world;
+                    world = world * parentTransform.WorldMatrix;
                     parentTransform = parentTransform.ParentTransform;
                 }
 

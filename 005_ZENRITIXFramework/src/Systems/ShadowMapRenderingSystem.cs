@@ -127,7 +127,7 @@ namespace ZENRITIX.Framework.Systems
 
                 while (parentTransform != null)
                 {
-                    world = parentTransform.WorldMatrix * world;
+                    world = world * parentTransform.WorldMatrix;
                     parentTransform = parentTransform.ParentTransform;
                 }
                 
