@@ -41,6 +41,24 @@ namespace ZENRITIX.Framework.Tests
             Assert.Equal(expected.Y, spinner.Transform.Orientation.Y, 3);
         }
 
+        [Fact]
+        public void Deleted_entity_leaves_the_physics_world()
+        {
+            EntityWorld scene = CreateScene();
+            Entity box = scene.CreateEntity();
+            box.AddComponent(new Transform3DComponent(new Vector3(0, 10, 0), Quaternion.Identity, 1));
+            RigidBodyComponent rigidBody = box.AddComponent(new RigidBodyComponent());
+            scene.Update(0);
+
+            scene.DeleteEntity(box);
+            scene.Update(0);
+            float y = rigidBody.RigidBody.Position.Y;
+            Thread.Sleep(50);
+            scene.Update(0);
+
+            Assert.Equal(y, rigidBody.RigidBody.Position.Y);
+        }
+
         private class CountingSystem : EntityComponentProcessingSystem<Transform3DComponent, MeshHostComponent>
         {
             public readonly List<int> Processed = new List<int>();

@@ -14,6 +14,7 @@ namespace ZENRITIX.Framework.Systems
     {
         private Space physicsWorld;
         private DateTime lastStepDateTime;
+        private readonly Dictionary<int, BEPUphysics.Entities.Entity> bodies = new Dictionary<int, BEPUphysics.Entities.Entity>();
 
         public PhysicsProcessingSystem()
         {
@@ -33,6 +34,21 @@ namespace ZENRITIX.Framework.Systems
             rigidBodyComponent.RigidBody.Orientation = new BEPUutilities.Quaternion(transformComponent.Orientation.X, transformComponent.Orientation.Y, transformComponent.Orientation.Z, transformComponent.Orientation.W);
 
             physicsWorld.Add(rigidBodyComponent.RigidBody);
+            bodies[entity.Id] = rigidBodyComponent.RigidBody;
+        }
+
+        public override void OnRemoved(Entity entity)
+        {
+            // The entity's components are already gone here, so its body is looked up by id.
+            BEPUphysics.Entities.Entity rigidBody;
+            if (bodies.TryGetValue(entity.Id, out rigidBody))
+            {
+                bodies.Remove(entity.Id);
+                if (physicsWorld.Entities.Contains(rigidBody))
+                    physicsWorld.Remove(rigidBody);
+            }
+
+            base.OnRemoved(entity);
         }
 
         public override void Process(Entity entity, RigidBodyComponent rigidBodyComponent, Transform3DComponent transformComponent)
