@@ -63,7 +63,7 @@ namespace ZENRITIX.Framework.Systems
             lightPosition = Vector3.TransformCoordinate(lightPosition, Matrix.Invert(lightRotation));
 
             // Create the view matrix for the light
-            Matrix lightView = Matrix.LookAtLH(lightPosition, lightPosition - lightDirection, Vector3.Up);
+            Matrix lightView = Matrix.LookAtLH(lightPosition, lightPosition + lightDirection, Vector3.Up);
 
             // Create the projection matrix for the light
             // The projection is orthographic since we are using a directional light
