@@ -80,7 +80,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
         {
             if (fileInfo.Extension.ToLower().EndsWith("xps"))   // a CSV header file and XPS binary file
             {
-                String csvFilename = fileInfo.FullName.Replace(".xps", ".CSV");
+                String csvFilename = Path.ChangeExtension(fileInfo.FullName, ".CSV");
                 using (StreamReader sr = new StreamReader(csvFilename))
                 {
                     String firstLine = sr.ReadLine();
