@@ -62,5 +62,20 @@ namespace ZENRITIX.Importers.Tests
 			Assert.Equal(new byte[] { 1, 2, 3 }, reader.GetAscanBuffer(path, new Point(0, 0), 1, 0).GetBuffer());
 			reader.Close();
 		}
+
+		[Fact]
+		public void ScorpionReaderReadsTheSamePointOfAnotherScanAndSkipsTheOffsetSamples()
+		{
+			var path = WriteHeader(new[] { 1, 3 });
+			File.WriteAllBytes(path + "_DATA", new byte[] { 1, 2, 3, 4, 5, 6 });
+			File.Copy(path, path + "2");
+			File.WriteAllBytes(path + "2_DATA", new byte[] { 11, 12, 13, 14, 15, 16 });
+
+			var reader = new RScanScorpionAscanReader();
+			Assert.Equal(new byte[] { 4, 5, 6 }, reader.GetAscanBuffer(path, new Point(0, 1), 1, 0).GetBuffer());
+			Assert.Equal(new byte[] { 14, 15, 16 }, reader.GetAscanBuffer(path + "2", new Point(0, 1), 1, 0).GetBuffer());
+			Assert.Equal(new byte[] { 15, 16, 0 }, reader.GetAscanBuffer(path + "2", new Point(0, 1), 1, 1).GetBuffer());
+			reader.Close();
+		}
 	}
 }

@@ -15,6 +15,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
         FileStream activeAScanHeaderStream;
         byte[] dataBuffer;
         Point activeDataPosition = new Point(-1, -1);
+        int activeOffset;
         AScanDataHeader header;
 
         public System.Collections.Generic.IEnumerable<int> SupportedDevices
@@ -51,18 +52,21 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
             {
                 this.OpenAScanFile(ascanPath);
                 this.activeAScanPath = ascanPath;
+                this.activeDataPosition = new Point(-1, -1);
             }
 
-            if (dataBuffer == null || this.activeDataPosition != dataPosition)
+            if (dataBuffer == null || this.activeDataPosition != dataPosition || this.activeOffset != offset)
             {
                 this.activeDataPosition = dataPosition;
+                this.activeOffset = offset;
                 this.activeDataWidth = dataWidth;
 
                 long dataIndex = this.GetDataIndex(dataPosition);
                 if (this.activeAScanDataStream != null && dataIndex >= 0 && dataIndex <= this.activeAScanDataStream.Length - this.dataBuffer.Length)
                 {
-                    this.activeAScanDataStream.Seek(dataIndex, SeekOrigin.Begin);
-                    this.activeAScanDataStream.Read(dataBuffer, offset, header.DataDimensionSizes[1] - offset);
+                    this.activeAScanDataStream.Seek(dataIndex + offset, SeekOrigin.Begin);
+                    this.activeAScanDataStream.Read(dataBuffer, 0, header.DataDimensionSizes[1] - offset);
+                    Array.Clear(dataBuffer, header.DataDimensionSizes[1] - offset, offset);
                 }
                 else
                 {

@@ -61,6 +61,7 @@ namespace ZENRITIX.Minoza.Services.Importers
             {
                 OpenAScanFile(ascanPath);
                 activeAScanPath = ascanPath;
+                activeDataPosition = new Point(-1, -1);
             }
             if (dataBuffer == null || activeDataPosition != dataPosition || activeOffset != offset)
             {
