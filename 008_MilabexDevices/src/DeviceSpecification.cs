@@ -184,7 +184,7 @@ namespace Milabex.Devices
                     } 
                     else
                     {
-                        serializedValue = value.ToString();
+                        serializedValue = value == null ? null : value.ToString();
                     }
                     if (ParameterChanged != null)
                     {
@@ -227,7 +227,7 @@ namespace Milabex.Devices
         
         public void SetPropertyValue(string propertyName, object value)
         {
-            Properties.SingleOrDefault(p => p.Name == propertyName).Value = value.ToString();
+            Properties.SingleOrDefault(p => p.Name == propertyName).Value = value == null ? null : value.ToString();
         }
 
         public object GetPropertyValue(string propertyName)
