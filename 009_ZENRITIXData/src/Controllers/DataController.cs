@@ -38,6 +38,7 @@ namespace ZENRITIX.Data.Controllers
         {
             
             SaveChanges();
+            Entities.Dispose();
             Entities = null;
         }
         
