@@ -55,6 +55,9 @@ namespace ZENRITIX.Data.Controllers
 
         public void RemoveScanLayer(ScanLayer scanLayer)
         {
+            var entry = Entities.Entry(scanLayer);
+            if (entry.State == System.Data.Entity.EntityState.Detached)
+                Entities.ScanLayers.Attach(scanLayer);
             Entities.ScanLayers.Remove(scanLayer);
         }
 
