@@ -102,6 +102,7 @@ namespace ZENRITIX.Data.Controllers
             else
             {
                 string dataValue = FormatData(typeof(T), defaultValue);
+                Entities.Database.ExecuteSqlCommand(string.Format("UPDATE [{0}] SET [{1}] = {2} WHERE [{1}] IS NULL", EscapeName(tableName), EscapeName(columnName), dataValue));
                 Entities.Database.ExecuteSqlCommand(string.Format("ALTER TABLE [{0}] ALTER COLUMN [{1}] {2} NOT NULL", EscapeName(tableName), EscapeName(columnName), typeName));
                 Entities.Database.ExecuteSqlCommand(string.Format("ALTER TABLE [{0}] ALTER COLUMN [{1}] DROP DEFAULT", EscapeName(tableName), EscapeName(columnName), dataValue));
                 Entities.Database.ExecuteSqlCommand(string.Format("ALTER TABLE [{0}] ALTER COLUMN [{1}] SET DEFAULT {2}", EscapeName(tableName), EscapeName(columnName), dataValue));
@@ -158,19 +159,23 @@ namespace ZENRITIX.Data.Controllers
 
         private string FormatData(Type t, object value)
         {
+            if (t.Name == "Nullable`1")
+            {
+                t = t.GenericTypeArguments[0];
+            }
             string typeName = t.Name;
             switch (typeName)
             {
                 case "String":
 
-                    string escapedString = value.ToString().Replace("'", "''");
+                    string escapedString = (value ?? string.Empty).ToString().Replace("'", "''");
                     return string.Format("'{0}'", escapedString);
 
                 case "Int32":
                 case "Int64":
                 case "Single":
                 case "Double":
-                    return value.ToString();
+                    return Convert.ToString(value, CultureInfo.InvariantCulture);
                 case "Boolean":
                     return (bool)value ? "1" : "0";
                 case "DateTime":
