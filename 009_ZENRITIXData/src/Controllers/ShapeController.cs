@@ -50,6 +50,8 @@ namespace ZENRITIX.Data.Controllers
                 Entities.SaveChanges();
             }
             catch {
+                Entities.Entry(bscan).State = EntityState.Detached;
+                throw;
             }
         }
 
