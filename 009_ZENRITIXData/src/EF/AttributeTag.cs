@@ -104,7 +104,7 @@ namespace ZENRITIX.Data.EF
 				case 4:
 					return DateTime.Parse(Value, System.Globalization.CultureInfo.InvariantCulture);
 				case 100:
-					return typeof(object);
+					return Value;
 				default:
 					throw new Exception("Invalid data type");
 			}
