@@ -70,6 +70,8 @@ namespace ZENRITIX.Data.EF {
         public ScanLayoutInfo Clone() {
             var result = (ScanLayoutInfo)MemberwiseClone();
             result.Id = 0;
+            result.BoundsChanged = null;
+            result.LinkedShape = null;
             return result;
         }
 
