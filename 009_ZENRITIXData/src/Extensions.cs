@@ -11,8 +11,7 @@ namespace ZENRITIX.Data
         {
             try
             {
-                context.Entry(entity);
-                return true;
+                return context.Entry(entity).State != EntityState.Detached;
             }
             catch (Exception)
             {
