@@ -35,8 +35,12 @@ namespace ZENRITIX.Data
         {
             switch(measurementType1)
             {
+                case MeasurementDataType.RMS_Amplitude:
                 case MeasurementDataType.Amplitude:
                     return (measurementType2 == MeasurementDataType.RMS_Amplitude || measurementType2 == MeasurementDataType.Amplitude) ? true : false;
+                case MeasurementDataType.Fixed:
+                case MeasurementDataType.Flank:
+                case MeasurementDataType.Peak:
                 case MeasurementDataType.Distance:
                     return (measurementType2 == MeasurementDataType.Distance || measurementType2 == MeasurementDataType.Fixed || measurementType2 == MeasurementDataType.Flank || measurementType2 == MeasurementDataType.Peak) ? true : false;
             }

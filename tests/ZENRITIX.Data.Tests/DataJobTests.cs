@@ -142,6 +142,15 @@ namespace ZENRITIX.Data.Tests
         }
 
         [Fact]
+        public void MeasurementTypes_OfOneKind_AreEquivalentInEitherOrder()
+        {
+            // A reanalysed view whose first layer is a peak or RMS amplitude layer.
+            Assert.True(MeasurementDataTypeHelper.AreEquivalent(MeasurementDataType.Peak, MeasurementDataType.Distance));
+            Assert.True(MeasurementDataTypeHelper.AreEquivalent(MeasurementDataType.RMS_Amplitude, MeasurementDataType.RMS_Amplitude));
+            Assert.False(MeasurementDataTypeHelper.AreEquivalent(MeasurementDataType.Fixed, MeasurementDataType.Amplitude));
+        }
+
+        [Fact]
         public void RemoveInspection_RemovesItsChildren()
         {
             var inspection = AddInspectionTree();
