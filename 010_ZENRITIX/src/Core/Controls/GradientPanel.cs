@@ -132,18 +132,24 @@ namespace ZENRITIX.Core.Controls
 
 		private GradientRegion GetClickedRegion ( double ratio )
 		{
+			if ( GradientData == null || GradientData.Regions == null )
+				return null;
+
 			for ( int i = 0; i < GradientData.Regions.Count; i++ )
 			{
 				if ( ratio >= GradientData.Regions[ i ].StartRatio && ratio < GradientData.Regions[ i ].EndRatio )
 					return GradientData.Regions[ i ];
 			}
 
-			throw new System.Exception ( "Invalid region" );
+			return null;
 		}
 
 		private GradientRegion GetRegionFromPosition ( double ratio )
 		{
 			GradientRegion hoverRegion = null;
+
+			if ( GradientData == null || GradientData.Regions == null )
+				return hoverRegion;
 
 			for ( int i = 0; i < GradientData.Regions.Count - 1; i++ )
 			{
@@ -215,9 +221,12 @@ namespace ZENRITIX.Core.Controls
 
 		private void GradientPanel_MouseLeave ( object sender, MouseEventArgs e )
 		{
-			foreach ( GradientRegion region in GradientData.Regions )
+			if ( GradientData != null && GradientData.Regions != null )
 			{
-				region.Active = false;
+				foreach ( GradientRegion region in GradientData.Regions )
+				{
+					region.Active = false;
+				}
 			}
 
 			Mouse.OverrideCursor = null;
