@@ -59,7 +59,7 @@ namespace ZENRITIX.Core.Graphics.Filters
             this.GraphicsDevice.SetRasterizerState(this.GraphicsDevice.RasterizerStates.CullNone);
             
             // Update the gradient texture if necessary.
-            if (this.gradientData.TextureData != this.activeGradientTextureData)
+            if (this.gradientData != null && this.gradientData.TextureData != this.activeGradientTextureData)
             {
                 // Record the gradient texture data.
                 this.activeGradientTextureData = this.gradientData.TextureData;
@@ -81,10 +81,13 @@ namespace ZENRITIX.Core.Graphics.Filters
             
             this.colorizeEffect.Parameters["Texture"].SetResource(renderTarget);
             this.colorizeEffect.Parameters["TextureSampler"].SetResource(this.GraphicsDevice.SamplerStates.PointClamp);
-            this.colorizeEffect.Parameters["RangeMin"].SetValue((float)this.gradientData.RangeMinimum);
-            this.colorizeEffect.Parameters["RangeMax"].SetValue((float)this.gradientData.RangeMaximum);
-            this.colorizeEffect.Parameters["LowerBound"].SetValue((float)this.gradientData.LowerBound);
-            this.colorizeEffect.Parameters["UpperBound"].SetValue((float)this.gradientData.UpperBound);            
+            if (this.gradientData != null)
+            {
+                this.colorizeEffect.Parameters["RangeMin"].SetValue((float)this.gradientData.RangeMinimum);
+                this.colorizeEffect.Parameters["RangeMax"].SetValue((float)this.gradientData.RangeMaximum);
+                this.colorizeEffect.Parameters["LowerBound"].SetValue((float)this.gradientData.LowerBound);
+                this.colorizeEffect.Parameters["UpperBound"].SetValue((float)this.gradientData.UpperBound);
+            }
 
             // Set the effect technique passes.
             this.colorizeEffect.CurrentTechnique.Passes[0].Apply();
