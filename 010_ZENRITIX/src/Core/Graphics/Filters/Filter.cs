@@ -330,11 +330,11 @@ namespace ZENRITIX.Core.Graphics.Filters
         }
 
         /// <summary>
-        /// The render target is released whatever value the flag has.
+        /// The render target is released only when the flag is true, never from the finalizer.
         /// </summary>
         public void Dispose(bool disposing)
         {
-            if (this.renderTarget != null)
+            if (disposing && this.renderTarget != null)
             {
                 this.renderTarget.Dispose();
             }
