@@ -371,7 +371,11 @@ namespace ZENRITIX.Core.Graphics.Filters
         /// </summary>
         public void DeserializeFiltersFromXml(String xml)
         {
-            // Clear the filters
+            // Dispose and clear the filters
+            foreach (var oldFilter in this.Filters)
+            {
+                oldFilter.Dispose();
+            }
             this.Filters.Clear();
 
             try
