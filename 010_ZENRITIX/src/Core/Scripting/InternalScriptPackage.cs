@@ -31,6 +31,7 @@ namespace ZENRITIX.Core.Scripting
         public string Path { get; set; }
         public string AssemblyName { get; private set; }
         private bool projectAssemblyLoaded;
+        private readonly object referencesLock = new object();
 
         public InternalScriptPackage()
         {
@@ -49,6 +50,8 @@ namespace ZENRITIX.Core.Scripting
             this.projectAssembly = this.language.GetService<IProjectAssembly>();
             await Task.Run(() =>
             {
+              lock (referencesLock)
+              {
                 this.projectAssembly.AssemblyReferences.AddMsCorLib();
                 this.projectAssembly.AssemblyReferences.Add("System");
                 this.projectAssembly.AssemblyReferences.Add("System.Core");
@@ -62,6 +65,7 @@ namespace ZENRITIX.Core.Scripting
                 this.projectAssembly.AssemblyReferences.Add("Milabex.Devices");                
                 this.projectAssembly.AssemblyReferences.Add("OxyPlot");
                 this.projectAssembly.AssemblyReferences.Add("OxyPlot.Wpf");
+              }
             });
         }
 
@@ -98,6 +102,8 @@ namespace ZENRITIX.Core.Scripting
         public void AddEmbeddedReferences()
         {
             package = Package.Open(Path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            try
+            {
             // Determine if any scripts are already in the package.
             foreach (PackagePart part in package.GetParts())
             {
@@ -114,7 +120,11 @@ namespace ZENRITIX.Core.Scripting
                 }
 
             }
-            package.Close();
+            }
+            finally
+            {
+                package.Close();
+            }
         }
 
         public void AddExistingReference(ScriptFile scriptFile,PackagePart packagePart)
@@ -126,7 +136,10 @@ namespace ZENRITIX.Core.Scripting
                     Byte[] data = new Byte[stream.Length];
                     stream.Read(data, 0, (int)stream.Length);
                     Assembly assembly = Assembly.Load(data);
-                    this.projectAssembly.AssemblyReferences.Add(assembly);
+                    lock (referencesLock)
+                    {
+                        this.projectAssembly.AssemblyReferences.Add(assembly);
+                    }
                 }
             }
         }
@@ -136,12 +149,18 @@ namespace ZENRITIX.Core.Scripting
         public byte[] GetAssemblyData(ScriptFile scriptFile)
         {
             package = Package.Open(Path, FileMode.Open, FileAccess.Read);
+            try
+            {
             Stream stream = package.GetPart(scriptFile.Uri).GetStream();
             Byte[] data = new Byte[stream.Length];
             stream.Read(data, 0, (int)stream.Length);
             stream.Close();
-            package.Close();
             return data;
+            }
+            finally
+            {
+                package.Close();
+            }
         }
 
         public void AddExistingScript(ScriptFile scriptFile)
@@ -218,6 +237,8 @@ namespace ZENRITIX.Core.Scripting
         {
             this.Path = path;
             package = Package.Open(path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            try
+            {
             // Determine if any scripts are already in the package.
             foreach (PackagePart part in package.GetParts())
             {
@@ -239,7 +260,11 @@ namespace ZENRITIX.Core.Scripting
                 }
 
             }
-            package.Close();
+            }
+            finally
+            {
+                package.Close();
+            }
         }
 
         private ScriptFileType GetFileTypeForExtension(string extension)
@@ -294,7 +319,17 @@ namespace ZENRITIX.Core.Scripting
 
         public void Close()
         {
-            package.Flush();
+            if (package == null)
+            {
+                return;
+            }
+            try
+            {
+                package.Flush();
+            }
+            catch (ObjectDisposedException)
+            {
+            }
             package.Close();
         }
     }
