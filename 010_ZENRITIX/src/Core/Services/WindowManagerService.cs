@@ -281,30 +281,36 @@ namespace ZENRITIX.Core.Services
             if (this.dialogHost == null)
             {
                 this.dialogHost = new DialogHost();
-                var dialogView = ViewLocator.GetViewForViewModel(dialogViewModel);
-                BitmapImage icon = null;
-                if (string.IsNullOrWhiteSpace(iconUriPath) == false)
+                try
                 {
-                    icon = new BitmapImage();
-                    icon.BeginInit();
-                    icon.UriSource = new Uri(iconAssemblyPath);
-                    icon.EndInit();
+                    var dialogView = ViewLocator.GetViewForViewModel(dialogViewModel);
+                    BitmapImage icon = null;
+                    if (string.IsNullOrWhiteSpace(iconUriPath) == false)
+                    {
+                        icon = new BitmapImage();
+                        icon.BeginInit();
+                        icon.UriSource = new Uri(iconAssemblyPath);
+                        icon.EndInit();
+                    }
+
+                    this.dialogHost.DataContext = new DialogHostViewModel
+                    {
+                        Title = dialogTitle,
+                        DialogView = dialogView,
+                        DialogIcon = icon
+                    };
+
+                    this.dialogHost.Width = dialogView.Width + 5;
+                    this.dialogHost.Height = dialogView.Height + 35;
+
+                    var result = this.dialogHost.ShowDialog(this.shellWindowView, dialogViewModel);
+
+                    return result;
                 }
-
-                this.dialogHost.DataContext = new DialogHostViewModel
+                finally
                 {
-                    Title = dialogTitle,
-                    DialogView = dialogView,
-                    DialogIcon = icon
-                };
-
-                this.dialogHost.Width = dialogView.Width + 5;
-                this.dialogHost.Height = dialogView.Height + 35;
-
-                var result = this.dialogHost.ShowDialog(this.shellWindowView, dialogViewModel);
-
-                this.dialogHost = null;
-                return result;
+                    this.dialogHost = null;
+                }
             }
             else
             {
@@ -499,6 +505,8 @@ namespace ZENRITIX.Core.Services
             {
                 this.shellWindowViewModel.ActiveTool = null;
             }
+
+            this.RemoveRecentDocument(toolItemViewModel);
         }
 
         /// <summary>
