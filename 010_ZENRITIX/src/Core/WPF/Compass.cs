@@ -51,7 +51,7 @@ namespace ZENRITIX.Core.WPF
             base.OnRender(drawingContext);
 
             // Draw the circle.
-            drawingContext.DrawEllipse(this.backgroundBrush, this.foregroundPen, new Point(this.ActualWidth / 2, this.ActualHeight / 2), this.ActualWidth, this.ActualHeight);
+            drawingContext.DrawEllipse(this.backgroundBrush, this.foregroundPen, new Point(this.ActualWidth / 2, this.ActualHeight / 2), this.ActualWidth / 2, this.ActualHeight / 2);
 
             // Draw the cross-hairs
             drawingContext.DrawLine(foregroundPen, new Point(this.ActualWidth / 2, lineMargin), new Point(this.ActualWidth / 2, this.ActualHeight - lineMargin));
