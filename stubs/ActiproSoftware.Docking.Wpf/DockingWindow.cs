@@ -39,7 +39,7 @@ namespace ActiproSoftware.Windows.Controls.Docking
         public bool IsOpen { get; internal set; }
 
         /// <summary>The dock site that registered this window.</summary>
-        internal DockSite DockSite { get; set; }
+        public DockSite DockSite { get; internal set; }
 
         /// <summary>The tab host that shows this window, or null.</summary>
         internal TabControl Host

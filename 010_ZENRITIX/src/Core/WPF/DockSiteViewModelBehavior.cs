@@ -93,8 +93,9 @@ namespace ZENRITIX.Core.WPF
             if (dockSite == null)
                 return;
 
-            foreach (global::ActiproSoftware.Windows.Controls.Docking.DockingWindow dockingWindow in windowsPendingOpen)
+            foreach (global::ActiproSoftware.Windows.Controls.Docking.DockingWindow dockingWindow in windowsPendingOpen.Where(w => w.DockSite == dockSite).ToList())
             {
+                windowsPendingOpen.Remove(dockingWindow);
                 OpenDockingWindow(dockSite, dockingWindow);
             }
         }
@@ -226,6 +227,8 @@ namespace ZENRITIX.Core.WPF
                 eventAggregator.GetEvent<DocumentItemClosedEvent>()
                     .Publish(new DocumentItemEventArgs((DocumentItemViewModel)viewModel));
                 documentWindowModelMap.Remove(viewModel);
+                if (activeDocument == viewModel)
+                    activeDocument = null;
             }
 
             global::ActiproSoftware.Windows.Controls.Docking.DockingWindow activeWindow = dockSite.ActiveWindow;
@@ -236,10 +239,10 @@ namespace ZENRITIX.Core.WPF
             }
             else if (nextDocument != null)
             {
-                var toolItem = nextDocument.DataContext;
-                if (toolItem is ToolItemViewModel)
+                var documentItem = nextDocument.DataContext;
+                if (documentItem is DocumentItemViewModel)
                 {
-                    eventAggregator.GetEvent<ToolItemActivatedEvent>().Publish(new ToolItemEventArgs((ToolItemViewModel)toolItem));
+                    eventAggregator.GetEvent<DocumentItemActivatedEvent>().Publish(new DocumentItemEventArgs((DocumentItemViewModel)documentItem));
                 }
             }
             else
