@@ -37,8 +37,7 @@ namespace ZENRITIX.Core.WPF
             // Subtracting Day-1 days gives the first of the current month and keeps the time of
             // day; for example, the 17th minus 16 days is the 1st.
             displayStartDate = DateTime.Now.AddDays((-1 * (DateTime.Now.Day-1)));
-            // A culture built from the UI culture's identifier; its calendar supplies the month
-            // lengths.
+            // A culture built from the UI culture's identifier.
             cultureInfo = new CultureInfo(CultureInfo.CurrentUICulture.LCID);
             r = new Random();
 
@@ -101,7 +100,7 @@ namespace ZENRITIX.Core.WPF
 
         public void BuildCalendarUI()
         {
-            int daysInMonth = systemCalendar.GetDaysInMonth(displayStartDate.Year, displayStartDate.Month);
+            int daysInMonth = DateTime.DaysInMonth(displayStartDate.Year, displayStartDate.Month);
             // Sunday is 0, so a month starting on a Wednesday has 3 empty cells before day 1.
             int dayOffset = (int)displayStartDate.DayOfWeek;
             int weekNum = 0;
