@@ -1,6 +1,6 @@
 /*
  * Converts a bound number by multiplying it by a scale taken from the converter parameter, and
- * divides the parameter by the value on the way back.
+ * divides the value by the parameter on the way back.
  */
 using System;
 using System.Windows.Data;
@@ -35,10 +35,10 @@ namespace ZENRITIX.Core.WPF
         {
             double v = System.Convert.ToDouble(value, culture.NumberFormat);
             // This direction only accepts a string parameter; for example, value 4 with "100"
-            // returns 25.
+            // returns 0.04.
             double scale = double.Parse(parameter as string, culture.NumberFormat);
 
-            return scale / v;
+            return v / scale;
         }
 
         #endregion IValueConverter Members
