@@ -68,7 +68,7 @@ namespace ZENRITIX.Core.WPF{
 			Point p2d = new Point(DisplayBounds.Width / 2.0 + (p2.X + DisplayBounds.X) / DisplayZoom, DisplayBounds.Height / 2.0 + (p2.Y + DisplayBounds.Y) / DisplayZoom);
 			// Rect takes the smaller and larger coordinates of the two points, so dragging up and
 			// left works too: corners (50,40) and (10,20) give a 40 by 20 rectangle at (10,20).
-			Rect rect = new Rect(p1, p2);
+			Rect rect = new Rect(p1d, p2d);
 			if (invertTools)
 				drawingContext.DrawRectangle(null, blackPen, rect);
 			else
