@@ -19,10 +19,10 @@ namespace ZENRITIX.Core.WPF{
             if (value == null)
                 return null;
 
-            // A string is turned into a Uri object, not an image, and a relative or malformed
-            // string makes the Uri constructor throw.
+            // A string is turned into a Uri and then loaded as an image below; a relative or
+            // malformed string makes the Uri constructor throw.
             if (value is string)
-                return new System.Uri((string)value);
+                value = new System.Uri((string)value);
             if (value is System.Uri) {
                 Uri uri = (Uri)value;
 
