@@ -11,8 +11,6 @@ namespace ZENRITIX.Core.WPF
         protected override void PrepareContainerForItemOverride(global::ActiproSoftware.Windows.Controls.Docking.DockingWindow element, 
                    object item, global::ActiproSoftware.Windows.Controls.Docking.DockingWindowItemType type)
         {
-            base.PrepareContainerForItemOverride(element, item, type);
-
             this.ItemContainerRetentionMode =
             global::ActiproSoftware.Windows.Controls.Docking.DockingWindowItemContainerRetentionMode.None;
 
