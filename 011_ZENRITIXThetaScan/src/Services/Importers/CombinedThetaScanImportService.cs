@@ -163,11 +163,18 @@ namespace ZENRITIX.ThetaScan.Services.Importers
 					}
 
 				}
-				mipRenderer.Dispose();
 			}
 			catch (Exception ex)
 			{
 				throw ex;
+			}
+			finally
+			{
+				if (mipRenderer != null)
+				{
+					mipRenderer.Dispose();
+					mipRenderer = null;
+				}
 			}
 		}
 
