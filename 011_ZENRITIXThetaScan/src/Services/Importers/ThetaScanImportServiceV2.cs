@@ -341,9 +341,9 @@ namespace ZENRITIX.ThetaScan.Services.Importers
 									header.Gates.Add(gate);
 								}
 
-								// Gate 2 tracks and measures from gate index 0. That index is Gate
-								// 1 only when Gate 1 was added; otherwise index 0 is Gate 2
-								// itself.
+								// Gate 2 tracks and measures from gate index 0, which is Gate 1,
+								// only when Gate 1 was added; otherwise it neither tracks nor
+								// measures from another gate.
 								gate = new AScanGateInfo()
 								{
 									Name = "Gate 2",
@@ -353,9 +353,9 @@ namespace ZENRITIX.ThetaScan.Services.Importers
 									GateStartY = 255 - ((255 * thsData.Gate2Level) / 100),
 									GateEndY = 255 - ((255 * thsData.Gate2Level) / 100),
 									Type = thsData.Gate2Option == 0 ? AScanGateType.Peak : AScanGateType.Zero, // Might be out of range - we just take what is specified.
-									IndexOfGateToMeasureFrom = 0,
+									IndexOfGateToMeasureFrom = thsData.Gate1Active ? 0 : -1,
 									Velocity = ((double)thsData.Velocity) / 1000.0,
-									IsTracking = true,
+									IsTracking = thsData.Gate1Active,
 									OffsetForPeak =  -thsData.Gate2TrackingDistance * thsCScan.AScanLengthForFile / 200,
 								};
 
