@@ -87,7 +87,7 @@ namespace ZENRITIX.ThetaScan.Services.Importers
         long aScanIndex = thsCScan.AScanIndex[xIndex, yIndex];
 
         //No AScan data for this position
-        if (aScanIndex < 0 || aScanIndex + aScanOffset > (activeAScanDataStream.Length - dataBuffer.Length))
+        if (aScanIndex < 0 || aScanIndex + aScanOffset > (activeAScanDataStream.Length - tempBuffer.Length))
         {
           Array.Clear(dataBuffer, 0, dataBuffer.Length);
           return new Milabex.DSP.SignalBuffer1D<Byte>(dataBuffer);
