@@ -86,7 +86,15 @@ namespace ZENRITIX.Floormap.Services
 
         private async void LoadCalibrationData(Scan scan)
         {
-            CalibrationData calibrationData = await LoadCalibrationForScanAsync(scan); ;
+            CalibrationData calibrationData = null;
+            try
+            {
+                calibrationData = await LoadCalibrationForScanAsync(scan);
+            }
+            catch (Exception)
+            {
+                calibrationData = null;
+            }
             calibrationViewerViewModel.CalibrationData = calibrationData;
         }
 
