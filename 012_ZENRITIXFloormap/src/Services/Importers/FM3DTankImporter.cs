@@ -118,9 +118,9 @@ namespace ZENRITIX.Floormap.Services.Importers
                 string calibrationId = Guid.NewGuid().ToString();
                 var outputFilePath = Path.Combine(ServiceManager.GetService<IFileManagerService>().CalibrationPath, calibrationId);
 
-                calibrationFileMap.Add(calibrationIndex, calibrationId);
-
                 File.Copy(calibrationFile, outputFilePath);
+
+                calibrationFileMap.Add(calibrationIndex, calibrationId);
             }
             catch (Exception ex)
             {
