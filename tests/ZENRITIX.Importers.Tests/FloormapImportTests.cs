@@ -119,5 +119,17 @@ namespace ZENRITIX.Importers.Tests
 			Assert.All(importer.ImportedScans, s => Assert.Equal(40, s.DataHeight));
 			AssertEveryScanPlaced(importer.ImportedScans, result);
 		}
+
+		[Fact]
+		public void VS2iTank_SetupFileWithBlankLinesAndRepeatedKeysIsImported()
+		{
+			string folder = Path.Combine(database.Folder, "vs2i");
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "t.ivs"), "[Setup]\r\nOperator=A\r\n\r\n[Annular]\r\nOperator=B\r\n");
+
+			var tank = new FMVS2iTankImporter().Import(layout, Path.Combine(folder, "t.ivs"));
+
+			Assert.Empty(tank.Plates);
+		}
 	}
 }

@@ -67,10 +67,10 @@ namespace ZENRITIX.Floormap.Services.Importers
                 while (!sr.EndOfStream)
                 {
                     var line = sr.ReadLine().Trim();
-                    if (line.StartsWith("[")) continue;
+                    if (line.StartsWith("[") || !line.Contains("=")) continue;
 
                     var kvPair = line.Split('=');
-                    tags.Add(kvPair[0].Trim(), kvPair[1].Trim());
+                    tags[kvPair[0].Trim()] = kvPair[1].Trim();
                 }
             }
 
