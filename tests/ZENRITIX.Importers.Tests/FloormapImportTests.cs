@@ -121,6 +121,23 @@ namespace ZENRITIX.Importers.Tests
 		}
 
 		[Fact]
+		public void TankOfThreeRows_PlatesOfTheWiderLastRowArePlaced()
+		{
+			// Rows 1 and 2: one 2000 mm plate each; row 3: three 3000 mm plates, the outer two beside the rows above.
+			var plates = new List<RectangularPlate>();
+			for (int row = 1; row <= 2; row++)
+				plates.Add(new RectangularPlate(1, row, 2000, 1000, Plate.PlateOrientation.Horizontal, Plate.PlateReference.BottomLeft));
+			for (int num = 1; num <= 3; num++)
+				plates.Add(new RectangularPlate(num, 3, 3000, 1000, Plate.PlateOrientation.Horizontal, Plate.PlateReference.BottomLeft));
+			var tank = new Tank { TankID = "T3", Diameter = 20000 };
+			tank.Plates.AddRange(plates);
+
+			PlaceTank(tank);
+
+			Assert.Equal(new[] { 500f, -500f, -1500f, -1500f, -1500f }, plates.Select(p => p.Position.Y));
+		}
+
+		[Fact]
 		public void VS2iTank_SetupFileWithBlankLinesAndRepeatedKeysIsImported()
 		{
 			string folder = Path.Combine(database.Folder, "vs2i");

@@ -62,7 +62,7 @@ namespace ZENRITIX.Floormap.Services.Importers
         {
             foreach (var plate in rectangularPlates[startRow])
             {
-                for (int r = startRow; r >= halfCount; r--)
+                for (int r = startRow; r >= halfCount && r > 1; r--)
                 {
                     var orientedSize = GetOrientedSize(plate);
 
