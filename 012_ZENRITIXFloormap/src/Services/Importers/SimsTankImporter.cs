@@ -218,6 +218,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                 Width = (int)(Math.Cos(angle) * (annularLength))
             };
             plate.Rotation = (float)(plateIndex * (angle * 2));
+            plate.PlateNum = plateIndex + 1;
             plate.Tracks = new List<Track>();
             int defectLength = 0;
             switch (Common.CommonAtt.MachineUsed)
