@@ -331,6 +331,20 @@ namespace ZENRITIX.CoreModules.Controls.GateEditor
             catch (Exception ex)
             {
                 RemoveConnection(newConnection);
+
+                if (existingConnection != null)
+                {
+                    // Put back the connection that was unplugged before the new one was tried
+                    var previousSource = existingConnection.From;
+                    AddConnection(previousSource.Element, previousSource.Element.OutputConnectors.IndexOf(previousSource),
+                        nearbyDestinationConnector.Element, nearbyDestinationConnector.Element.InputConnectors.IndexOf(nearbyDestinationConnector));
+
+                    if (nearbyDestinationConnector.Name == "Track")
+                    {
+                        SetGateTracking((previousSource.Element as GateElement).GateInfo, (nearbyDestinationConnector.Element as GateElement).GateInfo);
+                    }
+                }
+
                 ServiceManager.GetService<IWindowManagerService>().ShowWarning(ex.Message);
             }
         }
