@@ -214,7 +214,7 @@ namespace ZENRITIX.CoreModules.Controls.GateEditor
         {
             sw.Append(string.Format("<Gate x='{0}' y='{1}' color='{2}'>", X, Y, BackgroundColor.ToHtmlColor()));
             sw.Append(string.Format("<GateInfo name='{0}' color='{1}' start='{2}' end='{3}' level='{4}' trackindex='{5}' trackoffset='{6}' trackvalue='{7}' floating='{8}' floatpercent='{9}' dpspercent='{10}' reference='{11}' flankadjust='{12}' flankindex='{13}' />", 
-                GateInfo.Name, GateInfo.Color.ToHtmlColor(), GateInfo.Start, GateInfo.End, GateInfo.Level, GateInfo.TrackGateIndex, GateInfo.TrackOffset, GateInfo.TrackValue, 
+                System.Security.SecurityElement.Escape(GateInfo.Name), GateInfo.Color.ToHtmlColor(), GateInfo.Start, GateInfo.End, GateInfo.Level, GateInfo.TrackGateIndex, GateInfo.TrackOffset, GateInfo.TrackValue, 
                 GateInfo.IsFloating, GateInfo.MinFloatPercentage, GateInfo.DPSPercentage, GateInfo.IsReferenceGate, GateInfo.FlankAdjustment, GateInfo.FlankIndex));
             sw.Append("</Gate>");
 
