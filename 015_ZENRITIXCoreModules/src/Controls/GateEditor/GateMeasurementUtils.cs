@@ -4,7 +4,7 @@
  * outputs supply types directly; operation elements are resolved recursively, and each one's own
  * outputs and outgoing connection colours are updated on the way. The per-input types are merged
  * so that disagreeing types become Error. CheckElementForCyclicConnections also walks upstream,
- * marking WasVisited. It never clears that flag, so flags must be reset before each new check.
+ * marking WasVisited. It clears that flag only after an element's inputs show no repeat, so flags must be reset before each new check.
  */
 using ZENRITIX.CoreModules.Graphics;
 
@@ -146,6 +146,9 @@ namespace ZENRITIX.CoreModules.Controls.GateEditor
                 if (input.Connection != null && CheckElementForCyclicConnections(input.Connection.From.Element))
                     return true;
             }
+
+            //element is no longer on the current path, so a second route to it is not a loop
+            element.WasVisited = false;
 
             return false;
         }
