@@ -130,6 +130,7 @@ namespace ZENRITIX.CoreModules.Controls.GateEditor
             {
                 IsInvalid = true;
                 ElementErrorMessage = "Missing input link for measurment";
+                throw new Exception("Missing input link for measurment");
             }
             else
             {
@@ -171,7 +172,7 @@ namespace ZENRITIX.CoreModules.Controls.GateEditor
             sw.Append(String.Format("<Output x='{0}' y='{1}' color='{2}'>", X, Y, BackgroundColor.ToHtmlColor()));
 
             sw.Append(String.Format("<Measurement name='{0}' color='{1}' value='{2}' materialvelocity='{3}' samplerate='{4}' />",
-                Measurement.Name,
+                System.Security.SecurityElement.Escape(Measurement.Name),
                 Measurement.Color.ToHtmlColor(),
                 Measurement.Value,
                 Measurement.MaterialVelocity,
