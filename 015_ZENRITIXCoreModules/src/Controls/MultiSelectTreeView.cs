@@ -37,6 +37,7 @@ namespace ZENRITIX.CoreModules.Controls
 
         public MultiSelectTreeView()
         {
+            SetCurrentValue(SelectedItemsProperty, new RangeObservableCollection<TreeViewItemViewModel>());
             SelectedItemChanged += OnSelectedItemChanged;
             MouseUp += OnMouseUp;
             MouseDown += OnMouseDown;
