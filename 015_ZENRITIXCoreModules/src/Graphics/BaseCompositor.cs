@@ -105,11 +105,10 @@ namespace ZENRITIX.CoreModules.Graphics
 
         public virtual void Dispose(bool disposing)
         {
-            VertexBuffer.Dispose();
-            IndexBuffer.Dispose();
-
             if (disposing)
             {
+                VertexBuffer?.Dispose();
+                IndexBuffer?.Dispose();
                 GC.SuppressFinalize(this);
             }
         }        
