@@ -74,6 +74,15 @@ namespace ZENRITIX.CoreModules.Graphics
         {
             gdiGraphics = null;
             bitmapSource = null;
+            if (graphics != null)
+            {
+                graphics.Dispose();
+                graphics = null;
+            }
+            if (gdiBitmap != null)
+            {
+                gdiBitmap.Dispose();
+            }
             gdiBitmap = null;
         }
 
@@ -83,6 +92,10 @@ namespace ZENRITIX.CoreModules.Graphics
             {
                 //reconstruct the GDI Graphics
                 this.CreateGDIGraphics(backgroundInverted);
+                if (gdiBitmap == null)
+                {
+                    this.BuildRenderTarget();
+                }
                 gdiGraphics.CreateDrawables(model);
                 this.Draw();
             }
@@ -163,6 +176,7 @@ namespace ZENRITIX.CoreModules.Graphics
                 }
 
                 gdiGraphics.CreateDrawables(this.model);
+                this.modelBounds = new Bounds3D();
                 gdiGraphics.BoundingBox(this.modelBounds);
                 this.modelSize = new Size(modelBounds.Corner2.X - modelBounds.Corner1.X, modelBounds.Corner2.Y - modelBounds.Corner1.Y);
 
