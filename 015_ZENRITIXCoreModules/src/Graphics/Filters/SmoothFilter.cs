@@ -38,7 +38,7 @@ namespace ZENRITIX.CoreModules.Graphics.Filters
         {
             var sb = new StringBuilder();
             sb.AppendFormat("<parameters>");
-            sb.AppendFormat("<threshold>{0}</threshold>", this.threshold);
+            sb.AppendFormat(CultureInfo.InvariantCulture, "<threshold>{0}</threshold>", this.threshold);
             sb.AppendFormat("<invert>{0}</invert>", this.invert);
             sb.AppendFormat("<enabled>{0}</enabled>", this.Enabled);
             sb.AppendFormat("</parameters>");
