@@ -1,5 +1,10 @@
+using System;
+using System.Globalization;
+using System.Threading;
+using System.Xml.Linq;
 using SharpDX.Toolkit.Content;
 using SharpDX.Toolkit.Graphics;
+using ZENRITIX.CoreModules.Graphics.Filters;
 using ZENRITIX.CoreModules.Graphics.Rendering;
 using Xunit;
 
@@ -18,6 +23,46 @@ namespace ZENRITIX.CoreModules.Tests
             var renderer = new ModificationRenderer(new GraphicsDevice(), new ContentManager());
 
             Assert.NotNull(renderer);
+        }
+    }
+
+    /// <summary>
+    /// Numbers that the layout editor stores as text (shape geometry in Shape.XAML, filter parameters in the
+    /// layout's filter pipeline) are read back with the invariant culture; they must be written the same way,
+    /// also where the user's culture writes a decimal comma.
+    /// </summary>
+    public class LayoutTextUnderCommaCultureTests
+    {
+        static T UnderCulture<T>(string name, Func<T> action)
+        {
+            var previous = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
+            try
+            {
+                return action();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = previous;
+            }
+        }
+
+        [Fact]
+        public void FilterParameters_ReadBackWithTheirValues()
+        {
+            var smooth = new SmoothFilter { Threshold = 0.5 };
+            var thickness = new ThicknessToPercentageLossFilter { DefaultMaterialThickness = 12.5 };
+
+            string smoothXml = UnderCulture("de-DE", () => smooth.Serialize());
+            string thicknessXml = UnderCulture("de-DE", () => thickness.Serialize());
+
+            var smoothRead = new SmoothFilter();
+            smoothRead.Deserialize(XElement.Parse(smoothXml));
+            var thicknessRead = new ThicknessToPercentageLossFilter();
+            thicknessRead.Deserialize(XElement.Parse(thicknessXml));
+
+            Assert.Equal(0.5, smoothRead.Threshold);
+            Assert.Equal(12.5, thicknessRead.DefaultMaterialThickness);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace ZENRITIX.CoreModules.Graphics.Filters
         {
             var sb = new StringBuilder();
             sb.AppendFormat("<parameters>");
-            sb.AppendFormat("<defaultmaterialthickness>{0}</defaultmaterialthickness>", this.defaultMaterialThickness);
+            sb.AppendFormat(CultureInfo.InvariantCulture, "<defaultmaterialthickness>{0}</defaultmaterialthickness>", this.defaultMaterialThickness);
             sb.AppendFormat("<invert>{0}</invert>", this.invert);
             sb.AppendFormat("<enabled>{0}</enabled>", this.Enabled);
             sb.AppendFormat("</parameters>");
