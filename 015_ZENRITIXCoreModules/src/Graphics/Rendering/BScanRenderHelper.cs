@@ -168,6 +168,8 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
                         lastDbScan = controller.GetScan(info.ScanId);
                         if (lastDbScan.DeviceId != null)
                             lastReader = AScanHelper.GetDataReader(lastDbScan.DeviceId.Value);
+                        else
+                            lastReader = null;
                     }
                 }
 
