@@ -243,7 +243,7 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
         /// <returns>Rect.</returns>
         public System.Windows.Rect GetScanBounds()
         {
-            return proxyScan.GetBounds();
+            return proxyScan != null ? proxyScan.GetBounds() : System.Windows.Rect.Empty;
         }
 
         Scan proxyScan = null;
@@ -253,7 +253,7 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
         /// </summary>
         public override void Draw(RenderTarget2D renderTarget)
         {
-            if (Scan == null || ScanLayer == null || GradientData == null || QuadRenderer == null || ScanCompositor == null)
+            if (Scan == null || ScanLayer == null || GradientData == null || QuadRenderer == null || ScanCompositor == null || proxyScan == null || scanTexture == null)
                 return;
 
             lock (ToolkitWriteableBitmapHost.RenderLock)

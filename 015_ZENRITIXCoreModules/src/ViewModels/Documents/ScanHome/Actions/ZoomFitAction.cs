@@ -18,6 +18,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.ScanHome.Actions
         protected override void ExecuteCore()
         {
             var scanBounds = ViewModel.ScanRenderer.GetScanBounds();
+            if (scanBounds.IsEmpty)
+                return;
             Rect bounds = new Rect(-scanBounds.Width / 2, -scanBounds.Height / 2, scanBounds.Width, scanBounds.Height);
 
             var controlWidth = ViewModel.ScanRenderer.Width;
