@@ -353,7 +353,7 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
 
         public float GetMeasurement(System.Windows.Point point)
         {
-            Rect renderBounds = new Rect(new System.Windows.Point(point.X - 0.5d, (int)point.Y - 0.5d), new System.Windows.Size(1.0d, 1.0d));
+            Rect renderBounds = new Rect(new System.Windows.Point(point.X - 0.5d, point.Y - 0.5d), new System.Windows.Size(1.0d, 1.0d));
     
             float[] results = RenderData(renderBounds, SharpDX.Matrix.Identity, true, 0.01f, point.InvertY());
 
@@ -427,7 +427,7 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
                             var modShape = shape as ModificationShape;
                             if (ActiveView.Id == modShape.Modification.ViewId)
                             {
-                                ModificationRenderer.Draw(modShape, ActiveView, d3dTransform, DisplayCenter, DisplayZoom, 100f);
+                                ModificationRenderer.Draw(modShape, ActiveView, d3dTransform, displayCenter, displayZoom, 100f);
                             }
                         }
                     }
@@ -675,10 +675,7 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
                         {
                             if (ReprocessingScan != null)
                             {
-                                if ((shape as SegmentShape).ScanLayoutInfo != ReprocessingScan)
-                                {
-                                    (shape as SegmentShape).DrawLocked = true;
-                                }
+                                (shape as SegmentShape).DrawLocked = (shape as SegmentShape).ScanLayoutInfo != ReprocessingScan;
                             }
                             else
                             {
