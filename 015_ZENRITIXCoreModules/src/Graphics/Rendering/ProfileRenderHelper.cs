@@ -127,6 +127,8 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
                 }
             }
 
+            if (dataValues.Count == 0)
+                dataValues.Add(Single.MaxValue);
             outputWidth = dataValues.Count;
             outputHeight = (int)height;
             bitmapData = new byte[outputWidth * outputHeight * 4];
@@ -239,6 +241,8 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
                     }
                 }
 
+                if (dataValues.Count == 0)
+                    dataValues.Add(Single.MaxValue);
                 outputWidth = dataValues.Count;
                 outputHeight = (int)height;
                 bitmapData = new byte[outputWidth * outputHeight * 4];
