@@ -304,7 +304,7 @@ namespace ZENRITIX.CoreModules.Graphics
             //transforms to go from world coordinate to view space
             float zoom = (float)(1.0 / DisplayZoom);
             Vector3 position = new Vector3((float)scanLayoutInfo.PositionX, -(float)scanLayoutInfo.PositionY, 1);
-            Vector3 scale = new Vector3((float)(int)scanLayoutInfo.ScaleX, (float)(int)scanLayoutInfo.ScaleY, 1);
+            Vector3 scale = new Vector3((float)scanLayoutInfo.ScaleX, (float)scanLayoutInfo.ScaleY, 1);
 
             if (scanLayoutInfo.Direction == 0)
             {

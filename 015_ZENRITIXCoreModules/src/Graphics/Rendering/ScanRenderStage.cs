@@ -62,6 +62,7 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering {
             if (calculatedMipLevel != lastRenderMipLevel && context.LoadTexturesAsync) {
                 textureLoader.ClearPendingJobs();
             }
+            lastRenderMipLevel = calculatedMipLevel;
 
             // render each scan
             foreach (var scanLayoutInfo in context.ScansToRender) {
@@ -95,7 +96,7 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering {
             // apply similiarity transform to scan
             var rotationMatrix = Matrix.RotationZ((float)-scanLayoutInfo.Rotation);
             var translation = new Vector3((float)scanLayoutInfo.PositionX, -(float)scanLayoutInfo.PositionY, 1);
-            var scale = new Vector3((int)scanLayoutInfo.ScaleX, (int)scanLayoutInfo.ScaleY, 1);
+            var scale = new Vector3((float)scanLayoutInfo.ScaleX, (float)scanLayoutInfo.ScaleY, 1);
             if (scanLayoutInfo.Direction == 0)
                 scale.Y = -scale.Y;
             if (scanLayoutInfo.FlipX)

@@ -122,7 +122,7 @@ namespace ZENRITIX.CoreModules.Graphics.Scans
                 var translate = global::SharpDX.Matrix.Identity;
                 var rotate = global::SharpDX.Matrix.RotationZ((float)-scanLayoutInfo.Rotation);
                 var pos = new SharpDX.Vector3((float)scanLayoutInfo.PositionX, -(float)scanLayoutInfo.PositionY, 0);
-                var size = new SharpDX.Vector3((int)scanLayoutInfo.ScaleX, (int)scanLayoutInfo.ScaleY, 1);
+                var size = new SharpDX.Vector3((float)scanLayoutInfo.ScaleX, (float)scanLayoutInfo.ScaleY, 1);
                 var scaleMatrix = SharpDX.Matrix.Scaling(scale, scale, 0);
                 var centeringMatrix = SharpDX.Matrix.Translation((float)-DisplayCenter.X, (float)DisplayCenter.Y, 0);
                 var world = SharpDX.Matrix.Scaling(size) * rotate * SharpDX.Matrix.Translation(pos) * globalTransform * centeringMatrix * scaleMatrix * Camera.View * Camera.Projection;
