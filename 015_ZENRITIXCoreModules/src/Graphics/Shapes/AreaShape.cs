@@ -58,6 +58,10 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         {
             AreaShape copy = (AreaShape)MemberwiseClone();
             copy.Area = copy.Area.Clone();
+            copy.minIndexes = new List<int>(minIndexes);
+            copy.maxIndexes = new List<int>(maxIndexes);
+            copy.MinimumPositions = new List<Point>(MinimumPositions);
+            copy.MaximumPositions = new List<Point>(MaximumPositions);
             return copy;
         }
 
@@ -70,7 +74,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         {
             if (Width > MAXIMUM_AREA_SIZE) Width = MAXIMUM_AREA_SIZE;
             if (Height > MAXIMUM_AREA_SIZE) Height = MAXIMUM_AREA_SIZE;
-            if (Width < 1) Width = MINIMUM_AREA_SIZE;
+            if (Width < MINIMUM_AREA_SIZE) Width = MINIMUM_AREA_SIZE;
             if (Height < MINIMUM_AREA_SIZE) Height = MINIMUM_AREA_SIZE;
         }
         #endregion
