@@ -306,6 +306,8 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes {
                 }
             }
 
+            dashedStyle.Dispose();
+
             surface.Antialiased = true;
         }
 
@@ -315,6 +317,9 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes {
             var layout = new TextLayout(surface.DirectWriteFactory, text, font, 200, 200);
 
             var metrics = layout.Metrics;
+
+            layout.Dispose();
+            font.Dispose();
         }
 
         #endregion
