@@ -117,14 +117,14 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
         public string GenerateXAML()
         {
-            return $"Q {Parameter1.X},{Parameter1.Y} {End.X},{End.Y}";
+            return FormattableString.Invariant($"Q {Parameter1.X},{Parameter1.Y} {End.X},{End.Y}");
         }
 
         public string GenerateOriginXAML(Point origin, Matrix3x2 shapeTransform) {
             var tEnd = Matrix3x2.TransformPoint(shapeTransform, End.ToVector2()) - origin.ToVector2();
             var tP1 = Matrix3x2.TransformPoint(shapeTransform, Parameter1.ToVector2()) - origin.ToVector2();
 
-            return string.Format("Q {0},{1} {2},{3}", tP1.X, -tP1.Y, tEnd.X, -tEnd.Y);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "Q {0},{1} {2},{3}", tP1.X, -tP1.Y, tEnd.X, -tEnd.Y);
         }
 
         public object Clone()
@@ -149,6 +149,9 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
             {
                 points.Add(GetPoint(t));
             }
+
+            if (points.Count == 0 || points[points.Count - 1] != End)
+                points.Add(GetPoint(1.0));
 
             return points;
         }
