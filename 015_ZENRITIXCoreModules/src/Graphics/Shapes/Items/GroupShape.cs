@@ -52,6 +52,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes.Items {
                     surface.DrawLine(p2, p4, brush, height, style);
                     surface.DrawLine(p1, p3, brush, height, style);
                     surface.DrawLine(p3, p4, brush, height, style);
+                    style.Dispose();
                     surface.Antialiased = true;
 
                     surface.PopTransform();
