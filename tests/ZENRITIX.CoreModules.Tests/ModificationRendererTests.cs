@@ -1,11 +1,15 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
+using System.Windows;
 using System.Xml.Linq;
+using Milabex.Graphics;
 using SharpDX.Toolkit.Content;
 using SharpDX.Toolkit.Graphics;
 using ZENRITIX.CoreModules.Graphics.Filters;
 using ZENRITIX.CoreModules.Graphics.Rendering;
+using ZENRITIX.CoreModules.Graphics.Shapes;
 using Xunit;
 
 namespace ZENRITIX.CoreModules.Tests
@@ -45,6 +49,19 @@ namespace ZENRITIX.CoreModules.Tests
             {
                 Thread.CurrentThread.CurrentCulture = previous;
             }
+        }
+
+        [Fact]
+        public void ShapePathText_ParsesBackToItsPoints()
+        {
+            var line = new LinePathSegment(new Point(0, 0), new Point(12.5, 7.25));
+            var curve = new BezierPathSegment(new Point(12.5, 7.25), new Point(30.5, 2.5), new Point(20.75, 15.5));
+
+            string text = UnderCulture("de-DE", () => "M 0,0 " + line.GenerateXAML() + " " + curve.GenerateXAML());
+            var commands = PathGeometryParser.ParseGeometry(text).ToList();
+
+            Assert.Equal(new[] { 12.5, 7.25 }, commands[1].Arguments);
+            Assert.Equal(new[] { 20.75, 15.5, 30.5, 2.5 }, commands[2].Arguments);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using SharpDX.Direct2D1;
 using Milabex.Core;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq.Expressions;
 using System.Windows;
 using Point = System.Windows.Point;
@@ -75,13 +76,13 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
         public string GenerateXAML()
         {
-            return string.Format("L {0},{1}", End.X, End.Y);
+            return string.Format(CultureInfo.InvariantCulture, "L {0},{1}", End.X, End.Y);
         }
 
         public string GenerateOriginXAML(Point origin, Matrix3x2 shapeTransform)
         {
             Vector2 p1 = Matrix3x2.TransformPoint(shapeTransform, End.ToVector2()) - origin.ToVector2();
-            return string.Format("L {0},{1}", p1.X, -p1.Y);
+            return string.Format(CultureInfo.InvariantCulture, "L {0},{1}", p1.X, -p1.Y);
         }
 
         public object Clone()

@@ -8,6 +8,7 @@ using Milabex.Core;
 using Milabex.Graphics.Direct2D;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq.Expressions;
 using System.Text;
 using System.Windows;
@@ -89,7 +90,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
             StringBuilder sb = new StringBuilder();
             if (PathSegments.Count > 0)
             {
-                sb.AppendFormat("M {0},{1} ", pathSegments[0].Start.X, pathSegments[0].Start.Y);
+                sb.AppendFormat(CultureInfo.InvariantCulture, "M {0},{1} ", pathSegments[0].Start.X, pathSegments[0].Start.Y);
                 foreach (IPathSegment segment in PathSegments)
                 {
                     sb.Append(segment.GenerateXAML());
@@ -107,7 +108,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
                 Matrix3x2 shapeTransform = Matrix3x2.Rotation((float)-Rotation) * Matrix3x2.Translation((float)Position.X, (float)Position.Y);
                 IPathSegment firstSegment = pathSegments[0];
                 Vector2 origin = Matrix3x2.TransformPoint(shapeTransform, firstSegment.Start.ToVector2()) - groupOrigin.ToVector2();
-                sb.AppendFormat("M {0},{1} ", origin.X, -origin.Y);
+                sb.AppendFormat(CultureInfo.InvariantCulture, "M {0},{1} ", origin.X, -origin.Y);
                 foreach (IPathSegment segment in PathSegments)
                 {
                     sb.Append(segment.GenerateOriginXAML(groupOrigin, shapeTransform));
