@@ -51,7 +51,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes {
             if (Height > MAXIMUM_AREA_SIZE) {
                 Height = MAXIMUM_AREA_SIZE;
             }
-            if (Width < MINIMUM_AREA_SIZE/10.0) {
+            if (Width < MINIMUM_AREA_SIZE) {
                 Width = MINIMUM_AREA_SIZE;
             }
             if (Height < MINIMUM_AREA_SIZE) {
