@@ -153,6 +153,10 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
             if (RadiusTopY < 0) RadiusTopY = 0;
             if (RadiusTopX > (Width / 2)) RadiusTopX = Width / 2;
             if (RadiusTopY > (Height / 2)) RadiusTopY = Height / 2;
+            if (RadiusBottomX < 0) RadiusBottomX = 0;
+            if (RadiusBottomY < 0) RadiusBottomY = 0;
+            if (RadiusBottomX > (Width / 2)) RadiusBottomX = Width / 2;
+            if (RadiusBottomY > (Height / 2)) RadiusBottomY = Height / 2;
         }
 
         public double Width => System.Math.Abs(bottomRight.X - topLeft.X);
