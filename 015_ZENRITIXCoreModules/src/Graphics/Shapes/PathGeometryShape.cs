@@ -199,7 +199,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
             {
                 return false;
             }
-            float deltaZoom = (float)(1 / lastDrawZoom);
+            float deltaZoom = (float)(1 / displayZoom);
 
             if (FillColor != null || IsClosedPath)
                 return shapeGeometry.FillContainsPoint(worldPosition.ToSharpDXPointWithInvertedY(), WorldMatrix, MIN_BOUNDS_SIZE);
@@ -295,6 +295,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
             }
          
             PathGeometryShape newShape = new PathGeometryShape(LayoutManager, shapeEntity);
+            newShape.isClosedPath = this.isClosedPath;
             foreach (IPathSegment segment in this.PathSegments)
             {
                 if (segment is ICloneable)
