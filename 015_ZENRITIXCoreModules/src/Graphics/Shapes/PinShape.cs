@@ -146,6 +146,10 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
                  index = "0" + index;
 
                 Vector2 location;
+                if (textLayout != null)
+                    textLayout.Dispose();
+                if (textFormat != null)
+                    textFormat.Dispose();
                 if (index.Length > 2)
                 {
                     textFormat = new TextFormat(LayoutManager.Renderer.Direct2DSurface.DirectWriteFactory, "Arial", 15f);
@@ -181,10 +185,12 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
                 case MarkerType.AScanPin:
                     base.ObjectType = ObjectType.AScanPin;
                     CreateAScanPinGeometry();
+                    Paths = ascanPinGeometryPaths;
                     break;
                 default:
                     base.ObjectType = ObjectType.NotePin;
                     CreateNotePinGeometry();
+                    Paths = notePinGeometryPaths;
                     break;
             }
         }
@@ -305,6 +311,10 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
                             {
                                 ascanViewerViewModel.AScanInfo = emptyAScanInfo;
                             }
+                        }
+                        else
+                        {
+                            ascanViewerViewModel.AScanInfo = emptyAScanInfo;
                         }
                     }
                     else
