@@ -38,12 +38,14 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
         public override void CalculateBounds()
         {
-            Rect bounds = new Rect();
+            Rect bounds = Rect.Empty;
             foreach (var path in Paths)
             {
                 var pathBounds = path.PathGeometry.GetBounds().ToRectangleF();
                 bounds.Union(new Rect(pathBounds.Left, pathBounds.Top, pathBounds.Width, pathBounds.Height));
             }
+            if (bounds.IsEmpty)
+                bounds = new Rect();
 
             WorldBounds = new Rect(Position.X + bounds.X, Position.Y + (-bounds.Y - bounds.Height), bounds.Width, bounds.Height);
             Bounds = new Rect(0, 0, WorldBounds.Width, WorldBounds.Height);
