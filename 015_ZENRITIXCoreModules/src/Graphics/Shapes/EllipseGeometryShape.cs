@@ -136,7 +136,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
             ellipse = new Ellipse(Center.ToVector2WithInvertedY(), (float)RadiusX, (float)RadiusY);
             if (Entity is Data.EF.Shape entity)
             {
-                entity.XAML = $"e {Center.X},{Center.Y} {RadiusX},{RadiusY}";
+                entity.XAML = FormattableString.Invariant($"e {Center.X},{Center.Y} {RadiusX},{RadiusY}");
             }
             CalculateBounds();
         }

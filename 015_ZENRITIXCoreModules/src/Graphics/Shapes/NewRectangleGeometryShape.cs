@@ -59,7 +59,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
         protected override string GenerateXAML()
         {
-            return string.Format("r {0},{1} {2},{3}", TopLeft.X, TopLeft.Y, BottomRight.X, BottomRight.Y);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "r {0},{1} {2},{3}", TopLeft.X, TopLeft.Y, BottomRight.X, BottomRight.Y);
         }
 
         public Point TopLeft

@@ -64,7 +64,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
         protected override string GenerateXAML()
         {
-            return string.Format("u {0},{1} {2},{3} {4},{5}", TopLeft.X, TopLeft.Y, BottomRight.X, BottomRight.Y, radiusX, radiusY);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "u {0},{1} {2},{3} {4},{5}", TopLeft.X, TopLeft.Y, BottomRight.X, BottomRight.Y, radiusX, radiusY);
         }
 
         #region Properties

@@ -3,6 +3,7 @@ using Milabex.Graphics.Direct2D;
 using Milabex.Core;
 using System;
 using System.Linq.Expressions;
+using System.Globalization;
 using System.Windows;
 using System.Xml.Serialization;
 using ZENRITIX.Core.Models;
@@ -106,7 +107,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
             var shape = Entity as ZENRITIX.Data.EF.Shape;
             if (shape != null)
             {
-                shape.XAML = string.Format("r {0},{1} {2},{3}", TopLeft.X, TopLeft.Y, BottomRight.X, BottomRight.Y);
+                shape.XAML = string.Format(CultureInfo.InvariantCulture, "r {0},{1} {2},{3}", TopLeft.X, TopLeft.Y, BottomRight.X, BottomRight.Y);
             }
 
             CalculateBounds();
