@@ -146,6 +146,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
                 if (textArea.StartX != value)
                 {
                     textArea.StartX = value;
+                    CreateTextLayout();
                     CalculateBounds();
                 }
             }
@@ -159,6 +160,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
                 if (textArea.StartY != value)
                 {
                     textArea.StartY = value;
+                    CreateTextLayout();
                     CalculateBounds();
                 }
             }
