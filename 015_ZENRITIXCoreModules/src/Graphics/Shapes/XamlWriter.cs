@@ -4,6 +4,7 @@ using Milabex.Core;
 using Milabex.Graphics;
 using SharpDX;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 
@@ -26,7 +27,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
                 writer.WriteLine("<Viewbox xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" Stretch=\"Uniform\">");
 
-                writer.WriteLine(string.Format("<Canvas Name=\"Export\" Width=\"{0}\" Height=\"{1}\" Background=\"Transparent\">", shape.Bounds.Width, shape.Bounds.Height));
+                writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "<Canvas Name=\"Export\" Width=\"{0}\" Height=\"{1}\" Background=\"Transparent\">", shape.Bounds.Width, shape.Bounds.Height));
 
                 writer.WriteLine("<Canvas.Resources>");
                 writer.WriteLine("</Canvas.Resources>");
@@ -245,11 +246,11 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
             if (shape.FillColor.HasValue)
             {
-                writer.WriteLine(string.Format("<Path xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\" Name=\"{0}\" StrokeThickness=\"{1}\" Stroke=\"{2}\" Fill=\"{3}\" StrokeLineJoin=\"Miter\" StrokeStartLineCap=\"Flat\" StrokeEndLineCap=\"Flat\">", pathName, shape.StrokeWidth, ColorHelper.ToHTMLFormattedString(shape.StrokeColor.Value), ColorHelper.ToHTMLFormattedString(shape.FillColor.Value)));
+                writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "<Path xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\" Name=\"{0}\" StrokeThickness=\"{1}\" Stroke=\"{2}\" Fill=\"{3}\" StrokeLineJoin=\"Miter\" StrokeStartLineCap=\"Flat\" StrokeEndLineCap=\"Flat\">", pathName, shape.StrokeWidth, ColorHelper.ToHTMLFormattedString(shape.StrokeColor.Value), ColorHelper.ToHTMLFormattedString(shape.FillColor.Value)));
             }
             else
             {
-                writer.WriteLine(string.Format("<Path xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\" Name=\"{0}\" StrokeThickness=\"{1}\" Stroke=\"{2}\" StrokeLineJoin=\"Miter\" StrokeStartLineCap=\"Flat\" StrokeEndLineCap=\"Flat\">", pathName, shape.StrokeWidth, ColorHelper.ToHTMLFormattedString(shape.StrokeColor.Value)));
+                writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "<Path xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\" Name=\"{0}\" StrokeThickness=\"{1}\" Stroke=\"{2}\" StrokeLineJoin=\"Miter\" StrokeStartLineCap=\"Flat\" StrokeEndLineCap=\"Flat\">", pathName, shape.StrokeWidth, ColorHelper.ToHTMLFormattedString(shape.StrokeColor.Value)));
             }
 
             writer.WriteLine("<Path.Data>");
