@@ -70,6 +70,8 @@ namespace ZENRITIX.CoreModules.Graphics
                     Texture2D textureToDispose = (Texture2D)internalMemoryCache.Get(path);
                     textureToDispose.Dispose();
                     internalMemoryCache.Remove(path);
+                    // Already disposed above, so it must not be queued for disposal again
+                    texturesToDispose.Remove(textureToDispose);
                 }                
             }
         }
