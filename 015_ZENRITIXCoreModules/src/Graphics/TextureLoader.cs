@@ -71,6 +71,7 @@ namespace ZENRITIX.CoreModules.Graphics
             };
 
             Threads.Add(processThread);
+            running = true;
             processThread.Start();
         }
 
@@ -86,7 +87,6 @@ namespace ZENRITIX.CoreModules.Graphics
 
         private void JobProcessor()
         {
-            running = true;
             TextureLoadJob job = null;
 
             while (running)
@@ -218,7 +218,7 @@ namespace ZENRITIX.CoreModules.Graphics
             bool have_jobs = false;
 
             // if we've got any pending jobs we want to post an event
-            lock (pendingQueue)
+            lock (pendingQueueLock)
             {
                 if (pendingQueue.Count > 0)
                     have_jobs = true;
@@ -373,7 +373,7 @@ mipLevel);
 
         public Texture2D LoadImageFromZENRITIX(string path, bool forceNoCache = false)
         {
-            if (TextureCache.ContainsKey(path))
+            if (!forceNoCache && TextureCache.ContainsKey(path))
             {
                 return TextureCache.Get(path);
             }
