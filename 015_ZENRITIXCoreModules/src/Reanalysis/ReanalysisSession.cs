@@ -661,7 +661,7 @@ namespace ZENRITIX.CoreModules.Reanalysis
 						var oldMipFile = WriteTextureToFileAndReturnPath( mipRenderer.GraphicsDevice, scan, layer.GateName, mip, mipDataTexture );
 						TextureCache.Remove( oldMipFile );
 
-						if( mip > 1 ) // Need to keep mip==0 for seed
+						if( mip > 1 || scanLayoutInfo == null ) // Need to keep mip==0 for seed when it is attached to the layout
 							texture.Dispose();
 
 						texture = mipDataTexture; // So that next pass uses this mip
