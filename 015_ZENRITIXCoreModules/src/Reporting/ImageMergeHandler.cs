@@ -35,7 +35,8 @@ namespace ZENRITIX.CoreModules.Reporting
                 double width = ancestor.CellFormat.Width;
                 double height = ancestor.ParentRow.RowFormat.Height;
 
-                Image image = Image.FromStream((MemoryStream)e.FieldValue);
+                using (Image image = Image.FromStream((MemoryStream)e.FieldValue))
+                {
 
                 if (e.DocumentFieldName == "GradientImage")
                 {
@@ -80,6 +81,7 @@ namespace ZENRITIX.CoreModules.Reporting
 
                 Size size = this.ScaleImageToFitCell(image, width, height);
                 builder.InsertImage(image, size.Width, size.Height);
+                }
             }
         }
 
