@@ -45,9 +45,8 @@ namespace ZENRITIX.CoreModules.Reporting.Model
             if (Layout.RenderContext != null)
             {
                 GenerateImages();
+                GenerateMeasurement();
             }
-
-            GenerateMeasurement();
         }
 
         private void GenerateMeasurement()
