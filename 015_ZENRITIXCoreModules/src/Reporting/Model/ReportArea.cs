@@ -171,7 +171,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
                 Min = 0;
             }
 
-            if (Max == float.MinValue || Min == float.MaxValue)
+            if (Max == float.MinValue || Max == float.MaxValue)
             {
                 Max = 0;
             }
