@@ -99,7 +99,7 @@ namespace ZENRITIX.CoreModules.Reporting
             Node parent = node;
             if (parent is CompositeNode)
             {
-                foreach (Node child in (parent as CompositeNode).ChildNodes)
+                foreach (Node child in (parent as CompositeNode).ChildNodes.Cast<Node>().ToList())
                 {
                     this.RemoveBlankPages(child, layoutCollector);
                 }
