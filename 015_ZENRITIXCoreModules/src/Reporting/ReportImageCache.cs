@@ -39,7 +39,12 @@ namespace ZENRITIX.CoreModules.Reporting
 
         public static void Clear()
         {
+            MemoryCache oldCache = internalMemoryCache;
             internalMemoryCache = new MemoryCache("TextureCache", new System.Collections.Specialized.NameValueCollection() { { "PhysicalMemoryLimitPercentage", "5" } });
+            if (oldCache != null)
+            {
+                oldCache.Dispose();
+            }
         }
         #endregion
     }
