@@ -103,12 +103,23 @@ namespace ZENRITIX.CoreModules.Scripting.Facades
             var displayZoom = this.LayoutManager.Renderer.DisplayZoom;
             var size = this.LayoutManager.Renderer.Size;
 
+            var wasLoading = this.LayoutManager.IsLoading;
             this.LayoutManager.IsLoading = true;
-            this.LayoutManager.Renderer.DisplayCenter = areaShape.WorldBounds.GetCenter().InvertY();
-            this.LayoutManager.Renderer.DisplayZoom = 1;
-            this.LayoutManager.Renderer.Resize((int)areaShape.Width, (int)areaShape.Height);
-            this.LayoutManager.Renderer.Render(areaShape.WorldBounds, renderTarget, 0, Vector2.Zero, true, true);
-            return renderTarget.GetData<Color>();
+            try
+            {
+                this.LayoutManager.Renderer.DisplayCenter = areaShape.WorldBounds.GetCenter().InvertY();
+                this.LayoutManager.Renderer.DisplayZoom = 1;
+                this.LayoutManager.Renderer.Resize((int)areaShape.Width, (int)areaShape.Height);
+                this.LayoutManager.Renderer.Render(areaShape.WorldBounds, renderTarget, 0, Vector2.Zero, true, true);
+                return renderTarget.GetData<Color>();
+            }
+            finally
+            {
+                this.LayoutManager.Renderer.Resize((int)size.Width, (int)size.Height);
+                this.LayoutManager.Renderer.DisplayZoom = displayZoom;
+                this.LayoutManager.Renderer.DisplayCenter = displayCenter;
+                this.LayoutManager.IsLoading = wasLoading;
+            }
         }
 
         public Rect Bounds
