@@ -32,6 +32,7 @@ namespace ZENRITIX.CoreModules.Scripting.Facades
             {
                 using (var controller = new Data.Controllers.ShapeController())
                 {
+                    value = value.InvertY();
                     this.PinShape.Position = new SharpDX.Vector2((float)value.X, (float)value.Y);
                     this.PinShape.Marker.X = value.X;
                     this.PinShape.Marker.Y = value.Y;
