@@ -100,6 +100,8 @@ namespace ZENRITIX.CoreModules.Scripting.Facades
                     scanController.AddScanLayer(scanLayer);
 
                     Texture2DBase baseLayer = Texture2D.New(layoutManager.Renderer.GraphicsDevice, (int)this.scan.DataWidth, (int)this.scan.DataHeight, PixelFormat.R32.Float, TextureFlags.ShaderResource, usage: SharpDX.Direct3D11.ResourceUsage.Default);
+                    try
+                    {
                     baseLayer.SetData<float>(data);
                     this.WriteTextureDataToFile(layoutManager.Renderer.ZipWriter, this.scan, scanLayer.GateName, 0, baseLayer);
 
@@ -111,12 +113,16 @@ namespace ZENRITIX.CoreModules.Scripting.Facades
                         if (baseLayer != null)
                             baseLayer.Dispose();
 
-                        this.WriteTextureDataToFile(layoutManager.Renderer.ZipWriter, this.scan, scanLayer.GateName, mipLevel, newMip);
-
                         baseLayer = newMip;
-                    }
 
-                    baseLayer.Dispose();
+                        this.WriteTextureDataToFile(layoutManager.Renderer.ZipWriter, this.scan, scanLayer.GateName, mipLevel, newMip);
+                    }
+                    }
+                    finally
+                    {
+                        if (baseLayer != null)
+                            baseLayer.Dispose();
+                    }
                 }
 
             }
