@@ -148,5 +148,34 @@ namespace ZENRITIX.Importers.Tests
 
 			Assert.Empty(tank.Plates);
 		}
+
+		[Fact]
+		public void AutoTiler_RepeatsAfterTheGivenNumberOfScans_WhenEachScanIsSplitIntoSegments()
+		{
+			// Three files of two segments each (as CSV and RScanScorpion imports split long scans),
+			// tiled horizontally two scans a row: the second scan sits beside the first, the third starts the next row.
+			var result = new ImportResult { Inspection = inspection, Layout = layout };
+			using (var scans = new ScanController())
+			using (var layouts = new LayoutController())
+				for (int file = 0; file < 3; file++)
+					for (int segment = 0; segment < 2; segment++)
+					{
+						var scan = new Scan { FileId = Guid.NewGuid(), InspectionId = inspection.Id, Name = "File " + file + "_" + segment, SourceType = Scan.CScanSource, LastWriteTime = new DateTime(2024, 5, 1), Width = 100, Height = 50 };
+						scans.AddScan(scan);
+						var item = new ScanLayoutInfo { LayoutId = layout.Id, ScanId = scan.Id, FileId = scan.FileId, ScaleX = 100, ScaleY = 50, SourceType = scan.SourceType, ScanLastWriteTime = scan.LastWriteTime, SegmentCount = 2, SegmentIndex = segment };
+						layouts.AddScanLayoutInfo(item);
+						item.Scan = scan;
+						result.LayoutItems.Add(item);
+					}
+			var options = new ImportOptions { AutoTile = true, Orientation = "Horizontal", TileRepeat = true, RepeatCount = 2 };
+
+			AutoTiler.TileScans(options, result);
+
+			List<System.Windows.Point> positions;
+			using (var controller = new LayoutController())
+				positions = controller.ListScanLayoutInfos(layout).OrderBy(i => i.Id).Select(i => i.Position).ToList();
+			Assert.Equal(new[] { 50.0, 50, 150, 150, 50, 50 }, positions.Select(p => p.X));
+			Assert.Equal(new[] { -25.0, -75, -25, -75, -125, -175 }, positions.Select(p => p.Y));
+		}
 	}
 }

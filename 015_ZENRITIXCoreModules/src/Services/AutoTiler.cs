@@ -112,7 +112,8 @@ namespace ZENRITIX.CoreModules.Services
 
                     scanLayoutInfo.Position = new Point(scanLayoutInfo.Position.X + options.ImportOffset.X,
                                                         scanLayoutInfo.Position.Y + options.ImportOffset.Y);
-                    if (scanLayoutInfo.SegmentIndex == 0)
+                    if (scanLayoutInfo.SegmentCount <= 1 ||
+                        scanLayoutInfo.SegmentIndex == scanLayoutInfo.SegmentCount - 1)
                     {
                         ++k;
                     }
