@@ -22,7 +22,14 @@ namespace ZENRITIX.CoreModules.Services.Exporters
             this.inspection = inspection;
             if (File.Exists(path))
             {
-                File.Delete(path);
+                try
+                {
+                    File.Delete(path);
+                }
+                catch (Exception)
+                {
+                    // a file that cannot be replaced is reported by the export below
+                }
             }
 
             windowManagerService = ServiceManager.GetService<IWindowManagerService>();
