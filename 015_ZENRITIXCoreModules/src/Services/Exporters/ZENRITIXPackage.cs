@@ -119,7 +119,8 @@ namespace ZENRITIX.CoreModules.Services.Exporters
       Uri uri = new Uri(uriString, UriKind.Relative);
       PackagePart part = package.GetPart(uri);
       XmlSerializer serializer = new XmlSerializer(typeof(T));
-      return (T)serializer.Deserialize(part.GetStream());
+      using (Stream s = part.GetStream())
+        return (T)serializer.Deserialize(s);
     }
 
     public List<T> DeserializeListFromPartXML<T>(string sourceUriString, string relationshipType)
@@ -134,7 +135,8 @@ namespace ZENRITIX.CoreModules.Services.Exporters
         {
           PackagePart part = package.GetPart(pr.TargetUri);
           XmlSerializer serializer = new XmlSerializer(typeof(T));
-          objects.Add((T)serializer.Deserialize(part.GetStream()));
+          using (Stream s = part.GetStream())
+            objects.Add((T)serializer.Deserialize(s));
         }
       return objects;
     }
@@ -155,7 +157,8 @@ namespace ZENRITIX.CoreModules.Services.Exporters
       {
         dst.Write(src, 0, src.Length);
         dst.Seek(0, SeekOrigin.Begin);
-        dst.CopyTo(part.GetStream());
+        using (Stream ps = part.GetStream())
+          dst.CopyTo(ps);
       }
 
       return part;
@@ -166,7 +169,8 @@ namespace ZENRITIX.CoreModules.Services.Exporters
       Uri uri = new Uri(uriString, UriKind.Relative);
       PackagePart part = package.CreatePart(uri, "binary/zenritix", CompressionOption.NotCompressed);
       using (FileStream fs = File.OpenRead(path))
-        fs.CopyTo(part.GetStream());
+      using (Stream ps = part.GetStream())
+        fs.CopyTo(ps);
       return part;
     }
 
@@ -183,7 +187,8 @@ namespace ZENRITIX.CoreModules.Services.Exporters
       {
         fs.CopyTo(ms);
         ms.Seek(0, SeekOrigin.Begin);
-        ms.CopyTo(part.GetStream());
+        using (Stream ps = part.GetStream())
+          ms.CopyTo(ps);
       }
 
       Uri dataUri = new Uri(dataUriString, UriKind.Relative);
@@ -197,7 +202,8 @@ namespace ZENRITIX.CoreModules.Services.Exporters
       {
         fs.CopyTo(ms);
         ms.Seek(0, SeekOrigin.Begin);
-        ms.CopyTo(dataPart.GetStream());
+        using (Stream ps = dataPart.GetStream())
+          ms.CopyTo(ps);
       }
 
       return new PackagePart[] { part, dataPart };
@@ -207,7 +213,7 @@ namespace ZENRITIX.CoreModules.Services.Exporters
     {
       Uri uri = new Uri(uriString, UriKind.Relative);
       using (Stream s = package.GetPart(uri).GetStream())
-      using (FileStream fs = File.OpenWrite(path))
+      using (FileStream fs = File.Create(path))
         s.CopyTo(fs);
     }
 
@@ -215,7 +221,7 @@ namespace ZENRITIX.CoreModules.Services.Exporters
     {
       Uri uri = new Uri(uriString, UriKind.Relative);
       using (Stream s = package.GetPart(uri).GetStream())
-      using (FileStream fs = File.OpenWrite(path))
+      using (FileStream fs = File.Create(path))
         s.CopyTo(fs);
     }
 
@@ -223,7 +229,7 @@ namespace ZENRITIX.CoreModules.Services.Exporters
     {
       Uri uri = new Uri(uriString, UriKind.Relative);
       using (Stream s = package.GetPart(uri).GetStream())
-      using (FileStream fs = File.OpenWrite(path))
+      using (FileStream fs = File.Create(path))
         s.CopyTo(fs);
     }
 
@@ -235,7 +241,7 @@ namespace ZENRITIX.CoreModules.Services.Exporters
       if (prcASCAN != null)
       {
         using (Stream s = package.GetPart(prcASCAN.TargetUri).GetStream())
-        using (FileStream fs = File.OpenWrite(path))
+        using (FileStream fs = File.Create(path))
           s.CopyTo(fs);
       }
       else
@@ -247,7 +253,7 @@ namespace ZENRITIX.CoreModules.Services.Exporters
       if (prcASCANDATA != null)
       {
         using (Stream s = package.GetPart(prcASCANDATA.TargetUri).GetStream())
-        using (FileStream fs = File.OpenWrite(path + "_DATA"))
+        using (FileStream fs = File.Create(path + "_DATA"))
           s.CopyTo(fs);
       }
       else
@@ -268,7 +274,8 @@ namespace ZENRITIX.CoreModules.Services.Exporters
       {
         fs.CopyTo(ms);
         ms.Seek(0, SeekOrigin.Begin);
-        ms.CopyTo(part.GetStream());
+        using (Stream ps = part.GetStream())
+          ms.CopyTo(ps);
       }
       return part;
     }
@@ -284,7 +291,8 @@ namespace ZENRITIX.CoreModules.Services.Exporters
       {
         fs.CopyTo(ms);
         ms.Seek(0, SeekOrigin.Begin);
-        ms.CopyTo(part.GetStream());
+        using (Stream ps = part.GetStream())
+          ms.CopyTo(ps);
       }
       return part;
     }
