@@ -50,6 +50,8 @@ namespace ZENRITIX.CoreModules.Services
 
         public async void ImportData(Inspection inspection, Layout layout)
         {
+            try
+            {
             ServiceManager.GetService<IEventAggregator>().GetEvent<ImportStartedEvent>().Publish(
                 new ImportStartedEventArgs(inspection, layout));
 
@@ -169,6 +171,11 @@ namespace ZENRITIX.CoreModules.Services
                 }
             }
             activeDataWizardDialogViewModel.ImportCompleted = true;
+            }
+            catch (Exception ex)
+            {
+                ServiceManager.GetService<IWindowManagerService>().ShowException(ex, true);
+            }
         }
 
         private LayerViewBinding FindViewLayerBinding(ScanGroup scanGroup, string layerName)
