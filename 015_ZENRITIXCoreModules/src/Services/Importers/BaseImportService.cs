@@ -195,7 +195,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
                         for (int x = 0; x < dataWidth; x++)
                         {
                             writer.Write(reader.ReadSingle());
-                            if (reader.BaseStream.Position != reader.BaseStream.Length - 1)
+                            if (reader.BaseStream.Position != reader.BaseStream.Length)
                             {
                                 writer.Write(",");
                             }
