@@ -77,7 +77,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
                     ImportFile(inspection, layout, options, customOptions, filePath, renderer, result);
 
                     // Publish progress event
-                    double progress = ((double)count) / (double)filePaths.Length;
+                    double progress = ((double)(count + 1)) / (double)filePaths.Length;
                     ServiceManager.GetService<IEventAggregator>().GetEvent<ImportProgressEvent>().Publish(new ProgressEventArgs(progress));
                     count++;
 
@@ -203,6 +203,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
                                 scanTexture = mipTexture;
                             }
 
+                            scanTexture.Dispose();
                             imageTexture.Dispose();
 
                             result.ImportedScans.Add(scan);
