@@ -181,6 +181,8 @@ namespace ZENRITIX.CoreModules.Services.Importers
                     var attachments = package.DeserializeListFromPartXML<Attachment>(parentUri, "attachment");
                     foreach (var attachment in attachments)
                     {
+                        try
+                        {
                         windowManagerService.WaitOutputWriteln(String.Format("Importing attachment '{0}'", attachment.Name));
                         var origId = attachment.Id;
                         attachment.ParentId = parentId;
@@ -189,12 +191,18 @@ namespace ZENRITIX.CoreModules.Services.Importers
                         attachment.Id = 0;               
                         controller.AddAttachment(attachment);
                         idMapper.MapID(ObjectType.Attachment, origId, attachment.Id);
+                        }
+                        catch (Exception e)
+                        {
+                            windowManagerService.WaitOutputWriteln(String.Format("Unable to import attachment '{0}' : {1}", attachment.Name, e.Message));
+                        }
                     }            
                 }
             }
             catch (Exception e)
             {
                 // We don't want attachment errors to halt the import
+                windowManagerService.WaitOutputWriteln(String.Format("Unable to import attachments '{0}'", e.Message));
             }
         }
 
@@ -230,6 +238,8 @@ namespace ZENRITIX.CoreModules.Services.Importers
                     var userSettings = package.DeserializeListFromPartXML<UserSetting>(parentUri, "config");
                     foreach (var userSetting in userSettings)
                     {
+                        try
+                        {
                         if (userSetting.Name.StartsWith("LayoutView"))
                         {
                             this.RemapLayoutViewSetting(userSetting);
@@ -251,12 +261,18 @@ namespace ZENRITIX.CoreModules.Services.Importers
                         }
 
                         controller.AddUserSetting(userSetting);                        
+                        }
+                        catch (Exception e)
+                        {
+                            windowManagerService.WaitOutputWriteln(String.Format("Unable to import user setting '{0}' : {1}", userSetting.Name, e.Message));
+                        }
                     }
                 }
             }
             catch (Exception e)
             {
                 // Ignore errors as we dont want this to break things.
+                windowManagerService.WaitOutputWriteln(String.Format("Unable to import user settings '{0}'", e.Message));
             }
         }
 
