@@ -111,8 +111,8 @@ namespace ZENRITIX.CoreModules.Services.Importers
     public RenderTarget2D GenerateImageMip(RenderTarget2D sourceTexture)
     {
       // Generates a 1 mip level 8bit texture (same format as input data)
-      int sWidth = sourceTexture.Width / 2;
-      int sHeight = sourceTexture.Height / 2;
+      int sWidth = sourceTexture.Width >= 2 ? sourceTexture.Width / 2 : 1;
+      int sHeight = sourceTexture.Height >= 2 ? sourceTexture.Height / 2 : 1;
       RenderTarget2D lodTexture = RenderTarget2D.New(GraphicsDevice, sWidth, sHeight, SharpDX.Toolkit.Graphics.PixelFormat.R8G8B8A8.UNorm, TextureFlags.RenderTarget | TextureFlags.ShaderResource, 1);
       GraphicsDevice.SetRenderTargets(lodTexture);
       GraphicsDevice.SetViewport(new ViewportF(0, 0, sWidth, sHeight));
@@ -129,6 +129,32 @@ namespace ZENRITIX.CoreModules.Services.Importers
 
     public void Dispose()
     {
+      // Only the default constructor creates resources owned by this instance
+      if (services == null)
+        return;
+
+      var ownService = services.GetService(typeof(IGraphicsDeviceService)) as ToolkitGraphicsDeviceService;
+      if (ownService != null)
+      {
+        ownService.DeviceReset -= graphicsDeviceService_DeviceReset;
+        ownService.DeviceLost -= graphicsDeviceService_DeviceLost;
+      }
+
+      SharpDX.Utilities.Dispose(ref dataMipEffect);
+      SharpDX.Utilities.Dispose(ref imageMipEffect);
+
+      var disposableContent = contentManager as IDisposable;
+      if (disposableContent != null)
+        disposableContent.Dispose();
+
+      var disposableService = ownService as IDisposable;
+      if (disposableService != null)
+        disposableService.Dispose();
+
+      if (graphicsDeviceService == ownService)
+        graphicsDeviceService = null;
+
+      services = null;
     }
 
   }
