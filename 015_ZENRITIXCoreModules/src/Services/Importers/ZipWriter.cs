@@ -27,7 +27,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
 
         public void Write(float[] textureData, int textureWidth, int textureHeight, string path)
         {
-            using (FileStream fileStream = File.OpenWrite(path))
+            using (FileStream fileStream = File.Create(path))
             {
                 using (GZipStream compressionStream = new GZipStream(fileStream, CompressionLevel.Fastest))
                 {
@@ -50,7 +50,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
 
         public void Write(Texture2DBase texture, string path)
         {
-            using (FileStream fileStream = File.OpenWrite(path))
+            using (FileStream fileStream = File.Create(path))
             {
                 using (GZipStream compressionStream = new GZipStream(fileStream, CompressionLevel.Fastest))
                 {
@@ -80,7 +80,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
 
         public void Write(Texture2D texture, string path)
         {
-            using (FileStream fileStream = File.OpenWrite(path))
+            using (FileStream fileStream = File.Create(path))
             {
                 using (GZipStream compressionStream = new GZipStream(fileStream, CompressionLevel.Fastest))
                 {
