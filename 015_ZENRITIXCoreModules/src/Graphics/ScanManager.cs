@@ -512,8 +512,8 @@ namespace ZENRITIX.CoreModules.Graphics
                 double textureStepY = scan.ScaleY / textureHeight;
 
                 System.Windows.Point textureSampleLocation = new System.Windows.Point(
-                    (int)System.Math.Round(relativePoint.X / textureStepX),
-                    (int)System.Math.Round(relativePoint.Y / textureStepY)
+                    (int)System.Math.Floor(relativePoint.X / textureStepX),
+                    (int)System.Math.Floor(relativePoint.Y / textureStepY)
                     );
 
                 if (scan.Direction == 0)

@@ -250,7 +250,7 @@ namespace ZENRITIX.CoreModules.Services
 
           double scaleX = scan.ScaleX / scan.Texture.Width;
           double scaleY = scan.ScaleY / scan.Texture.Height;
-          Point texel = new Point((int)Math.Round(pointInsideScan.X / scaleX), (int)Math.Round(pointInsideScan.Y / scaleY));
+          Point texel = new Point((int)Math.Floor(pointInsideScan.X / scaleX), (int)Math.Floor(pointInsideScan.Y / scaleY));
 
           if (scan.Direction == 0)
           {
