@@ -105,6 +105,7 @@ namespace ZENRITIX.CoreModules.Services.Properties
                 else
                 {
                     var selection = new ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Selection( shape );
+                    selection.CalculateBounds();
                     LayoutManager.ActionManager.Execute( new ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions.MoveSelectionAction( LayoutManager, selection, selection.WorldBounds.Value, moveX, 0 ), true );
                 }
             }
