@@ -71,7 +71,7 @@ namespace ZENRITIX.CoreModules.Services.Properties
                 if (LayoutManager != null)
                     LayoutManager.ActionManager.Execute(new SetPropertyAction(this, "LabelColor", value.ToSharpDXColor4(), LayoutManager), true);
                 else
-                    LabelColor = value;
+                    areaShape.LabelColor = (SharpDX.Color)value.ToSharpDXColor4();
                 this.RaisePropertyChanged(() => LabelColor);
             }
         }
