@@ -76,7 +76,7 @@ namespace ZENRITIX.CoreModules.Services.Properties
                 {
                     angle = 360 + angle;
                 }
-                else if (angle > 359)
+                else if (angle >= 360)
                 {
                     angle -= 360;
                 }
