@@ -52,7 +52,7 @@ namespace ZENRITIX.CoreModules.Services.Properties {
                     LayoutManager.ActionManager.Execute(new SetPropertyAction(this, "FillColor", value.ToSharpDXColor4(), LayoutManager));
                 }
                 else {
-                    FillColor = value;
+                    Shape.FillColor = (SharpDX.Color)value.ToSharpDXColor4();
                 }
                 RaisePropertyChanged(() => FillColor);
             }
@@ -74,7 +74,7 @@ namespace ZENRITIX.CoreModules.Services.Properties {
                     LayoutManager.ActionManager.Execute(new SetPropertyAction(this, "StrokeColor", value.ToSharpDXColor4(), LayoutManager));
                 }
                 else {
-                    StrokeColor = value;
+                    Shape.StrokeColor = (SharpDX.Color)value.ToSharpDXColor4();
                 }
                 RaisePropertyChanged(() => StrokeColor);
             }
@@ -95,7 +95,7 @@ namespace ZENRITIX.CoreModules.Services.Properties {
                     LayoutManager.ActionManager.Execute(new SetPropertyAction(this, "StrokeWidth", value, LayoutManager));
                 }
                 else {
-                    StrokeWidth = value;
+                    Shape.StrokeWidth = value;
                 }
                 RaisePropertyChanged(() => StrokeWidth);
             }
@@ -113,7 +113,7 @@ namespace ZENRITIX.CoreModules.Services.Properties {
                     LayoutManager.ActionManager.Execute(new SetPropertyAction(this, "StrokeRenderingMode", value, LayoutManager));
                 }
                 else {
-                    StrokeRenderingMode = value;
+                    Shape.StrokeRenderingMode = value;
                 }
                 RaisePropertyChanged(() => StrokeRenderingMode);
             }
