@@ -128,7 +128,7 @@ namespace ZENRITIX.CoreModules.Services
                             {
                                 string safeScanLayerName = ViewNameHelper.MakeSafeName(scanLayer.GateName);
 
-                                if (layerName.StartsWith(safeScanLayerName))
+                                if (layerName.StartsWith(safeScanLayerName + ":"))
                                 {
                                     string[] layerSplit = layerName.Split(':');
                                     ViewLayer viewLayer = new ViewLayer()
@@ -216,6 +216,7 @@ namespace ZENRITIX.CoreModules.Services
         {
             using (LayoutController layoutController = new LayoutController())
             {
+                scanGroups.Clear();
                 scanGroups.AddRange(layoutController.ListScanGroups(layout));
             }
             groupIndex = scanGroups.Count;
