@@ -99,6 +99,7 @@ namespace ZENRITIX.CoreModules.Services
         {
           var dy = newValue - scanLayoutInfo.PositionY;
           Selection selection = new Selection(scanLayoutInfo);
+          selection.CalculateBounds();
           LayoutManager.ActionManager.Execute(new MoveSelectionAction(LayoutManager, selection, selection.WorldBounds.Value, 0, -dy));
         }
       }
