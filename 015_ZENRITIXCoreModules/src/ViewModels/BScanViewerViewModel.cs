@@ -40,6 +40,7 @@ namespace ZENRITIX.CoreModules.ViewModels
         private Visibility noascanVisibility = Visibility.Collapsed;
         private Dictionary<int, byte[]> ascanData = new Dictionary<int, byte[]>();
         private BScanRenderHelper bscanRenderer = new BScanRenderHelper();
+        private int regenerateVersion;
 
         private StatusBarViewModel StatusBar { get; set; }
         public Brush PinColor { get { return pinColor; } set { Set(() => PinColor, ref pinColor, value); } }
@@ -216,6 +217,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 
         public async void RegenerateBitmap()
         {
+            var version = ++regenerateVersion;
             IsLoadingVisible = true;
             BScanDataResult bscanData = new BScanDataResult();
             await Task.Run(() =>
@@ -223,6 +225,9 @@ namespace ZENRITIX.CoreModules.ViewModels
                 var scans = bscanRenderer.GeneratePrimaryScanList(BScan, layoutManager.Renderer);
                 bscanData = bscanRenderer.RegenerateBitmapData(BScan, scans);
             });
+
+            if (version != regenerateVersion)
+                return;
 
             if (bscanData.NoData)
             {

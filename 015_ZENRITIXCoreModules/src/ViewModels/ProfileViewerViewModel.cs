@@ -262,10 +262,13 @@ namespace ZENRITIX.CoreModules.ViewModels
 			set { Set(() => IsLoadingVisible, ref isLoadingVisible, value); }
 		}
 
+		private int regenerateVersion;
+
 		public async void RegenerateBitmap()
 		{
 			if (sectionShape.IsActiveInView(layoutManager.Renderer.ActiveView))
 			{
+				var version = ++regenerateVersion;
 				IsLoadingVisible = true;
 				Vector2 start = new Vector2((float)bscan.StartX, (float)bscan.StartY);
 				Vector2 end = new Vector2((float)bscan.EndX, (float)bscan.EndY);
@@ -273,15 +276,20 @@ namespace ZENRITIX.CoreModules.ViewModels
 
 				UpdateRulers(length);
 
+				WriteableBitmap image;
 				try
 				{
-					BScanImage = await profileRenderer.GenerateBitmap(BSCAN_HEIGHT, BScan, layoutManager.Renderer, false);
+					image = await profileRenderer.GenerateBitmap(BSCAN_HEIGHT, BScan, layoutManager.Renderer, false);
 				}
 				catch(Exception)
 				{
-					BScanImage = null;
+					image = null;
 				}
 
+				if (version != regenerateVersion)
+					return;
+
+				BScanImage = image;
 				IsLoadingVisible = false;
 			}
 			else
