@@ -138,6 +138,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
             }
 
             OverrideMeasurementType = SelectedView.OverrideCalculatedUnits;
+            SelectedMeasurementType = OverrideMeasurementType ? FindMeasurementTypeById(SelectedView.MeasurementTypeUnits) : null;
             MinimumDataPoint = SelectedView.MinimumDataPoint;
             MaximumDataPoint = SelectedView.MaximumDataPoint;
 
@@ -179,13 +180,14 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
             {
 
                 List<ViewLayer> newViewLayers = new List<ViewLayer>();
+                List<ViewLayer> existingViewLayers = controller.ListViewLayers(SelectedView);
                 foreach (DataSourceItem item in this.DataSourceItems)
                 {
                     //Check to see if we already have this one in the database,
                     //if we do, we delete it and recreate all the associated gates.
                     if (item.IsSelected)
                     {
-                        ViewLayer oldViewLayer = controller.GetViewLayer(SelectedView.Id, item.ScanGroupId);
+                        ViewLayer oldViewLayer = existingViewLayers.FirstOrDefault(l => l.ScanGroupId == item.ScanGroupId && l.GateName == item.Source);
                         ViewLayer newViewLayer = new ViewLayer()
                         {
                             GateName = item.Source,
@@ -199,6 +201,14 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
                         {
                             RemapGateConfigurations(oldViewLayer, newViewLayer);
                             controller.RemoveViewLayer(oldViewLayer);
+                        }
+                    }
+                    else
+                    {
+                        ViewLayer deselectedViewLayer = existingViewLayers.FirstOrDefault(l => l.ScanGroupId == item.ScanGroupId && l.GateName == item.Source);
+                        if (deselectedViewLayer != null)
+                        {
+                            controller.RemoveViewLayer(deselectedViewLayer);
                         }
                     }
                 }
@@ -243,7 +253,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
         {
             if (viewLayers.Count > 0)
             {
-                MeasurementDataTypeUnits units = MeasurementDataTypeHelper.GetUnitsForMeasurementType((MeasurementDataType)viewLayers[0].MeasurementType);
+                MeasurementDataTypeUnits units = MeasurementDataTypeHelper.GetUnitsForMeasurementType((MeasurementDataType)(viewLayers.FirstOrDefault(l => l.GateName != "Image") ?? viewLayers[0]).MeasurementType);
                 foreach (ViewLayer viewLayer in viewLayers)
                 {
                         if (viewLayer.GateName != "Image")
