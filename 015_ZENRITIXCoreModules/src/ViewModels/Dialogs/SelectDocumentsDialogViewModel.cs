@@ -4,6 +4,7 @@ using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;
 using Milabex.WPF.Core;
 using Milabex.WPF.Services;
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
@@ -55,7 +56,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
                 foreach(var doc in controller.ListDocumentsForInspectionAndSubFolders(inspection))
                 {
                     ProcessStartInfo info = new ProcessStartInfo(fileManager.CopyDocumentToTemp(doc.FileId, doc.Name));
-                    if (info != null && info.Verbs.Contains("Printto"))
+                    if (info != null && info.Verbs.Contains("Printto", StringComparer.OrdinalIgnoreCase))
                     {
                         this.PrintableDocuments.Add(new ManagedDocumentWrapper(doc));
                     }

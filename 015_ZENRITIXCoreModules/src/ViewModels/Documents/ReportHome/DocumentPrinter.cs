@@ -22,7 +22,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.ReportHome
                 {
                     var info = new ProcessStartInfo(fileManager.CopyDocumentToTemp(document.FileId, document.Name));
 
-                    if (info != null && info.Verbs.Contains("Printto"))
+                    if (info != null && info.Verbs.Contains("Printto", StringComparer.OrdinalIgnoreCase))
                     {
                         info.Verb = "Printto";
                         info.Arguments = "\"" + (printerName ?? string.Empty).Replace("\"", string.Empty) + "\"";
