@@ -384,7 +384,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards
                     if (SelectedLayout != null && CreateNewLayout == false)
                     {
                         LayoutOptionsVisible = true;
-                        AllowCustomOrigin = true;
+                        AllowCustomOrigin = SelectedImporter == null || SelectedImporter.AllowCustomOrigin;
                         defaultLayout = SelectedLayout;
                         CheckCustomOrigin();
                     } else
