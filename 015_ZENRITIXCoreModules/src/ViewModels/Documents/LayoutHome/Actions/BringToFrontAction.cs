@@ -31,6 +31,9 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
 
             foreach (var shape in LayoutManager.Renderer.ShapeManager.ListShapes(true))
                 this.storedZIndex[shape] = shape.ZIndex;
+
+            foreach (var scan in LayoutManager.Renderer.ScanManager.ListScans())
+                this.storedZIndex[scan] = scan.ZIndex;
         }
 
         protected override void ExecuteCore()
@@ -85,7 +88,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
             if (gs != null)
             {
                 foreach (var child in gs.GroupedItems.OrderByDescending(g => g.ZIndex))
-                    this.BringShapeForwardOne(child as IShape);
+                    if (child is IShape)
+                        this.BringShapeForwardOne(child as IShape);
             }
             else
                 LayoutManager.Renderer.ShapeManager.ForwardOne(shape as IShape);
