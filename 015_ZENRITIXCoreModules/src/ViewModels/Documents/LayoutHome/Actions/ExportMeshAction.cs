@@ -20,19 +20,21 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
 
         protected override void ExecuteCore()
         {
-            System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog();
-            dialog.Filter = "Mesh Document (*.mesh)| *.mesh";
-            dialog.CheckFileExists = false;
-            dialog.CheckPathExists = true;
-            dialog.OverwritePrompt = true;
-            dialog.AddExtension = true;
-            dialog.ValidateNames = true;
-
-            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            using (System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog())
             {
-                using (var stream = File.Create(dialog.FileName))
+                dialog.Filter = "Mesh Document (*.mesh)| *.mesh";
+                dialog.CheckFileExists = false;
+                dialog.CheckPathExists = true;
+                dialog.OverwritePrompt = true;
+                dialog.AddExtension = true;
+                dialog.ValidateNames = true;
+
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    MeshWriter.Write(stream, shape);
+                    using (var stream = File.Create(dialog.FileName))
+                    {
+                        MeshWriter.Write(stream, shape);
+                    }
                 }
             }
         }

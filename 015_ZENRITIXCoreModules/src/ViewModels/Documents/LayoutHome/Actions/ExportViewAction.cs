@@ -76,17 +76,19 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
 
         private void SaveToFile(RenderTarget2D renderTarget)
         {
-            SaveFileDialog sfd = new SaveFileDialog();
-            sfd.Filter = "PNG Image (*.png)| *.png";
-            sfd.CheckFileExists = false;
-            sfd.CheckPathExists = true;
-            sfd.OverwritePrompt = true;
-            sfd.AddExtension = true;
-            sfd.ValidateNames = true;
-
-            if (sfd.ShowDialog() == DialogResult.OK)
+            using (SaveFileDialog sfd = new SaveFileDialog())
             {
-                renderTarget.Save(sfd.FileName, ImageFileType.Png);
+                sfd.Filter = "PNG Image (*.png)| *.png";
+                sfd.CheckFileExists = false;
+                sfd.CheckPathExists = true;
+                sfd.OverwritePrompt = true;
+                sfd.AddExtension = true;
+                sfd.ValidateNames = true;
+
+                if (sfd.ShowDialog() == DialogResult.OK)
+                {
+                    renderTarget.Save(sfd.FileName, ImageFileType.Png);
+                }
             }
         }
 

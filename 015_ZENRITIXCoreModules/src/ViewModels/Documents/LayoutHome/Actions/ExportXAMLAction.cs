@@ -21,19 +21,21 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
 
         protected override void ExecuteCore()
         {
-            SaveFileDialog sfd = new SaveFileDialog();
-            sfd.Filter = "XAML Document (*.xaml)| *.xaml";
-            sfd.CheckFileExists = false;
-            sfd.CheckPathExists = true;
-            sfd.OverwritePrompt = true;
-            sfd.AddExtension = true;
-            sfd.ValidateNames = true;
-
-            if (sfd.ShowDialog() == DialogResult.OK)
+            using (SaveFileDialog sfd = new SaveFileDialog())
             {
-                using (Stream s = File.Create(sfd.FileName))
-                    XamlWriter.Write(s, shape);
+                sfd.Filter = "XAML Document (*.xaml)| *.xaml";
+                sfd.CheckFileExists = false;
+                sfd.CheckPathExists = true;
+                sfd.OverwritePrompt = true;
+                sfd.AddExtension = true;
+                sfd.ValidateNames = true;
 
+                if (sfd.ShowDialog() == DialogResult.OK)
+                {
+                    using (Stream s = File.Create(sfd.FileName))
+                        XamlWriter.Write(s, shape);
+
+                }
             }
         }
 

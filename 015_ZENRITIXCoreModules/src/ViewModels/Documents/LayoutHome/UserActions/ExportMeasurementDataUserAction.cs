@@ -189,17 +189,18 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 		/// Gets the export filename via a save dialog
 		/// </summary>
 		string GetExportFilename() {
-			System.Windows.Forms.SaveFileDialog sf = new System.Windows.Forms.SaveFileDialog();
-			sf.Filter = "Comma Separated Value (*.csv)| *.csv";
-			sf.CheckFileExists = false;
-			sf.CheckPathExists = true;
-			sf.OverwritePrompt = true;
-			sf.AddExtension = true;
-			sf.ValidateNames = true;
-			if (sf.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
-				return sf.FileName;
-			} else {
-				return null;
+			using (System.Windows.Forms.SaveFileDialog sf = new System.Windows.Forms.SaveFileDialog()) {
+				sf.Filter = "Comma Separated Value (*.csv)| *.csv";
+				sf.CheckFileExists = false;
+				sf.CheckPathExists = true;
+				sf.OverwritePrompt = true;
+				sf.AddExtension = true;
+				sf.ValidateNames = true;
+				if (sf.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
+					return sf.FileName;
+				} else {
+					return null;
+				}
 			}
 		}
 
