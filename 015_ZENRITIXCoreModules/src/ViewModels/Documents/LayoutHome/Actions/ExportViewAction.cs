@@ -47,6 +47,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
             LayoutManager.Renderer.DisplayZoom = (1.0 / scaleFactor);
             LayoutManager.Renderer.Render(viewBounds, renderTarget, 0, Vector2.Zero, true);
 
+            try
+            {
             switch (exportTarget)
             {
                 case ExportTarget.Clipboard:
@@ -57,12 +59,16 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
                     break;
             }
 
+            }
+            finally
+            {
             renderTarget.Dispose();
 
             LayoutManager.Renderer.Resize((int)stSize.Width, (int)stSize.Height);
             LayoutManager.Renderer.DisplayCenter = stCenter;
             LayoutManager.Renderer.DisplayZoom = stZoom;
             LayoutManager.Settings.InvertBackground = stInvertBackground;
+            }
         }
 
         private void CopyToClipboard(RenderTarget2D renderTarget)
