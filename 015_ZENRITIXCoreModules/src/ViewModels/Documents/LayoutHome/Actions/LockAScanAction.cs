@@ -59,6 +59,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
 
                     var highestScanInSelection = this.LayoutManager.Renderer.ScanManager.GetPrimaryScanAtPoint(worldPos.X, worldPos.Y, (BlendMode)this.LayoutManager.Renderer.ActiveView.CompositionMode, out position, out positionInfo);
 
+                    if (highestScanInSelection == null)
+                    {
+                        return;
+                    }
+
                     this.LayoutManager.Renderer.AscanLocationShape.Position = selectUserAction.ContextMenuWorldSelectPoint.ToVector2();
                     this.LayoutManager.Renderer.AddShape(this.LayoutManager.Renderer.AscanLocationShape, false);
 
