@@ -9,6 +9,7 @@ using Milabex.WPF.Services;
 using ZENRITIX.Core.WPF;
 using Milabex.WPF.Core;
 using System.Linq;
+using System.Globalization;
 using System.Windows;
 using ZENRITIX.Data.Model;
 using ZENRITIX.Data.Controllers;
@@ -35,8 +36,9 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
                 {
                     ProcessQuickActionCommands(dialog.QuickActionCommandText);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    System.Windows.MessageBox.Show(ex.Message, this.Name, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
         }
@@ -54,7 +56,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
 
         private void ProcessQuickActionCommand(string commandText)
         {
-            string[] commandParameters = commandText.Trim().Split(' ');
+            string[] commandParameters = commandText.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (commandParameters.Length == 0)
                 return;
 
@@ -107,8 +109,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
         {
             if (parameters.Length == 2)
             {
-                double moveH = Double.Parse(parameters[0]);
-                double moveV = Double.Parse(parameters[1]);
+                double moveH = Double.Parse(parameters[0], CultureInfo.InvariantCulture);
+                double moveV = Double.Parse(parameters[1], CultureInfo.InvariantCulture);
                 this.LayoutManager.ActionManager.Execute(new MoveSelectionAction(this.LayoutManager, selection, selection.WorldBounds.Value, moveH, moveV));
             }
         }
@@ -130,13 +132,13 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
 
         private void SetSelectionRotation(string[] paramaters)
         {
-            double rotation = Double.Parse(paramaters[0]);
+            double rotation = Double.Parse(paramaters[0], CultureInfo.InvariantCulture);
             this.LayoutManager.ActionManager.Execute(new SetSelectionRotationAction(this.LayoutManager, selection, rotation));
         }
 
         private void AddSelectionRotation(string[] paramaters)
         {
-            double rotation = Double.Parse(paramaters[0]);
+            double rotation = Double.Parse(paramaters[0], CultureInfo.InvariantCulture);
             this.LayoutManager.ActionManager.Execute(new AddSelectionRotationAction(this.LayoutManager, selection, rotation, selection.WorldBounds.Value.GetCenter()));
         }
 
@@ -144,8 +146,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
         {
             if (parameters.Length == 2)
             {
-                double x = Double.Parse(parameters[0]);
-                double y = Double.Parse(parameters[1]);
+                double x = Double.Parse(parameters[0], CultureInfo.InvariantCulture);
+                double y = Double.Parse(parameters[1], CultureInfo.InvariantCulture);
                 this.LayoutManager.ActionManager.Execute(new CenterDisplayAction(this.LayoutManager, new Point(x, -y)));
             }
             else
