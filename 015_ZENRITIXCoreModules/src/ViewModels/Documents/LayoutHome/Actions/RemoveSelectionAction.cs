@@ -195,7 +195,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
         private void AddShape(LayoutController layoutController, ShapeController shapeController, PlateController plateController, GroupController groupController, DocumentController documentController, NoteController noteController, IShape item)
         {
             BaseShape shape = (BaseShape)item;
-            int oldId = shape.Entity.Id;
+            int oldId = shape.Entity != null ? shape.Entity.Id : 0;
 
             LayoutManager.Renderer.AddShape(shape, false);
 
@@ -216,6 +216,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
                         shapeController.AddBScan(shape.Entity as BScan);
                         break;
                     case ObjectType.Shape:
+                    case ObjectType.SightDraw:
                         shapeController.AddShape(shape.Entity as Shape);
                         break;
                     case ObjectType.Measurement:
@@ -244,10 +245,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
                 }
             }
 
-            if (shape is IHasAttachments)
+            if (shape.Entity != null && shape is IHasAttachments)
                 RestoreAttachments(documentController, oldId, shape.Entity.Id);
 
-            RestoreNotes(noteController, oldId, shape.Entity.Id);
+            if (shape.Entity != null)
+                RestoreNotes(noteController, oldId, shape.Entity.Id);
         }
 
         private void RestoreAttachments(DocumentController documentController, int oldId, int newId)
@@ -284,7 +286,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
             LayoutManager.Renderer.ScanManager.AddScanLayoutInfo(scanLayoutInfo);
 
             if (scanLayoutInfo.LinkedShape != null)
-                LayoutManager.Renderer.ShapeManager.AddShape(scanLayoutInfo.LinkedShape, false);
+            {
+                using (DocumentController documentController = new DocumentController())
+                using (NoteController noteController = new NoteController())
+                    AddShape(layoutController, shapeController, plateController, groupController, documentController, noteController, scanLayoutInfo.LinkedShape);
+            }
         }
 
         protected async override void UnExecuteCore()
