@@ -83,7 +83,12 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
             }
 
             foreach (IGroupable child in (shape as GroupShape).GroupedItems.OrderBy((g) => { return g.ZIndex; }))
-                SendShapeBackOne(child as IShape);
+            {
+                if (child is IShape)
+                    SendShapeBackOne(child as IShape);
+                else
+                    LayoutManager.Renderer.ScanManager.BackOne(child as ScanLayoutInfo);
+            }
         }
 
         private void SendShapeToBack(IShape shape)
