@@ -45,6 +45,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
         protected override void ExecuteCore()
         {
             Stack(tileDirection);
+            this.selection.CalculateBounds();
+            this.finalBounds = this.selection.WorldBounds.Value;
             NotifySelectionModified(selection);
             this.LayoutManager.ForceDraw();
             this.RecalculateShapeContent(selection, initialBounds, finalBounds);
