@@ -95,8 +95,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
                     sizeXLabel.Width = 80;
                     sizeYLabel.Width = 80;
 
-                    sizeXLabel.Content = string.Format("W: {0}", Math.Round(activeMeasurementUnit.ToSmallUnitFromMM(size.Value.Width), 2));
-                    sizeYLabel.Content = string.Format("H: {0}", Math.Round(activeMeasurementUnit.ToSmallUnitFromMM(size.Value.Height), 2));
+                    if (activeMeasurementUnit != null)
+                    {
+                        sizeXLabel.Content = string.Format("W: {0}", Math.Round(activeMeasurementUnit.ToSmallUnitFromMM(size.Value.Width), 2));
+                        sizeYLabel.Content = string.Format("H: {0}", Math.Round(activeMeasurementUnit.ToSmallUnitFromMM(size.Value.Height), 2));
+                    }
                 }
             }
         }
