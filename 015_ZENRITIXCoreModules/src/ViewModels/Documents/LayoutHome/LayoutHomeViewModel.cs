@@ -1059,7 +1059,6 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
             agg.GetEvent<DocumentItemActivatedEvent>().Unsubscribe(OnDocumentItemActivated);
             agg.GetEvent<DocumentItemDeactivatedEvent>().Unsubscribe(OnDocumentItemDeactivated);
             agg.GetEvent<DocumentItemClosingEvent>().Unsubscribe(OnDocumentItemClosing);  
-            agg.GetEvent<DocumentItemClosedEvent>().Unsubscribe(OnDocumentItemClosed); 
             agg.GetEvent<ShellWindowClosingEvent>().Unsubscribe(OnShellWindowClosing);
             agg.GetEvent<LayoutViewsModifiedEvent>().Unsubscribe(OnLayoutViewsModified);
             agg.GetEvent<LayoutSettingChangedEvent>().Unsubscribe(OnLayoutSettingChanged);
@@ -1330,6 +1329,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
             if(obj.ViewModel == this)
             {
                 GradientData = null;
+                ServiceManager.GetService<IEventAggregator>().GetEvent<DocumentItemClosedEvent>().Unsubscribe(OnDocumentItemClosed);
             }
         }
         /// <summary>
