@@ -83,3 +83,35 @@ namespace ZENRITIX.CoreModules.Tests
         }
     }
 }
+
+namespace ZENRITIX.CoreModules.Tests
+{
+    using Milabex.WPF.Services;
+    using ZENRITIX.Core.Events;
+    using ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome;
+    using ZENRITIX.Data.EF;
+
+    /// <summary>
+    /// The layout editor's selection, filled as a region select fills it (events disabled while adding).
+    /// </summary>
+    public class LayoutSelectionTests
+    {
+        [Fact]
+        public void RegionSelectedItem_MovedAfterwards_MovesTheSelectionBounds()
+        {
+            ServiceManager.AddService(typeof(IEventAggregator), new EventAggregator());
+            var scan = new ScanLayoutInfo { Id = 1, ScanId = 1, ScaleX = 20, ScaleY = 20 };
+            scan.RecalculateBounds();
+            var selection = new Selection();
+
+            selection.DisableEvents();
+            selection.Add(scan);
+            selection.EnableEvents();
+            selection.CalculateBounds();
+
+            scan.Move(100, 0);
+
+            Assert.Equal(scan.WorldBounds, selection.WorldBounds.Value);
+        }
+    }
+}

@@ -130,9 +130,9 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
             selectedItems.Add(obj);
             UpdateState();
 
+            obj.BoundsChanged += ItemBoundsChanged;
             if (eventsEnabled)
             {
-                obj.BoundsChanged += ItemBoundsChanged;
                 CalculateBounds();
             }
         }
@@ -149,7 +149,10 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
 
         private void ItemBoundsChanged(object sender, EventArgs e)
         {
-            CalculateBounds();
+            if (eventsEnabled)
+            {
+                CalculateBounds();
+            }
         }
 
         public void Remove(ISelectable obj)
