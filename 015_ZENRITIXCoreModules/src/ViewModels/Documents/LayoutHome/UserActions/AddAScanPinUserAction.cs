@@ -32,7 +32,10 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
       private void LoadCursor()
       {
          StreamResourceInfo info = System.Windows.Application.GetResourceStream(new Uri("/ZENRITIX.CoreModules;component/Views/Images/Cursors/marker.cur", UriKind.Relative));
-         notePinCursor = new Cursor(info.Stream);
+         using (var stream = info.Stream)
+         {
+            notePinCursor = new Cursor(stream);
+         }
       }
 
       public override void Start()
