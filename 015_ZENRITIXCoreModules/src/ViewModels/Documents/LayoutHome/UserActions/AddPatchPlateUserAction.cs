@@ -43,7 +43,10 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
       {
          LayoutManager.Renderer.DesignShape = null;
          ViewModel.DoSetToolMode("Select");
-         Extensions.Execute(LayoutManager.ActionManager, new AddShapeAction(LayoutManager, patchPlateShape), true);
+         if (patchPlateShape != null && patchPlateShape.Width != 0 && patchPlateShape.Height != 0)
+         {
+            Extensions.Execute(LayoutManager.ActionManager, new AddShapeAction(LayoutManager, patchPlateShape), true);
+         }
       }
 
       public override void MouseDown(MouseButtonEventArgs args)
