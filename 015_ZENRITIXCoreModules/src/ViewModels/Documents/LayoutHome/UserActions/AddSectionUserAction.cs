@@ -126,7 +126,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
           double pixelSize = 1.0f / ViewModel.LayoutManager.Settings.DisplayZoom;
           double deltaX = Math.Abs(section.StartX - worldPosition.X) * pixelSize;
           double deltaY = Math.Abs((-section.StartY) - worldPosition.Y) * pixelSize;
-          if (deltaX > 50)
+          if (deltaX > 50 && deltaX >= deltaY)
             worldPosition.Y = -section.StartY;
           else if (deltaY > 50)
             worldPosition.X = section.StartX;
@@ -154,6 +154,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
     public override void MouseUp(MouseButtonEventArgs args)
     {
       ReleaseMouse(args.Source);
+      if (sectionShape == null)
+        return;
       LayoutManager.Renderer.DesignShape = null;
       sectionShape.CalculateBounds();
 
