@@ -60,7 +60,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
     {
       Uri uri = new Uri("/ZENRITIX.CoreModules;component/Views/Images/Cursors/caret.cur", UriKind.Relative);
       StreamResourceInfo info = Application.GetResourceStream(uri);
-      textEditCursor = new Cursor(info.Stream);
+      using (info.Stream)
+        textEditCursor = new Cursor(info.Stream);
     }
 
     /// <summary>
@@ -105,6 +106,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
       ViewModel.DoSetToolMode("Select");
       caretTimer.Stop();
       textAreaShape.CaretVisible = false;
+      textAreaShape.InEditMode = false;
       ViewModel.ForceDraw();
     }
 
@@ -131,6 +133,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 
       caretTimer.Stop();
       textAreaShape.CaretVisible = false;
+      textAreaShape.InEditMode = false;
       ViewModel.ForceDraw();
     }
 
@@ -295,7 +298,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
 
           case Key.Escape:
             Finish();
-            break;
+            return;
 
           case Key.Tab:
           case Key.Pause:
