@@ -38,6 +38,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 		double currentAngle;
 
 		/// <summary>
+		/// Whether a mouse button has been pressed to begin rotating
+		/// </summary>
+		bool isRotating;
+
+		/// <summary>
 		/// The current selection
 		/// </summary>
 		Selection selection;
@@ -60,8 +65,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 			foreach (ISelectable item in selection.SelectedItems) {
 				if (item is ScanLayoutInfo) {
 					return true;
-				} else if (item is GroupShape) {
-					return (item as GroupShape).Contains<ScanLayoutInfo>();
+				} else if (item is GroupShape && (item as GroupShape).Contains<ScanLayoutInfo>()) {
+					return true;
 				}
 			}
 			return false;
@@ -106,6 +111,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 
 			Vector2 position = new Vector2((float) (snappedMousePosition.X - rotationCenter.X), (float) (snappedMousePosition.Y - rotationCenter.Y));
 			currentAngle = GetAngle(snappedMousePosition, rotationCenter);
+			isRotating = true;
 		}
 
 		/// <summary>
@@ -113,6 +119,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 		/// </summary>
 		/// <param name="args">The mouse event args</param>
 		public override void MouseMove(MouseEventArgs args) {
+
+			//Only rotate once a button has been pressed
+			if (!isRotating) {
+				return;
+			}
 
 			//Block rotating selection if scans are locked
 			if (LayoutManager.Settings.LockScans && SelectionContainsScans()) {
