@@ -68,7 +68,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 				if (item is ScanLayoutInfo) {
 					return true;
 				} else if (item is GroupShape) {
-					return (item as GroupShape).Contains<ScanLayoutInfo>();
+					if ((item as GroupShape).Contains<ScanLayoutInfo>()) return true;
 				}
 			}
 			return false;
