@@ -199,7 +199,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 			totalScaleY *= scaleY;
 
 			//Remember vector as start delta is still the same
-			startDelta = new Vector2(vector.X, vector.Y);
+			startDelta = selection[0] is XAMLShape ? new Vector2((float) (startDelta.X * scale), (float) (startDelta.Y * scale)) : new Vector2(vector.X, vector.Y);
 
 			//Recalculate the selection bounds
 			selection.CalculateBounds();
