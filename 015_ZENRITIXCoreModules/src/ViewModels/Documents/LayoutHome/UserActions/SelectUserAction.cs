@@ -160,14 +160,20 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
                     this.ViewModel.CursorQueryData.AreaYPosition = ViewModel.ActiveMeasurementUnit.ToLargeUnitFromMM(-(worldPos.Y - area.Y));
                     if (area.Area.CalculatedMinimum.HasValue) {
                         this.ViewModel.CursorQueryData.AreaMinValue = ViewModel.ActiveMeasurementUnit.ToSmallUnitFromMM(area.Area.CalculatedMinimum.Value);
+                    } else {
+                        this.ViewModel.CursorQueryData.AreaMinValue = 0;
                     }
 
                     if (area.Area.CalculatedMaximum.HasValue) {
                         this.ViewModel.CursorQueryData.AreaMaxValue = ViewModel.ActiveMeasurementUnit.ToSmallUnitFromMM(area.Area.CalculatedMaximum.Value);
+                    } else {
+                        this.ViewModel.CursorQueryData.AreaMaxValue = 0;
                     }
 
                     if (area.Area.CalculatedAverage.HasValue) {
                         this.ViewModel.CursorQueryData.AreaAvgValue = ViewModel.ActiveMeasurementUnit.ToSmallUnitFromMM(area.Area.CalculatedAverage.Value);
+                    } else {
+                        this.ViewModel.CursorQueryData.AreaAvgValue = 0;
                     }
                 } else {
                     this.ViewModel.CursorQueryData.AreaDataEnabled = false;
@@ -838,7 +844,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
                             try {
                                 var host = ServiceManager.GetService<IScriptHostService>().GetApplicationHost();
                                 (layoutExtension as ZENRITIX.Framework.ScriptExtension<ZENRITIX.Framework.Layout>).Execute(host, new ZENRITIX.Framework.Layout(new LayoutScriptFacade(this.LayoutManager)));
-                            }catch (Exception) {
+                            }catch (Exception ex) {
+                                MessageBox.Show(ex.Message);
                             }
                         })
 
