@@ -44,8 +44,13 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.ReportHome
                                 catch (Exception)
                                 {
                                 }
+                                winword.Dispose();
                             };
                         }
+                    }
+                    else
+                    {
+                        fileManager.RemoveTempDocument(document.FileId);
                     }
                 }
             }
