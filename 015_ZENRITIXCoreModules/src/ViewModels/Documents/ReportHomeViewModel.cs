@@ -17,6 +17,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
+using System.Runtime.InteropServices;
 using System.Windows.Media.Imaging;
 
 namespace ZENRITIX.CoreModules.ViewModels.Documents
@@ -251,14 +252,25 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents
                 this.ReportDocument.RenderToScale(currentPage, graphics, 0, 0, PrintScale);
             }
 
-            this.PageImageSource = Imaging.CreateBitmapSourceFromHBitmap(
-                bitmap.GetHbitmap(),
-                IntPtr.Zero,
-                Int32Rect.Empty,
-                BitmapSizeOptions.FromWidthAndHeight(bitmap.Width, bitmap.Height));
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                this.PageImageSource = Imaging.CreateBitmapSourceFromHBitmap(
+                    hBitmap,
+                    IntPtr.Zero,
+                    Int32Rect.Empty,
+                    BitmapSizeOptions.FromWidthAndHeight(bitmap.Width, bitmap.Height));
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
 
             bitmap.Dispose();
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         #endregion private methods
     }
