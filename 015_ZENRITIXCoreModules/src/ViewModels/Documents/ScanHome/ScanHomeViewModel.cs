@@ -145,6 +145,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.ScanHome
         {
             var eventAggregator = ServiceManager.GetService<IEventAggregator>();
             eventAggregator.GetEvent<PropertyEditorPropertyChangedEvent>().Unsubscribe(OnPropertyEditorItemChanged);
+            eventAggregator.GetEvent<DocumentItemOpenedEvent>().Unsubscribe(OnDocumentItemOpened);
             eventAggregator.GetEvent<DocumentItemActivatedEvent>().Unsubscribe(OnDocumentItemActivated);
             eventAggregator.GetEvent<DocumentItemClosingEvent>().Unsubscribe(OnDocumentItemClosing);
             eventAggregator.GetEvent<DocumentItemDeactivatedEvent>().Unsubscribe(OnDocumentItemDeactivated);
@@ -502,7 +503,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.ScanHome
                             SelectModeActive = false;
                             DragModeActive = false;
                             RectangleSelectModeActive = true;
-                            ActiveCursor = Cursors.Wait;
+                            ActiveCursor = Cursors.Cross;
                             break;
                         default:
                             break;
