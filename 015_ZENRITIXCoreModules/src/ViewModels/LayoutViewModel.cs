@@ -145,7 +145,11 @@ namespace ZENRITIX.CoreModules.ViewModels
 
 				task.GetAwaiter().OnCompleted(() =>
 				{
-					this.Parent.Children.Remove(this);
+					if (task.Exception == null)
+					{
+						this.Parent.Children.Remove(this);
+						UnsubscribeEvents();
+					}
 					this.windowManager.HideWaitMessage();
 				});
 			}
@@ -290,6 +294,8 @@ namespace ZENRITIX.CoreModules.ViewModels
 
 			ServiceManager.GetService<IWindowManagerService>().ShowWaitMessage(TranslationManager.Instance.Translate("Duplicating_layout"), true, true, true);
 
+			try
+			{
 			await Task.Run(() =>
 			{
 				using (GroupController groupController = new GroupController())
@@ -601,6 +607,27 @@ namespace ZENRITIX.CoreModules.ViewModels
 					}
 				}
 			});
+			}
+			catch (Exception ex)
+			{
+				if (duplicateLayout != null && duplicateLayout.Id != 0)
+				{
+					try
+					{
+						using (LayoutController layoutController = new LayoutController())
+						{
+							layoutController.RemoveLayout(duplicateLayout);
+						}
+					}
+					catch (Exception)
+					{
+					}
+				}
+
+				ServiceManager.GetService<IWindowManagerService>().WaitOutputWriteln(ex.Message);
+				ServiceManager.GetService<IWindowManagerService>().SetWaitComplete();
+				return;
+			}
 
 			LayoutViewModel newLayout = new LayoutViewModel(duplicateLayout, (InspectionLayoutFolderViewModel)this.Parent);
 			this.Parent.Children.Add(newLayout);
@@ -650,6 +677,7 @@ namespace ZENRITIX.CoreModules.ViewModels
 
 
 			//reenable creating splits
+			ServiceManager.GetService<IEventAggregator>().GetEvent<DocumentItemClosedEvent>().Unsubscribe(OnDocumentItemClosed);
 			ServiceManager.GetService<IEventAggregator>().GetEvent<DocumentItemClosedEvent>().Subscribe(OnDocumentItemClosed);
 		}
 
