@@ -162,7 +162,7 @@ namespace ZENRITIX.CoreModules.ViewModels {
 
         public List<ScanLayerViewModel> ScanLayers {
             get {
-                if (scanLayers == null) {
+                if (scanLayers.Count == 0) {
                     GetLayers();
                 }
                 return scanLayers;
