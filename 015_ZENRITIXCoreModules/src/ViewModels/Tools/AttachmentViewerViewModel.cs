@@ -184,6 +184,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             if (result.HasValue && result.Value)
             {
                 ServiceManager.GetService<IWindowManagerService>().ShowWaitMessage("Importing attachment", false, false, true);
+                try
+                {
                 using (var dc = new DocumentController())
                 {
                     var fmService = ServiceManager.GetService<IFileManagerService>();
@@ -202,7 +204,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
 
                     Attachments.Add(new AttachmentViewModel(document));
                 }
+                }
+                finally
+                {
                 ServiceManager.GetService<IWindowManagerService>().HideWaitMessage();
+                }
             }
         }
 
@@ -250,6 +256,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
 
         public void DoEditNotes(Object parameter)
         {
+            if (SelectedAttachment == null)
+            {
+                return;
+            }
+
             NoteEditorDialogViewModel view = new NoteEditorDialogViewModel();
 
             view.Notes = SelectedAttachment.Notes;
@@ -311,11 +322,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             {
                 if (Set(() => SelectedAttachment, ref selectedAttachment, value))
                 {
-                    IsContextMenuVisible = true;
+                    IsContextMenuVisible = selectedAttachment != null;
                 }
                 else
                 {
-                    IsContextMenuVisible = false;
+                    IsContextMenuVisible = selectedAttachment != null;
                 }
             }
         }
