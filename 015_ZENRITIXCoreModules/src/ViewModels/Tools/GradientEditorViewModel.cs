@@ -226,10 +226,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             }
             set
             {
+                if (ActiveMeasurementUnit != null)
+                    value = ActiveMeasurementUnit.ToMMFromSmallUnit(value);
+
                 if (regionEndValue != value)
                 {
-                    if (ActiveMeasurementUnit != null)
-                        value = ActiveMeasurementUnit.ToMMFromSmallUnit(value);
 
                     GradientRegion nextRegion = null;
                     double minimum = GradientData.LowerBound;
@@ -397,6 +398,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             //Always start out with millimeters
             ActiveMeasurementUnit = MeasurementUnit.Metric;
 
+            GradientData = GradientData.FromDefault();
+
             //Have the slider default to 100 so it is visible
             UpperBound = 100;
             LowerBound = 0;
@@ -405,8 +408,6 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             //Load presets
             Presets = new ObservableCollection<ColorSettings>();
             LoadPresets();
-
-            GradientData = GradientData.FromDefault();
 
         }
 
@@ -450,16 +451,12 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
 
         private void DoFlipGradient(object param)
         {
-            for (int index = 0; index < gradientData.Regions.Count / 2; index++)
+            for (int index = 0; index < gradientData.Regions.Count; index++)
             {
                 double startRatio = gradientData.Regions[index].StartRatio;
-                double endRatio = gradientData.Regions[index].EndRatio;
-                int mirrorIndex = gradientData.Regions.Count - (index + 1);
 
-                gradientData.Regions[index].StartRatio = gradientData.Regions[mirrorIndex].StartRatio;
-                gradientData.Regions[index].EndRatio = gradientData.Regions[mirrorIndex].EndRatio;
-                gradientData.Regions[mirrorIndex].StartRatio = startRatio;
-                gradientData.Regions[mirrorIndex].EndRatio = endRatio;
+                gradientData.Regions[index].StartRatio = 1 - gradientData.Regions[index].EndRatio;
+                gradientData.Regions[index].EndRatio = 1 - startRatio;
             }
 
             foreach (GradientRegion region in gradientData.Regions)
@@ -587,10 +584,10 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
                                 preset.ColorRegions.Add(copy);
                             }
 
+                            preset.Save(fileName);
                             Presets.Add(preset);
                             ReorderGradients();
                             SelectedPreset = preset;
-                            preset.Save(fileName);
                             NotifyPropertyChanged(() => Presets);
                         }
                         else
@@ -598,9 +595,9 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
                             windowManager.ShowWarning(TranslationManager.Instance.Translate("Preset_already_exists"));
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        windowManager.ShowWarning(TranslationManager.Instance.Translate("Invalid_characters_in_filename"));
+                        windowManager.ShowWarning(ex.Message);
                     }
                 }
                 else
