@@ -125,7 +125,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             AreaScriptFacade areaFacade = new AreaScriptFacade(areaShape, layoutManager);
             tableWrapper.AddHeaders(new string[] { "Measurement", string.Format("Value"), string.Format("Area X ({0})", activeMeasurementUnit.LargeUnitName), string.Format("Area Y ({0})", activeMeasurementUnit.LargeUnitName), string.Format("Layout X ({0})", activeMeasurementUnit.LargeUnitName), string.Format("Layout Y ({0})", activeMeasurementUnit.LargeUnitName) });
 
-            tableWrapper.AddRow(new object[] { "Average", activeMeasurementUnit.ToSmallUnitFromMM(areaFacade.CalculatedAverage, 0) });
+            tableWrapper.AddRow(new object[] { "Average", TransformMeasurement(areaFacade.CalculatedAverage) });
 
             string header = "Minimum";
             foreach (Point minimumPosition in areaFacade.MinimumPositions)
