@@ -83,6 +83,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             {
                 return;
             }
+            node.IsMatchedParent = false;
             if (this.selectedCriteria.Length > 0 &&  node.Name.ToUpper().Contains(this.selectedCriteria.ToUpper()))
             {
                 node.IsMatched = true;
@@ -129,8 +130,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             ConfigureWindow();
             CreateStatusBar();
             SubscribeEvents();
-            ConfigureDragDrop();
             this.SelectedItems = new RangeObservableCollection<TreeViewItemViewModel>();
+            ConfigureDragDrop();
 
             this.rootLocation = rootLocation;
 
