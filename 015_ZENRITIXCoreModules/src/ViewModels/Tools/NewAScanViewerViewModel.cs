@@ -1187,7 +1187,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
       var existingElement = FindElementForGate(GateEditorViewModel.Elements, gateInfo);
       if (existingElement == null)
       {
-        if (Gates.Count < MAX_GATE_COUNT)
+        if (Gates.Contains(gateInfo) || Gates.Count < MAX_GATE_COUNT)
         {
           SelectedGate = gateInfo;
           var graphPosition = new Point(graphMouseDownLocation.X, graphMouseDownLocation.Y);
@@ -1476,6 +1476,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
     #region CalculateMeasurementsCommand
     public ICommand CalculateMeasurementsCommand { get; set; }
 
+    private SharpDX.Toolkit.Graphics.Texture2D measurementTexture;
+
     public void DoCalculateMeasurements(object param)
     {
       if (OpenCLDevices.Count > 0)
@@ -1488,8 +1490,14 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
           float[] setData = new float[texture.Width * texture.Height];
           Array.Copy(data, setData, data.Length);
           texture.SetData(setData);
+          var previousTexture = ReferenceEquals(ScanLayoutInfo.Texture, measurementTexture) ? measurementTexture : null;
           ScanLayoutInfo.LockTexture = true;
           ScanLayoutInfo.Texture = texture;
+          measurementTexture = texture;
+          if (previousTexture != null)
+          {
+            previousTexture.Dispose();
+          }
           ForceDraw();
           LayoutManager.ForceDraw();
           SetMeasurementValueFromLockLocation();
