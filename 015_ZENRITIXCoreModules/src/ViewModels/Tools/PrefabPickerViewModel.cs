@@ -104,7 +104,10 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
                     }
 
                     // parse the XAML into a UIElement tree
-                    icon = (Viewbox)XamlReader.Load(File.OpenRead(path));
+                    using (var fileStream = File.OpenRead(path))
+                    {
+                        icon = (Viewbox)XamlReader.Load(fileStream);
+                    }
 
                     // add the shape's path to the list of shape templates
                     Prefabs.Add(new Prefab(System.IO.Path.GetFileNameWithoutExtension(path), xaml[count], GetIcon(icon)));
@@ -165,16 +168,19 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             using (var temp = new MemoryStream())
             {
                 GenerateImage(control, temp);
-                var tempImage = System.Drawing.Image.FromStream(temp);
-                BitmapImage bitmapImg = new BitmapImage();
-                bitmapImg.BeginInit();
-                MemoryStream stream = new MemoryStream();
-                tempImage.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
-                stream.Seek(0, SeekOrigin.Begin);
-                bitmapImg.StreamSource = stream;
-                bitmapImg.EndInit();
+                temp.Seek(0, SeekOrigin.Begin);
+                using (var tempImage = System.Drawing.Image.FromStream(temp))
+                {
+                    BitmapImage bitmapImg = new BitmapImage();
+                    bitmapImg.BeginInit();
+                    MemoryStream stream = new MemoryStream();
+                    tempImage.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+                    stream.Seek(0, SeekOrigin.Begin);
+                    bitmapImg.StreamSource = stream;
+                    bitmapImg.EndInit();
 
-                return bitmapImg;
+                    return bitmapImg;
+                }
             }
         }
 
@@ -183,6 +189,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             using (var temp = new MemoryStream())
             {
                 GenerateImage(control, temp);
+                temp.Seek(0, SeekOrigin.Begin);
                 System.Drawing.Image.FromStream(temp).Save(path);
             }
         }
