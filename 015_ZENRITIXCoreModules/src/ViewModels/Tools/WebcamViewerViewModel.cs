@@ -39,6 +39,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             var ms = new MemoryStream();
 
             bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            bitmap.Dispose();
             ms.Seek(0, SeekOrigin.Begin);
 
             BitmapImage bi = new BitmapImage();
