@@ -176,7 +176,9 @@ public class Host : IApplicationHost
     public void LoadScriptTool(object viewModel)
     {
             string viewName = string.Format("/{0}.xaml", ViewLocator.GetViewNameForViewModel(viewModel.GetType().Name));
-            Control view = (Control)System.Windows.Markup.XamlReader.Load(GetResourceStream(viewModel, viewName.ToUpper()));
+            Control view;
+            using (System.IO.Stream stream = GetResourceStream(viewModel, viewName.ToUpper()))
+                view = (Control)System.Windows.Markup.XamlReader.Load(stream);
             view.DataContext = viewModel;
             Window win = new Window { Content = view };
             win.Show();
