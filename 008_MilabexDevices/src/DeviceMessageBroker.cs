@@ -12,64 +12,66 @@ namespace Milabex.Devices
 
         public void Publish(Guid sessionId, IDeviceMessage message)
         {
-            if (subscriptions.ContainsKey(sessionId))
+            var actions = new List<Action<IDeviceMessage>>();
+            lock (subscriptions)
             {
-                var sessionSubscriptions = subscriptions[sessionId];
-                if (sessionSubscriptions.ContainsKey(message.MessageType))
-                {
-                    foreach (var action in sessionSubscriptions[message.MessageType])
-                    {
-                        action.Invoke(message);
-                    }
-                }
+                if (subscriptions.ContainsKey(sessionId) && subscriptions[sessionId].ContainsKey(message.MessageType))
+                    actions.AddRange(subscriptions[sessionId][message.MessageType]);
+                if (globalSubscriptions.ContainsKey(message.MessageType))
+                    actions.AddRange(globalSubscriptions[message.MessageType]);
             }
-
-            if (globalSubscriptions.ContainsKey(message.MessageType))
+            foreach (var action in actions)
             {
-                foreach (var action in globalSubscriptions[message.MessageType])
-                {
-                    action.Invoke(message);
-                }
+                action.Invoke(message);
             }
         }
 
         public void Subscribe(DeviceMessageType messageType, Action<IDeviceMessage> action)
         {
-            if (!globalSubscriptions.ContainsKey(messageType))
+            lock (subscriptions)
             {
-                globalSubscriptions.Add(messageType, new List<Action<IDeviceMessage>>());
+                if (!globalSubscriptions.ContainsKey(messageType))
+                {
+                    globalSubscriptions.Add(messageType, new List<Action<IDeviceMessage>>());
+                }
+                globalSubscriptions[messageType].Add(action);
             }
-            globalSubscriptions[messageType].Add(action);
         }
 
         public void Subscribe(Guid sessionId, DeviceMessageType messageType, Action<IDeviceMessage> action)
         {
-            if (!subscriptions.ContainsKey(sessionId))
+            lock (subscriptions)
             {
-                subscriptions.Add(sessionId, new Dictionary<DeviceMessageType, List<Action<IDeviceMessage>>>());
+                if (!subscriptions.ContainsKey(sessionId))
+                {
+                    subscriptions.Add(sessionId, new Dictionary<DeviceMessageType, List<Action<IDeviceMessage>>>());
+                }
+
+                var sessionSubscriptions = subscriptions[sessionId];
+
+                if (!sessionSubscriptions.ContainsKey(messageType))
+                {
+                    sessionSubscriptions.Add(messageType, new List<Action<IDeviceMessage>>());
+                }
+
+                sessionSubscriptions[messageType].Add(action);
             }
-
-            var sessionSubscriptions = subscriptions[sessionId];
-
-            if (!sessionSubscriptions.ContainsKey(messageType))
-            {
-                sessionSubscriptions.Add(messageType, new List<Action<IDeviceMessage>>());
-            }
-
-            sessionSubscriptions[messageType].Add(action);
         }
 
         public void Unsubscribe(Guid sessionId, DeviceMessageType messageType, Action<IDeviceMessage> action)
         {
-            if (subscriptions.ContainsKey(sessionId))
+            lock (subscriptions)
             {
-                var sessionSubscriptions = subscriptions[sessionId];
-                if (sessionSubscriptions.ContainsKey(messageType))
+                if (subscriptions.ContainsKey(sessionId))
                 {
-                    var messageActions = sessionSubscriptions[messageType];
-                    if (messageActions.Contains(action))
+                    var sessionSubscriptions = subscriptions[sessionId];
+                    if (sessionSubscriptions.ContainsKey(messageType))
                     {
-                        messageActions.Remove(action);
+                        var messageActions = sessionSubscriptions[messageType];
+                        if (messageActions.Contains(action))
+                        {
+                            messageActions.Remove(action);
+                        }
                     }
                 }
             }
@@ -77,9 +79,12 @@ namespace Milabex.Devices
 
         public void UnsubscribeAll(Guid sessionId)
         {
-            if (subscriptions.ContainsKey(sessionId))
+            lock (subscriptions)
             {
-                subscriptions.Remove(sessionId);
+                if (subscriptions.ContainsKey(sessionId))
+                {
+                    subscriptions.Remove(sessionId);
+                }
             }
         }
     }
