@@ -192,7 +192,6 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
             }
         }
 
-        private double lastDrawZoom;
         public override bool InActualBounds(Point worldPosition, double displayZoom)
         {
             if (shapeGeometry == null)
@@ -211,7 +210,6 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         {
             surface.PushTransform(globalTransform);
             surface.PushTransform(WorldMatrix);
-            lastDrawZoom = displayZoom;
             if (shapeGeometry != null)
             {
                 float deltaZoom = (float)(1 / displayZoom); 

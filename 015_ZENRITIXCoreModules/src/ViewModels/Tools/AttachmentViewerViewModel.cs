@@ -320,14 +320,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             }
             set
             {
-                if (Set(() => SelectedAttachment, ref selectedAttachment, value))
-                {
-                    IsContextMenuVisible = selectedAttachment != null;
-                }
-                else
-                {
-                    IsContextMenuVisible = selectedAttachment != null;
-                }
+                Set(() => SelectedAttachment, ref selectedAttachment, value);
+                IsContextMenuVisible = selectedAttachment != null;
             }
         }
         #endregion
