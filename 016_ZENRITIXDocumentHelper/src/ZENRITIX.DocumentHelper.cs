@@ -86,6 +86,7 @@ namespace ZENRITIX.DocumentHelper
                 }
 
                 System.Threading.Thread.Sleep(1000);
+                GC.KeepAlive(singleMutex);
             }
         }
 
@@ -169,6 +170,17 @@ namespace ZENRITIX.DocumentHelper
                                 
                                 File.Copy(sourcePath, targetPath, true);
                             }
+                        }
+                    }
+                }
+                catch (IOException e)
+                {
+                    Console.WriteLine(e.Message);
+                    lock (queueLock)
+                    {
+                        if (!writeQueue.Contains(p))
+                        {
+                            writeQueue.Enqueue(p);
                         }
                     }
                 }
