@@ -143,11 +143,17 @@ namespace ZENRITIX.Minoza.Services.Importers
             var serializer = new XmlSerializer(typeof(OmniScanConfigurationPreset));
             foreach (var file in presetsDir.EnumerateFiles("*.omnipreset"))
             {
-                using (var stream = File.OpenRead(file.FullName))
+                try
                 {
-                    var preset = (OmniScanConfigurationPreset)serializer.Deserialize(stream);
-                    preset.Filename = file.FullName;
-                    AvailablePresets.Add(preset);
+                    using (var stream = File.OpenRead(file.FullName))
+                    {
+                        var preset = (OmniScanConfigurationPreset)serializer.Deserialize(stream);
+                        preset.Filename = file.FullName;
+                        AvailablePresets.Add(preset);
+                    }
+                }
+                catch (InvalidOperationException)
+                {
                 }
             }
             SelectedPreset = defaultPreset;
@@ -159,6 +165,7 @@ namespace ZENRITIX.Minoza.Services.Importers
         {
             var preset = new OmniScanConfigurationPreset() { Name = "New Preset" };
             SetPresetFromModel(preset);
+            preset.Name = "New Preset";
             AvailablePresets.Add(preset);
             SelectedPreset = preset;
             DoSavePreset(null);
@@ -167,6 +174,10 @@ namespace ZENRITIX.Minoza.Services.Importers
         public ICommand AddLayerCommand { get; set; }
         public void DoAddLayer(Object param)
         {
+            if (GateGroups.Count == 0)
+            {
+                return;
+            }
             var layer = new OmniScanImportLayer(this);
             layer.Name = string.Format("New {0}", NewLayerCounter);
             NewLayerCounter++;
@@ -200,9 +211,12 @@ namespace ZENRITIX.Minoza.Services.Importers
                         var preset = (OmniScanConfigurationPreset)serializer.Deserialize(reader);
                         preset.Name = System.IO.Path.GetFileNameWithoutExtension(dialog.FileName);
                         preset.Filename = GetPresetFilePath(SelectedPreset);
+                        using (var writer = File.CreateText(preset.Filename))
+                        {
+                            serializer.Serialize(writer, preset);
+                        }
                         AvailablePresets.Add(preset);
                         SelectedPreset = preset;
-                        DoSavePreset(null);
                     }
                 }
                 catch (Exception ex)
@@ -253,7 +267,6 @@ namespace ZENRITIX.Minoza.Services.Importers
             if (SelectedPreset.Filename == null)
             {
                 SelectedPreset.Filename = GetPresetFilePath(SelectedPreset);
-                presetFileName = SelectedPreset.Filename;
             }
             try
             {  
@@ -267,6 +280,7 @@ namespace ZENRITIX.Minoza.Services.Importers
             catch (Exception ex)
             {
                 ServiceManager.GetService<IWindowManagerService>().ShowWarning(string.Format("Unable to save preset : '{0}", ex.Message));
+                presetFileName = null;
             }
             if (presetFileName != null)
             {
@@ -401,9 +415,11 @@ namespace ZENRITIX.Minoza.Services.Importers
         {
             IRDTiffDataFile tiffDataFile = new RDTiffDataClass().RDTiffDataFile;
             GateGroups.Clear();
+            bool fileOpened = false;
             try
             {
                 tiffDataFile.OpenFile(filePath);
+                fileOpened = true;
 
                 if (tiffDataFile.Channels.Count != 1)
                 {
@@ -436,6 +452,10 @@ namespace ZENRITIX.Minoza.Services.Importers
             }
             catch( Exception )
             {
+                if (fileOpened)
+                {
+                    tiffDataFile.CloseFile();
+                }
                 importDataWizardDialogViewModel.ImporterConfigurationComplete = false;
                 IsError = true;
                 ErrorText = TranslationManager.Instance.Translate("Error_Reading_File");
@@ -458,6 +478,7 @@ namespace ZENRITIX.Minoza.Services.Importers
                 return;
             }
             ImportLayers.Clear();
+            validLayers.Clear();
             PresetName = SelectedPreset.Name;
             foreach(var presetLayer in SelectedPreset.Layers)
             {                
