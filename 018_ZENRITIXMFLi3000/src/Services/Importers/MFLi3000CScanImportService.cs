@@ -139,8 +139,10 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                             
                             successfulCount++;
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            WriteProgressMessage(string.Format("Failed to import {0}: {1}", fileInfo.Name, ex.Message), CoreModules.Events.ProgressMessageType.Error);
+                            WriteProgressMessage("!!");
                         }
                         progress++;
                     }
@@ -150,6 +152,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
             catch (Exception e)
             {
                 logger.Trace("Error", e);
+                mipRenderer?.Dispose();
                 throw e;
             }
         }
@@ -183,7 +186,8 @@ namespace ZENRITIX.MFLi3000.Services.Importers
         /// <returns></returns>
         private int CalculateSegmentCount(ZipArchive zipArchive, string testFilePath)
         {
-            using (System.Drawing.Image testImage = System.Drawing.Image.FromStream(zipArchive.GetEntry(testFilePath).Open()))
+            using (var entryStream = zipArchive.GetEntry(testFilePath).Open())
+            using (System.Drawing.Image testImage = System.Drawing.Image.FromStream(entryStream))
             {
                 return (int)Math.Ceiling((testImage.Height / 8192.0));
             }
@@ -203,7 +207,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
             logger.Trace("ImportFile({0})", filePath);
             try
             {
-                using (var fileStream = System.IO.File.Open(filePath, FileMode.Open))
+                using (var fileStream = System.IO.File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     ZipArchive zipArchive = new ZipArchive(fileStream);
                     Scan scan = null;
@@ -239,11 +243,13 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                             if (entry.Name.ToLower().EndsWith(".fsdata"))
                             {
                                 // Load the scan definitions
-                                XDocument loadedDocument = XDocument.Load(entry.Open());
+                                XDocument loadedDocument;
+                                using (var entryStream = entry.Open())
+                                    loadedDocument = XDocument.Load(entryStream);
 
                                 Dictionary<string, GradientData> gradientData = LoadGradientData(loadedDocument);
 
-                                XDocument scanInfoDoc = XDocument.Load(entry.Open());
+                                XDocument scanInfoDoc = loadedDocument;
 
 
                                 string filename = Path.GetFileNameWithoutExtension(entry.Name);
@@ -387,7 +393,8 @@ namespace ZENRITIX.MFLi3000.Services.Importers
             MemoryStream memoryStream = new MemoryStream();
 
             // Copy the file into memory
-            zipArchive.GetEntry(path).Open().CopyTo(memoryStream);
+            using (var entryStream = zipArchive.GetEntry(path).Open())
+                entryStream.CopyTo(memoryStream);
 
             // Move to start of file
             memoryStream.Seek(0, SeekOrigin.Begin);
