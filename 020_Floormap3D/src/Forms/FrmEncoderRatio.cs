@@ -185,6 +185,7 @@ namespace Floormap3D.Forms
            mainFrm.Fm3Scanner.StartCapture(scanningStream, false);
 
            await waiting.AsTask();
+           waiting.Reset();
 
            // Detaches the per-scan handlers once the final position has arrived, so a later scan
            // does not attach them a second time.
@@ -269,12 +270,14 @@ namespace Floormap3D.Forms
             FrmNumericKeyboard key = new FrmNumericKeyboard(tbUpdatedDistance);
             // Invoke runs the keypad on the UI thread and blocks until it closes, so
             // tbUpdatedDistance already holds the entry when it is parsed next.
-            this.Invoke(new MethodInvoker(() => key.ShowDialog()));
+            this.Invoke(new MethodInvoker(() => { key.ShowDialog(); key.Dispose(); }));
 
 
-             // double.Parse uses the current culture and throws FormatException if the box text is
-             // not a number.
-             double distance = UnitConverter.ConvertFrom(double.Parse(tbUpdatedDistance.Text)); // Tranlate the user's units to meters
+             // double.TryParse uses the current culture and leaves 0 if the box text is not a
+             // number, which the zero-ratio check below handles.
+             double entered;
+             double.TryParse(tbUpdatedDistance.Text, out entered);
+             double distance = UnitConverter.ConvertFrom(entered); // Tranlate the user's units to meters
 
             // Divides the true distance by the scanned count plus 160. Example: a converted
             // distance of 5000 with _scannedDistance 4840 gives 5000 / 5000 = 1.0.
