@@ -139,6 +139,8 @@ namespace Floormap3D.Forms
                 }
                 catch(Exception)
                 {
+                    this.tabStopLabelCalibrationInfo.Text = string.Empty;
+                    this.BtnLoad.Enabled = false;
                 }
             }
         }
