@@ -62,6 +62,10 @@ namespace Floormap3D.Forms
             // tableLayoutPanel2
             // 
             resources.ApplyResources(this.tableLayoutPanel2, "tableLayoutPanel2");
+            this.tableLayoutPanel2.Controls.Add(this.pBIcon);
+            this.tableLayoutPanel2.Controls.Add(this.tableLayoutPanel4);
+            this.tableLayoutPanel2.Controls.Add(this.tableLayoutPanel3);
+            this.tableLayoutPanel2.Controls.Add(this.tableLayoutPanel5);
             this.tableLayoutPanel2.Name = "tableLayoutPanel2";
             // 
             // pBIcon
