@@ -131,8 +131,9 @@ namespace Floormap3D.Forms
 
         private void BtnAccept_Click(object sender, EventArgs e)
         {
-            // An empty box gives 0, and the text "15" gives 15.
-            var percentage = tbPercent.Text == string.Empty ? 0 : int.Parse(tbPercent.Text);
+            // Only PercentageAdjustment (index 6) reads the box: an empty box gives 0, and the
+            // text "15" gives 15.
+            var percentage = cbTypes.SelectedIndex != 6 || tbPercent.Text == string.Empty ? 0 : int.Parse(tbPercent.Text);
             // The cast relies on the list index equalling the enum value, so index 2 gives Dents.
             UserFeedback(tbResponse.Text, (ProveUpType) cbTypes.SelectedIndex, percentage);
             Close();
@@ -169,8 +170,8 @@ namespace Floormap3D.Forms
             var txtBox = (TextBox) sender;
             // The keyboard dialog edits the clicked box, and the check runs after it closes so
             // Accept reflects the new text.
-            var keypad = new MilaBex.Controls.Keyboard.FrmKeyboard(txtBox);
-            keypad.ShowDialog();
+            using (var keypad = new MilaBex.Controls.Keyboard.FrmKeyboard(txtBox))
+                keypad.ShowDialog();
             BtnAccept.Enabled = CheckWeAreFilledIn();
         }
 
@@ -178,8 +179,8 @@ namespace Floormap3D.Forms
         {
             var txtBox = (TextBox) sender;
             // A numeric keyboard is used here because the percentage is later read with int.Parse.
-            var keypad = new MilaBex.Controls.NumericKeyboard.FrmNumericKeyboard(txtBox);
-            keypad.ShowDialog();
+            using (var keypad = new MilaBex.Controls.NumericKeyboard.FrmNumericKeyboard(txtBox))
+                keypad.ShowDialog();
             BtnAccept.Enabled = CheckWeAreFilledIn();
         }
 
