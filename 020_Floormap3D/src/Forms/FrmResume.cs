@@ -213,7 +213,7 @@ namespace Floormap3D.Forms
             lblQuestion.Visible = true;
             lblQuestion.Text = label;
             tbResponse.Visible = true;
-            tbResponse.Text = defaultValue;
+            tbResponse.Text = reverseChecked ? reverseDefault : defaultValue;
             cbChecking.Visible = true;
             cbChecking.Text = checkboxValue;
             forwardDefaultValue = defaultValue;
@@ -286,11 +286,13 @@ namespace Floormap3D.Forms
                 t.Minimum = KeyboardMinimum;
                 t.CheckBounds = true;
                 t.ShowDialog();
+                t.Dispose();
             }
             else
             {
                 FrmKeyboard t = new FrmKeyboard((Control)sender);
                 t.ShowDialog();
+                t.Dispose();
             }
         }
 
