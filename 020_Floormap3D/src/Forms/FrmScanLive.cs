@@ -137,7 +137,7 @@ namespace Floormap3D.Forms
                 thresholding1.SetColorList(value);
                 if (Mode == FrmScanLiveMode.MFLScan)
                 {
-                    liveDataDisplay1.Threshold = thresholding1.Value / 255f;
+                    liveDataDisplay1.Threshold = thresholding1.Value / 256f;
                 }
                 else {
                     liveDataDisplay1.Threshold = 0;
@@ -176,7 +176,7 @@ namespace Floormap3D.Forms
         private void thresholding1_UpdatePercentage(int percentValue)
         {
             AutoStopThreshold = thresholding1.Value;
-            liveDataDisplay1.Threshold = thresholding1.Value / 255f;
+            liveDataDisplay1.Threshold = thresholding1.Value / 256f;
             MainFrm.Fm3Scanner.SetAutoStop(ChkBxAutoStop.Checked, AutoStopThreshold);
         }
 
@@ -203,12 +203,15 @@ namespace Floormap3D.Forms
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
-            scanner.Dispose();
-            scanner.ScanLineReceived -= StartCancelButtonMonitor;
-            cancelButtonMonitor.Stop();
-            cancelButtonMonitor.Dispose();
+            if (scanner != null)
+            {
+                scanner.Dispose();
+                scanner.ScanLineReceived -= StartCancelButtonMonitor;
+            }
+            cancelButtonMonitor?.Stop();
+            cancelButtonMonitor?.Dispose();
             base.OnClosing(e);
-            if (MainFrm == null)
+            if (MainFrm == null || scanner == null)
             {
                 return;
             }
@@ -379,7 +382,7 @@ namespace Floormap3D.Forms
                 // Each row starts with a 32-bit scan number read in the machine's byte order.
                 // Numbers rising by more than 2 are logged, e.g. 10 then 14 gives "10 expected 12
                 // got 14"; steps of 1 or 2 and decreases pass.
-                for (var i = 0; i < data.Length; i += 320)
+                for (var i = 0; i + 4 <= data.Length; i += 320)
                 {
                     var scannumber = BitConverter.ToInt32(data, i);
                     if (lastScannumber >= 0 && (scannumber - lastScannumber) > 2)
