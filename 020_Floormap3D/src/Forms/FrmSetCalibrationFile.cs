@@ -197,6 +197,7 @@ namespace Floormap3D.Forms
                 count++;
             }
 
+            cbCoating.DataSource = null;
             cbThickness.DataSource = dbThickness;
             cbThickness.DisplayMember = "ThicknessUnit";
             cbThickness.ValueMember = "ThickId";
@@ -254,11 +255,11 @@ namespace Floormap3D.Forms
 
                 MFLConfigListAdapter mflCon = _configs[configId];
 
-                txtBxMFL.Text = mflCon.Config.Gain[1].ToString();
-                txtBxSTARS.Text = mflCon.Config.Gain[3].ToString();
-
                 nLRMFLGain.Value = (int)(40 * mflCon.Config.Gain[1] / 4095d);
                 nLRSTARSGain.Value = (int)(40 * mflCon.Config.Gain[3] / 4095d);
+
+                txtBxMFL.Text = mflCon.Config.Gain[1].ToString();
+                txtBxSTARS.Text = mflCon.Config.Gain[3].ToString();
 
                 // Shows the stored millimetre values in the current unit.
                 txtBxCoating.Text = UnitConverter.ConvertToString((double)mflCon.Coating);
@@ -398,6 +399,7 @@ namespace Floormap3D.Forms
             numKeyBoard.Minimum = 0;
             numKeyBoard.Maximum = 4095;
             numKeyBoard.ShowDialog();
+            numKeyBoard.Dispose();
         }
 
         /// <summary>
@@ -427,6 +429,7 @@ namespace Floormap3D.Forms
             }
 
             numKeyBoard.ShowDialog();
+            numKeyBoard.Dispose();
         }
         #endregion
 
