@@ -117,6 +117,10 @@ namespace Floormap3D.Panels
             // tableLayoutPanel3
             // 
             resources.ApplyResources(this.tableLayoutPanel3, "tableLayoutPanel3");
+            this.tableLayoutPanel3.Controls.Add(this.LblCompany, 0, 0);
+            this.tableLayoutPanel3.Controls.Add(this.LblOperator, 0, 2);
+            this.tableLayoutPanel3.Controls.Add(this.LblLocation, 0, 4);
+            this.tableLayoutPanel3.Controls.Add(this.LblTotalData, 0, 6);
             this.tableLayoutPanel3.Controls.Add(this.LblFileName, 0, 10);
             this.tableLayoutPanel3.Controls.Add(this.progressBar2, 0, 11);
             this.tableLayoutPanel3.Controls.Add(this.TxtBxTotalData, 0, 7);
