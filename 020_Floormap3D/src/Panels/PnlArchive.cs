@@ -374,6 +374,7 @@ namespace Floormap3D.Panels
 
                     // For a plain copy, the Archive button becomes the cancel button.
                     BtnArchive.Click += KillRoboCopy;
+                    BtnArchive.Enabled = true;
                     if (fi.Directory != null)
                     {
                         backupThread = new Thread(RunRoboCopy);
@@ -409,8 +410,8 @@ namespace Floormap3D.Panels
         }
 
         /// <summary>
-        /// Sets the abort flag and, only while the worker is in the Running state, aborts the
-        /// worker thread and restores the buttons.
+        /// Sets the abort flag and, only while the worker is in the Running state, kills robocopy,
+        /// aborts the worker thread and restores the buttons and the progress display.
         /// </summary>
         private void KillRoboCopy(object sender, EventArgs e)
         {
@@ -421,17 +422,43 @@ namespace Floormap3D.Panels
             }
             if (backupThread.ThreadState == System.Threading.ThreadState.Running)
             {
+                if (roboProcess != null)
+                {
+                    try
+                    {
+                        roboProcess.Kill();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
+                    catch (Win32Exception)
+                    {
+                    }
+                }
                 backupThread.Abort();
                 RemoveClickEvent(BtnArchive);
                 EnableAllButtons(true);
+                ResetProgress();
             }
+        }
+
+        /// <summary>
+        /// Hides and clears the progress bar and the file name label.
+        /// </summary>
+        private void ResetProgress()
+        {
+            progressBar2.Value = 0;
+            progressBar2.Visible = false;
+            LblFileName.Visible = false;
+            LblFileName.Text = string.Empty;
         }
 
         /// <summary>
         /// Worker-thread body for compressed archives. The whole folder holding the tank file is
         /// deflated at the fast level into a new zip file, and the folder itself is kept as the
         /// archive root. The stream is left open here because compressor_CompressionFinished closes
-        /// it. A thread abort is swallowed so the thread ends quietly.
+        /// it. A thread abort is swallowed so the thread ends quietly; any other failure closes the
+        /// stream, is shown and resets the panel.
         /// </summary>
         private void Run7Zip(object arguments)
         {
@@ -466,6 +493,21 @@ namespace Floormap3D.Panels
             catch (ThreadAbortException)
             {
             }
+            catch (Exception ex)
+            {
+                if (_zipStream != null)
+                {
+                    _zipStream.Close();
+                }
+                Invoke(new MethodInvoker(() =>
+                    {
+                        var error = new FrmMessageBox();
+                        error.Show(ex.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        ResetProgress();
+                        BtnArchive.Text = Resources.PnlArchive_compressor_CompressionFinished_Archive;
+                        EnableAllButtons(true);
+                    }));
+            }
         }
 
         /// <summary>
@@ -490,9 +532,6 @@ namespace Floormap3D.Panels
             int ret = RoboCopy(fi.Directory.FullName, destLocation);
             if (ret == 0 || ret == 1)
             {
-                var msg = new FrmMessageBox();
-                msg.Show(string.Format(Resources.PnlArchive_compressor_CompressionFinished_Successfully_archived_to_, destLocation), Resources.PnlArchive_compressor_CompressionFinished_Information,
-            MessageBoxButtons.OK, MessageBoxIcon.Information);
                 var method = new MethodInvoker(() => EnableAllButtons(true));
                 Invoke(method);
             }
@@ -548,8 +587,8 @@ namespace Floormap3D.Panels
         }
 
         /// <summary>
-        /// Shared end-of-run handler, called by SevenZip and also by RoboCopy once robocopy's
-        /// output ends. It closes the zip stream if one exists. On abort, it tries to delete the
+        /// Shared end-of-run handler, called by SevenZip and also by RoboCopy once robocopy
+        /// exits with a success code. It closes the zip stream if one exists. On abort, it tries to delete the
         /// destination as a file and ignores any failure. It then hides progress and restores the
         /// Archive button to its starting handler and caption.
         /// </summary>
@@ -722,12 +761,21 @@ namespace Floormap3D.Panels
                     }
                 }
             }
-            // The finish handler runs before WaitForExit, so the UI resets as soon as output ends;
-            // the exit code is then returned to RunRoboCopy.
-            var fa = new FileNameEventArgs(string.Format("Finished!"), 0);
-            Invoke(new MethodInvoker(() => compressor_CompressionFinished(null, fa)));
             roboProcess.WaitForExit();
-            return roboProcess.ExitCode;
+            int exitCode = roboProcess.ExitCode;
+            roboProcess.Dispose();
+            // The finish handler runs only after robocopy exits with a success code, so its
+            // message matches the result; the exit code is then returned to RunRoboCopy.
+            if (exitCode == 0 || exitCode == 1)
+            {
+                var fa = new FileNameEventArgs(string.Format("Finished!"), 0);
+                Invoke(new MethodInvoker(() => compressor_CompressionFinished(null, fa)));
+            }
+            else
+            {
+                Invoke(new MethodInvoker(ResetProgress));
+            }
+            return exitCode;
         }
 
 
