@@ -837,18 +837,18 @@ namespace Floormap3D.Panels {
             if (cal.CalibrationPeaksList[3].TopPeak80Value >= cal.CalibrationPeaksList[3].TopPeak60Value + (windowSizing / 2))
                 winUTop2.Label.IsVisible = false;
 
-            // These two checks compare against TopFilteredScan[1] on the underpole chart.
+            // These two checks compare against TopFilteredScan[3] on the underpole chart.
             winUTop1B = pU.AddCurve("Win 80 Low", y80Low,
-                (cal.CalibrationPeaksList[3].TopPeak80Value - (windowSizing / 2)) <= cal.TopFilteredScan[1].Length
+                (cal.CalibrationPeaksList[3].TopPeak80Value - (windowSizing / 2)) <= cal.TopFilteredScan[3].Length
                     ? Color.LimeGreen
                     : Color.Red, SymbolType.None);
-            if ((cal.CalibrationPeaksList[3].TopPeak80Value - (windowSizing / 2)) <= cal.TopFilteredScan[1].Length)
+            if ((cal.CalibrationPeaksList[3].TopPeak80Value - (windowSizing / 2)) <= cal.TopFilteredScan[3].Length)
                 winUTop1B.Label.IsVisible = false;
             winUTop2B = pU.AddCurve("Win 80 High", y80High,
-                (cal.CalibrationPeaksList[3].TopPeak80Value + (windowSizing / 2)) <= cal.TopFilteredScan[1].Length
+                (cal.CalibrationPeaksList[3].TopPeak80Value + (windowSizing / 2)) <= cal.TopFilteredScan[3].Length
                     ? Color.LimeGreen
                     : Color.Red, SymbolType.None);
-            if ((cal.CalibrationPeaksList[3].TopPeak80Value + (windowSizing / 2)) <= cal.TopFilteredScan[1].Length)
+            if ((cal.CalibrationPeaksList[3].TopPeak80Value + (windowSizing / 2)) <= cal.TopFilteredScan[3].Length)
                 winUTop2B.Label.IsVisible = false;
 
             Point miniP1;
@@ -923,8 +923,8 @@ namespace Floormap3D.Panels {
 
             u20XdaDash.Line.Width = 2;
             // y20YdaDash is still the unadded placeholder when set 2's bottom check failed.
-            // Setting its width then has no visible effect.
-            if (xNo2DBottom)
+            // Its width is only set when the curve was added.
+            if (xCorrectDBottom)
                 y20YdaDash.Line.Width = 2;
 
 
