@@ -509,6 +509,7 @@ namespace Floormap3D.Panels
 
             if (didAbort == DialogResult.Cancel)
             {
+                setCalForm.Dispose();
                 // we never bothered to get started
                 oldFree = null;
                 oldCal = null;
@@ -554,6 +555,8 @@ namespace Floormap3D.Panels
             scanLive.ScanReceived += scanLive_ScanReceived;
             scanLive.Mode = FrmScanLive.FrmScanLiveMode.MFLCalibration;
             didAbort = scanLive.ShowDialog();
+            scanLive.Dispose();
+            setCalForm.Dispose();
 
             if (didAbort == DialogResult.Cancel)
             {
@@ -708,15 +711,22 @@ namespace Floormap3D.Panels
             using (Graphics gr = CreateGraphics())
             {
                 IntPtr ipHdc = gr.GetHdc();
-                Metafile metafile = new Metafile(ipHdc, EmfType.EmfPlusOnly);
-                using (Graphics g = Graphics.FromImage(metafile))
+                try
                 {
-                    pane.Draw(g);
+                    using (Metafile metafile = new Metafile(ipHdc, EmfType.EmfPlusOnly))
+                    {
+                        using (Graphics g = Graphics.FromImage(metafile))
+                        {
+                            pane.Draw(g);
+                        }
+
+                        ClipboardMetafileHelper.SaveEnhMetafileToFile(metafile, fileName);
+                    }
                 }
-
-                ClipboardMetafileHelper.SaveEnhMetafileToFile(metafile, fileName);
-
-                gr.ReleaseHdc(ipHdc);
+                finally
+                {
+                    gr.ReleaseHdc(ipHdc);
+                }
             }
         }
 
