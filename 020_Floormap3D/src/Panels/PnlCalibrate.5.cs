@@ -61,7 +61,7 @@ namespace Floormap3D.Panels
             }
 
             _cal.SoftwareVersion = mainFrm.GetType().Assembly.GetName().Version.ToString();
-            mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
+            if (mainFrm.Fm3Scanner != null) mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
 
             msgBox.TopMost = true;
             msgBox.UseWaitCursor = false;
@@ -77,6 +77,10 @@ namespace Floormap3D.Panels
             {
                 MessageBox.Show(Floormap3D.Properties.Resources.PnlCalibrate_BtnCalibrate_Click_Scanner_not_available___Please_connect_power_scanner_and_try_again,
                                 Floormap3D.Properties.Resources.Dialog_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                RevertBackToOldCal(oldCal);
+                BtnClose.Enabled = true;
+                BtnLoadCalibration.Enabled = true;
+                Enabled = true;
                 return;
             }
 
@@ -191,6 +195,11 @@ namespace Floormap3D.Panels
                 Enabled = true;
                 BtnLoadCalibration.Enabled = true;
                 _progressBar.CancelHasBeenClicked -= RespondToCancel;
+                _scanner.DataSetReceived -= SetReverseData;
+                _scanner.ScanLineReceived -= UpdateProgress;
+                _progressBar.Hide();
+                _progressBar.Dispose();
+                _progressBar = null;
                 return;
             }
 
@@ -298,6 +307,8 @@ namespace Floormap3D.Panels
             FilterSandbox topData = SandboxHelper.RunExternal(ref config,ref inputData,false,(decimal)_cal.Thickness,MainForm.MultiplyFilterLength(),_cal.ScannerConfiguration.ChannelsToRemove());
             if (topData == null)
             {
+                progress.Hide();
+                progress.Dispose();
                 mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 if (oldcal != null)
                 {
@@ -317,6 +328,26 @@ namespace Floormap3D.Panels
             _cal.TopFilteredScan = _cal.ConvertFilteredDataToList(topData.GetData());
             inputData = _cal.ConvertRawDataToFilterVersion(_cal.BottomScan);
             FilterSandbox bottomData = SandboxHelper.RunExternal(ref config, ref inputData, false, (decimal)_cal.Thickness, MainForm.MultiplyFilterLength(), _cal.ScannerConfiguration.ChannelsToRemove());
+            if (bottomData == null)
+            {
+                progress.Hide();
+                progress.Dispose();
+                mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (oldcal != null)
+                {
+                    _cal = BinarySerialize.DeepClone(oldcal);
+                    mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
+                }
+                else
+                {
+                    _cal = null;
+                }
+                BtnClose.Enabled = true;
+                BtnLoadCalibration.Enabled = true;
+                if (_progressBar != null) _progressBar.CancelHasBeenClicked -= RespondToCancel;
+                UpdateControlsFromCalibration(_cal);
+                return true;
+            }
             _cal.BottomFilteredScan = _cal.ConvertFilteredDataToList(bottomData.GetData());
             _cal.BottomScan.Reverse();
             progress.IncreaseProgress();
@@ -339,6 +370,8 @@ namespace Floormap3D.Panels
             FilterSandbox newTopData = SandboxHelper.RunExternal(ref sandboxConfig, ref inputData, true, (decimal) _cal.Thickness,MainForm.MultiplyFilterLength(), calCopy.ScannerConfiguration.ChannelsToRemove());
             if (newTopData == null)
             {
+                progress.Hide();
+                progress.Dispose();
                 mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 if (oldcal != null)
                 {
@@ -362,6 +395,8 @@ namespace Floormap3D.Panels
             FilterSandbox newBottomData = SandboxHelper.RunExternal(ref sandboxConfig, ref inputData, true, (decimal)_cal.Thickness, MainForm.MultiplyFilterLength(), calCopy.ScannerConfiguration.ChannelsToRemove());
             if (newBottomData == null)
             {
+                progress.Hide();
+                progress.Dispose();
                 mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 if (oldcal != null)
                 {
@@ -491,6 +526,7 @@ namespace Floormap3D.Panels
                     break;
             }
 
+            fs.Dispose();
             Enabled = true;
         }
 
