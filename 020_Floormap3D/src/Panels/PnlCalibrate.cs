@@ -481,10 +481,10 @@ namespace Floormap3D.Panels
                 RevertBackToOldCal(oldCal);
                 oldCal = null;
             }
-            // TakeWhile counts leading tracks that have scans, so the result is zero when the
-            // first track has no scans or there are no tracks. Such a plate, or no plate at all,
+            // Count tallies every track that has scans, so the result is zero when no track has
+            // scans or there are no tracks. Such a plate, or no plate at all,
             // may take the current calibration.
-            if (mainFrm.activePlate == null || ((mainFrm.activePlate.Tracks != null) && mainFrm.activePlate.Tracks.TakeWhile(t => t.HasScans()).Count() == 0))
+            if (mainFrm.activePlate == null || ((mainFrm.activePlate.Tracks != null) && mainFrm.activePlate.Tracks.Count(t => t.HasScans()) == 0))
             {
                 if (mainFrm.activePlate != null)
                 {                        
