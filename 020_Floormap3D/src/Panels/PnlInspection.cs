@@ -372,6 +372,7 @@ namespace Floormap3D.Panels
             // re-validated.
             Enabled = false;
             numKeyboard.ShowDialog();
+            numKeyboard.Dispose();
             Enabled = true;
             ValidateInput(sender, null);
             Loaded = false;
@@ -682,12 +683,14 @@ namespace Floormap3D.Panels
             // When the dialog does not return OK, the panel is re-enabled and nothing is loaded.
             if (loadForm.ShowDialog() != DialogResult.OK)
             {
+                loadForm.Dispose();
                 Enabled = true;
                 return;
             }
 
             //attempt to load the inspection
             mainFrm.LoadInspection(loadForm.FileName, true);
+            loadForm.Dispose();
             // When the host form has no active tank after loading, the fields are left as they
             // were.
             if (mainFrm.activeTank == null) return;
