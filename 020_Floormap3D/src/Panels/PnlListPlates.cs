@@ -86,16 +86,17 @@ namespace Floormap3D.Panels
                 }
 
                 dGVPlates.DataSource = dt;
-                // This handler is removed in BtnClose_Click, so each showing and closing of the
-                // panel forms a matching pair.
+                // Any handler left from an earlier showing is removed first so only one is attached;
+                // BtnClose_Click also removes it.
+                dGVPlates.Paint -= DGvPlatesOnPaint;
                 dGVPlates.Paint += DGvPlatesOnPaint;
 
                 this.dGVPlates.Sort(dGVPlates.Columns[0], ListSortDirection.Ascending);
                 dGVPlates.Refresh();
 
                 // Lets the slider reach the last full page: with 30 rows and 12 showing, the
-                // maximum is 18, putting rows 18 to 29 in view.
-                vsScroll.Maximum = dGVPlates.Rows.Count - dGVPlates.DisplayedRowCount(false);
+                // highest reachable value is 18, putting rows 18 to 29 in view.
+                vsScroll.Maximum = dGVPlates.Rows.Count - dGVPlates.DisplayedRowCount(false) + vsScroll.LargeChange - 1;
                 vsScroll.Minimum = 0;
 
                 // With no plate files the load button stays disabled, so BtnLoadPlate_Click always
@@ -175,11 +176,6 @@ namespace Floormap3D.Panels
                 // not updated.
                 frmMain.activePlate = TankFileHelper.LoadPlate(plate.Name, frmMain.activeTank, true);
 
-                if (this.frmMain.activePlate != null)
-                {
-                   this.frmMain.pnlScan.plateDisplay1.SetPlate(this.frmMain.activePlate, (int)this.frmMain.activeTank.Calibration[this.frmMain.activePlate.AssociatedCalibrationIndex].Thickness);
-                }
-
                 // Associate plate with its own calibration instead of the starting calibration.
                 try
                 {
@@ -193,6 +189,11 @@ namespace Floormap3D.Panels
                 {
                    this.frmMain.activeTank.CurrentlySelectedCalibration = this.frmMain.activeTank.Calibration.Count - 1;
                    this.frmMain.Fm3Scanner.SetConfig(this.frmMain.activeTank.Calibration[this.frmMain.activeTank.CurrentlySelectedCalibration].ScannerConfiguration);
+                }
+
+                if (this.frmMain.activePlate != null)
+                {
+                   this.frmMain.pnlScan.plateDisplay1.SetPlate(this.frmMain.activePlate, (int)this.frmMain.activeTank.Calibration[this.frmMain.activeTank.CurrentlySelectedCalibration].Thickness);
                 }
 
                 frmMain.pnlScan.SetColourForPanel();
@@ -238,7 +239,8 @@ namespace Floormap3D.Panels
         {
             // The slider value is the index of the top visible row, which matches the range set in
             // OnParentChanged.
-            dGVPlates.FirstDisplayedScrollingRowIndex = e.NewValue;
+            if (e.NewValue < dGVPlates.Rows.Count)
+                dGVPlates.FirstDisplayedScrollingRowIndex = e.NewValue;
         }
         #endregion
 
