@@ -443,10 +443,13 @@ namespace Floormap3D.Panels
                 // reference.
                 Graphics gr = CreateGraphics();
                 one.GenerateTracks(ref gr, one.Overlap);
+                gr.Dispose();
                 gr = CreateGraphics();
                 two.GenerateTracks(ref gr, two.Overlap);
+                gr.Dispose();
                 gr = CreateGraphics();
                 thr.GenerateTracks(ref gr, thr.Overlap);
+                gr.Dispose();
 
                 // SetPlate receives the calibration thickness truncated to int.
                 pltReferenceAnnular.SetPlate(one, (int)mainFrm.activeTank.Calibration[mainFrm.activeTank.CurrentlySelectedCalibration].Thickness);
@@ -725,7 +728,7 @@ namespace Floormap3D.Panels
                 plate.Position = new PointF(nLRAnnularNumber.Value, 0);
 
                
-                Graphics graph = CreateGraphics();
+                Graphics graph = null;
                 // A saved plate with this number replaces the edited one. The tank's plate track
                 // data is cleared and the file loaded. Tracks are generated only if no track of
                 // the loaded plate has segments, so recorded tracks are kept.
@@ -788,6 +791,7 @@ namespace Floormap3D.Panels
                     graph = CreateGraphics();
                     plate.DefaultTrackWidth = this._defaultTrackWidth;
                     plate.GenerateTracks(ref graph, mainFrm.activeTank.Overlap);
+                    graph.Dispose();
                 }
 
                 Plate tempPlate = plate;
@@ -1051,8 +1055,8 @@ namespace Floormap3D.Panels
                     if (TankFileHelper.PlateExists(MainForm.DataLocation, mainFrm.activeTank, plate))
                     {
                         // A saved plate replaces the built one: track data is cleared and the file
-                        // loaded. If loading throws, the error message is shown and the freshly
-                        // built plate is used instead.
+                        // loaded. If loading throws, the error message is shown and the rebuild
+                        // stops without showing the plate as saved.
                         Cursor = Cursors.WaitCursor;
 
                         mainFrm.activeTank.ClearPlateTrackData();
@@ -1064,6 +1068,8 @@ namespace Floormap3D.Panels
                         {
                             var frm = new FrmMessageBox();
                             frm.Show(ex.Message, Properties.Resources.Dialog_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            Cursor = Cursors.Default;
+                            return;
                         }
                         BtnCreateRectangular.Text = Properties.Resources.PnlNewPlate_UpdateAnnularPlate_Scan;
                         Cursor = Cursors.Default;
@@ -1099,6 +1105,7 @@ namespace Floormap3D.Panels
                         plate.DefaultTrackWidth = this._defaultTrackWidth;
                         var graph = CreateGraphics();
                         plate.GenerateTracks(ref graph, plate.Overlap);
+                        graph.Dispose();
                         BtnClearPlate.Visible = false;
                         TxtBxWidth.Enabled = true;
                         TxtBxLength.Enabled = true;
@@ -1329,10 +1336,10 @@ namespace Floormap3D.Panels
                 // Annular plates get the transverse button disabled. The rectangular and sketch
                 // handovers set it from MainForm.ScanButtonActive.
                 mainFrm.pnlScan.BtnTransverse.Enabled = false;
+                // Runs only when the dimensions passed, choosing the calibration from the annular
+                // button caption.
+                LoadCalibration(PlateType.Annular);
             }
-            // Runs whether or not the dimensions passed, choosing the calibration from the annular
-            // button caption either way.
-            LoadCalibration(PlateType.Annular);
         }
 
         private void BtnCreateSketched_Click(object sender, EventArgs e)
