@@ -143,6 +143,7 @@ namespace Floormap3D.Panels
         {
             AboutBox dlg = new AboutBox(frmMain.ScannerSerial);
             dlg.ShowDialog();
+            dlg.Dispose();
         }
 
         private void BtnClose_Click(object sender, EventArgs e)
@@ -344,6 +345,7 @@ namespace Floormap3D.Panels
                 LinearGradientBrush linearBrush = new LinearGradientBrush(rect, Color.Red, Color.Green, 90f);
                 linearBrush.InterpolationColors = ColourBarGenerator.GetColorBlend(clr);
                 e.Graphics.FillRectangle(linearBrush, rect.X, rect.Y + 1, rect.Width, rect.Height - 2);
+                linearBrush.Dispose();
 
                 if (bounds.Width > 21)
                 {
@@ -401,15 +403,15 @@ namespace Floormap3D.Panels
                 colPnlRaw.Colors = list2;
             }
             colPnlRaw.Enabled = true;
-            if (subscribed)
-                colPnlRaw.ValueChanged += colPnlRaw_ValueChanged;
-            // Value is assigned after the handler has been restored, so any ValueChanged raised
-            // here reaches colPnlRaw_ValueChanged. Maps with no stored setting keep the panel's
+            // Value is assigned before the handler is restored, so any ValueChanged raised
+            // here does not reach colPnlRaw_ValueChanged. Maps with no stored setting keep the panel's
             // current value.
             if (frmMain.ColourSettings.ContainsKey(s))
             {
                 colPnlRaw.Value = frmMain.ColourSettings[s];
             }
+            if (subscribed)
+                colPnlRaw.ValueChanged += colPnlRaw_ValueChanged;
         }
 
         private void colPnlRaw_ValueChanged(object sender, EventArgs e)
