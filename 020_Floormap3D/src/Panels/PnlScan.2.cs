@@ -472,6 +472,7 @@ namespace Floormap3D.Panels
                         logger.Trace(errorms);
                         logger.Trace("reseting board");
                         _mainFrm.Fm3Scanner.Reset();
+                        Enabled = true;
                         return;
                     }
 
@@ -577,7 +578,7 @@ namespace Floormap3D.Panels
                                   float.Epsilon))
                             {
                                 _mainFrm.activePlate.Tracks.RemoveAt(CurrentTrack - 1);
-                                CurrentTrack = _mainFrm.activePlate.Tracks.Count - 1;
+                                CurrentTrack = _mainFrm.activePlate.Tracks.Count;
                             }
                             BtnScan.Enabled = (_mainFrm.activePlate.Tracks[CurrentTrack - 1].Segments.Count == 0) &&  MainForm.ScanButtonActive;
                             NlrSelectScanValueChanged(nlrSelectScan, null);
@@ -597,7 +598,7 @@ namespace Floormap3D.Panels
                         else
                         {
                             _mainFrm.activePlate.Tracks.RemoveAt(CurrentTrack - 1);
-                            CurrentTrack = _mainFrm.activePlate.Tracks.Count - 1;
+                            CurrentTrack = _mainFrm.activePlate.Tracks.Count;
                         }
                         return;
                     }
@@ -656,7 +657,7 @@ namespace Floormap3D.Panels
                             if (_mainFrm.activePlate.Tracks[CurrentTrack - 1].Segments.Count > 1)
                             {
                                 _mainFrm.activePlate.Tracks[CurrentTrack - 1].Segments.RemoveAt(CurrentScanSegment - 1);
-                                CurrentScanSegment = _mainFrm.activePlate.Tracks[CurrentTrack - 1].Segments.Count - 1;
+                                CurrentScanSegment = _mainFrm.activePlate.Tracks[CurrentTrack - 1].Segments.Count;
                                 plateDisplay1.UpdateThePlateImage = true;
                                 plateDisplay1.Update();
                             }
