@@ -415,9 +415,9 @@ namespace Floormap3D.Panels
                         var dist = _mainFrm.activePlate.Tracks[CurrentTrack - 1].GetDirection();
                         offset = -dist.Length();
                     }
-                    // On the forward longitudinal path StartX is not added, unlike the transverse
+                    // On the forward longitudinal path Position.X is not added, unlike the transverse
                     // forward path below.
-                    return scan.ScannedLength + distance + offset;
+                    return scan.StartX + scan.ScannedLength + distance + offset;
                 }
 
                 else
@@ -552,6 +552,8 @@ namespace Floormap3D.Panels
         {
             // The active plate is added to the tank before saving, so a new plate is part of the
             // tank file.
+            if (_mainFrm.activePlate == null)
+                return;
             if (!_mainFrm.activeTank.Plates.Contains(_mainFrm.activePlate))
                 _mainFrm.activeTank.Plates.Add(_mainFrm.activePlate);
             //Save the plate
@@ -565,12 +567,9 @@ namespace Floormap3D.Panels
                 }
             }
 
-            if (_mainFrm.activePlate != null)
-            {
-                // The calibration peaks saved with the plate come from the calibration entry given
-                // by the plate's AssociatedCalibrationIndex.
-                TankFileHelper.SavePlate(MainForm.DataLocation, _mainFrm.activeTank, _mainFrm.activePlate, _mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].CalibrationPeaksList);
-            }
+            // The calibration peaks saved with the plate come from the calibration entry given
+            // by the plate's AssociatedCalibrationIndex.
+            TankFileHelper.SavePlate(MainForm.DataLocation, _mainFrm.activeTank, _mainFrm.activePlate, _mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].CalibrationPeaksList);
 
             _mainFrm.activePlate.Modified = false;
         }
@@ -592,6 +591,7 @@ namespace Floormap3D.Panels
                 // Yes saves before returning; No and Cancel go back unchanged so the caller can
                 // choose what to do.
                 var result = frmMsgBox.Show(Resources.PnlScan_CheckPlateModified_, Resources.PnlScan_CheckPlateModified_Question, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+                frmMsgBox.Dispose();
                 if (result == DialogResult.Yes)
                 {
                     SavePlate(false);
