@@ -104,6 +104,8 @@ namespace Floormap3D.Panels
             newCal.ThickCoatAcc += scf_ThickCoatAcc;
             newCal.TopMost = true;
             var result = newCal.ShowDialog();
+            newCal.ThickCoatAcc -= scf_ThickCoatAcc;
+            newCal.Dispose();
             if (result == DialogResult.Cancel)
             {
                 return (false);
