@@ -122,7 +122,7 @@ namespace Floormap3D.Panels
                     _mainFrm.activePlate.Tracks.Remove(_mainFrm.activePlate.Tracks[CurrentTrack - 1]);
                     // CurrentTrack follows the removal so it keeps pointing at a track that still
                     // exists.
-                    CurrentTrack--;
+                    if (CurrentTrack > 1) CurrentTrack--;
              
                 }
                 else
@@ -242,7 +242,7 @@ namespace Floormap3D.Panels
             // removed.
             if (nlrSelectTrack.Value > _mainFrm.activePlate.Tracks.Count)
             {
-                nlrSelectTrack.Value = _mainFrm.activePlate.Tracks.Count - 1;
+                nlrSelectTrack.Value = _mainFrm.activePlate.Tracks.Count;
             }
 
             //cannot delete/resume when we are scanning
@@ -526,6 +526,7 @@ namespace Floormap3D.Panels
 
                 ReshuffleProveUps();
             }
+            if (res != DialogResult.Yes) return;
             // After a removal the selection steps back one. From the first label it wraps to the
             // last one, or to 0 when none are left.
             NlrListItem.Value = NlrListItem.Value > 1 ? NlrListItem.Value - 1 : _mainFrm.activePlate.ProveUps.Count;
@@ -588,7 +589,7 @@ namespace Floormap3D.Panels
             _mb.UserFeedback += UpdateProveUp;
             _mb.Show();
 
-            plateDisplay1.SelectedProveUp = _mainFrm.activePlate.ProveUps.Count - 1;
+            plateDisplay1.SelectedProveUp = tmp;
             if (_mainFrm.activePlate != null)
             {
                 plateDisplay1.SetPlate(_mainFrm.activePlate, (int)_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].Thickness);
