@@ -32,7 +32,20 @@ namespace MilaBex.Controls
         /// The display color palette.
         /// </summary>
         private ColourSettingsList colors;
-        public ColourSettingsList Colors { set { colors = value; } }
+        public ColourSettingsList Colors
+        {
+            set
+            {
+                colors = value;
+                if (dataBmp != null && colors != null)
+                {
+                    ColourBarGenerator g = new ColourBarGenerator(this.colors);
+                    // The palette is a copy, so it must be assigned back to take effect.
+                    dataBmp.Palette = g.GetPalette(dataBmp.Palette, 0.0f);
+                    Invalidate();
+                }
+            }
+        }
 
         public AutoStopDisplay()
             : base()
@@ -63,9 +76,13 @@ namespace MilaBex.Controls
             base.OnResize(e);
             // Replace old bitmap with a new one.
 
-            int newH = Height;
+            int newH = Math.Max(1, Height);
 
             // Recreate bitmap
+            if (dataBmp != null)
+            {
+                dataBmp.Dispose();
+            }
             dataBmp = new Bitmap(128, newH, PixelFormat.Format8bppIndexed);
             if (colors != null)
             {
