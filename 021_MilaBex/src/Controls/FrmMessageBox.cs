@@ -38,6 +38,9 @@ namespace MilaBex.Controls
         [System.Runtime.InteropServices.DllImport("user32.dll")]
         public static extern bool SetForegroundWindow(IntPtr hWnd);
 
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         /// <summary>
         /// Initialises a new instance of the FrmMessageBox class.
         /// </summary>
@@ -199,7 +202,15 @@ namespace MilaBex.Controls
                 using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(this.pBIcon.Image))
                 {
                     IntPtr hIcon = bmp.GetHicon();
-                    this.Icon = System.Drawing.Icon.FromHandle(hIcon);
+                    this.Icon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(hIcon).Clone();
+                    try
+                    {
+                        DestroyIcon(hIcon);
+                    }
+                    catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+                    {
+                        // Not every platform has user32; the form keeps its icon all the same.
+                    }
                 }
             }
 
@@ -257,13 +268,17 @@ namespace MilaBex.Controls
 
             if (this.numericKeyboard)
             {
-                FrmNumericKeyboard Keyboard = new FrmNumericKeyboard((Control)sender);
-                Keyboard.ShowDialog();
+                using (FrmNumericKeyboard Keyboard = new FrmNumericKeyboard((Control)sender))
+                {
+                    Keyboard.ShowDialog();
+                }
             }
             else
             {
-                FrmKeyboard Keyboard = new FrmKeyboard((Control)sender);
-                Keyboard.ShowDialog();
+                using (FrmKeyboard Keyboard = new FrmKeyboard((Control)sender))
+                {
+                    Keyboard.ShowDialog();
+                }
             }
         }
 
