@@ -116,10 +116,10 @@ namespace MilaBex.Controls.Universal
             {
                 dragMode = false;
                 // Only drags past a quarter of the height change month; downward moves go back
-                // about 30 days, upward forward, so the drop snaps to the next or previous month.
+                // one month, upward forward.
                 if (Math.Abs(delta.Y) > this.Height / 4)
                 {
-                    ShownDate = ShownDate.Add(new TimeSpan(-30 * Math.Sign(delta.Y), 0, 0, 0));
+                    ShownDate = ShownDate.AddMonths(-Math.Sign(delta.Y));
                     MakeBmp();
                 }
 
@@ -265,7 +265,10 @@ namespace MilaBex.Controls.Universal
             {
                 // Weekday names come from the first grid row, so they follow the culture's first
                 // weekday.
-                g.DrawString(startDate.Add(new TimeSpan(c, 0, 0, 0, 0)).ToString("ddd"), new Font(this.Font, FontStyle.Bold), common.TextBrush, columnBox[c], sf);
+                using (Font boldFont = new Font(this.Font, FontStyle.Bold))
+                {
+                    g.DrawString(startDate.Add(new TimeSpan(c, 0, 0, 0, 0)).ToString("ddd"), boldFont, common.TextBrush, columnBox[c], sf);
+                }
 
             }
 
@@ -298,7 +301,10 @@ namespace MilaBex.Controls.Universal
                     {
                         if (dayDate.Equals(DateTime.Today)) //today
                         {
-                            g.FillRectangles(new SolidBrush(Color.FromArgb(64, 84, 22, 110)), new RectangleF[] { dayBox[r][c] });
+                            using (SolidBrush todayBrush = new SolidBrush(Color.FromArgb(64, 84, 22, 110)))
+                            {
+                                g.FillRectangles(todayBrush, new RectangleF[] { dayBox[r][c] });
+                            }
                         }
                     }
 
@@ -307,6 +313,8 @@ namespace MilaBex.Controls.Universal
                 g.DrawRectangles(Pens.Black, dayBox[r]);
             }
 
+            sf.Dispose();
+            g.Dispose();
             return bmp;
         }
 
@@ -315,9 +323,12 @@ namespace MilaBex.Controls.Universal
             DateTime calDate = ShownDate.AddMonths(-1);
             DateTime calDateAfter = ShownDate.AddMonths(1);
 
+            if (calendarBmpBefore != null) calendarBmpBefore.Dispose();
             calendarBmpBefore = MakeMonth(calDate, false);
+            if (calendarBmpAfter != null) calendarBmpAfter.Dispose();
             calendarBmpAfter = MakeMonth(calDateAfter, false);
             // The shown month is built last so dateList ends up holding its dates for hit testing.
+            if (calendarBmp != null) calendarBmp.Dispose();
             calendarBmp = MakeMonth(ShownDate, true);
         }
     }
