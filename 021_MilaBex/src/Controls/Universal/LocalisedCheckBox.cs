@@ -137,7 +137,8 @@ namespace MilaBex.Controls.Universal
             switch (CheckState)
             {
                 case CheckState.Checked:
-                    Pen greenPen = new System.Drawing.Pen((this.Enabled) ? new SolidBrush(Color.FromArgb(0, (int)255, 0)) : common.FillBrushDisabled, 3);
+                    SolidBrush greenBrush = new SolidBrush(Color.FromArgb(0, (int)255, 0));
+                    Pen greenPen = new System.Drawing.Pen((this.Enabled) ? greenBrush : common.FillBrushDisabled, 3);
                     greenPen.StartCap = LineCap.Square;
                     greenPen.EndCap = LineCap.Square;
 
@@ -145,6 +146,8 @@ namespace MilaBex.Controls.Universal
                     // outlined.
                     g.DrawLines(blackPen, tickpoints);
                     g.DrawLines(greenPen, tickpoints);
+                    greenPen.Dispose();
+                    greenBrush.Dispose();
                     break;
 
                 case CheckState.Indeterminate:
@@ -155,8 +158,13 @@ namespace MilaBex.Controls.Universal
                     gp.Widen(blackPen);
                     g.FillPath(Brushes.Orange, questionMark);
                     g.DrawPath(Pens.Black, questionMark);
+                    questionMark.Dispose();
                     break;
             }
+
+            blackPen.Dispose();
+            gp.Dispose();
+            sf.Dispose();
         }
         #endregion
     }
