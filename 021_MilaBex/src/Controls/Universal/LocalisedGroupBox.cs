@@ -23,22 +23,29 @@ namespace MilaBex.Controls.Universal
             // Frame starts halfway down the caption so the caption sits across the top edge.
             Size textSize = TextRenderer.MeasureText(this.Text, this.Font);
 
-            // Built from the clip rectangle, so a partial repaint draws the frame around the
-            // invalidated area.
-            Rectangle backRect = e.ClipRectangle;
+            // Built from the client area, so a partial repaint still draws the frame around the
+            // whole control.
+            Rectangle backRect = this.ClientRectangle;
             backRect.Y += (textSize.Height / 2);
             backRect.Height -= (textSize.Height / 2) - 1;
 
-            e.Graphics.DrawRectangle(Pens.Red, backRect);
+            using (Pen framePen = new Pen(borderColor.IsEmpty ? Color.Red : borderColor))
+            {
+                e.Graphics.DrawRectangle(framePen, backRect);
+            }
 
-            Rectangle textRect = e.ClipRectangle;
+            Rectangle textRect = this.ClientRectangle;
             textRect.X += 6;
             textRect.Width = textSize.Width;
             textRect.Height = textSize.Height;
 
             // Caption background is filled first to hide the frame line behind the text.
-            e.Graphics.FillRectangle(new SolidBrush(this.BackColor), textRect);
-            e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(this.ForeColor), textRect);
+            using (SolidBrush backBrush = new SolidBrush(this.BackColor))
+            using (SolidBrush foreBrush = new SolidBrush(this.ForeColor))
+            {
+                e.Graphics.FillRectangle(backBrush, textRect);
+                e.Graphics.DrawString(this.Text, this.Font, foreBrush, textRect);
+            }
         }
     }
 }
