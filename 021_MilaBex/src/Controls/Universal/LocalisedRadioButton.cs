@@ -59,9 +59,8 @@ namespace MilaBex.Controls.Universal
             _enabled = false;
             BackgroundImage = null;
             ForeColor = Color.Black;
-            // Restores the text saved by UniversalEnabled; before any enable call this sets the
-            // text to null.
-            this.Text = this._text;
+            // Restores the text saved by UniversalEnabled; before any enable call the text is kept.
+            this.Text = this._text ?? this.Text;
         }
         #region fills & paint
 
@@ -81,11 +80,13 @@ namespace MilaBex.Controls.Universal
 
             if (this.Text != null && this.Text.Trim().Length > 0)
             {
-                StringFormat sf = new StringFormat();
-                sf.Alignment = StringAlignment.Center;
-                sf.LineAlignment = StringAlignment.Center;
+                using (StringFormat sf = new StringFormat())
+                {
+                    sf.Alignment = StringAlignment.Center;
+                    sf.LineAlignment = StringAlignment.Center;
 
-                g.DrawString(this.Text, this.Font, textB, rect, sf);
+                    g.DrawString(this.Text, this.Font, textB, rect, sf);
+                }
             }
             else if (this.Image != null)
             {
@@ -121,7 +122,10 @@ namespace MilaBex.Controls.Universal
                 else
                 {
                     //gray scale the image
-                    g.DrawImage(this.Image, imgRect, 0, 0, this.Image.Width, this.Image.Height, GraphicsUnit.Pixel, common.GreyAttributes());
+                    using (System.Drawing.Imaging.ImageAttributes grey = common.GreyAttributes())
+                    {
+                        g.DrawImage(this.Image, imgRect, 0, 0, this.Image.Width, this.Image.Height, GraphicsUnit.Pixel, grey);
+                    }
                 }
             }
 
@@ -130,20 +134,23 @@ namespace MilaBex.Controls.Universal
             {
                 // Tick is anchored to the right edge, 20 pixels square from 5 to 20 down, so a
                 // control narrower than 27 pixels pushes it off the left side.
-                Pen greenPen = new System.Drawing.Pen((this.Enabled) ? new SolidBrush(Color.FromArgb(0, (int)255, 0)) : common.FillBrushDisabled, 3);
-                Point[] tickpoints = new Point[3];
-                tickpoints[0] = new Point(this.Width - 7, 5);
-                tickpoints[1] = new Point(this.Width - 22, 20);
-                tickpoints[2] = new Point(this.Width - 27, 15);
-                greenPen.StartCap = LineCap.Square;
-                greenPen.EndCap = LineCap.Square;
+                using (Brush tickBrush = new SolidBrush(Color.FromArgb(0, (int)255, 0)))
+                using (Pen greenPen = new System.Drawing.Pen((this.Enabled) ? tickBrush : common.FillBrushDisabled, 3))
+                using (Pen blackPen = new System.Drawing.Pen(Brushes.Black, 5))
+                {
+                    Point[] tickpoints = new Point[3];
+                    tickpoints[0] = new Point(this.Width - 7, 5);
+                    tickpoints[1] = new Point(this.Width - 22, 20);
+                    tickpoints[2] = new Point(this.Width - 27, 15);
+                    greenPen.StartCap = LineCap.Square;
+                    greenPen.EndCap = LineCap.Square;
 
-                Pen blackPen = new System.Drawing.Pen(Brushes.Black, 5);
-                blackPen.StartCap = LineCap.Square;
-                blackPen.EndCap = LineCap.Square;
+                    blackPen.StartCap = LineCap.Square;
+                    blackPen.EndCap = LineCap.Square;
 
-                g.DrawLines(blackPen, tickpoints);
-                g.DrawLines(greenPen, tickpoints);
+                    g.DrawLines(blackPen, tickpoints);
+                    g.DrawLines(greenPen, tickpoints);
+                }
             }
         }
 
