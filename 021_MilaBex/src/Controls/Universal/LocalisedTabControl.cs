@@ -58,6 +58,7 @@ namespace MilaBex.Controls.Universal
 
             // With no tab pages SelectedIndex is -1, and the selected-tab drawing below relies on
             // a valid index.
+            if (this.SelectedIndex < 0) return;
             Rectangle sr = GetTabRect(this.SelectedIndex);
             // Left edge of the first tab is used as the page outline's left side.
             int tabTop = GetTabRect(0).Left;
