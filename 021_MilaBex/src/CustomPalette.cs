@@ -129,7 +129,7 @@ namespace MilaBex
         }
 
         /// <summary>
-        /// Fills the palette from nine fixed colours in bands of 100 entries each.
+        /// Fills the palette from nine fixed colours in equal bands across its entries.
         /// </summary>
         public static System.Drawing.Imaging.ColorPalette Seq(System.Drawing.Imaging.ColorPalette original, int alphaValue)
         {
@@ -146,10 +146,9 @@ namespace MilaBex
 
             for (int i = 0; i < original.Entries.Length; i++)
             {
-                // Entry i takes colour i / 100, capped at the last index, so a 256-entry palette
-                // uses only colours 0 (entries 0–99), 1 (100–199) and 2 (200–255); colour 8 is
-                // reached only from entry 800.
-                original.Entries[i] = colorMap[Math.Min(i / 100, colorMap.Length - 1)];
+                // Entry i takes colour i × 9 / count, capped at the last index, so the nine colours
+                // fill equal bands across the palette, each with the given alpha.
+                original.Entries[i] = System.Drawing.Color.FromArgb(alphaValue, colorMap[Math.Min(i * colorMap.Length / original.Entries.Length, colorMap.Length - 1)]);
             }
 
             return original;
