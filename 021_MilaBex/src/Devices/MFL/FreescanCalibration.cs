@@ -168,7 +168,7 @@ namespace MilaBex.Devices.MFL
             var newlist = GetDxY();
 
             // One pixel row per difference row, 64 pixels wide, each byte being a palette index.
-            System.Drawing.Bitmap Image = new System.Drawing.Bitmap(64, newlist.Count, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+            System.Drawing.Bitmap Image = new System.Drawing.Bitmap(64, Math.Max(1, newlist.Count), System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
             System.Drawing.Rectangle ImageLock = new System.Drawing.Rectangle(0, 0, Image.Width, Image.Height);
 
             System.Drawing.Imaging.BitmapData BitmapData = Image.LockBits(ImageLock, System.Drawing.Imaging.ImageLockMode.ReadWrite, Image.PixelFormat);
@@ -176,14 +176,14 @@ namespace MilaBex.Devices.MFL
             // Rows are written at i × 64, which matches the stride because 64 one-byte pixels are
             // already a multiple of 4; a width not divisible by 4 would pad rows and shift them.
             byte[] values = new byte[BitmapData.Stride * BitmapData.Height];
-            for (int i = 0; i < Image.Height; i++)
+            for (int i = 0; i < newlist.Count; i++)
             {
                 int i_times_bytesPerLine = i * 64;
                 for (int j = 0; j < 64; j++)
                 {
-                    // The first four pixel rows all repeat difference row 3; later rows map one to
-                    // one.
-                    values[i_times_bytesPerLine + j] = newlist[i > 3 ? i : 3][j];
+                    // The first four pixel rows all repeat difference row 3, or the last row when
+                    // there are fewer; later rows map one to one.
+                    values[i_times_bytesPerLine + j] = newlist[i > 3 ? i : Math.Min(3, newlist.Count - 1)][j];
                 }
             }
 
