@@ -104,7 +104,7 @@ namespace MilaBex.Devices.MFL
                             }
                         }
                         noOfColours = reader.ReadInt32();
-                        if (noOfGreyScaleColours >= 0)
+                        if (noOfColours >= 0)
                         {
                             TopFilteredScan = new System.Collections.Generic.List<int[]>();
                             for (var i = 0; i < noOfColours; i++)
@@ -112,7 +112,7 @@ namespace MilaBex.Devices.MFL
                         }
 
                         noOfColours = reader.ReadInt32();
-                        if (noOfGreyScaleColours >= 0)
+                        if (noOfColours >= 0)
                         {
                             BottomFilteredScan = new System.Collections.Generic.List<int[]>();
                             for (var i = 0; i < noOfColours; i++)
@@ -122,7 +122,7 @@ namespace MilaBex.Devices.MFL
                         }
 
                         noOfColours = reader.ReadInt32();
-                        if (noOfGreyScaleColours >= 0)
+                        if (noOfColours >= 0)
                         {
                             TopScan = new System.Collections.Generic.List<int[]>();
                             for (var i = 0; i < noOfColours; i++)
@@ -132,7 +132,7 @@ namespace MilaBex.Devices.MFL
                         }
 
                         noOfColours = reader.ReadInt32();
-                        if (noOfGreyScaleColours >= 0)
+                        if (noOfColours >= 0)
                         {
                             TopScanHeaders = new System.Collections.Generic.List<int[]>();
                             for (var i = 0; i < noOfColours; i++)
@@ -142,7 +142,7 @@ namespace MilaBex.Devices.MFL
                         }
 
                         noOfColours = reader.ReadInt32();
-                        if (noOfGreyScaleColours >= 0)
+                        if (noOfColours >= 0)
                         {
                             GraphValuesTop = new System.Collections.Generic.List<int[]>();
                             for (var i = 0; i < noOfColours; i++)
@@ -152,7 +152,7 @@ namespace MilaBex.Devices.MFL
                         }
 
                         noOfColours = reader.ReadInt32();
-                        if (noOfGreyScaleColours >= 0)
+                        if (noOfColours >= 0)
                         {
                             GraphValuesBottom = new System.Collections.Generic.List<int[]>();
                             for (var i = 0; i < noOfColours; i++)
@@ -171,7 +171,7 @@ namespace MilaBex.Devices.MFL
                         }
 
                         noOfColours = reader.ReadInt32();
-                        if (noOfGreyScaleColours >= 0)
+                        if (noOfColours >= 0)
                         {
                             BottomScanHeaders = new System.Collections.Generic.List<int[]>();
                             for (var i = 0; i < noOfColours; i++)
@@ -193,7 +193,8 @@ namespace MilaBex.Devices.MFL
                     AutoBias = reader.ReadInt32Array();
                     {
                         var count = reader.ReadInt32();
-                        CalibrationPeaksList = new MFLCalibrationPeaks[count];
+                        if (count >= 0)
+                            CalibrationPeaksList = new MFLCalibrationPeaks[count];
                         for (var i = 0; i < count; i++)
                             CalibrationPeaksList[i] = (MFLCalibrationPeaks)reader.ReadObject();
 
@@ -586,6 +587,9 @@ namespace MilaBex.Devices.MFL
                 // peak.
                 finalImage.Dispose();
             }
+            if (input != null) input.Dispose();
+            if (output != null) output.Dispose();
+            if (overlaid != null) overlaid.Dispose();
             return toReturn;
         }
 
@@ -661,6 +665,13 @@ namespace MilaBex.Devices.MFL
             // The bottom side passes a blank 64-column greyscale image where the top side passes
             // its second crop.
             var bottomCursor = GetDynamicCursor(configTemp, bottomPeaks, workingImageBottomMofl, tempImage, false);
+
+            workingImageTopMofl.Dispose();
+            workingImageTopStars.Dispose();
+            workingImageBottomMofl.Dispose();
+            tempImage.Dispose();
+            workingImageTop.Dispose();
+            workingImageBottom.Dispose();
 
             // This walks every peak index up to the highest one found on either side. Indices
             // missing on both sides are skipped, so in1 can have gaps.
@@ -827,7 +838,7 @@ namespace MilaBex.Devices.MFL
             }
             // For V2 calibrations, the reverse pass is flipped so its lines run in the same order
             // as the forward pass.
-            if ((BottomScan != null) && (CalType == CalibrationType.V2))
+            if (!forward && (BottomScan != null) && (CalType == CalibrationType.V2))
             {
                 BottomScan.Reverse();
                 BottomScanHeaders.Reverse();
