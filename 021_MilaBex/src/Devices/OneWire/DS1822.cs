@@ -38,6 +38,7 @@ namespace MilaBex.Devices.OneWire
             _TH = TH;
             _TL = TL;
             _Conf = Conf;
+            GetSensorTypeFromRegisters();
         }
 
         /// <summary>
