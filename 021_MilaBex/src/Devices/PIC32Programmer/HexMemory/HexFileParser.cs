@@ -153,7 +153,7 @@ namespace MilaBex.Devices.PIC32Programmer.HexMemory
         }
 
         /// <summary>
-        /// Writes an extended linear address record whenever a region starts in a new upper 16-bit
+        /// Writes an extended linear address record whenever a record starts in a new upper 16-bit
         /// block. Data records then carry at most 16 bytes each.
         /// </summary>
         public string[] ToHex()
@@ -164,26 +164,26 @@ namespace MilaBex.Devices.PIC32Programmer.HexMemory
 
             foreach ( HexRegion r in  Memory.Regions )
             {
-                // Only the region start is checked. A region that crosses a 64 KiB boundary keeps
-                // running the 16-bit address past 0xFFFF.
-                if ( extAddress != ( r.Start & 0xFFFF0000 ) )
-                {
-                    byte[] data = new byte[2];
-                    extAddress = r.Start & 0xFFFF0000;
-                    data[0] = (byte)( ( r.Start >> 24 ) & 0xFF );
-                    data[1] = (byte)( ( r.Start >> 16 ) & 0xFF );
-                    retVal.Add( HexLine( 0, RecordType.ExtLinAddress, data ) );
-                }
                 int pointer = 0;
-                uint address = (r.Start & 0xFFFF);
                 while ( pointer < r.Data.Length )
                 {
-                    int len = Math.Min(r.Data.Length - pointer, 16);
+                    // Each record is checked, so a region that crosses a 64 KiB boundary gets a
+                    // new extended linear address record there.
+                    uint fullAddress = r.Start + (uint)pointer;
+                    if ( extAddress != ( fullAddress & 0xFFFF0000 ) )
+                    {
+                        byte[] ext = new byte[2];
+                        extAddress = fullAddress & 0xFFFF0000;
+                        ext[0] = (byte)( ( fullAddress >> 24 ) & 0xFF );
+                        ext[1] = (byte)( ( fullAddress >> 16 ) & 0xFF );
+                        retVal.Add( HexLine( 0, RecordType.ExtLinAddress, ext ) );
+                    }
+                    uint address = (fullAddress & 0xFFFF);
+                    int len = Math.Min(Math.Min(r.Data.Length - pointer, 16), (int)(0x10000 - address));
                     byte[] data = new byte[len];
                     Buffer.BlockCopy( r.Data, pointer, data, 0, data.Length );
 
                     retVal.Add( HexLine( address, RecordType.Data, data ) );
-                    address += (uint)data.Length;
                     pointer += data.Length;
                 }
             }
