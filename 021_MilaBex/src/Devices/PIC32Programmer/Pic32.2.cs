@@ -330,12 +330,11 @@ namespace MilaBex.Devices.PIC32Programmer
                 Console.WriteLine($"PELoader {i}/{PELoader.Length}");
                 Pic32ProgrammerAdapter.pic32.XferInstruction(0x34C60000u | PELoader[i++]); // ori a2, a2, lower
                 Console.WriteLine($"PELoader {i}/{PELoader.Length}");
-            }
 
-            // This store and increment come after the loop, so they run once and not once per
-            // loaded word.
-            Pic32ProgrammerAdapter.pic32.XferInstruction(0xAC860000u); // sw a2, 0x0000(a0)
-            Pic32ProgrammerAdapter.pic32.XferInstruction(0x24840004u); // addiu a0, a0, 0x0004
+                // This store and increment run once per loaded word.
+                Pic32ProgrammerAdapter.pic32.XferInstruction(0xAC860000u); // sw a2, 0x0000(a0)
+                Pic32ProgrammerAdapter.pic32.XferInstruction(0x24840004u); // addiu a0, a0, 0x0004
+            }
 
             // Start the PE loader
             Pic32ProgrammerAdapter.pic32.XferInstruction(0x3C19A000u); // lui t9, 0xA000
@@ -388,8 +387,8 @@ namespace MilaBex.Devices.PIC32Programmer
 
         /// <summary>
         /// Initialises the adapter, reads the ID, erases the chip, enters serial execution and
-        /// writes each data record of the hex file one word at a time; throws if initialisation or
-        /// the status check fails.
+        /// writes each data record of the hex file one word at a time; throws if initialisation,
+        /// the status check or the erase fails.
         /// </summary>
         public void Connect()
         {
@@ -405,6 +404,7 @@ namespace MilaBex.Devices.PIC32Programmer
 
                 // Drops the top four bits of the ID code so that the table keys match.
                 uint devID = idCode & 0xFFFFFFF;
+                DevId = devID;
                 if (knownPic32.ContainsKey(devID))
                 {
                     Pic32 device = knownPic32[devID];
@@ -412,7 +412,10 @@ namespace MilaBex.Devices.PIC32Programmer
 
                 // Erase runs before serial execution mode is entered, because only the MTAP path,
                 // not the ETAP path, accepts the erase command.
-                ChipErase();
+                if (!ChipErase())
+                {
+                    throw new Exception("failed to erase");
+                }
                 if (EnterSerialExecMode())
                 {
                     LoadPELoader();
