@@ -34,6 +34,8 @@ namespace MilaBex.Devices.PIC32Programmer
         public bool Intialize()
         {
             UInt32 ftdiDeviceCount = 0;
+            if ( myFtdiDevice != null && myFtdiDevice.IsOpen )
+                myFtdiDevice.Close();
             myFtdiDevice = new FTD2XX_NET.FTDI();
             ftStatus = myFtdiDevice.GetNumberOfDevices(ref ftdiDeviceCount);
             if (ftStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK)
@@ -202,7 +204,7 @@ namespace MilaBex.Devices.PIC32Programmer
                 myFtdiDevice.Read( rxData, (uint)rxData.Length, ref bytesXferred );
                 Buffer.BlockCopy( rxData, 0, retVal, (int)recvBytes, (int)bytesXferred );
                 recvBytes += bytesXferred;
-            }while ( recvBytes < txBytes.Length );
+            }while ( recvBytes < byteList.Count );
             rxBytes = new byte[txBytes.Length];
             if ( bytesToXfer == byteList.Count )
             {
@@ -240,7 +242,7 @@ namespace MilaBex.Devices.PIC32Programmer
         {
             UInt64 tdo = 0;
             // 33 bits go out, the word shifted by one. For example 0x1 is sent as 0x2.
-            SendBytes( 3, 1, 0x21, data << 1, true, out tdo ); // shifted 1 to allow last 2 clock transition with tms true
+            SendBytes( 3, 1, 0x21, (UInt64)data << 1, true, out tdo ); // shifted 1 to allow last 2 clock transition with tms true
             return (UInt32)tdo;
         }
 
@@ -279,6 +281,7 @@ namespace MilaBex.Devices.PIC32Programmer
             if ( myFtdiDevice != null )
             {
                 myFtdiDevice.SetBitMode( 0x00, 0 );
+                myFtdiDevice.Close();
             }
         }
 
@@ -287,9 +290,9 @@ namespace MilaBex.Devices.PIC32Programmer
             byte[] send = new byte[]{LastByteSend};
             // The MCLR pin is active low: a true value drives the pin to 0.
             Mclr = (byte)(mclr ? 0x00 : Ft.Mclr );
-            if ( mclr && (LastByteSend & Mclr ) != 0)
+            if ( mclr && (LastByteSend & Ft.Mclr ) != 0)
             {
-                send[0] ^= Mclr;
+                send[0] ^= Ft.Mclr;
             }
             else
                 send[0] |= Mclr;
