@@ -26,7 +26,7 @@ namespace MilaBex.FileFormats.CalibrationDB
 
         /// <summary>
         /// Errors while reading are swallowed and the current list is left as it was; a file
-        /// holding JSON null sets the list to null.
+        /// holding JSON null, or nothing, empties the list.
         /// </summary>
         public void Load(string path)
         {
@@ -35,7 +35,7 @@ namespace MilaBex.FileFormats.CalibrationDB
                 using (var sr = new StreamReader(path))
                 using (var reader = new JsonTextReader(sr))
                 {
-                    calTraces = serializer.Deserialize<List<CalibrationTrace>>(reader);
+                    calTraces = serializer.Deserialize<List<CalibrationTrace>>(reader) ?? new List<CalibrationTrace>();
                 }
             }
             catch{}
