@@ -147,6 +147,10 @@ namespace MilaBex.FileFormats.FMTank
         {
             _covered = 0;
             System.Drawing.Drawing2D.GraphicsPath path = GetPath();
+            if (path == null)
+            {
+                return;
+            }
             RectangleF plateBound = path.GetBounds();
             float maxRawDimension = Math.Max(plateBound.Width, plateBound.Height);
             float scale = 1000.0f / maxRawDimension;
@@ -167,6 +171,8 @@ namespace MilaBex.FileFormats.FMTank
             if (Tracks == null)  // If there are no tracks.
             {
                 _covered = 0;
+                bmpGraphics.Dispose();
+                bmp.Dispose();
                 return;
             }
 
@@ -175,6 +181,8 @@ namespace MilaBex.FileFormats.FMTank
             if (allPixelsArea == 0)
             {
                 _covered = 0;
+                bmpGraphics.Dispose();
+                bmp.Dispose();
                 return;
             }
 
@@ -596,8 +604,8 @@ namespace MilaBex.FileFormats.FMTank
                 new Rectangle(
                 (int)segment.StartX,
                 (int)Tracks[track].Position.Y - (trackWidth / 2),
-                (int)segment.StartX + (int)segment.ScannedLength,
-                (int)Tracks[track].Position.Y + (trackWidth / 2));
+                (int)segment.ScannedLength,
+                trackWidth);
 
             return checkTrackBound.Contains(trackLocation.X, trackLocation.Y);
         }
@@ -606,10 +614,10 @@ namespace MilaBex.FileFormats.FMTank
         {
             Rectangle checkTrackBound =
                 new Rectangle(
-                (int)Tracks[track].Position.X,
+                Math.Min((int)Tracks[track].Position.X, (int)Tracks[track].End.X),
                 (int)Tracks[track].Position.Y - (trackWidth / 2),
-                (int)Tracks[track].End.X - (int)Tracks[track].Position.X,
-                (int)Tracks[track].Position.Y + (trackWidth / 2));
+                Math.Abs((int)Tracks[track].End.X - (int)Tracks[track].Position.X),
+                trackWidth);
 
             return checkTrackBound.Contains(location.X, location.Y);
         }
@@ -663,6 +671,8 @@ namespace MilaBex.FileFormats.FMTank
                 Graphics g = p.CreateGraphics();
                 paths = CreateTrackPaths(ref g, this.Overlap);
                 newTracks = CreateTracks(paths);
+                g.Dispose();
+                p.Dispose();
 
                 HashSet<int> trackCollectionCheck = new HashSet<int>();
                 for (int i = 0; i < newTracks.Count; i++)
@@ -725,8 +735,10 @@ namespace MilaBex.FileFormats.FMTank
             Graphics g = p.CreateGraphics();
             List<System.Drawing.Drawing2D.GraphicsPath> paths = CreateTrackPaths(ref g, this.Overlap);             
             List<Track> newTracks = CreateTracks(paths);
-            int count = this.Tracks.Count();
-            BinarySerialize.Save(String.Format("{0}_{1}_{2}", plate, count, ".fm3track"), newTracks[count]);
+            g.Dispose();
+            p.Dispose();
+            int count = this.GetTrackFromFileName(plate, trk);
+            BinarySerialize.Save(String.Format("{0}_{1}_{2}", plate, count, ".fm3track"), count < newTracks.Count ? newTracks[count] : new Track());
 
         }
 
