@@ -53,7 +53,7 @@ namespace MilaBex.FileFormats.FMTank
             {
                 // The last track is pinned to the far edge so the margin there is kept whatever
                 // the spacing leaves over.
-                return Width - ScanMargin - (DefaultTrackWidth - Overlap) - (300 - DefaultTrackWidth) / 2;
+                return Width - ScanMargin - DefaultTrackWidth - (300 - DefaultTrackWidth) / 2;
             }
         }
 
