@@ -369,6 +369,7 @@ namespace MilaBex.FileFormats.FMTank
                 if (p == null)
                 {
                     Console.WriteLine("Error loading plate {0}!", plate.Key);
+                    ConvertFileQueue.CompleteAdding();
                     return;
                 }
 
@@ -655,6 +656,8 @@ namespace MilaBex.FileFormats.FMTank
             var plateDirectory = GetPlateDir(tank);
             var plateFilename = Path.Combine(plateDirectory, shortPlate);
             var plateFolder = GetPlateFile(plateFilename);
+            if (plateFolder == null)
+                return null;
             
             var plateType = GetPlateType(plateFolder);
             return LoadPlate(plateFolder.FullName, plateType, loadTracks);
@@ -703,7 +706,7 @@ namespace MilaBex.FileFormats.FMTank
 
             if (Directory.Exists(directFolder))
             {
-                Directory.Delete(directFolder);
+                Directory.Delete(directFolder, true);
             }
         }
 
@@ -831,6 +834,8 @@ namespace MilaBex.FileFormats.FMTank
         public static Tank LoadFullTank(string FileName, bool mfli)
         {
             Tank tank = LoadEmptyTank(FileName, mfli);
+            if (tank == null)
+                return null;
 
             // Load plates from the plate directory
             // Remove the *.fm3insp, and add "Plates"
@@ -904,8 +909,12 @@ namespace MilaBex.FileFormats.FMTank
         {
             if (statusThread != null)
             {
-                status.Invoke(new MethodInvoker(() => { status.Close();}));
+                var form = status;
+                if (form != null && form.IsHandleCreated && !form.IsDisposed)
+                    form.Invoke(new MethodInvoker(() => { form.Close();}));
                 statusThread.Abort();
+                statusThread = null;
+                status = null;
             }
         }
 
