@@ -82,6 +82,10 @@ namespace MilaBex.Forms
             timer.Interval = 500;
             timer.Tick += timer_Tick;
             timer.Start();
+
+            FormClosed += (s, e) => timer.Stop();
+            VisibleChanged += (s, e) => { if (Visible) timer.Start(); };
+            Disposed += (s, e) => timer.Dispose();
         }
 
         /// <summary>
