@@ -77,6 +77,10 @@ namespace MilaBex
                 ShowErrorMessage(e, "Reading registry " + keyName);
                 return null;
             }
+            finally
+            {
+                sk1.Close();
+            }
         }
 
         public bool Exists(string keyName)
@@ -102,6 +106,10 @@ namespace MilaBex
             {
                 return false;
             }
+            finally
+            {
+                sk1.Close();
+            }
         }
 
         public bool Write(string keyName, object value)
@@ -114,11 +122,13 @@ namespace MilaBex
                 var rk = _baseRegistryKey;
                 // Open a subKey as writable
                 // This time, the subKey has to be created
-                var sk1 = rk.CreateSubKey(_subKey);
-                // Save the value
-                if (sk1 != null)
+                using (var sk1 = rk.CreateSubKey(_subKey))
                 {
-                    sk1.SetValue(keyName, value);
+                    // Save the value
+                    if (sk1 != null)
+                    {
+                        sk1.SetValue(keyName, value);
+                    }
                 }
                 // Returns true even when CreateSubKey gave null and nothing was written.
                 return true;
@@ -142,17 +152,19 @@ namespace MilaBex
                 // Opening the registry key
                 var rk = _baseRegistryKey;
                 // Open a subKey as writable
-                var sk1 = rk.CreateSubKey(_subKey);
-                // Delete the value
-                if (sk1 == null)
+                using (var sk1 = rk.CreateSubKey(_subKey))
                 {
+                    // Delete the value
+                    if (sk1 == null)
+                    {
+                        return true;
+                    }
+                    // DeleteValue throws when the value does not exist, so deleting a missing value
+                    // returns false and shows the error if enabled.
+                    sk1.DeleteValue(keyName);
+
                     return true;
                 }
-                // DeleteValue throws when the value does not exist, so deleting a missing value
-                // returns false and shows the error if enabled.
-                sk1.DeleteValue(keyName);
-
-                return true;
             }
             catch (Exception e)
             {
@@ -175,6 +187,7 @@ namespace MilaBex
                 {
                     // Removes the subkey with all its children and values; a subkey that is
                     // already missing counts as success.
+                    sk1.Close();
                     rk.DeleteSubKeyTree(_subKey);
                 }
                 return true;
@@ -198,9 +211,11 @@ namespace MilaBex
                 // Opening the registry key
                 var rk = _baseRegistryKey;
                 // Open a subKey as read-only
-                var sk1 = rk.OpenSubKey(_subKey);
-                // If the RegistrySubKey doesn't exist -> (null)
-                return sk1 != null ? sk1.SubKeyCount : 0;
+                using (var sk1 = rk.OpenSubKey(_subKey))
+                {
+                    // If the RegistrySubKey doesn't exist -> (null)
+                    return sk1 != null ? sk1.SubKeyCount : 0;
+                }
             }
             catch (Exception e)
             {
@@ -217,12 +232,14 @@ namespace MilaBex
                 // Opening the registry key
                 var rk = _baseRegistryKey;
                 // Open a subKey as read-only
-                var sk1 = rk.OpenSubKey(_subKey);
-                // If the RegistrySubKey doesn't exist -> (null)
-                if (sk1 != null)
-                    return sk1.ValueCount;
-                else
-                    return 0;
+                using (var sk1 = rk.OpenSubKey(_subKey))
+                {
+                    // If the RegistrySubKey doesn't exist -> (null)
+                    if (sk1 != null)
+                        return sk1.ValueCount;
+                    else
+                        return 0;
+                }
             }
             catch (Exception e)
             {
