@@ -25,8 +25,10 @@ namespace MilaBex.Printing
         public void Draw(PrintEngine engine, Graphics graphics)
         {
             // The pen is one unit wide and takes its colour from the engine's shared print brush.
-            var p = new Pen(engine.PrintBrush, 1f);
-            graphics.DrawLine(p, _start, _finish);
+            using (var p = new Pen(engine.PrintBrush, 1f))
+            {
+                graphics.DrawLine(p, _start, _finish);
+            }
         }
     }
 }
