@@ -41,8 +41,7 @@ namespace MilaBex.Printing
         {
             // A throwaway 200x200 bitmap supplies a Graphics object purely for MeasureString, so
             // no window or printer context is needed.
-            var temp = new Bitmap(200, 200);
-
+            using (var temp = new Bitmap(200, 200))
             using (var g = Graphics.FromImage(temp))
             {
                 return g.MeasureString(text, font);
