@@ -121,6 +121,8 @@ namespace MilaBex.SignalProcessing
                 pass.Apply();
                 FilterSandbox.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
             }
+            FilterSandbox.GraphicsDevice.SetVertexBuffer(null);
+            vertexBuffer.Dispose();
 
             {
                 var output = new float[4*originalSource.Width*originalSource.Height];
@@ -130,7 +132,7 @@ namespace MilaBex.SignalProcessing
                 FilterSandbox.GraphicsDevice.SetRenderTarget(null);
                 originalSource = renderTarget;
                 {
-                    var outputA = new float[4*originalSource.Width*originalSource.Height];
+                    var outputA = new float[originalSource.Width*originalSource.Height];
                     originalSource.GetData(outputA);
                     // The GPU path adds the rendered target under Name and never removes the input
                     // entry.
