@@ -274,6 +274,8 @@ namespace MilaBex.SignalProcessing
                 // The target is unbound before it is stored, and the GPU path never removes the
                 // "raw" input.
                 FilterSandbox.GraphicsDevice.SetRenderTarget(null);
+                FilterSandbox.GraphicsDevice.SetVertexBuffer(null);
+                vertexBuffer.Dispose();
                 grabTexture = renderTarget;
                 previousDataGpu.Add(Name, grabTexture);
             }
