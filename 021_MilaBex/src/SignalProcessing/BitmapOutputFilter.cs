@@ -75,7 +75,8 @@ namespace MilaBex.SignalProcessing
 
             // Bitmap width is the column count and height the row count, so data[row, col] maps to
             // pixel (col, row).
-            Bitmap image = new Bitmap(sourcedata.GetLength(1), sourcedata.GetLength(0), PixelFormat.Format8bppIndexed);
+            using (Bitmap image = new Bitmap(sourcedata.GetLength(1), sourcedata.GetLength(0), PixelFormat.Format8bppIndexed))
+            {
             int x;
             // Min and max are tracked on values truncated to int, so fractional extremes are lost;
             // with all values equal, nMax - nMin is zero and normalization divides by zero.
@@ -95,14 +96,15 @@ namespace MilaBex.SignalProcessing
 
             Rectangle rect = new Rectangle(0, 0, image.Width, image.Height);
             System.Drawing.Imaging.BitmapData bmpdata = image.LockBits(rect, System.Drawing.Imaging.ImageLockMode.WriteOnly, image.PixelFormat);
-            // The buffer holds whole padded rows, but the loop below writes pixels back to back
-            // and ignores stride padding, so rows drift when the width is not a multiple of 4.
+            // The buffer holds whole padded rows, and the loop below starts each row at its
+            // stride offset so padding is skipped.
             byte[] pixdata = new byte[bmpdata.Stride * image.Height];
 
             int pix = 0;
 
             for (int y = 0; y < image.Size.Height; y++)
             {
+                pix = y * bmpdata.Stride;
                 for (int w = 0; w < image.Size.Width; w++)
                 {
                     // Normalized example: nMin 10, nMax 60, value 35 gives (35-10)/50*255 = 127.
@@ -128,6 +130,7 @@ namespace MilaBex.SignalProcessing
             image.Palette = CustomPalette.Gray(image.Palette, 255);
 
             image.Save(this.Path);
+            }
         }
 
         /// <summary>
