@@ -127,7 +127,7 @@ namespace MilaBex.SignalProcessing
             seq.Add(inv);
             seq.Add(wsg);
             seq.Add(inv);
-            seq.Apply(mflIBmp);
+            seq.Apply(mflIBmp).Dispose();
 
             w.Stop();
             w.Restart();
@@ -328,10 +328,14 @@ namespace MilaBex.SignalProcessing
             // When configuration is null the outputs come back null and the method returns here,
             // so the stars fallback below is never reached.
             RunBlobDetection(ref mflBmp, ref starsBmp, out topBmp, out botBmp, out topbotBmp);
+            mflBmp.Dispose();
 
             //If for some reason we didn't get anything back from the RunBlobdetection, we exit from this filter. 
             if (topBmp == null || botBmp == null || topbotBmp == null)
+            {
+                starsBmp.Dispose();
                 return;
+            }
 
             ImageToData(topBmp, ref topdata, 2);
             ImageToData(botBmp, ref botdata, 2);
@@ -344,6 +348,10 @@ namespace MilaBex.SignalProcessing
             {
                 ImageToData(starsBmp, ref topbotdata, 3);
             }
+            starsBmp.Dispose();
+            topBmp.Dispose();
+            botBmp.Dispose();
+            topbotBmp.Dispose();
 
 
             // Dictionary.Add throws if these keys already exist, as when ApplyFilter runs twice on
@@ -418,6 +426,7 @@ namespace MilaBex.SignalProcessing
         {
             // Non-indexed results, such as the Merge output, are reduced to their red channel to
             // get 8bpp data.
+            Bitmap source = image;
             if (image.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
             {
                 ExtractChannel filter = new ExtractChannel(AForge.Imaging.RGB.R);
@@ -439,6 +448,8 @@ namespace MilaBex.SignalProcessing
             }
 
             image.UnlockBits(bmpdata);
+            if (image != source)
+                image.Dispose();
         }
 
     }
