@@ -195,11 +195,19 @@ namespace MilaBex.SignalProcessing
             #region Memory Management
             //  Manually make sure to inform GC that these do not need to be used
             //  This is to free any lingering memory definitions so that it no longer holds the data, otherwise we leak memory
+            foreach (Bitmap bmp in BMP_Batches)
+                bmp.Dispose();
+            foreach (Bitmap bmp in BMP_Batches_RAW)
+                if (bmp != null)
+                    bmp.Dispose();
+            orig_RAW.Dispose();
+            BMP_RAW.Dispose();
+            BMP.Dispose();
             BMP_Batches = null;
             blobCounter = null;
             BS = null;
-            // This forces a full collection after large bitmaps and arrays are dropped. The masks
-            // are disposed above, but BMP and the RAW clones are not.
+            // This forces a full collection after large bitmaps and arrays are dropped. The masks,
+            // BMP and the RAW clones are disposed above.
             System.GC.Collect();
             System.GC.WaitForPendingFinalizers();
             #endregion Memory Management
@@ -211,17 +219,20 @@ namespace MilaBex.SignalProcessing
         /// </summary>
         public void GenerateTopBottomBitmaps_NEW(ref Rectangle[] MFL_X_Rects, ref Rectangle[] MFL_Y_Rects, ref Rectangle[] UP_Rects, ref BlobStatistics.StatisticsOfBlobs MFL_X_Stats, ref BlobStatistics.StatisticsOfBlobs MFL_Y_Stats, ref Dictionary<string, double[,]> previousData)
         {
+            StreamWriter outfile = null;
+            Graphics G_TopMask = null;
+            Graphics G_BottomMask = null;
             try
             {
                 bool UP_InTopBatch = false;
                 BMP_Top_Mask = new Bitmap(64, BMP.Height);
                 BMP_Bottom_Mask = new Bitmap(64, BMP.Height);
                 Rectangle[] MFL;
-                Graphics G_TopMask = Graphics.FromImage(BMP_Top_Mask);
-                Graphics G_BottomMask = Graphics.FromImage(BMP_Bottom_Mask);
+                G_TopMask = Graphics.FromImage(BMP_Top_Mask);
+                G_BottomMask = Graphics.FromImage(BMP_Bottom_Mask);
                 G_TopMask.FillRectangle(Brushes.Black, new Rectangle(0, 0, BMP_Top_Mask.Width, BMP_Top_Mask.Height));
                 G_BottomMask.FillRectangle(Brushes.Black, new Rectangle(0, 0, BMP_Bottom_Mask.Width, BMP_Bottom_Mask.Height));
-                StreamWriter outfile = new StreamWriter("Stats.txt", true);
+                outfile = new StreamWriter("Stats.txt", true);
                 outfile.WriteLine();
                 outfile.WriteLine("MFLLoop   Diff_Max    Diff_Min   Diff_UP         Diff_MFL        Diff_Ratio      isTop");
                 MFL = MFL_X_Rects;
@@ -247,12 +258,18 @@ namespace MilaBex.SignalProcessing
 
 
                 CreateTopBottomMask(ref previousData, ref BMP_Top_Mask, ref BMP_Bottom_Mask, 1, 2);
-                outfile.Dispose();
-                G_TopMask.Dispose();
-                G_BottomMask.Dispose();
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                if (outfile != null)
+                    outfile.Dispose();
+                if (G_TopMask != null)
+                    G_TopMask.Dispose();
+                if (G_BottomMask != null)
+                    G_BottomMask.Dispose();
             }
         }
 
