@@ -173,6 +173,8 @@ namespace MilaBex.SignalProcessing
             s1.Stop();
             Top_Map.Dispose();
             Bottom_Map.Dispose();
+            foreach (Bitmap clone in BmpClones) clone.Dispose();
+            Map.Dispose();
         }
         /// <summary>
         /// Writes graded values into the 64 columns from 128 of three 256-column arrays. Bottom
