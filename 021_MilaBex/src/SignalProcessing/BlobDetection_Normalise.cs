@@ -80,6 +80,11 @@ namespace MilaBex.SignalProcessing
 
             BC1.ProcessImage(BmpClones[3]);
             BC1.GetObjectsRectangles();
+            Map.Dispose();
+            foreach (Bitmap clone in BmpClones)
+            {
+                clone.Dispose();
+            }
 
 
             #region Batch 1
