@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 
 namespace MilaBex.SignalProcessing
 {
@@ -47,12 +48,12 @@ namespace MilaBex.SignalProcessing
                     // the line, so each line has no trailing comma.
                     while (index < (numArray.GetLength(1) - 1))
                     {
-                        // Numbers use the current culture, so a locale with a decimal comma
-                        // produces ambiguous fields.
-                        writer.Write(string.Format("{0},", numArray[i, index]));
+                        // Numbers use the invariant culture, so the decimal separator never
+                        // clashes with the field separator.
+                        writer.Write(string.Format(CultureInfo.InvariantCulture, "{0},", numArray[i, index]));
                         index++;
                     }
-                    writer.WriteLine(string.Format("{0}", numArray[i, index]));
+                    writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}", numArray[i, index]));
                 }
             }
             finally
