@@ -47,9 +47,8 @@ namespace MilaBex.SignalProcessing
                     switch (_Operation)
                     {
                         case CombineType.Average:
-                            // This is the geometric mean, not the arithmetic mean. The square root
-                            // of a negative product gives NaN, and any zero reading gives 0.
-                            Destination[Row, Column + secondOffset] = Math.Sqrt(Source[Row, Column + firstOffset] * Source[Row, Column + secondOffset]);
+                            // This is the arithmetic mean of the two batches.
+                            Destination[Row, Column + secondOffset] = (Source[Row, Column + firstOffset] + Source[Row, Column + secondOffset]) / 2.0;
                             break;
                         case CombineType.Max:
                             if (Source[Row, Column + firstOffset] > Source[Row, Column + secondOffset])
