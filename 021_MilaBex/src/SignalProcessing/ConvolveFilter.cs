@@ -154,13 +154,13 @@ namespace MilaBex.SignalProcessing
                                 {
                                     // Reflection without repeating the edge sample: x equal to -1
                                     // becomes 1, and x equal to the width becomes the width minus
-                                    // 1. A kernel half-size that is at least the band size still
+                                    // 2. A kernel half-size that is at least the band size still
                                     // runs out of range.
                                     x = -x;
                                 }
                                 else if (x >= batchWidth)
                                 {
-                                    x = ((batchWidth << 1) - x) - 1;
+                                    x = ((batchWidth << 1) - x) - 2;
                                 }
                                 for (dy = -halfHeight; dy <= halfHeight; dy++)
                                 {
@@ -171,7 +171,7 @@ namespace MilaBex.SignalProcessing
                                     }
                                     else if (y >= rowCount)
                                     {
-                                        y = ((rowCount << 1) - y) - 1;
+                                        y = ((rowCount << 1) - y) - 2;
                                     }
                                     sum += this.Matrix[dy + halfHeight, dx + halfWidth] * sourceData[y, x + batchOffset];
                                 }
@@ -193,11 +193,10 @@ namespace MilaBex.SignalProcessing
                     }
                 }
             }
-            // Removal goes by Index even when the source was found by name, so with a named source
-            // it removes whatever sits at that index.
+            // Removal goes by name when the source was found by name, and by Index otherwise.
             if (this.Consuming)
             {
-                previousData.Remove(StoredDataIndexer.GetKey(this.Index, ref previousData));
+                previousData.Remove((this.Source == null) ? StoredDataIndexer.GetKey(this.Index, ref previousData) : this.Source);
             }
             previousData.Add(this.Name, newData);
 
@@ -289,6 +288,9 @@ namespace MilaBex.SignalProcessing
             renderTarget2.GetData<float>(data1);
             // The second target is published, and the first target is not used after this.
             previousDataGpu.Add(Name, renderTarget2);
+            FilterSandbox.GraphicsDevice.SetVertexBuffer(null);
+            vertexBuffer.Dispose();
+            renderTarget.Dispose();
         }
 
         private double g1d(double x,double sigma)
