@@ -42,7 +42,6 @@ namespace MilaBex.SignalProcessing
         public static double[] CurveCalc(double aa, double thickness, CurveType function)
         {
             double[] output = new double[64];
-            function = CurveType.Flat;
             switch (function)
             {
                 case CurveType.Flat:
@@ -108,7 +107,7 @@ namespace MilaBex.SignalProcessing
 
             // Batch i starts at column i * 64, so each stripe is multiplied column by column by
             // Curve[k].
-            for (int i = 0; i < batches - 1; i++)
+            for (int i = 0; i < batches; i++)
             {
                 int batchOffset = i * 64;
                 for (int j = 0; j < sourceData.GetLength(0); j++)
@@ -253,6 +252,9 @@ namespace MilaBex.SignalProcessing
             }
             // The render target has to be unbound before its contents are read back with GetData.
             FilterSandbox.GraphicsDevice.SetRenderTarget(null);
+            FilterSandbox.GraphicsDevice.SetVertexBuffer(null);
+            screen.Dispose();
+            CurveData.Dispose();
 
             float[] bufferCheck = new float[4 * sourceTexture.Width * sourceTexture.Height];
             sourceTexture.GetData(bufferCheck);
