@@ -131,6 +131,7 @@ namespace MilaBex.SignalProcessing
             }
             catch (Exception ex)
             {
+                throw;
             }
             if (_consuming)
             {
