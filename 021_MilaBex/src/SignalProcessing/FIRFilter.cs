@@ -119,6 +119,12 @@ namespace MilaBex.SignalProcessing {
                 }
 
                 for (int batch = 0; batch < batches; batch++) {
+                    // Rows are read and written inside the current batch, and batches whose bit in
+                    // WorkOnBatches is clear keep their unfiltered values, as in ALONG.
+                    if (((WorkOnBatches >> batch) & 1) == 0) {
+                        continue;
+                    }
+                    Fa2D.SetBatch(batch);
                     Parallel.For(firstrow, lastrow, row => {
                         double[] values = Fa2D.GetRow(row);
                         double[] data = SetData(ref values);
