@@ -365,7 +365,7 @@ namespace MilaBex.SignalProcessing
 
             var filterList = FilterList.Where(filter => filter is INeedsCalibrationFilter).Select(filter => filter);
             var anyFilter = filterList.Any();
-            if (filterList.Count() > 10)
+            if (filterList.Count() > 1)
                 throw new Exception("more than one top/bottom weighting filter");
 
             var calFilters = FilterList.Where(filter => filter is INeedsCalibrationFilter);
@@ -609,7 +609,7 @@ namespace MilaBex.SignalProcessing
             var minLengths = from filter in FilterList where filter is IMinimumDataLength select ((IMinimumDataLength)filter).GetMinimumDataLength();
             // Appending 0 keeps Max from throwing when no filter reports a minimum length.
             int minLength = minLengths.Concat(new[] { 0 }).Max();
-            int maxExtraOffset = int.MinValue;
+            int maxExtraOffset = 0;
             foreach (IFilter filter in FilterList)
             {
                 if (filter is BatchShiftFilter)
@@ -1096,7 +1096,9 @@ namespace MilaBex.SignalProcessing
         {
             var renderedTexture = RenderBatch(texture, batch);
             // Copies a fixed 64 x 3000 region of the rendered batch.
-            return TextureToBitmap(renderedTexture, 64, 3000);
+            var bitmap = TextureToBitmap(renderedTexture, 64, 3000);
+            renderedTexture.Dispose();
+            return bitmap;
         }
 
         public static Microsoft.Xna.Framework.Graphics.Texture2D RenderBatch(Microsoft.Xna.Framework.Graphics.Texture2D texture, int batch)
@@ -1129,6 +1131,8 @@ namespace MilaBex.SignalProcessing
             }
             // The back buffer is restored, so later drawing does not go into the returned target.
             GraphicsDevice.SetRenderTarget(null);
+            GraphicsDevice.SetVertexBuffer(null);
+            vertexBuffer.Dispose();
             return renderTarget;
         }
 
@@ -1147,14 +1151,14 @@ namespace MilaBex.SignalProcessing
             pNative = bmpData.Scan0;
             // Undoes the 2048-row wrap of DataToTexture. Output row i reads block i / 2048 at
             // texture row i % 2048. Example: batchNum 4 and i = 2050 give yOffset 2, xOffset 4,
-            // and a byte offset of 64 * (2*4 + 4) = 768.
+            // and a byte offset of 4 * 64 * (2*4 + 4) = 3072.
             int batchNum = texture.Width/64;
             for (int i = 0; i < bitmap.Height; i++)
             {
                 var yOffset = i % 2048;
                 var xOffset = batchNum * (i / 2048);
                 var offset = 64 * (yOffset * batchNum + xOffset);
-                Marshal.Copy(textureData, offset, pNative, width);
+                Marshal.Copy(textureData, 4 * offset, pNative, 4 * width);
                 // Rows advance by the bitmap stride, which can be wider than width.
                 pNative += bmpData.Stride;
             }
