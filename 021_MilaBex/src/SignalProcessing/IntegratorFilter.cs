@@ -92,9 +92,9 @@ namespace MilaBex.SignalProcessing {
 
         private void SetData(ref double[] source) {
             X = source;
-            // Y is sized by the first line it sees and reused afterwards, so no later line may be
-            // longer than that one.
-            if (Y == null)
+            // Y is reused while lines keep the same length and is resized when the length
+            // changes.
+            if (Y == null || Y.Length != X.Length)
                 Y = new double[X.Length];
         }
 
