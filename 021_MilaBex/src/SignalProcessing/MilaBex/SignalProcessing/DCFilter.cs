@@ -139,6 +139,8 @@ namespace MilaBex.SignalProcessing
                 return;
             }
 
+            if (!_consuming)
+                dataIn = (double[,])dataIn.Clone();
             double absDataValue;
             double sumVal = 0.0;
             double[] tempAvg = new double[dataIn.GetLength(0)];
