@@ -211,6 +211,9 @@ namespace MilaBex.SignalProcessing {
                 FilterSandbox.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
             }
 
+            FilterSandbox.GraphicsDevice.SetVertexBuffer(null);
+            TriangleVertexBuffer.Dispose();
+
             float[] FloatData = new float[4 * source.Width * source.Height];
 
             source.GetData(FloatData);
