@@ -191,9 +191,9 @@ namespace MilaBex.SignalProcessing
                 TopBottomSettingsFile = TopBottomSettingsFile
             };
 
+            Process process = null;
             try
             {
-                Process process;
                 using (NamedPipeServerStream inPipe = new NamedPipeServerStream("FM3FromFilter", PipeDirection.In, 1, PipeTransmissionMode.Byte,
                     PipeOptions.Asynchronous))
                 using (var outPipe = new NamedPipeServerStream("FM3ToFilter", PipeDirection.Out, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
@@ -235,8 +235,6 @@ namespace MilaBex.SignalProcessing
                         System.Windows.Forms.MessageBox.Show(Icons.SandboxHelper_RunExternal_Data_too_short, Icons.SandboxHelper_RunExternal_Error);
                     }
 
-                    process.WaitForExit();
-
                     return result;
                 }
             }
@@ -255,6 +253,21 @@ namespace MilaBex.SignalProcessing
                     System.Windows.Forms.MessageBoxIcon.Error);
 
                 return null;
+            }
+            finally
+            {
+                if (process != null)
+                {
+                    try
+                    {
+                        process.WaitForExit();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
+
+                    process.Dispose();
+                }
             }
         }
 
