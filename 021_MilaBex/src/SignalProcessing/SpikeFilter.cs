@@ -56,9 +56,9 @@ namespace MilaBex.SignalProcessing
             var dataSource = previousData.ElementAt(StoredDataIndexer.GetIndex(Index, ref previousData)).Value;
             double[,] filteredData;
             // The grid is changed in place and the same array is returned. Without Consuming, the
-            // source key and Name therefore both refer to the corrected array. Width 1 and height
-            // 3 give a window one column wide and three rows tall.
-            filteredData = ApplySpikeRemoval(dataSource,1, 3);
+            // source key and Name therefore both refer to the corrected array. Dx gives the
+            // window's width in columns and Dy its height in rows.
+            filteredData = ApplySpikeRemoval(dataSource, Dx, Dy);
             if (Consuming)
             {
                 previousData.Remove(StoredDataIndexer.GetKey(Index, ref previousData));
@@ -93,7 +93,7 @@ namespace MilaBex.SignalProcessing
                     }
                     // The point carries the row in X and the column in Y. FixSpike writes straight
                     // into dataSource, so the windows after this one read corrected values.
-                    FindSpike(grid, 1.1f, ref dataSource, new System.Drawing.Point(y,x));
+                    FindSpike(grid, (float)Threshold, ref dataSource, new System.Drawing.Point(y,x));
                 }
             }
             return dataSource;
@@ -114,19 +114,20 @@ namespace MilaBex.SignalProcessing
                     }
                 }
                 // Mean of the other cells in integer arithmetic. For values 10, 10, 40 tested at
-                // the 40: (60 - 40) / 2 = 10, and 10 × 1.1 = 11 < 40, so the 40 counts as a spike.
+                // the 40 with threshold 1.1: (60 - 40) / 2 = 10, and 10 × 1.1 = 11 < 40, so the 40
+                // counts as a spike.
                 mean -= grid[point.X, point.Y];
                 mean /= grid.GetLength(0) * grid.GetLength(1) - 1;
 
                 // The bounds keep the target at least one cell away from every edge, so FixSpike's
                 // neighbours at ±1 stay inside the array.
                 if ((mean * threshold) < grid[ point.X, point.Y] && 
-                    dataLoc.X + point.X > 0 &&
-                    dataLoc.X + point.X < dataSource.GetLength(0) - 2 &&
-                    dataLoc.Y + point.Y > 0 &&
-                    dataLoc.Y + point.Y < dataSource.GetLength(1) - 2)
+                    dataLoc.X + point.Y > 0 &&
+                    dataLoc.X + point.Y < dataSource.GetLength(0) - 2 &&
+                    dataLoc.Y + point.X > 0 &&
+                    dataLoc.Y + point.X < dataSource.GetLength(1) - 2)
                 {
-                    dataSource = FixSpike(dataLoc.Y + point.Y, dataLoc.X + point.X, dataSource);
+                    dataSource = FixSpike(dataLoc.Y + point.X, dataLoc.X + point.Y, dataSource);
                 }
 
                 mean = 0;
