@@ -181,7 +181,7 @@ namespace MilaBex.SignalProcessing
             }
             else
             {
-                filterEffect.Parameters["addValue"].SetValue(0);
+                filterEffect.Parameters["addValue"].SetValue(0f);
                 Texture2D addSource = previousDataGpu[m2];
                 filterEffect.Parameters["SourceTexture2"].SetValue(addSource);
             }
@@ -199,6 +199,8 @@ namespace MilaBex.SignalProcessing
                 // Each pass draws the six vertices as two triangles.
                 MilaBex.SignalProcessing.FilterSandbox.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
             }
+            MilaBex.SignalProcessing.FilterSandbox.GraphicsDevice.SetVertexBuffer(null);
+            vb.Dispose();
 
             // The render target must be unbound before GetData is called, because XNA does not
             // allow reading a resource that is still set on the device.
