@@ -30,6 +30,11 @@ namespace MilaBex.SignalProcessing
 
         public void ApplyFilter(ref Dictionary<string, double[,]> previousData, int batches)
         {
+            // A missing input is skipped silently, leaving the output key absent.
+            if (!previousData.ContainsKey(_inputName))
+            {
+                return;
+            }
             // Without calibration peaks the input array is passed through unthresholded under the
             // output name.
             if (_calibrationPeaks == null)
@@ -40,11 +45,6 @@ namespace MilaBex.SignalProcessing
             if (_calibrationPeaks.PeaksList == null)
             {
                 previousData.Add(_output, previousData[_inputName]);
-                return;
-            }
-            // A missing input is skipped silently, leaving the output key absent.
-            if (!previousData.ContainsKey(_inputName))
-            {
                 return;
             }
 
