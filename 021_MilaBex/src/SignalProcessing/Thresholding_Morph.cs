@@ -81,11 +81,11 @@ namespace MilaBex.SignalProcessing
             Bitmap image = DataToImage(ref indata, 1);
            
             string filenameBefore = DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss.000");
-            // The loop starts at batch 2, so only the batch 2 and batch 3 branches below can ever
-            // run.
-            for (int batch = 2; batch < batches; batch++)
+            // The loop covers every batch, and batches 0 to 3 each have a branch below.
+            for (int batch = 0; batch < batches; batch++)
             {
                 string filename = String.Format("{0}-b{1}-",filenameBefore,batch);
+                image.Dispose();
                 image = DataToImage(ref indata, batch);
 
                 byte LowerLimit = 0;
@@ -99,14 +99,14 @@ namespace MilaBex.SignalProcessing
                 Grayscale grayFilter = new Grayscale(0.2125, 0.7154, 0.0721);
                 var grayImage = grayFilter.Apply(image);
                 var Threshholded = new Threshold(threshold[batch]);
-                Threshholded.Apply(grayImage);
+                Threshholded.ApplyInPlace(grayImage);
                 var morphClean = new WatershedGrayscale();
                 morphClean.NumberOfNeighbours = 4;
                 var flippedThreshholded = new Invert();
                 // Works on an inverted copy, so the watershed result does not feed into the edge
                 // path below.
                 var floodFiller = flippedThreshholded.Apply(grayImage);
-                morphClean.Apply(floodFiller);
+                morphClean.Apply(floodFiller).Dispose();
 
                 var edges = new CannyEdgeDetector(LowerLimit, UpperLimit);
                 var edged = edges.Apply(grayImage);
@@ -145,7 +145,12 @@ namespace MilaBex.SignalProcessing
 
                 // Each batch lands in its own 64-column band of the output, at column offset 64
                 // times the batch.
-                if (batch == 1)
+                if (batch == 0)
+                {
+                    mirrorFilter.ApplyInPlace(filledImage);
+                    ImageToData(filledImage, ref data, 0);
+                }
+                else if (batch == 1)
                 {
                     mirrorFilter.ApplyInPlace(filledImage);
                     ImageToData(filledImage,ref data,1);
@@ -161,7 +166,14 @@ namespace MilaBex.SignalProcessing
                     ImageToData(filledImage, ref data, 3);
                 }
 
+                grayImage.Dispose();
+                floodFiller.Dispose();
+                edged.Dispose();
+                clean.Dispose();
+                dilatated.Dispose();
+                filledImage.Dispose();
             }
+            image.Dispose();
 
             previousData.Add(_output, data);
             data = null;
