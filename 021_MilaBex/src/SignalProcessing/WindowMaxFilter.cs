@@ -82,9 +82,8 @@ namespace MilaBex.SignalProcessing
                     int indX; int indY;
                     // For a window length of 5, centerPoint is 2 and offsets run from -2 to +2.
                     int centerPoint = _windowLength/2;
-                    // Exactly 64 columns are processed per batch, so batchLength must be at least
-                    // 64 for the indices to stay inside the grid.
-                    for (int i = 0; i < 64; i++)
+                    // Every column of the batch is processed, so the indices stay inside the grid.
+                    for (int i = 0; i < batchLength; i++)
                     {
                         
                         for (int x = 0; x < dataIn.GetLength(0); x++)
@@ -96,12 +95,12 @@ namespace MilaBex.SignalProcessing
                             {
                                 for (int y = 0; y < _windowLength; y++)
                                 {
-                                    // The loop stops at the first index outside the grid. With
-                                    // centerPoint 2 at x = 0, the first index is -2, so the loop
-                                    // ends at once and the cell gets 0.
+                                    // Indices outside the grid are skipped. With centerPoint 2 at
+                                    // x = 0, the indices -2 and -1 are skipped and the rest of the
+                                    // window is used.
                                     indX = x + y - centerPoint;
                                     if (indX >= dataIn.GetLength(0) || indX < 0) 
-                                            break;
+                                            continue;
                                     maxFound = Math.Max(maxFound, dataIn[indX, i + offset]);
                                 }
                             }
@@ -110,11 +109,11 @@ namespace MilaBex.SignalProcessing
                                 for (int y = 0; y < _windowLength; y++)
                                 {
                                     // The index is measured inside the batch, so the window never
-                                    // reads the neighbouring batch. It stops at the edges in the
-                                    // same way as the UpDown case.
+                                    // reads the neighbouring batch. It skips indices past the edges
+                                    // in the same way as the UpDown case.
                                     indY = i + y - centerPoint;
                                     if (indY >= batchLength || indY < 0)
-                                        break;
+                                        continue;
                                     maxFound = Math.Max(maxFound, dataIn[x, indY + offset]);
                                 }
                             }
@@ -203,6 +202,9 @@ namespace MilaBex.SignalProcessing
                 MilaBex.SignalProcessing.FilterSandbox.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
 
             }
+
+            MilaBex.SignalProcessing.FilterSandbox.GraphicsDevice.SetVertexBuffer(null);
+            vb.Dispose();
 
             #region testing;
 
