@@ -54,9 +54,9 @@ namespace MilaBex.SignalProcessing
                             {
                                 winIndex = j + k;
 
-                                // The window stops at column 64 of the band, not at the band
-                                // width, so windows near the end of a band are shorter.
-                                if (winIndex >= 64)
+                                // The window stops at the band width, so windows near the end
+                                // of a band are shorter.
+                                if (winIndex >= oldbatch)
                                 {
                                     break;
                                 }
@@ -64,8 +64,8 @@ namespace MilaBex.SignalProcessing
                                 minValue = Math.Min(minValue, sourceData[i, (winIndex) + oldindex]);
 
                             }
-                            // Example: window 3 at j equal to 62 takes the minimum of columns 62
-                            // and 63 only.
+                            // Example: in a band 64 wide, window 3 at j equal to 62 takes the
+                            // minimum of columns 62 and 63 only.
                             newData[i, (j) + oldindex] = minValue;
                         }
                     }
