@@ -60,11 +60,12 @@ namespace MilaBex
 
                 Console.WriteLine(response);
 
-                if (currentControl != null)
+                var control = currentControl;
+                if (control != null)
                 {
                 	// Invoke runs the assignment on the thread that owns the control, because this
                 	// callback runs on a pool thread.
-                	currentControl.Invoke(new MethodInvoker(() => { currentControl.Text = response; }));
+                	control.Invoke(new MethodInvoker(() => { control.Text = response; }));
                 }
 
                 StartClientNamedPipeListening();
@@ -153,6 +154,10 @@ namespace MilaBex
 
             currentControl = control;
 
+            if (_pipeClient == null || !_pipeClient.IsConnected)
+            {
+                return controlid;
+            }
             // Message format is language;id;text, for example "de;MainForm.okButton;OK". The write
             // blocks until it completes.
             var buffer = Encoding.UTF8.GetBytes(string.Format("{0};{1};{2}", Application.CurrentCulture.TwoLetterISOLanguageName, controlid, control.Text));
@@ -182,7 +187,7 @@ namespace MilaBex
 
             // Bounds are in screen coordinates, so this check treats the event location as a
             // screen point; PointToClient then converts it to the form's client coordinates.
-            if (Form.ActiveForm.Bounds.Contains(clickItem.Location))
+            if (Form.ActiveForm != null && Form.ActiveForm.Bounds.Contains(clickItem.Location))
             {
                 var p = Form.ActiveForm.PointToClient(clickItem.Location);
 
