@@ -54,9 +54,11 @@ namespace MilaBex.USBManager {
                 // Stops after the first result, so the query's order decides which object comes
                 // back; an empty result or any exception from the query yields null rather than an
                 // error.
-                foreach (ManagementObject mObj in searcher.Get()) {
-                    obj = mObj;
-                    break;
+                using (ManagementObjectCollection results = searcher.Get()) {
+                    foreach (ManagementObject mObj in results) {
+                        obj = mObj;
+                        break;
+                    }
                 }
             } catch {
                 obj = null;
