@@ -137,8 +137,8 @@ namespace MilaBex
                 }
             } else
             {
-                // With no whole inches, res is replaced, so 0.25 gives "250thou".
-                res = string.Format("{0:0}thou", fractionOfInch*1000);
+                // With no whole inches, the thousandths follow any feet, so 0.25 gives "250thou".
+                res = string.Format("{0}{1:0}thou", res, fractionOfInch*1000);
             }
 
             return res;
