@@ -165,11 +165,17 @@ namespace ZENRITIX.Core.IO
             AvailablePresets.Add(DefaultPreset);
             foreach (string currentFile in sourceDirectoryFileNames)
             {
-                using (FileStream sourceFile = File.OpenRead(currentFile))
+                try
                 {
-                    var preset = ((T)ser.Deserialize(sourceFile));
-                    preset.Filename = currentFile;
-                    AvailablePresets.Add(preset);
+                    using (FileStream sourceFile = File.OpenRead(currentFile))
+                    {
+                        var preset = ((T)ser.Deserialize(sourceFile));
+                        preset.Filename = currentFile;
+                        AvailablePresets.Add(preset);
+                    }
+                }
+                catch (InvalidOperationException)
+                {
                 }
             }
         }
