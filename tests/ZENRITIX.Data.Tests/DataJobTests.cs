@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using ZENRITIX.Core.IO;
 using ZENRITIX.Data.Controllers;
 using ZENRITIX.Data.EF;
 using ZENRITIX.Data.Model;
@@ -170,5 +172,26 @@ namespace ZENRITIX.Data.Tests
             }
             Assert.Single(database.FileManager.RemovedScans);
         }
+
+        [Fact]
+        public void Presets_LoadPastACorruptPresetFile()
+        {
+            database.FileManager.PresetsPath = database.Folder;
+            var manager = new PresetManager<TestPreset>(database.Folder, new TestPreset { Name = "Default", IsBuiltinPreset = true });
+            manager.SavePreset(new TestPreset { Name = "Saved" });
+            File.WriteAllText(Path.Combine(database.Folder, "broken.testpreset"), "not a preset");
+
+            manager.LoadAvailablePresets();
+            Assert.Equal(new[] { "Default", "Saved" }, manager.AvailablePresets.Select(p => p.Name));
+        }
+    }
+
+    public class TestPreset : IPreset
+    {
+        public string Name { get; set; }
+        public string Filename { get; set; }
+        public bool IsBuiltinPreset { get; set; }
+        public string FileExtension => ".testpreset";
+        public string FileDialogSearchString => "";
     }
 }

@@ -27,7 +27,7 @@ namespace ZENRITIX.Data.Tests
         public string ManualPath => throw new NotSupportedException();
         public string AttachmentPath => throw new NotSupportedException();
         public string DocumentPath => throw new NotSupportedException();
-        public string PresetsPath => throw new NotSupportedException();
+        public string PresetsPath { get; set; }
         public string TempPath => throw new NotSupportedException();
         public string DatabasePath => throw new NotSupportedException();
         public string CalibrationPath => throw new NotSupportedException();
