@@ -301,8 +301,61 @@ namespace Floormap3D.Tests
                     Thread.Sleep(20);
                 }
                 Assert.True(File.Exists(Path.Combine(copy, Path.GetFileName(form.activeTank.FileLocation))), string.Join("|", messages));
-                // The finish handler and, for robocopy's exit code 0 or 1, RunRoboCopy each say "archived to".
-                Assert.Equal(2, messages.Count(m => m == "Successfully archived to " + copy));
+                // Only the finish handler says "archived to", once robocopy has exited with 0 or 1.
+                Assert.Equal(1, messages.Count(m => m == "Successfully archived to " + copy));
+            });
+        }
+
+        [Fact]
+        public void PlainCopyLeavesTheArchiveButtonToCancelIt()
+        {
+            Run(() =>
+            {
+                MainForm form = Open(MainForm.ProgramMode.FM3Di);
+                NewInspection(form, "T6");
+                string usb = Path.Combine(data, "usb");
+                Directory.CreateDirectory(usb);
+                PnlArchive p = form.pnlArchive;
+                form.BtnScan.Enabled = true;
+                form.ShowControl(p);
+                ((CheckBox)Get(p, "cbCompressed")).Checked = false;
+                ((TextBox)Get(p, "TxtBxDestLocation")).Text = Path.Combine(usb, form.activeTank.GetName());
+                Click(p, "BtnArchive_Click");
+                Assert.True(((Button)Get(p, "BtnArchive")).Enabled);
+                DateTime end = DateTime.Now.AddMinutes(1);
+                while (((Thread)Get(p, "backupThread")).IsAlive && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+            });
+        }
+
+        [Fact]
+        public void ZipThatCannotBeCreatedIsReportedAndTheButtonsComeBack()
+        {
+            Run(() =>
+            {
+                MainForm form = Open(MainForm.ProgramMode.FM3Di);
+                NewInspection(form, "T7");
+                PnlArchive p = form.pnlArchive;
+                form.BtnScan.Enabled = true;
+                form.ShowControl(p);
+                ((CheckBox)Get(p, "cbCompressed")).Checked = true;
+                // The drive was removed: the destination folder is gone.
+                ((TextBox)Get(p, "TxtBxDestLocation")).Text = Path.Combine(data, "removed", form.activeTank.GetName() + ".zip");
+                messages.Clear();
+                Click(p, "BtnArchive_Click");
+                DateTime end = DateTime.Now.AddMinutes(1);
+                while (((Thread)Get(p, "backupThread")).IsAlive && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Application.DoEvents();
+                Assert.Contains(messages, m => m.Contains("DirectoryNotFoundException"));
+                Assert.True(((Button)Get(p, "BtnArchive")).Enabled && ((Button)Get(p, "BtnClose")).Enabled);
+                Assert.False(((ProgressBar)Get(p, "progressBar2")).Visible);
             });
         }
     }
