@@ -882,7 +882,7 @@ namespace Floormap3D.Panels
                 plate.Calibration = config;
 
 
-                Graphics graph = CreateGraphics();
+                Graphics graph = null;
                 // A saved sketch plate follows the annular load path. Track data is cleared and
                 // the file loaded. Tracks are generated only when none has segments. Boxes are
                 // then refilled and inputs locked.
@@ -902,6 +902,7 @@ namespace Floormap3D.Panels
                     {
                         Graphics g = this.CreateGraphics();
                         plate.GenerateTracks(ref g, plate.Overlap);
+                        g.Dispose();
                     }
                     progressFrm.IncreaseProgress();
                     BtnCreateSketched.Text = Properties.Resources.PnlNewPlate_UpdateAnnularPlate_Scan;
@@ -944,6 +945,7 @@ namespace Floormap3D.Panels
                     graph = CreateGraphics();
                     plate.DefaultTrackWidth = this._defaultTrackWidth;
                     plate.GenerateTracks(ref graph, mainFrm.activeTank.Overlap);
+                    graph.Dispose();
                     TxtBxWidthSk.Enabled = true;
                     TxtBxL1Sk.Enabled = true;
                     TxtBxL2Sk.Enabled = true;
@@ -1413,6 +1415,7 @@ namespace Floormap3D.Panels
                 BtnCreateRectangular.Text = Properties.Resources.PnlNewPlate_UpdateAnnularPlate_Create;
                 Graphics graph = CreateGraphics();
                 plate.GenerateTracks(ref graph, mainFrm.activeTank.Overlap);
+                graph.Dispose();
                 BtnClearPlate.Visible = false;
                 TxtBxWidth.Enabled = true;
                 TxtBxLength.Enabled = true;
@@ -1475,6 +1478,7 @@ namespace Floormap3D.Panels
                 BtnCreateSketched.Text = Properties.Resources.PnlNewPlate_UpdateAnnularPlate_Create;
                 Graphics graph = CreateGraphics();
                 plate.GenerateTracks(ref graph, mainFrm.activeTank.Overlap);
+                graph.Dispose();
                 lbClearSketched.Visible = false;
                 TxtBxWidthSk.Enabled = true;
                 TxtBxL1Sk.Enabled = true;
@@ -1541,6 +1545,7 @@ namespace Floormap3D.Panels
                 BtnCreateAnnular.Text = Properties.Resources.PnlNewPlate_UpdateAnnularPlate_Create;
                 Graphics graph = CreateGraphics();
                 plate.GenerateTracks(ref graph, mainFrm.activeTank.Overlap);
+                graph.Dispose();
                 lbClearAnnular.Visible = false;
                 TxtBxAnnularLength.Enabled = true;
                 TxtBxAnnBaseLength.Enabled = true;
@@ -1656,10 +1661,13 @@ namespace Floormap3D.Panels
             // Each plate gets a new Graphics from CreateGraphics for its track generation.
             Graphics gr = CreateGraphics();
             annularPlate.GenerateTracks(ref gr, mainFrm.activeTank.Overlap);
+            gr.Dispose();
             gr = CreateGraphics();
             rectangularPlate.GenerateTracks(ref gr, mainFrm.activeTank.Overlap);
+            gr.Dispose();
             gr = CreateGraphics();
             sketchPlate.GenerateTracks(ref gr, mainFrm.activeTank.Overlap);
+            gr.Dispose();
 
             Plate one = annularPlate, two = rectangularPlate, thr = sketchPlate;
             pltReferenceAnnular.SetPlate(one, (int)mainFrm.activeTank.Calibration[mainFrm.activeTank.CurrentlySelectedCalibration].Thickness);
