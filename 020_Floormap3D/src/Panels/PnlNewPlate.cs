@@ -225,6 +225,7 @@ namespace Floormap3D.Panels
 
             // Shown modally, so this method returns only after the keypad is closed.
             nmk.ShowDialog();
+            nmk.Dispose();
         }
 
         protected override void OnParentChanged(EventArgs e)
