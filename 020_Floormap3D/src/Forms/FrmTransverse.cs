@@ -219,6 +219,7 @@ namespace Floormap3D.Forms
                 fnk.CheckBounds = true;
             }
             fnk.ShowDialog();
+            fnk.Dispose();
         }
 
         /// <summary>
