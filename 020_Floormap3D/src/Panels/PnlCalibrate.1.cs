@@ -218,6 +218,7 @@ namespace Floormap3D.Panels
         {
             var keyboard = new FrmNumericKeyboard((Control)sender) { Minimum = 0, Maximum = ushort.MaxValue, CheckBounds = true, EnablePoint = false };
             keyboard.ShowDialog();
+            keyboard.Dispose();
         }
 
         private void tabGraphs_Selected(object sender, TabControlEventArgs e)
