@@ -1815,6 +1815,7 @@ namespace Floormap3D
 			{
 				LoadInspection(fdlg.FileName, true);
 			}
+			fdlg.Dispose();
 
 			if (Fm3Scanner.GetState() == ScannerBase.State.Idle)
 			{
