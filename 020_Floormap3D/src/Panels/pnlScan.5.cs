@@ -610,7 +610,7 @@ namespace Floormap3D.Panels
             _mainFrm.activePlate.ProveUps[tmp - 1].Item = type;
             _mainFrm.activePlate.ProveUps[tmp - 1].Percentage = percent;
 
-            plateDisplay1.SelectedProveUp = _mainFrm.activePlate.ProveUps.Count - 1;
+            plateDisplay1.SelectedProveUp = tmp;
             if (_mainFrm.activePlate != null)
             {
                 plateDisplay1.SetPlate(_mainFrm.activePlate, (int)_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].Thickness);
