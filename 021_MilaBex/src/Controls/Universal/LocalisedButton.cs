@@ -37,7 +37,7 @@ namespace MilaBex.Controls.Universal
         public void UniversalDisabled()
         {
             BackgroundImage = null;
-            Text = _text;
+            Text = _text ?? Text;
         }
 
         protected override void OnPaint(PaintEventArgs pevent)
@@ -52,7 +52,7 @@ namespace MilaBex.Controls.Universal
             }
             else if (!string.IsNullOrEmpty(Text))
             {
-                var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
+                using (var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
                 using (var text = new SolidBrush(Enabled ? ForeColor : Color.Gray))
                     g.DrawString(Text, Font, text, rect, format);
             }
@@ -62,7 +62,8 @@ namespace MilaBex.Controls.Universal
                 if (Enabled)
                     g.DrawImage(Image, new Rectangle(location, Image.Size));
                 else
-                    g.DrawImage(Image, new Rectangle(location, Image.Size), 0, 0, Image.Width, Image.Height, GraphicsUnit.Pixel, common.GreyAttributes());
+                    using (var grey = common.GreyAttributes())
+                        g.DrawImage(Image, new Rectangle(location, Image.Size), 0, 0, Image.Width, Image.Height, GraphicsUnit.Pixel, grey);
             }
         }
     }
@@ -90,7 +91,7 @@ namespace MilaBex.Controls.Universal
         public void UniversalDisabled()
         {
             Image = null;
-            Text = _text;
+            Text = _text ?? Text;
         }
     }
 
