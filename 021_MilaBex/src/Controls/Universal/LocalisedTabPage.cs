@@ -42,7 +42,7 @@ namespace MilaBex.Controls.Universal
             _enabled = false;
             // Index -1 removes the icon.
             ImageIndex = -1;
-            Text = _text;
+            Text = _text ?? Text;
         }
 
         public void SetImageIndex(int universal)
