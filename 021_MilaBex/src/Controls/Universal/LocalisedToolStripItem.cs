@@ -46,7 +46,7 @@ namespace MilaBex.Controls.Universal
             BackgroundImage = null;
             ForeColor = Color.Black;
 
-            Text = _text;
+            Text = _text ?? Text;
         }
     }
 }
