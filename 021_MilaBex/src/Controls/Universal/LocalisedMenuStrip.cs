@@ -45,7 +45,7 @@ namespace MilaBex.Controls.Universal
         public void UniversalDisabled()
         {
             _enabled = false;
-            Text = _text;
+            Text = _text ?? Text;
         }
     }
 }
