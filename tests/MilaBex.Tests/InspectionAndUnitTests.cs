@@ -51,5 +51,12 @@ namespace MilaBex.Tests
             Assert.Equal("in", UnitConverter.TargetUnit);
             Assert.Equal(1.0, UnitConverter.ConvertTo(25.4), 6);
         }
+
+        [Fact]
+        public void UnitConverterFractionKeepsFeetWithNoWholeInches()
+        {
+            UnitConverter.SetConversationTypes(UnitType.In, UnitType.In);
+            Assert.Equal("2' 250thou", UnitConverter.Fraction(24.25));
+        }
     }
 }
