@@ -1553,6 +1553,10 @@ namespace Floormap3D
 			FileInfo fi = new FileInfo(inspectionFileName);
 
 			Tank newTank = TankFileHelper.LoadEmptyTank(fi.FullName, Mode == ProgramMode.MFLi3000);
+			if (newTank == null)
+			{
+				return;
+			}
 
 			if( ( newTank.MFLi3000 && ( Mode != ProgramMode.MFLi3000 ) )
 				|| ( ( ! newTank.MFLi3000 ) && (Mode == ProgramMode.MFLi3000 ) ) )
