@@ -99,6 +99,33 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void CalibrationSavedWithoutPeaksLoadsBack()
+        {
+            using (var folder = new TempFolder())
+            {
+                var path = Path.Combine(folder.Path, "plate8.fm3cal");
+                BinarySerialize.Save(path, new MFLScannerCalibration { Name = "plate8", Thickness = 8, ScannerConfiguration = new MFLConfig() });
+
+                var loaded = BinarySerialize.Load<MFLScannerCalibration>(path);
+                Assert.Null(loaded.CalibrationPeaksList);
+                Assert.Equal("plate8", loaded.Name);
+                Assert.Equal(8, loaded.Thickness);
+            }
+        }
+
+        [Fact]
+        public void ShortFreescanStillGivesItsImage()
+        {
+            // Five 320-byte rows give two difference rows.
+            var freescan = new FreescanCalibration { Scan = new byte[5 * 320] };
+            using (var image = freescan.GetYImage())
+            {
+                Assert.Equal(64, image.Width);
+                Assert.Equal(2, image.Height);
+            }
+        }
+
+        [Fact]
         public void CalibrationDatabaseFindsSavedTraceWithinTolerance()
         {
             using (var folder = new TempFolder())

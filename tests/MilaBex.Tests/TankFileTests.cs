@@ -103,6 +103,23 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void DeletingAPlateRemovesItsFolderWithTheProveUps()
+        {
+            using (var folder = new TempFolder())
+            {
+                var tank = MakeTank();
+                var plate = MakePlate();
+                tank.Plates.Add(plate);
+                TankFileHelper.SaveFullTank(folder.Path, tank, false);
+                var plateFolder = Path.Combine(TankFileHelper.GetPlateDir(folder.Path, tank), plate.Name);
+                Assert.True(File.Exists(Path.Combine(plateFolder, "ProveUp_1" + TankFileHelper.FileExtProveUp)));
+
+                TankFileHelper.DeletePlate(folder.Path, tank, plate);
+                Assert.False(Directory.Exists(plateFolder));
+            }
+        }
+
+        [Fact]
         public void ExportWritesIvsAndPlateTextFiles()
         {
             using (var folder = new TempFolder())
