@@ -187,6 +187,21 @@ namespace Floormap3D.Tests
         }
 
         [Fact]
+        public void UnreadableInspectionLeavesTheLoadedOneInPlace()
+        {
+            Run(() =>
+            {
+                MainForm form = Open(MainForm.ProgramMode.FM3Di);
+                NewInspection(form, "T6");
+                string bad = Path.Combine(data, "Inspections", "bad.fm3insp");
+                File.WriteAllText(bad, "not xml");
+
+                form.LoadInspection(bad, true);
+                Assert.Equal("T6", form.activeTank.TankID);
+            });
+        }
+
+        [Fact]
         public void ExitSavesTheStatusThatTheNextStartReads()
         {
             Run(() =>
