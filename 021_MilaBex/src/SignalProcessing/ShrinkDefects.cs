@@ -109,6 +109,9 @@ namespace MilaBex.SignalProcessing
                     Task.WaitAll(MFLTask_X, MFLTask_Y, UPTask);
                     previousData.Add(_outputName, data);
 
+                    foreach (Bitmap bmp in BMP_Batches)
+                        bmp.Dispose();
+                    BMP.Dispose();
                     BMP = null;
                     BMP_Batches = null;
                     blobCounter = null;
