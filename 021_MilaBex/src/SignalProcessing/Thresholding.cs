@@ -140,6 +140,8 @@ namespace MilaBex.SignalProcessing
                 pass.Apply();
                 FilterSandbox.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
             }
+            FilterSandbox.GraphicsDevice.SetVertexBuffer(null);
+            vb.Dispose();
 
             // The array read back from the input here is not used.
             float[] test = new float[4 * previousData.Width * previousData.Height];
