@@ -238,6 +238,8 @@ namespace MilaBex.SignalProcessing
                 pass.Apply();
                 FilterSandbox.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
             }
+            FilterSandbox.GraphicsDevice.SetVertexBuffer(null);
+            vertexBuffer.Dispose();
 
             float[] data = new float[4 * source.Width * source.Height];
             source.GetData<float>(data);
