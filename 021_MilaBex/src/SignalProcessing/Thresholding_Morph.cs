@@ -33,6 +33,12 @@ namespace MilaBex.SignalProcessing
         }
         public void ApplyFilter(ref Dictionary<string, double[,]> previousData, int batches)
         {
+            // When the input key is missing nothing is added under the output key, so later
+            // filters reading it will not find it.
+            if(!previousData.ContainsKey(_inputName))
+            {
+                return;
+            }
 
             // Without calibration peaks the input array itself is published under the output key,
             // so both keys share one array.
@@ -46,12 +52,6 @@ namespace MilaBex.SignalProcessing
             if(_calibrationPeaks.PeaksList == null)
             {
                 previousData.Add(_output, previousData[_inputName]);
-                return;
-            }
-            // When the input key is missing nothing is added under the output key, so later
-            // filters reading it will not find it.
-            if(!previousData.ContainsKey(_inputName))
-            {
                 return;
             }
             // The output is always 256 columns wide, whatever the input width, so only batches 0
