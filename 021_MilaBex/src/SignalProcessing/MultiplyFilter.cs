@@ -194,7 +194,7 @@ namespace MilaBex.SignalProcessing {
                 MultiplyFilter.Parameters["mulValue"].SetValue((float)Value);
             }
             else {
-                MultiplyFilter.Parameters["mulValue"].SetValue(0);
+                MultiplyFilter.Parameters["mulValue"].SetValue(0f);
                 Texture2D source2 = previousDataGpu[m2Name];
                 MultiplyFilter.Parameters["SourceTexture2"].SetValue(source2);
             }
