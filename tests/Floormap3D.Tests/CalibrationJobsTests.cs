@@ -336,5 +336,36 @@ namespace Floormap3D.Tests
                 Environment.CurrentDirectory = cwd;
             }
         }
+
+        /// <summary>
+        /// Runs await continuations on this class's UI thread: Mono's WindowsFormsSynchronizationContext
+        /// posts them to a control of the first thread that made one, which may be another job's ended thread.
+        /// </summary>
+        private class UiThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => UiThread.Value.BeginInvoke(d, state);
+        }
+
+        [Fact]
+        public void SecondEncoderScanGivesItsOwnRatio()
+        {
+            Run(() =>
+            {
+                MainForm form = Open(MainForm.ProgramMode.FM3Di);
+                form.Fm3Scanner.SetConfig(XmlGeneric.LoadFromFile<MFLConfig>(Path.Combine(data, "ConfigurationFiles", "Plate6mm_Coating0mm.fm3conf")));
+                var ratio = new FrmEncoderRatio(form);
+                ratio.Show();
+                // 2320 mm, then 3480 mm measured for the 1000 steps of each run (plus the 160 mm margin).
+                typed = "2320";
+                SynchronizationContext.SetSynchronizationContext(new UiThreadContext());
+                Click(ratio, "BtnScanEncoder_Click");
+                WaitFor(() => form.Enabled && Math.Abs((double)Get(ratio, "_newRatio") - 2) < 0.01);
+                typed = "3480";
+                SynchronizationContext.SetSynchronizationContext(new UiThreadContext());
+                Click(ratio, "BtnScanEncoder_Click");
+                WaitFor(() => form.Enabled && Math.Abs((double)Get(ratio, "_newRatio") - 3) < 0.01);
+                ratio.Close();
+            });
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -105,6 +106,24 @@ namespace Floormap3D.Tests
                 Assert.Equal(ProveUpType.Dents, loaded.Item);
                 Assert.Equal(1, loaded.Number);
                 Assert.Equal(added.Location.GetBounds(), loaded.Location.GetBounds());
+            });
+        }
+
+        [Fact]
+        public void ProveUpDialogHoldsItsEntryBoxes()
+        {
+            jobs.Run(() =>
+            {
+                Func<Form, bool> answer = jobs.dialogAnswer;
+                var shown = new List<bool>();
+                jobs.dialogAnswer = f =>
+                {
+                    if (f is FrmProveUp)
+                        shown.Add(new[] { "cbTypes", "tbResponse", "tbPercent" }.All(n => f.Contains((Control)InspectionJobsTests.Get(f, n))));
+                    return answer(f);
+                };
+                PlateWithProveUps("U3", "pit");
+                Assert.Equal(new[] { true }, shown);
             });
         }
 
