@@ -174,6 +174,7 @@ namespace Floormap3D.Panels
 
                 FrmNumericKeyboard frm = new FrmNumericKeyboard(temp3);
                 resultText = frm.ShowDialog();
+                frm.Dispose();
                 if (resultText == DialogResult.OK && temp3.Text.Equals("5180"))
                 {
                     frmMain.ShowControl(frmMain.pnlDebug);
