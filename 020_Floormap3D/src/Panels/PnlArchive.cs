@@ -620,10 +620,7 @@ namespace Floormap3D.Panels
                                                                  // ignored
                                                              }
                                                          }
-                                                         progressBar2.Value = 0;
-                                                         progressBar2.Visible = false;
-                                                         LblFileName.Visible = false;
-                                                         LblFileName.Text = string.Empty;
+                                                         ResetProgress();
                                                          RemoveClickEvent(BtnArchive);
                                                          BtnArchive.Text =
                                                              Resources.PnlArchive_compressor_CompressionFinished_Archive;
