@@ -280,7 +280,6 @@ namespace ZENRITIX.Minoza.Services.Importers
             catch (Exception ex)
             {
                 ServiceManager.GetService<IWindowManagerService>().ShowWarning(string.Format("Unable to save preset : '{0}", ex.Message));
-                presetFileName = null;
             }
             if (presetFileName != null)
             {
