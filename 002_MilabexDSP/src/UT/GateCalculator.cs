@@ -34,10 +34,10 @@ namespace Milabex.DSP.UT
 
                 if (gate.IndexOfGateToSubtract != 0)
                 {
-                    var gateMinuend = gates[gate.IndexOfGateToSubtract];
-                    if (gateMinuend.TriggerPoint != null)
+                    var gateSubtrahend = gates[gate.IndexOfGateToSubtract];
+                    if (gateSubtrahend.TriggerPoint != null)
                     {
-                        gate.CalculatedValue = gate.CalculatedValue - gateMinuend.CalculatedValue;
+                        gate.CalculatedValue = gate.CalculatedValue - gateSubtrahend.CalculatedValue;
                     }
                 }
 
