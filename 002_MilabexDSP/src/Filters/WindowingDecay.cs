@@ -28,7 +28,7 @@ namespace Milabex.DSP.Filters
 
         void Apply(SignalBuffer1D<byte> sourceBuffer, SignalBuffer1D<byte> targetBuffer)
         {
-            byte tempArray = 0;
+            byte jumpValue = 0;
             SignalBuffer1D<byte> tempBuffer = sourceBuffer.Clone();
 
 
@@ -40,18 +40,18 @@ namespace Milabex.DSP.Filters
                     int tempResultJump = sourceBuffer[i + JumpWindowSize];
                     if (tempResult - tempResultJump >= ThresholdForDecay)
                     {
-                        tempArray = (byte)((float)tempResult - (float)tempResult * Math.Exp(-(DecayRate / 100)));
-                        if (tempArray != 0)
+                        jumpValue = (byte)((float)tempResult - (float)tempResult * Math.Exp(-(DecayRate / 100)));
+                        if (jumpValue != 0)
                         {
-                            if (tempArray > sourceBuffer[i + JumpWindowSize])
+                            if (jumpValue > sourceBuffer[i + JumpWindowSize])
                             {
-                                targetBuffer[i + JumpWindowSize] = tempArray;
+                                targetBuffer[i + JumpWindowSize] = jumpValue;
                             }
                         }
                     }
                     else
                     {
-                        tempArray = (byte)tempResultJump;
+                        jumpValue = (byte)tempResultJump;
                     }
                 }
             }
