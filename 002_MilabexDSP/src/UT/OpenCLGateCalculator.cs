@@ -269,7 +269,7 @@ namespace Milabex.DSP.UT
 
                 program.Build(computeDevices, null, NotificationHandler, IntPtr.Zero);
                 // nvidia retains the build log
-                string s = program.GetBuildLog(device);
+                string buildLog = program.GetBuildLog(device);
             }
             catch (Exception ex)
             {
