@@ -168,7 +168,7 @@ namespace Milabex.Devices.Windows
         {
             NamedPipeSessionHandler pipeSession = new NamedPipeSessionHandler(pipeName);
             namedPipeSessions.Add(pipeName, pipeSession);
-            pipeSession.SessionStarted += SharedMemorySessionHandler_SessionStarted;
+            pipeSession.SessionStarted += SessionHandler_SessionStarted;
         }
 
         /// <summary>
@@ -180,10 +180,10 @@ namespace Milabex.Devices.Windows
             SharedMemorySessionHandler smSession = new SharedMemorySessionHandler();
             sharedMemorySessions[name] = smSession;
 
-            smSession.SessionStarted += SharedMemorySessionHandler_SessionStarted;
+            smSession.SessionStarted += SessionHandler_SessionStarted;
         }
 
-        private void SharedMemorySessionHandler_SessionStarted(object sender, SessionStartedEventArgs e)
+        private void SessionHandler_SessionStarted(object sender, SessionStartedEventArgs e)
         {
             if (SessionStarted != null)
             {
