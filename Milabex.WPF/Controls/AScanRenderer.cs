@@ -39,7 +39,7 @@ namespace Milabex.WPF.Controls
                 return;
 
             double dx = ActualWidth / (sampleData.Length - 1);
-            double dy = ActualHeight / 255.0;
+            double dy = ActualHeight / GateCalculator.MAXY_DATA;
 
             var trace = new StreamGeometry();
             using (var context = trace.Open())
