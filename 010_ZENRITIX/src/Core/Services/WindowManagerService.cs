@@ -303,9 +303,7 @@ namespace ZENRITIX.Core.Services
                     this.dialogHost.Width = dialogView.Width + 5;
                     this.dialogHost.Height = dialogView.Height + 35;
 
-                    var result = this.dialogHost.ShowDialog(this.shellWindowView, dialogViewModel);
-
-                    return result;
+                    return this.dialogHost.ShowDialog(this.shellWindowView, dialogViewModel);
                 }
                 finally
                 {
@@ -528,8 +526,7 @@ namespace ZENRITIX.Core.Services
         /// <returns>Tool</returns>
         public ToolItemViewModel FindTool<T>()
         {
-            var foundTool = this.shellWindowViewModel.Tools.Where((ToolItemViewModel tool) => tool is T).FirstOrDefault();
-            return foundTool;
+            return this.shellWindowViewModel.Tools.Where((ToolItemViewModel tool) => tool is T).FirstOrDefault();
         }
         /// <summary>
         /// Activates the tool.
