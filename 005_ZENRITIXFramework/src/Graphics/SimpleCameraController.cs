@@ -52,7 +52,7 @@ namespace ZENRITIX.Framework.Graphics
 
             // Example: a WheelDelta of 120 moves 4 units along the normalised forward vector, and
             // -120 moves 4 units back. A zero delta leaves the position as it is.
-            entity.Transform.Position += forward * (float)(sceneManager.MouseState.WheelDelta / 30.0f);
+            entity.Transform.Position += forward * (sceneManager.MouseState.WheelDelta / 30.0f);
         }
 
         private void ProcessMouseDrag(Entity entity)
