@@ -122,14 +122,14 @@ namespace ZENRITIX.Core.Controls
                     drawingContext.DrawLine(blackPen, new Point(ActualWidth - 15, xPos), new Point(ActualWidth, xPos));
                 }
 
-                double temp = Math.Round(markP, DECIMALPLACES);
+                double roundedMark = Math.Round(markP, DECIMALPLACES);
                 if (InvertOrientation)
                 {
-                    drawingContext.DrawText(new FormattedText(temp.ToString(), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface("Arial"), 8, Brushes.Black), new Point(0, ActualHeight - xPos + 1));
+                    drawingContext.DrawText(new FormattedText(roundedMark.ToString(), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface("Arial"), 8, Brushes.Black), new Point(0, ActualHeight - xPos + 1));
                 }
                 else
                 {
-                    drawingContext.DrawText(new FormattedText(temp.ToString(), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface("Arial"), 8, Brushes.Black), new Point(0, xPos + 1));
+                    drawingContext.DrawText(new FormattedText(roundedMark.ToString(), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface("Arial"), 8, Brushes.Black), new Point(0, xPos + 1));
                 }
 
 
