@@ -176,11 +176,11 @@ namespace ZENRITIX.Reporting
 
         private void AuthenticateUser()
         {
-            using (var controlller = new SecurityController())
+            using (var controller = new SecurityController())
             {
                 try
                 {
-                    controlller.Login("betauser", "USER_PASSWORD");
+                    controller.Login("betauser", "USER_PASSWORD");
                 }
                 catch (Exception e)
                 {
