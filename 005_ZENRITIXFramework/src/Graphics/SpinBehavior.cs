@@ -26,7 +26,7 @@ namespace ZENRITIX.Framework.Graphics
         {
             Transform3DComponent transform = entity.GetComponent<Transform3DComponent>();
             // velocity.Y is yaw, X is pitch and Z is roll, in radians per call, composed onto the
-            // current orientation. With (0, 0.01, 0), each call adds 0.01 radians of pitch.
+            // current orientation. With (0, 0.01, 0), each call adds 0.01 radians of yaw.
             Quaternion rotation = Quaternion.RotationYawPitchRoll(velocity.Y, velocity.X, velocity.Z);
             transform.Orientation = transform.Orientation * rotation;
         }
