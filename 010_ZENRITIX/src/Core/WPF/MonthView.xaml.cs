@@ -30,7 +30,7 @@ namespace ZENRITIX.Core.WPF
         /// A single generator lives for the control's lifetime, so each rebuild places the random
         /// entries anew.
         /// </summary>
-        Random r;
+        Random random;
 
         public MonthView()
         {
@@ -39,7 +39,7 @@ namespace ZENRITIX.Core.WPF
             displayStartDate = DateTime.Now.AddDays((-1 * (DateTime.Now.Day-1)));
             // A culture built from the UI culture's identifier.
             cultureInfo = new CultureInfo(CultureInfo.CurrentUICulture.LCID);
-            r = new Random();
+            random = new Random();
 
             InitializeComponent();
 
@@ -146,7 +146,7 @@ namespace ZENRITIX.Core.WPF
                     dayBox.DayAppointmentsStack.Background = Brushes.Wheat;
                 }
 
-                if (r.Next(10) == 0)
+                if (random.Next(10) == 0)
                 {
                     Appointment apmt = new Appointment();
                     apmt.DisplayText.Text = "Inspection";
