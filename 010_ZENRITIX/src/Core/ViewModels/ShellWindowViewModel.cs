@@ -294,9 +294,9 @@ namespace ZENRITIX.Core.ViewModels
 			if (!string.IsNullOrWhiteSpace(this.WaitMessageOutputText))
 			{
 				string waitMessageOutputText = this.WaitMessageOutputText;
-				if (waitMessageOutputText.Length > 20000)
+				if (waitMessageOutputText.Length > WAIT_MESSAGE_TRUNCATE_LENGTH)
 				{
-					waitMessageOutputText = waitMessageOutputText.Substring(waitMessageOutputText.Length - 20000);
+					waitMessageOutputText = waitMessageOutputText.Substring(waitMessageOutputText.Length - WAIT_MESSAGE_TRUNCATE_LENGTH);
 				}
 				if (overwrite && waitMessageOutputText.Contains("\r\n"))
 				{
