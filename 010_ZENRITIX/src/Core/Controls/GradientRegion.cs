@@ -81,7 +81,7 @@ namespace ZENRITIX.Core.Controls
 
 			if ( drawGrab )
 			{
-				Rect grip = new Rect ( 0, gradientRegion.Bottom - 7, target.Width, GradientRegion.GRAB_HEIGHT );
+				Rect grip = new Rect ( 0, gradientRegion.Bottom - GradientRegion.GRAB_HEIGHT, target.Width, GradientRegion.GRAB_HEIGHT );
 				drawingContext.DrawRectangle ( Brushes.White, outlinePen, grip );
 			}
 			else if ( drawBorder )
