@@ -43,13 +43,13 @@ namespace ZENRITIX.Core.Scripting
             List<MetadataReference> references = CreateCoreReferences(package);
             references.AddRange(CreateEmbeddedReferences(package));
 
-            string assemblyNname = string.Format("{0}.dll", package.AssemblyName);
+            string assemblyName = string.Format("{0}.dll", package.AssemblyName);
             CSharpCompilationOptions options = new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary)
                 .WithOverflowChecks(true)
                 .WithOptimizationLevel(OptimizationLevel.Release)
                 .WithUsings("System");
 
-            CSharpCompilation compilation = CSharpCompilation.Create(assemblyNname, syntaxTrees, references, options);
+            CSharpCompilation compilation = CSharpCompilation.Create(assemblyName, syntaxTrees, references, options);
             MemoryStream ms = new MemoryStream();
             var result = compilation.Emit(ms, (Stream)null, null, null, resourceDescriptions);
 
