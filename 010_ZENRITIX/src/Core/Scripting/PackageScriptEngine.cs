@@ -164,8 +164,8 @@ namespace ZENRITIX.Core.Scripting
                 {
                     byte[] data = package.GetAssemblyData(sf);
                     MemoryStream ms = new MemoryStream(data);
-                    Assembly a = Assembly.Load(data);
-                    loadedAssemblies.Add(a.FullName, a);
+                    Assembly assembly = Assembly.Load(data);
+                    loadedAssemblies.Add(assembly.FullName, assembly);
                     yield return MetadataReference.CreateFromStream(ms);
                 }
             }
