@@ -477,15 +477,15 @@ namespace ZENRITIX.Core.Services
         /// <param name="dockingItemViewModel">The docking item view model.</param>
         private void RemoveRecentDocument(DockingItemViewModel dockingItemViewModel)
         {
-            MenuItemEx rmOld = null;
+            MenuItemEx menuItemToRemove = null;
             foreach (var menuItem in this.shellWindowViewModel.RecentDocuments)
             {
                 if (menuItem.CommandParameter == dockingItemViewModel)
                 {
-                    rmOld = menuItem;
+                    menuItemToRemove = menuItem;
                 }
             }
-            this.shellWindowViewModel.RecentDocuments.Remove(rmOld);
+            this.shellWindowViewModel.RecentDocuments.Remove(menuItemToRemove);
         }
 
         /// <summary>
