@@ -270,8 +270,8 @@ namespace MilaBex.Devices.PIC32Programmer
             pic32.SetMode(6, 31);
             // MTAP must be selected before the COMMAND instruction, or the status transfer goes to
             // the wrong register.
-            pic32.SendCommand(5/*Command*/, 4/*SW_MTAP*/); // adp5
-            pic32.SendCommand(5/*Command*/, 7/*COMMAND*/); // adp5
+            pic32.SendCommand(5/*Command*/, Mtap.SwMtap); // adp5
+            pic32.SendCommand(5/*Command*/, Mtap.Command); // adp5
 
             int n = 0;
             while (true) // wait until we are ready?
@@ -344,7 +344,7 @@ namespace MilaBex.Devices.PIC32Programmer
             Pic32ProgrammerAdapter.pic32.XferInstruction(0x03200008u); // jr t9
 
             // program data
-            Pic32ProgrammerAdapter.pic32.SendCommand(5/*CONTROL*/, 14/*FASTDATA*/);
+            Pic32ProgrammerAdapter.pic32.SendCommand(5/*CONTROL*/, Etap.FastData);
 
             Pic32ProgrammerAdapter.pic32.XferInstruction(0x00000000);
             // 0xDEAD matches the value the loader puts into a3 as its first instruction, and its
@@ -358,9 +358,9 @@ namespace MilaBex.Devices.PIC32Programmer
         /// </summary>
         public bool ChipErase()
         {
-            pic32.SendCommand(5/*Command*/, 4/*SW_MTAP*/); // adp5
-            pic32.SendCommand(5/*Command*/, 7/*COMMAND*/); // adp5
-            pic32.XferData(8/*Addr*/, 0xFC/*ERASE*/);
+            pic32.SendCommand(5/*Command*/, Mtap.SwMtap); // adp5
+            pic32.SendCommand(5/*Command*/, Mtap.Command); // adp5
+            pic32.XferData(8/*Addr*/, Mchp.Erase);
 
             // Short pause so the first status read comes after the erase has started and reports
             // it busy.
@@ -369,7 +369,7 @@ namespace MilaBex.Devices.PIC32Programmer
             int n = 0;
             while (true) // wait until we are ready?
             {
-                Pic32Status.StatusVal = pic32.XferData(8/*Addr*/, 0x00/*STATUS*/);
+                Pic32Status.StatusVal = pic32.XferData(8/*Addr*/, Mchp.Status);
 
                 if (!Pic32Status.FCBUSY && Pic32Status.CFGRDY)
                 {
@@ -561,7 +561,7 @@ namespace MilaBex.Devices.PIC32Programmer
             Pic32ProgrammerAdapter.pic32.XferInstruction(0xAE680000u); // sw t0, 0x0000(s3)
             Pic32ProgrammerAdapter.pic32.XferInstruction(0x00000000u); // nop
 
-            Pic32ProgrammerAdapter.pic32.SendCommand(5 /*CONTROL*/, 14/*FASTDATA*/); //cntrl
+            Pic32ProgrammerAdapter.pic32.SendCommand(5 /*CONTROL*/, Etap.FastData); //cntrl
 
             return Pic32ProgrammerAdapter.pic32.XferFastData(0x00000000); // read from FastData shift transition shift this is now return value
         }
@@ -602,7 +602,7 @@ namespace MilaBex.Devices.PIC32Programmer
 
         public uint GetIdCodeRegister()
         {
-            pic32.SendCommand(5/*Command*/, 1/*ID*/); // adp5
+            pic32.SendCommand(5/*Command*/, Mtap.IdCode); // adp5
 
             // read the ID code from the 32-bit ID register
             return pic32.XferData(32/*Addr*/, 0);
@@ -614,20 +614,20 @@ namespace MilaBex.Devices.PIC32Programmer
         /// </summary>
         public bool EnterSerialExecMode()
         {
-            pic32.SendCommand(5/*Command*/, 4/*SW_MTAP*/); // adp5
-            pic32.SendCommand(5/*Command*/, 7/*COMMAND*/); // adp5
+            pic32.SendCommand(5/*Command*/, Mtap.SwMtap); // adp5
+            pic32.SendCommand(5/*Command*/, Mtap.Command); // adp5
 
-            Pic32Status.StatusVal = pic32.XferData(8/*Addr*/, 0/*STATUS*/);
+            Pic32Status.StatusVal = pic32.XferData(8/*Addr*/, Mchp.Status);
 
             if (!Pic32Status.CPS)
             {
                 return false;
             }
 
-            pic32.SendCommand(5/*Command*/, 5/*SW_ETAP*/);
+            pic32.SendCommand(5/*Command*/, Mtap.SwEtap);
             // EJTAGBOOT has to be selected before the reset is released so that the core starts in
             // debug mode.
-            pic32.SendCommand(5/*Command*/, 12/*EJTAGBOOT*/); // reset clear to cause ejtagboot (sce)
+            pic32.SendCommand(5/*Command*/, Etap.EjtagBoot); // reset clear to cause ejtagboot (sce)
             pic32.SetMclr(true); // release device reset
 
             return true;
