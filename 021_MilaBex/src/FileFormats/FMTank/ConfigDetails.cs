@@ -83,15 +83,12 @@ namespace MilaBex.FileFormats.FMTank
                     {
                         // With int value and prev, the subtraction is done in double because value
                         // is double, so the division is not truncated.
-                        double reading = (double)20 * ((value - prev) / (peaks[i] - prev) + (double)i);
-                        return reading;
+                        return (double)20 * ((value - prev) / (peaks[i] - prev) + (double)i);
                     }
 
                     prev = peaks[i];
                 }
-                double reading2 = (double)20 * ((value - prev) / ((double)255 - prev) + (double)4);
-
-                return reading2;
+                return (double)20 * ((value - prev) / ((double)255 - prev) + (double)4);
             }
             catch (Exception)
             {

@@ -156,8 +156,7 @@ namespace MilaBex.FileFormats.FMTank
         /// <returns></returns>
         public static string GetPlateDir(string BaseLocation, Tank tank)
         {
-            string PlateDir = Path.Combine(GetTankDir(BaseLocation, tank), "Plates");
-            return PlateDir;
+            return Path.Combine(GetTankDir(BaseLocation, tank), "Plates");
         }
 
         /// <summary>
@@ -167,8 +166,7 @@ namespace MilaBex.FileFormats.FMTank
         /// <returns></returns>
         public static string GetTankDir(string BaseLocation, Tank tank)
         {
-            string TankDir = Path.Combine(BaseLocation, tank.GetName());
-            return TankDir;
+            return Path.Combine(BaseLocation, tank.GetName());
         }
 
         /// <summary>
@@ -204,8 +202,7 @@ namespace MilaBex.FileFormats.FMTank
         /// <returns></returns>
         public static string GetPlateDir(Tank tank)
         {
-            string PlateDir = Path.Combine(Path.GetDirectoryName(tank.FileLocation), "Plates");
-            return PlateDir;
+            return Path.Combine(Path.GetDirectoryName(tank.FileLocation), "Plates");
         }
 
         /// <summary>
