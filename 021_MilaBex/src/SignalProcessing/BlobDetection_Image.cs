@@ -65,10 +65,10 @@ namespace MilaBex.SignalProcessing
             }
             Bitmap Map = MakeImage(previousData[_inputNameThreshold]);
             Bitmap[] BmpClones = new Bitmap[4];
-            BmpClones[0] = Map.Clone(new Rectangle(0, 0, 64, (int)Map.Height), PixelFormat.Format8bppIndexed);
-            BmpClones[1] = Map.Clone(new Rectangle(64, 0, 64, (int)Map.Height), PixelFormat.Format8bppIndexed);
-            BmpClones[2] = Map.Clone(new Rectangle(128, 0, 64, (int)Map.Height), PixelFormat.Format8bppIndexed);
-            BmpClones[3] = Map.Clone(new Rectangle(192, 0, 64, (int)Map.Height), PixelFormat.Format8bppIndexed);
+            BmpClones[0] = Map.Clone(new Rectangle(0, 0, 64, Map.Height), PixelFormat.Format8bppIndexed);
+            BmpClones[1] = Map.Clone(new Rectangle(64, 0, 64, Map.Height), PixelFormat.Format8bppIndexed);
+            BmpClones[2] = Map.Clone(new Rectangle(128, 0, 64, Map.Height), PixelFormat.Format8bppIndexed);
+            BmpClones[3] = Map.Clone(new Rectangle(192, 0, 64, Map.Height), PixelFormat.Format8bppIndexed);
 
             Rectangle[] rects;
 

@@ -51,10 +51,10 @@ namespace MilaBex.SignalProcessing
             Bitmap[] BmpClones = new Bitmap[4];
             // The image is cut into four strips 64 pixels wide, so the thresholded set needs at
             // least 256 columns or Clone throws.
-            BmpClones[0] = Map.Clone(new Rectangle(0, 0, 64, (int)Map.Height), PixelFormat.Format8bppIndexed);
-            BmpClones[1] = Map.Clone(new Rectangle(64, 0, 64, (int)Map.Height), PixelFormat.Format8bppIndexed);
-            BmpClones[2] = Map.Clone(new Rectangle(128, 0, 64, (int)Map.Height), PixelFormat.Format8bppIndexed);
-            BmpClones[3] = Map.Clone(new Rectangle(192, 0, 64, (int)Map.Height), PixelFormat.Format8bppIndexed);
+            BmpClones[0] = Map.Clone(new Rectangle(0, 0, 64, Map.Height), PixelFormat.Format8bppIndexed);
+            BmpClones[1] = Map.Clone(new Rectangle(64, 0, 64, Map.Height), PixelFormat.Format8bppIndexed);
+            BmpClones[2] = Map.Clone(new Rectangle(128, 0, 64, Map.Height), PixelFormat.Format8bppIndexed);
+            BmpClones[3] = Map.Clone(new Rectangle(192, 0, 64, Map.Height), PixelFormat.Format8bppIndexed);
 
             Rectangle[] rects;
 
