@@ -21,13 +21,13 @@ namespace MilaBex
         /// </summary>
         public static ColorPalette Spring(ColorPalette original, int alphaValue)
         {
-            int mapEntiesCount = original.Entries.Length;
-            float[] colormapIndex = new float[mapEntiesCount];
-            for (int n = 0; n < mapEntiesCount; n++)
+            int mapEntriesCount = original.Entries.Length;
+            float[] colormapIndex = new float[mapEntriesCount];
+            for (int n = 0; n < mapEntriesCount; n++)
             {
                 // The ramp needs at least two entries, since with one the divisor count − 1 is
                 // zero.
-                colormapIndex[n] = 1f * n / (mapEntiesCount - 1);
+                colormapIndex[n] = 1f * n / (mapEntriesCount - 1);
                 original.Entries[n] = System.Drawing.Color.FromArgb(alphaValue, 255, (int)(255f * colormapIndex[n]), 0);
             }
 
@@ -40,12 +40,12 @@ namespace MilaBex
         /// </summary>
         public int[,] Summer(ColorPalette original, int alphaValue)
         {
-            int mapEntiesCount = original.Entries.Length;
-            int[,] colorMap = new int[mapEntiesCount, 4];
-            float[] colormapIndex = new float[mapEntiesCount];
-            for (int n = 0; n < mapEntiesCount; n++)
+            int mapEntriesCount = original.Entries.Length;
+            int[,] colorMap = new int[mapEntriesCount, 4];
+            float[] colormapIndex = new float[mapEntriesCount];
+            for (int n = 0; n < mapEntriesCount; n++)
             {
-                colormapIndex[n] = 1f * n / (mapEntiesCount - 1);
+                colormapIndex[n] = 1f * n / (mapEntriesCount - 1);
                 colorMap[n, 0] = alphaValue;
                 colorMap[n, 1] = (int)(255f * colormapIndex[n]);
                 // Green starts at half strength: entry 0 gives (int)127.5 = 127 and the last entry
@@ -62,12 +62,12 @@ namespace MilaBex
         /// </summary>
         public int[,] Autumn(ColorPalette original, int alphaValue)
         {
-            int mapEntiesCount = original.Entries.Length;
-            int[,] colorMap = new int[mapEntiesCount, 4];
-            float[] colormapIndex = new float[mapEntiesCount];
-            for (int n = 0; n < mapEntiesCount; n++)
+            int mapEntriesCount = original.Entries.Length;
+            int[,] colorMap = new int[mapEntriesCount, 4];
+            float[] colormapIndex = new float[mapEntriesCount];
+            for (int n = 0; n < mapEntriesCount; n++)
             {
-                colormapIndex[n] = 1f * n / (mapEntiesCount - 1);
+                colormapIndex[n] = 1f * n / (mapEntriesCount - 1);
                 colorMap[n, 0] = alphaValue;
                 colorMap[n, 1] = 255;
                 colorMap[n, 2] = (int)(255f * colormapIndex[n]);
@@ -82,12 +82,12 @@ namespace MilaBex
         /// </summary>
         public int[,] Winter(ColorPalette original, int alphaValue)
         {
-            int mapEntiesCount = original.Entries.Length;
-            int[,] colorMap = new int[mapEntiesCount, 4];
-            float[] colormapIndex = new float[mapEntiesCount];
-            for (int n = 0; n < mapEntiesCount; n++)
+            int mapEntriesCount = original.Entries.Length;
+            int[,] colorMap = new int[mapEntriesCount, 4];
+            float[] colormapIndex = new float[mapEntriesCount];
+            for (int n = 0; n < mapEntriesCount; n++)
             {
-                colormapIndex[n] = 1f * n / (mapEntiesCount - 1);
+                colormapIndex[n] = 1f * n / (mapEntriesCount - 1);
                 colorMap[n, 0] = alphaValue;
                 colorMap[n, 1] = 0;
                 colorMap[n, 2] = (int)(255f * colormapIndex[n]);
@@ -296,12 +296,12 @@ namespace MilaBex
         /// </summary>
         public int[,] Cool(ColorPalette original, int alphaValue)
         {
-            int mapEntiesCount = original.Entries.Length;
-            int[,] colorMap = new int[mapEntiesCount, 4];
-            float[] colormapIndex = new float[mapEntiesCount];
-            for (int n = 0; n < mapEntiesCount; n++)
+            int mapEntriesCount = original.Entries.Length;
+            int[,] colorMap = new int[mapEntriesCount, 4];
+            float[] colormapIndex = new float[mapEntriesCount];
+            for (int n = 0; n < mapEntriesCount; n++)
             {
-                colormapIndex[n] = 1f * n / (mapEntiesCount - 1);
+                colormapIndex[n] = 1f * n / (mapEntriesCount - 1);
                 colorMap[n, 0] = alphaValue;
                 colorMap[n, 1] = (int)(255f * colormapIndex[n]);
                 colorMap[n, 2] = (int)(255f * (1f - colormapIndex[n]));

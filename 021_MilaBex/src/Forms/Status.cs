@@ -29,7 +29,7 @@ namespace MilaBex.Forms
         /// Untouched copy of the logo; each frame starts from it, so earlier squares do not stay on
         /// screen.
         /// </summary>
-        private readonly Bitmap bmpInital;
+        private readonly Bitmap bmpInitial;
 
         /// <summary>
         /// The actual bitmap file that is Displayed on the UI
@@ -73,7 +73,7 @@ namespace MilaBex.Forms
             LblVersion.Text = AssemblyVersion;
 
             //grab a clean copy before the timer alters the image
-            bmpInital = (Bitmap) pictureBox1.Image.Clone();
+            bmpInitial = (Bitmap) pictureBox1.Image.Clone();
 
 
             // A Windows Forms timer raises Tick on the UI thread, so the handler can touch
@@ -107,7 +107,7 @@ namespace MilaBex.Forms
                 bmpDisplay.Dispose();
 
             bmpDisplay = null;
-            bmpDisplay = new Bitmap(bmpInital);
+            bmpDisplay = new Bitmap(bmpInitial);
 
             using (var g = Graphics.FromImage(bmpDisplay))
             {
