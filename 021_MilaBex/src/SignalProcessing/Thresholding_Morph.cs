@@ -98,14 +98,14 @@ namespace MilaBex.SignalProcessing
                 mirrorFilter.ApplyInPlace(image);
                 Grayscale grayFilter = new Grayscale(0.2125, 0.7154, 0.0721);
                 var grayImage = grayFilter.Apply(image);
-                var Threshholded = new Threshold(threshold[batch]);
-                Threshholded.ApplyInPlace(grayImage);
+                var thresholdFilter = new Threshold(threshold[batch]);
+                thresholdFilter.ApplyInPlace(grayImage);
                 var morphClean = new WatershedGrayscale();
                 morphClean.NumberOfNeighbours = 4;
-                var flippedThreshholded = new Invert();
+                var invertFilter = new Invert();
                 // Works on an inverted copy, so the watershed result does not feed into the edge
                 // path below.
-                var floodFiller = flippedThreshholded.Apply(grayImage);
+                var floodFiller = invertFilter.Apply(grayImage);
                 morphClean.Apply(floodFiller).Dispose();
 
                 var edges = new CannyEdgeDetector(LowerLimit, UpperLimit);
