@@ -263,15 +263,15 @@ namespace MilaBex.Devices.PIC32Programmer
         /// </summary>
         public void XferInstruction( UInt32 instruction )
         {
-            SendCommand( 5, 0x0A );
+            SendCommand( 5, Pic32ProgrammerAdapter.Etap.Control );
             do
             {
                 Pic32EjtagStatus.StatusVal = XferData( 32, 0x0004D000 );
             } while ( !Pic32EjtagStatus.PrACC );
 
-            SendCommand( 5, 0x09 );
+            SendCommand( 5, Pic32ProgrammerAdapter.Etap.Data );
             XferData( 32, instruction );
-            SendCommand( 5, 0x0A );
+            SendCommand( 5, Pic32ProgrammerAdapter.Etap.Control );
             XferData( 32, 0x0000C000 );
         }
 
