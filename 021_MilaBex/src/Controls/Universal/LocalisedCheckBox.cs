@@ -137,7 +137,7 @@ namespace MilaBex.Controls.Universal
             switch (CheckState)
             {
                 case CheckState.Checked:
-                    SolidBrush greenBrush = new SolidBrush(Color.FromArgb(0, (int)255, 0));
+                    SolidBrush greenBrush = new SolidBrush(Color.FromArgb(0, 255, 0));
                     Pen greenPen = new System.Drawing.Pen((this.Enabled) ? greenBrush : common.FillBrushDisabled, 3);
                     greenPen.StartCap = LineCap.Square;
                     greenPen.EndCap = LineCap.Square;

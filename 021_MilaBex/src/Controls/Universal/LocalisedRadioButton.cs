@@ -134,7 +134,7 @@ namespace MilaBex.Controls.Universal
             {
                 // Tick is anchored to the right edge, 20 pixels square from 5 to 20 down, so a
                 // control narrower than 27 pixels pushes it off the left side.
-                using (Brush tickBrush = new SolidBrush(Color.FromArgb(0, (int)255, 0)))
+                using (Brush tickBrush = new SolidBrush(Color.FromArgb(0, 255, 0)))
                 using (Pen greenPen = new System.Drawing.Pen((this.Enabled) ? tickBrush : common.FillBrushDisabled, 3))
                 using (Pen blackPen = new System.Drawing.Pen(Brushes.Black, 5))
                 {
