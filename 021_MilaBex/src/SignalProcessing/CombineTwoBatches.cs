@@ -36,7 +36,7 @@ namespace MilaBex.SignalProcessing
             double[,] Destination = (double[,])previousData[_source].Clone();
 
             // ScanWidthPerBatch is computed, but the offsets use a fixed 64 columns.
-            int ScanWidthPerBatch = (int)(Source.GetLength(1) / batches);
+            int ScanWidthPerBatch = Source.GetLength(1) / batches;
             int firstOffset = _workOnBatches * 64;
             int secondOffset = _workOnBatches2 * 64;
 

@@ -63,7 +63,7 @@ namespace MilaBex.SignalProcessing
                 {
                     for (int j = values.GetLowerBound(1); j <= y; j++)
                     {
-                        value = (double)values[i, j];
+                        value = values[i, j];
                         this.Divisor += value;
                     }
                 }
@@ -103,7 +103,7 @@ namespace MilaBex.SignalProcessing
                 {
                     for (int j = values.GetLowerBound(1); j <= y; j++)
                     {
-                        value = (double)values[i, j];
+                        value = values[i, j];
                         this.Divisor += value;
                     }
                 }

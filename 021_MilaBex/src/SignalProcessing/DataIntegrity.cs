@@ -39,7 +39,7 @@ namespace MilaBex.SignalProcessing
 
         public void ApplyFilter(ref Dictionary<string, double[,]> previousData, int batches)
         {
-            double[,] source = (double[,])previousData[_source];
+            double[,] source = previousData[_source];
             double[,] newMatrix = (double[,])previousData[_source].Clone();
 
             // Each batch is assumed to be 64 columns wide, so the width divided by the batch count

@@ -793,7 +793,7 @@ namespace MilaBex.Devices.MFL
                 {
                     if (i == 0)
                     {
-                        tempData = new int[(int)ScannerConfiguration.BatchSize[0]];
+                        tempData = new int[ScannerConfiguration.BatchSize[0]];
                     }
                     if (i == 1)
                     {
@@ -1594,7 +1594,7 @@ namespace MilaBex.Devices.MFL
 
                     for (var k = 0; k < lookup.Length; k++)
                     {
-                        if (varianceAsInt <= (int)(lookup[k]))
+                        if (varianceAsInt <= lookup[k])
                         {
                             maxVariation = System.Math.Max(maxVariation, k);
                             break;

@@ -808,11 +808,11 @@ namespace MilaBex.FileFormats.FMTank
             // Load Sketched-plates
             var sxmlfiles = Directory.GetFiles(platedir, "*.fm3sketched", SearchOption.AllDirectories);
 
-            var plates = (axmlfiles.Select((plate) => (AnnularPlate)LoadPlate<AnnularPlate>(plate, false))).Cast<Plate>().ToList();
+            var plates = (axmlfiles.Select((plate) => LoadPlate<AnnularPlate>(plate, false))).Cast<Plate>().ToList();
 
-            plates.AddRange(rxmlfiles.Select((plate) => (RectangularPlate)LoadPlate<RectangularPlate>(plate, false)));
+            plates.AddRange(rxmlfiles.Select((plate) => LoadPlate<RectangularPlate>(plate, false)));
 
-            plates.AddRange(sxmlfiles.Select((plate) => (SketchPlate)LoadPlate<SketchPlate>(plate, false)));
+            plates.AddRange(sxmlfiles.Select((plate) => LoadPlate<SketchPlate>(plate, false)));
 
             return plates;
         }
