@@ -82,17 +82,17 @@ namespace ZENRITIX.Data.Controllers
 
         public List<DocumentFolder> ListFolders(Inspection inspection)
         {
-            return Entities.DocumentFolders.Where(f => f.ParentId == inspection.Id && f.ParentType == 100).ToList();
+            return Entities.DocumentFolders.Where(f => f.ParentId == inspection.Id && f.ParentType == (int)Model.ObjectType.Inspection).ToList();
         }
 
         public List<DocumentFolder> ListFolders(DocumentFolder parent)
         {
-            return Entities.DocumentFolders.Where(f => f.ParentId == parent.Id && f.ParentType == 202).ToList();
+            return Entities.DocumentFolders.Where(f => f.ParentId == parent.Id && f.ParentType == (int)Model.ObjectType.DocumentFolder).ToList();
         }
 
         public List<ManagedDocument> ListDocumentsForFolder(DocumentFolder parent)
         {
-            return Entities.ManagedDocuments.Where(d => d.ParentId == parent.Id && d.ParentType == 202).ToList();
+            return Entities.ManagedDocuments.Where(d => d.ParentId == parent.Id && d.ParentType == (int)Model.ObjectType.DocumentFolder).ToList();
         }
 
         public List<ManagedDocument> ListDocumentsForFolderAndSubFolders(DocumentFolder parent)
@@ -107,12 +107,12 @@ namespace ZENRITIX.Data.Controllers
 
         public List<ManagedDocument> ListDocumentsForInspection(Inspection inspection)
         {
-            return Entities.ManagedDocuments.Where(d => d.ParentId == inspection.Id && d.ParentType == 100).ToList();
+            return Entities.ManagedDocuments.Where(d => d.ParentId == inspection.Id && d.ParentType == (int)Model.ObjectType.Inspection).ToList();
         }
 
         public List<ManagedDocument> ListDocumentsForInspectionAndSubFolders(Inspection inspection)
         {
-            var result = Entities.ManagedDocuments.Where(d => d.ParentId == inspection.Id && d.ParentType == 100).ToList();
+            var result = Entities.ManagedDocuments.Where(d => d.ParentId == inspection.Id && d.ParentType == (int)Model.ObjectType.Inspection).ToList();
             foreach(var folder in ListFolders(inspection))
             {
                 result.AddRange(ListDocumentsForFolderAndSubFolders(folder));
