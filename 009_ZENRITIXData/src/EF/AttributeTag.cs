@@ -72,17 +72,17 @@ namespace ZENRITIX.Data.EF
 		{
 			switch(DataType)
 			{
-				case 3:
+				case (int)TagDataType.String:
 					return typeof(string);
-				case 5:
+				case (int)TagDataType.LongString:
 					return typeof(string);
-				case 1:
+				case (int)TagDataType.Integer:
 					return typeof(int);
-				case 2:
+				case (int)TagDataType.Double:
 					return typeof(double);
-				case 4:
+				case (int)TagDataType.DateTime:
 					return typeof(DateTime);
-				case 100:
+				case (int)TagDataType.Unknown:
 					return typeof(object);
 				default:
 					throw new Exception("Invalid data type");
@@ -93,17 +93,17 @@ namespace ZENRITIX.Data.EF
 		{
 			switch(DataType)
 			{
-				case 3:
+				case (int)TagDataType.String:
 					return Value;
-				case 5:
+				case (int)TagDataType.LongString:
 					return Value;
-				case 1:
+				case (int)TagDataType.Integer:
 					return int.Parse(Value, System.Globalization.CultureInfo.InvariantCulture);
-				case 2:
+				case (int)TagDataType.Double:
 					return double.Parse(Value, System.Globalization.CultureInfo.InvariantCulture);
-				case 4:
+				case (int)TagDataType.DateTime:
 					return DateTime.Parse(Value, System.Globalization.CultureInfo.InvariantCulture);
-				case 100:
+				case (int)TagDataType.Unknown:
 					return Value;
 				default:
 					throw new Exception("Invalid data type");
