@@ -60,8 +60,7 @@ namespace ZENRITIX.Data.Versioning
             var appliedVersions = versionController.ListVersions();            
 
             //run updates including the current patch number
-            var vversionUpdates = VersionUpdates;
-            foreach (var versionUpdate in vversionUpdates)
+            foreach (var versionUpdate in VersionUpdates)
             {
                 if(versionUpdate.ApplicationVersion > RELEASENUMBER)
                 {
