@@ -58,20 +58,18 @@ namespace ZENRITIX.Data.Controllers
         {
             // Single throws when the scan is not linked to the layout, or is linked more than
             // once.
-            var scanLayoutInfo = (from s in Entities.ScanLayoutInfoes
-                         where s.ScanId == scan.Id && s.LayoutId == layout.Id
-                         select s).Single();
-            return scanLayoutInfo;
+            return (from s in Entities.ScanLayoutInfoes
+                    where s.ScanId == scan.Id && s.LayoutId == layout.Id
+                    select s).Single();
         }
 
         public ScanLayoutInfo GetScanLayoutInfo(int scanId, int layoutId)
         {
             // Unlike the overload above, this one tolerates a missing link and returns null. With
             // duplicates it returns an arbitrary row, since no ordering is applied.
-            var scanLayoutInfo = (from s in Entities.ScanLayoutInfoes
-                                  where s.ScanId == scanId && s.LayoutId == layoutId
-                                  select s).FirstOrDefault();
-            return scanLayoutInfo;
+            return (from s in Entities.ScanLayoutInfoes
+                    where s.ScanId == scanId && s.LayoutId == layoutId
+                    select s).FirstOrDefault();
         }
 
         public Layout GetLayout(int id)
@@ -123,11 +121,10 @@ namespace ZENRITIX.Data.Controllers
             // Example: two linked scans, each with layers A and B, give four joined rows and a
             // result of two layers, carrying the ScanId of whichever scan the database returned
             // first.
-            var list = (from scanLayoutInfo in Entities.ScanLayoutInfoes
-                       join scanLayer in Entities.ScanLayers on scanLayoutInfo.ScanId equals scanLayer.ScanId
-                       where scanLayoutInfo.LayoutId == layout.Id
-                       select new { scanLayoutInfo, scanLayer }).Where(s => s.scanLayoutInfo.LayoutId == layout.Id).Select(x => x.scanLayer).DistinctBy(x=>x.GateName).ToList();
-            return list;
+            return (from scanLayoutInfo in Entities.ScanLayoutInfoes
+                    join scanLayer in Entities.ScanLayers on scanLayoutInfo.ScanId equals scanLayer.ScanId
+                    where scanLayoutInfo.LayoutId == layout.Id
+                    select new { scanLayoutInfo, scanLayer }).Where(s => s.scanLayoutInfo.LayoutId == layout.Id).Select(x => x.scanLayer).DistinctBy(x=>x.GateName).ToList();
         }
 
         public List<ScanLayoutInfo> ListScanLayoutInfos(Layout layout)
@@ -419,10 +416,9 @@ namespace ZENRITIX.Data.Controllers
             // Returns the first layer for the view and scan group pair, or null when there is
             // none. With duplicates, which one is returned is not defined, since no ordering is
             // applied.
-            var viewLayer = (from vl in Entities.ViewLayers
-                             where vl.ViewId == viewId && vl.ScanGroupId == scanGroupId
-                             select vl).FirstOrDefault();
-            return viewLayer;
+            return (from vl in Entities.ViewLayers
+                    where vl.ViewId == viewId && vl.ScanGroupId == scanGroupId
+                    select vl).FirstOrDefault();
         }
 
         public void AddViewLayer(ViewLayer viewLayer)
@@ -522,10 +518,9 @@ namespace ZENRITIX.Data.Controllers
         {
             // Returns null when the inspection has no layout with that name, and throws if the
             // name occurs twice within one inspection.
-            var layout = (from l in Entities.Layouts
-                          where l.InspectionId == inspection.Id && l.Name == name
-                          select l).SingleOrDefault();
-            return layout;
+            return (from l in Entities.Layouts
+                    where l.InspectionId == inspection.Id && l.Name == name
+                    select l).SingleOrDefault();
         }
     }
 }
