@@ -409,10 +409,6 @@ namespace ZENRITIX.Data.Controllers
 
         public ViewLayer GetViewLayer(int viewId, int scanGroupId)
         {
-            int count = (from vl in Entities.ViewLayers
-                         where vl.ViewId == viewId && vl.ScanGroupId == scanGroupId
-                         select vl).Count();
-
             // Returns the first layer for the view and scan group pair, or null when there is
             // none. With duplicates, which one is returned is not defined, since no ordering is
             // applied.
