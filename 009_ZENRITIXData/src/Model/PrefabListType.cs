@@ -1,6 +1,6 @@
 namespace ZENRITIX.Data.Model
 {
-    // Values as 015 writes them: prefab entries 0, category folders 700 (ObjectType.Category).
+    // Values as the prefab tool writes them: prefab entries 0, category folders 700 (ObjectType.Category).
     public enum PrefabListType
     {
         CriteriaList = 0,
