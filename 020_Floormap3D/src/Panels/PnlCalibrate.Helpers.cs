@@ -238,7 +238,8 @@ namespace Floormap3D.Panels
             zgPeaks.Invalidate();
         }
 
-        // Gain test: the U, X, Y and Z boxes hold the gains 0 to 3 of the calibration's configuration.
+        // Gain test: the Z, X, Y and U boxes hold the gains 0 to 3 of the calibration's configuration,
+        // as BtnCalibrate_Click fills them.
         private void SetGain(int index, TextBox box)
         {
             ushort gain;
@@ -253,10 +254,10 @@ namespace Floormap3D.Panels
             box.Text = Math.Max(0, Math.Min(ushort.MaxValue, gain + step)).ToString();
         }
 
-        private void tbUGain_TextChanged(object sender, EventArgs e) { SetGain(0, tbUGain); }
+        private void tbUGain_TextChanged(object sender, EventArgs e) { SetGain(3, tbUGain); }
         private void tbXGain_TextChanged(object sender, EventArgs e) { SetGain(1, tbXGain); }
         private void tbYGain_TextChanged(object sender, EventArgs e) { SetGain(2, tbYGain); }
-        private void tbZGain_TextChanged(object sender, EventArgs e) { SetGain(3, tbZGain); }
+        private void tbZGain_TextChanged(object sender, EventArgs e) { SetGain(0, tbZGain); }
         private void btnUPlus_Click(object sender, EventArgs e) { StepGain(tbUGain, 1); }
         private void btnUMinus_Click(object sender, EventArgs e) { StepGain(tbUGain, -1); }
         private void btnXPlus_Click(object sender, EventArgs e) { StepGain(tbXGain, 1); }
