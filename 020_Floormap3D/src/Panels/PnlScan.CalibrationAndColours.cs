@@ -392,23 +392,22 @@ namespace Floormap3D.Panels
                 if (lRBStop.Checked)
                 {
                     // if its changed to stop
-                    MethodInvoker sc6 = null;
-                    if (sc6 == null)
+                    MethodInvoker stopMove = null;
+                    if (stopMove == null)
                     {
                         // Stopping the move and restarting the position stream run on a background
                         // thread through BeginInvoke, so the UI thread does not wait on the
                         // scanner.
-                        sc6 = delegate
+                        stopMove = delegate
                         {
                             _mainFrm.Fm3Scanner.ManualMove(ScannerBase.ManualMoveDir.Stop);
                             _mainFrm.Fm3Scanner.StartPositionStream();
                         };
                     }
-                    var temp = sc6;
                     // The handler is attached before the stop delegate starts, so positions from
                     // the restarted stream are caught.
                     _mainFrm.Fm3Scanner.FinalPosition += FreeScanPositionHandler;
-                    temp.BeginInvoke(null, null);
+                    stopMove.BeginInvoke(null, null);
                     // After a stop, all three directions become available again.
                     lRBFwd.Enabled = true;
                     lRBRev.Enabled = true;
@@ -439,7 +438,6 @@ namespace Floormap3D.Panels
                     if (File.Exists(location))
                     {
                         
-                        TaskFactory sc7 = Task.Factory;
                         if (standwellclear == null)
                         {
                             standwellclear = delegate
@@ -453,7 +451,7 @@ namespace Floormap3D.Panels
                         }
                         // The sound loads and plays on a task, so loading the file does not hold
                         // up the reverse command that follows.
-                        sc7.StartNew(standwellclear);
+                        Task.Factory.StartNew(standwellclear);
                     }
                     // if its changed to reverse
                     lRBStop.Enabled = true;
