@@ -59,15 +59,15 @@ namespace Floormap3D.Panels
                 // in it is what the second run receives.
                 double[,] temparray = cal.ConvertRawDataToFilterVersion(cal.TopScan);
 
-                // Thickness is cast to double and then to decimal for the filter call. Channel
+                // Thickness is cast to decimal for the filter call. Channel
                 // removal comes from this calibration's own scanner configuration.
-                FilterSandbox sb = SandboxHelper.RunExternal(ref det, ref temparray, false, (decimal)(double)cal.Thickness, MainForm.MultiplyFilterLength(), cal.ScannerConfiguration.ChannelsToRemove());
+                FilterSandbox sb = SandboxHelper.RunExternal(ref det, ref temparray, false, (decimal)cal.Thickness, MainForm.MultiplyFilterLength(), cal.ScannerConfiguration.ChannelsToRemove());
                 //throw the data back into the tank
                 cal.TopFilteredScan = cal.ConvertFilteredDataToList(sb.GetData());
 
                 //same again for the bottom
                 temparray = cal.ConvertRawDataToFilterVersion(cal.BottomScan);
-                FilterSandbox sb2 = SandboxHelper.RunExternal(ref det, ref temparray, false, (decimal)(double)cal.Thickness, MainForm.MultiplyFilterLength(), cal.ScannerConfiguration.ChannelsToRemove());
+                FilterSandbox sb2 = SandboxHelper.RunExternal(ref det, ref temparray, false, (decimal)cal.Thickness, MainForm.MultiplyFilterLength(), cal.ScannerConfiguration.ChannelsToRemove());
                 cal.BottomFilteredScan = cal.ConvertFilteredDataToList(sb2.GetData());
                 frm.IncreaseProgress();
                 //end of sandbox data
@@ -127,13 +127,13 @@ namespace Floormap3D.Panels
                 ConfigDetails det = null;
                 double[,] temparray = cal.ConvertRawDataToFilterVersion(cal.TopScan);
 
-                FilterSandbox sb = SandboxHelper.RunExternal(ref det, ref temparray, false, (decimal)(double)cal.Thickness, MainForm.MultiplyFilterLength(), cal.ScannerConfiguration.ChannelsToRemove());
+                FilterSandbox sb = SandboxHelper.RunExternal(ref det, ref temparray, false, (decimal)cal.Thickness, MainForm.MultiplyFilterLength(), cal.ScannerConfiguration.ChannelsToRemove());
                 //throw the data back into the tank
                 cal.TopFilteredScan = cal.ConvertFilteredDataToList(sb.GetData());
 
                 //same again for the bottom
                 temparray = cal.ConvertRawDataToFilterVersion(cal.BottomScan);
-                FilterSandbox sb2 = SandboxHelper.RunExternal(ref det, ref temparray, false, (decimal)(double)cal.Thickness, MainForm.MultiplyFilterLength(), cal.ScannerConfiguration.ChannelsToRemove());
+                FilterSandbox sb2 = SandboxHelper.RunExternal(ref det, ref temparray, false, (decimal)cal.Thickness, MainForm.MultiplyFilterLength(), cal.ScannerConfiguration.ChannelsToRemove());
                 cal.BottomFilteredScan = cal.ConvertFilteredDataToList(sb2.GetData());
                 // This runs after the bottom scan has been filtered and before tosave is cloned
                 // from cal below.
@@ -167,13 +167,13 @@ namespace Floormap3D.Panels
                 // from cal's. cal's own conversion method is applied to tosave's scan.
                 temparray = cal.ConvertRawDataToFilterVersion(tosave.TopScan);
 
-                FilterSandbox sb3 = SandboxHelper.RunExternal(ref detail, ref temparray, true, (decimal)(double)cal.Thickness, MainForm.MultiplyFilterLength(), cal.ScannerConfiguration.ChannelsToRemove());
+                FilterSandbox sb3 = SandboxHelper.RunExternal(ref detail, ref temparray, true, (decimal)cal.Thickness, MainForm.MultiplyFilterLength(), cal.ScannerConfiguration.ChannelsToRemove());
                 //throw the data back into the tank
                 tosave.TopFilteredScan = tosave.ConvertFilteredDataToList(sb3.GetData());
 
                 //same again for the bottom
                 temparray = cal.ConvertRawDataToFilterVersion(tosave.BottomScan);
-                FilterSandbox sb4 = SandboxHelper.RunExternal(ref detail, ref temparray, true, (decimal)(double)cal.Thickness, MainForm.MultiplyFilterLength(), tosave.ScannerConfiguration.ChannelsToRemove());
+                FilterSandbox sb4 = SandboxHelper.RunExternal(ref detail, ref temparray, true, (decimal)cal.Thickness, MainForm.MultiplyFilterLength(), tosave.ScannerConfiguration.ChannelsToRemove());
                 tosave.BottomFilteredScan = tosave.ConvertFilteredDataToList(sb4.GetData());
                 tosave.GeneratePeaks();
                 // Both sandboxes have this flag cleared only after their data has been read back.

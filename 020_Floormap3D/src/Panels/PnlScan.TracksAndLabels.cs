@@ -667,7 +667,7 @@ namespace Floormap3D.Panels
                     var tmp = BinarySerialize.DeepClone(track.Segments[i]);
                     // Here the thickness comes from the associated calibration rather than from
                     // the plate.
-                    tmp.GenerateFilterSandbox(_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].AutoBias, _mainFrm.activePlate.Calibration, _mainFrm.RatioFilename, (decimal)(double)_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].Thickness, MainForm.MultiplyFilterLength(), _mainFrm.activeTank.Calibration[_mainFrm.activeTank.CurrentlySelectedCalibration].ScannerConfiguration.ChannelsToRemove());
+                    tmp.GenerateFilterSandbox(_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].AutoBias, _mainFrm.activePlate.Calibration, _mainFrm.RatioFilename, (decimal)_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].Thickness, MainForm.MultiplyFilterLength(), _mainFrm.activeTank.Calibration[_mainFrm.activeTank.CurrentlySelectedCalibration].ScannerConfiguration.ChannelsToRemove());
                     if (tmp.filterSandbox == null)
                         errors += String.Format("track {0} not processed, data too short!", i + 1);
                     else
