@@ -351,15 +351,15 @@ namespace Floormap3D.Panels
                     // Each segment is reprocessed on a deep copy. If the filter cannot be built
                     // (filterSandbox null, data too short), the original segment is left untouched
                     // and only an error line is added.
-                    var tmp = BinarySerialize.DeepClone(track.Segments[i]);
+                    var reprocessed = BinarySerialize.DeepClone(track.Segments[i]);
                     // Scan reprocessing uses the plate thickness. Calibration reprocessing uses
                     // the calibration thickness instead.
-                    tmp.GenerateFilterSandbox(_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].AutoBias, _mainFrm.activePlate.Calibration, _mainFrm.RatioFilename, (decimal)_mainFrm.activePlate.Thickness, MainForm.MultiplyFilterLength(), _mainFrm.activeTank.Calibration[_mainFrm.activeTank.CurrentlySelectedCalibration].ScannerConfiguration.ChannelsToRemove());
-                    if (tmp.filterSandbox == null)
+                    reprocessed.GenerateFilterSandbox(_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].AutoBias, _mainFrm.activePlate.Calibration, _mainFrm.RatioFilename, (decimal)_mainFrm.activePlate.Thickness, MainForm.MultiplyFilterLength(), _mainFrm.activeTank.Calibration[_mainFrm.activeTank.CurrentlySelectedCalibration].ScannerConfiguration.ChannelsToRemove());
+                    if (reprocessed.filterSandbox == null)
                         errors += String.Format("Track {0} not processed, data too short!\n", i + 1);
                     else
                     {
-                        track.Segments[i] = tmp;
+                        track.Segments[i] = reprocessed;
                         track.Segments[i].SetMaxDefect();
                         track.Segments[i].SetMinDefect();
                         // The cached textures are cleared so the display rebuilds from the new
@@ -521,8 +521,8 @@ namespace Floormap3D.Panels
                 Resources.PnlScan_BtnRemoveItem_Click_Delete_Item, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
             if (res == DialogResult.Yes)
             {
-                int tmp = NlrListItem.Value;
-                RemoveProveUpItem(tmp);
+                int labelNumber = NlrListItem.Value;
+                RemoveProveUpItem(labelNumber);
 
                 ReshuffleProveUps();
             }
@@ -582,14 +582,14 @@ namespace Floormap3D.Panels
         private void BtnEditItemClick(object sender, EventArgs e)
         {
             // The selector is 1-based, so the label edited is ProveUps[Value - 1].
-            int tmp = NlrListItem.Value;
-            _mb = new FrmProveUp(_mainFrm.activePlate.ProveUps[tmp - 1].Comment
-                                                , _mainFrm.activePlate.ProveUps[tmp - 1].Item
-                                                 , _mainFrm.activePlate.ProveUps[tmp - 1].Percentage.ToString());
+            int labelNumber = NlrListItem.Value;
+            _mb = new FrmProveUp(_mainFrm.activePlate.ProveUps[labelNumber - 1].Comment
+                                                , _mainFrm.activePlate.ProveUps[labelNumber - 1].Item
+                                                 , _mainFrm.activePlate.ProveUps[labelNumber - 1].Percentage.ToString());
             _mb.UserFeedback += UpdateProveUp;
             _mb.Show();
 
-            plateDisplay1.SelectedProveUp = tmp;
+            plateDisplay1.SelectedProveUp = labelNumber;
             if (_mainFrm.activePlate != null)
             {
                 plateDisplay1.SetPlate(_mainFrm.activePlate, (int)_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].Thickness);
@@ -605,12 +605,12 @@ namespace Floormap3D.Panels
             // Detaching here means each edit dialog applies its result at most once.
             _mb.UserFeedback -= UpdateProveUp;
             // The edit is applied to whichever label is selected when the dialog returns.
-            int tmp = NlrListItem.Value;
-            _mainFrm.activePlate.ProveUps[tmp - 1].Comment = comment;
-            _mainFrm.activePlate.ProveUps[tmp - 1].Item = type;
-            _mainFrm.activePlate.ProveUps[tmp - 1].Percentage = percent;
+            int labelNumber = NlrListItem.Value;
+            _mainFrm.activePlate.ProveUps[labelNumber - 1].Comment = comment;
+            _mainFrm.activePlate.ProveUps[labelNumber - 1].Item = type;
+            _mainFrm.activePlate.ProveUps[labelNumber - 1].Percentage = percent;
 
-            plateDisplay1.SelectedProveUp = tmp;
+            plateDisplay1.SelectedProveUp = labelNumber;
             if (_mainFrm.activePlate != null)
             {
                 plateDisplay1.SetPlate(_mainFrm.activePlate, (int)_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].Thickness);
@@ -664,15 +664,15 @@ namespace Floormap3D.Panels
             {
                 for (int i = 0; i < track.Segments.Count; i++)
                 {
-                    var tmp = BinarySerialize.DeepClone(track.Segments[i]);
+                    var reprocessed = BinarySerialize.DeepClone(track.Segments[i]);
                     // Here the thickness comes from the associated calibration rather than from
                     // the plate.
-                    tmp.GenerateFilterSandbox(_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].AutoBias, _mainFrm.activePlate.Calibration, _mainFrm.RatioFilename, (decimal)_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].Thickness, MainForm.MultiplyFilterLength(), _mainFrm.activeTank.Calibration[_mainFrm.activeTank.CurrentlySelectedCalibration].ScannerConfiguration.ChannelsToRemove());
-                    if (tmp.filterSandbox == null)
+                    reprocessed.GenerateFilterSandbox(_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].AutoBias, _mainFrm.activePlate.Calibration, _mainFrm.RatioFilename, (decimal)_mainFrm.activeTank.Calibration[_mainFrm.activePlate.AssociatedCalibrationIndex].Thickness, MainForm.MultiplyFilterLength(), _mainFrm.activeTank.Calibration[_mainFrm.activeTank.CurrentlySelectedCalibration].ScannerConfiguration.ChannelsToRemove());
+                    if (reprocessed.filterSandbox == null)
                         errors += String.Format("track {0} not processed, data too short!", i + 1);
                     else
                     {
-                        track.Segments[i] = tmp;
+                        track.Segments[i] = reprocessed;
                         track.Segments[i].SetMaxDefect();
                         track.Segments[i].SetMinDefect();
                         track.Segments[i].ClearTextureCache();
