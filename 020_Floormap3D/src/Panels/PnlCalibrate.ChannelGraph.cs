@@ -46,8 +46,7 @@ namespace Floormap3D.Panels
             foreach (double step in YStepSteps)
             {
 
-                double tmp = (double)step;
-                if (pane.XAxis.Scale.MajorStep <= tmp) { pane.XAxis.Scale.MajorStep = tmp; break; }
+                if (pane.XAxis.Scale.MajorStep <= step) { pane.XAxis.Scale.MajorStep = step; break; }
             }
 
             pane.Title.Text = title +
