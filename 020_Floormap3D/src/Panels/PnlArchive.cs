@@ -100,16 +100,16 @@ namespace Floormap3D.Panels
             if (disks.Count <= 0) return;
             int id = 0;
             ulong size = 0;
-            int temp = 0;
+            int roomiest = 0;
             for (id = 0; id < disks.Count; id++)
             {
                 if (size < disks[id].FreeSpace)
                 {
                     size = disks[id].FreeSpace;
-                    temp = id;
+                    roomiest = id;
                 }
             }
-            var info = new DriveInfo(disks[temp].Name);
+            var info = new DriveInfo(disks[roomiest].Name);
             FillDestination(info);
         }
 
