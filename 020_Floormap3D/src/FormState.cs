@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace Floormap3D
 {
 	/// <summary>
-	/// Switches a form to full screen (no border, maximised, on top) and back to how it was.
+	/// Switches a form to full screen (no border, maximised) and back to how it was.
 	/// </summary>
 	public class FormState
 	{
