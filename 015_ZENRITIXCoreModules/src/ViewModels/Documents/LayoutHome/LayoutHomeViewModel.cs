@@ -527,7 +527,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
                 {
                     if(rf.FontName != SelectedFont || rf.FontSize != SelectedFontSize)
                     {
-                        LayoutManager.ActionManager.Execute((IAction)new EditFontPropertiesAction(
+                        LayoutManager.ActionManager.Execute(new EditFontPropertiesAction(
                                         LayoutManager,
                                         rf,
                                         SelectedFont,
@@ -1340,8 +1340,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (obj.Result.Layout.Id == LayoutManager.Layout.Id)
             {
-                this.LayoutManager.ActionManager.Execute((IAction)new SaveLayoutAction(this.LayoutManager), false);
-                this.LayoutManager.ActionManager.Execute((IAction)new ReloadLayoutAction(this.LayoutManager), false);
+                this.LayoutManager.ActionManager.Execute(new SaveLayoutAction(this.LayoutManager), false);
+                this.LayoutManager.ActionManager.Execute(new ReloadLayoutAction(this.LayoutManager), false);
             }
         }
         /// <summary>
@@ -1418,7 +1418,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if(this.LayoutManager.Selection.IsGroupable())
             {
-                this.LayoutManager.ActionManager.Execute((IAction)new CreateGroupAction(this.LayoutManager,
+                this.LayoutManager.ActionManager.Execute(new CreateGroupAction(this.LayoutManager,
                                                   this.LayoutManager.Selection.
                                                          Clone().
                                                             SelectedItems.
@@ -1442,7 +1442,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
                 {
                     if(group.Group.AllowUngroup)
                     {
-                        this.LayoutManager.ActionManager.Execute((IAction)new UngroupGroupAction(this.LayoutManager, group), true);
+                        this.LayoutManager.ActionManager.Execute(new UngroupGroupAction(this.LayoutManager, group), true);
                     }
                 }
             }
@@ -1457,7 +1457,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoLockPlateForEditing(object parameter)
         {
-            this.LayoutManager.ActionManager.Execute((IAction)new LockPlateForEditingAction(this.LayoutManager, this), true);
+            this.LayoutManager.ActionManager.Execute(new LockPlateForEditingAction(this.LayoutManager, this), true);
         }
         /// <summary>
         /// Gets the import diagram command
@@ -1469,7 +1469,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoImportDiagram(object parameter)
         {
-            LayoutManager.ActionManager.Execute((IAction)new ImportDiagramAction(this.LayoutManager), false);
+            LayoutManager.ActionManager.Execute(new ImportDiagramAction(this.LayoutManager), false);
         }
         /// <summary>
         /// Gets the edit diagram properties command
@@ -1481,7 +1481,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoDiagramProperties(object parameter)
         {
-            LayoutManager.ActionManager.Execute((IAction)new EditDiagramPropertiesAction(this.LayoutManager), false);
+            LayoutManager.ActionManager.Execute(new EditDiagramPropertiesAction(this.LayoutManager), false);
         }
         /// <summary>
         /// Gets the remove diagram command
@@ -1493,7 +1493,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoRemoveDiagram(object parameter)
         {
-            LayoutManager.ActionManager.Execute((IAction)new RemoveDiagramAction(this.LayoutManager), false);
+            LayoutManager.ActionManager.Execute(new RemoveDiagramAction(this.LayoutManager), false);
         }
         /// <summary>
         /// Gets the view ascan command
@@ -1506,7 +1506,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoViewAScan(object parameter)
         {
             PinShape pinShape = (PinShape)this.LayoutManager.Selection.SelectedItems.First();
-            this.LayoutManager.ActionManager.Execute((IAction)new ViewAScanAction(this.LayoutManager,
+            this.LayoutManager.ActionManager.Execute(new ViewAScanAction(this.LayoutManager,
                                                 pinShape), false);
         }
         /// <summary>
@@ -1533,7 +1533,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoEditAScanNotes(object parameter)
         {
             PinShape pinShape = this.LayoutManager.Selection.SelectedItems.First() as PinShape;
-            this.LayoutManager.ActionManager.Execute((IAction)new EditItemNotesAction(this.LayoutManager, ObjectType.Pin, pinShape.Entity.Id), false);
+            this.LayoutManager.ActionManager.Execute(new EditItemNotesAction(this.LayoutManager, ObjectType.Pin, pinShape.Entity.Id), false);
         }
         /// <summary>
         /// Gets the edit area notes command
@@ -1546,7 +1546,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoEditAreaNotes(object parameter)
         {
             AreaShape shape = this.LayoutManager.Selection.SelectedItems.First() as AreaShape;
-            this.LayoutManager.ActionManager.Execute((IAction)new EditItemNotesAction(this.LayoutManager, ObjectType.LayoutItem, shape.Entity.Id), false);
+            this.LayoutManager.ActionManager.Execute(new EditItemNotesAction(this.LayoutManager, ObjectType.LayoutItem, shape.Entity.Id), false);
         }
         /// <summary>
         /// Gets the edit section notes command
@@ -1559,7 +1559,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoEditSectionNotes(object parameter)
         {
             SectionShape shape = this.LayoutManager.Selection.SelectedItems.First() as SectionShape;
-            this.LayoutManager.ActionManager.Execute((IAction)new EditItemNotesAction(this.LayoutManager, ObjectType.Section, shape.Entity.Id), false);
+            this.LayoutManager.ActionManager.Execute(new EditItemNotesAction(this.LayoutManager, ObjectType.Section, shape.Entity.Id), false);
         }
         /// <summary>
         /// Gets the edit marker command
@@ -1572,7 +1572,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoEditMarker(object paramater)
         {
             PinShape pinShape = this.LayoutManager.Selection.SelectedItems.First() as PinShape;
-            this.LayoutManager.ActionManager.Execute((IAction)new EditItemNotesAction(this.LayoutManager, ObjectType.Pin, pinShape.Entity.Id), false);
+            this.LayoutManager.ActionManager.Execute(new EditItemNotesAction(this.LayoutManager, ObjectType.Pin, pinShape.Entity.Id), false);
         }
         /// <summary>
         /// Gets the view area command
@@ -1585,7 +1585,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoViewArea(object parameter)
         {
             AreaShape selected = (AreaShape)this.LayoutManager.Selection.SelectedItems.First();
-            this.LayoutManager.ActionManager.Execute((IAction)new ViewAreaAction(this.LayoutManager, selected), false);
+            this.LayoutManager.ActionManager.Execute(new ViewAreaAction(this.LayoutManager, selected), false);
         }
         /// <summary>
         /// Gets the view section command
@@ -1598,7 +1598,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoViewSection(object parameter)
         {
             SectionShape selected = (SectionShape)this.LayoutManager.Selection.SelectedItems.First();
-            this.LayoutManager.ActionManager.Execute((IAction)new ViewSectionAction(this.LayoutManager, selected), false);
+            this.LayoutManager.ActionManager.Execute(new ViewSectionAction(this.LayoutManager, selected), false);
         }
         /// <summary>
         /// Gets the export XAML command
@@ -1611,7 +1611,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoExportXAML(object parameter)
         {
             IShape selected = (IShape)this.LayoutManager.Selection.SelectedItems.First();
-            this.LayoutManager.ActionManager.Execute((IAction)new ExportXAMLAction(this.LayoutManager, selected), false);
+            this.LayoutManager.ActionManager.Execute(new ExportXAMLAction(this.LayoutManager, selected), false);
         }
         /// <summary>
         /// Gets the export mesh command
@@ -1624,7 +1624,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoExportMesh(object parameter)
         {
             IShape selected = (IShape)this.LayoutManager.Selection.SelectedItems.First();
-            this.LayoutManager.ActionManager.Execute((IAction)new ExportMeshAction(this.LayoutManager, selected), false);
+            this.LayoutManager.ActionManager.Execute(new ExportMeshAction(this.LayoutManager, selected), false);
         }
         /// <summary>
         /// Gets the duplicate shape command
@@ -1637,7 +1637,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoDuplicateShape(object parameter)
         {
             IShape selected = (IShape)this.LayoutManager.Selection.SelectedItems.First();
-            this.LayoutManager.ActionManager.Execute((IAction)new DuplicateShapeAction(this.LayoutManager, selected), true);
+            this.LayoutManager.ActionManager.Execute(new DuplicateShapeAction(this.LayoutManager, selected), true);
         }
         /// <summary>
         /// Gets the layout export view command
@@ -1652,7 +1652,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
             Rect bounds = LayoutManager.Renderer.GetLayoutBounds(null);
             if(bounds != Rect.Empty)
             {
-                this.LayoutManager.ActionManager.Execute((IAction)new ExportViewAction(this.LayoutManager,
+                this.LayoutManager.ActionManager.Execute(new ExportViewAction(this.LayoutManager,
                                          bounds.InvertY(),
                                          new Size(MAX_OUTPUT_IMAGE_SIZE, MAX_OUTPUT_IMAGE_SIZE),
                                          ExportTarget.Clipboard), false);
@@ -1673,7 +1673,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoCopyScreenView(object parameter)
         {
             Rect bounds = LayoutManager.Renderer.GetVisibleBounds();
-            this.LayoutManager.ActionManager.Execute((IAction)new ExportViewAction(this.LayoutManager,
+            this.LayoutManager.ActionManager.Execute(new ExportViewAction(this.LayoutManager,
                         bounds,
                         new Size(MAX_OUTPUT_IMAGE_SIZE, MAX_OUTPUT_IMAGE_SIZE),
                         ExportTarget.Clipboard), false);
@@ -1691,7 +1691,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
             Rect bounds = LayoutManager.Renderer.GetLayoutBounds(null);
             if (bounds != Rect.Empty)
             {
-                this.LayoutManager.ActionManager.Execute((IAction)new ExportViewAction(this.LayoutManager,
+                this.LayoutManager.ActionManager.Execute(new ExportViewAction(this.LayoutManager,
                                         bounds.InvertY(),
                                          new Size(MAX_OUTPUT_IMAGE_SIZE, MAX_OUTPUT_IMAGE_SIZE),
                                          ExportTarget.File), false);
@@ -1712,7 +1712,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoSaveScreenView(object parameter)
         {
             Rect bounds = LayoutManager.Renderer.GetVisibleBounds();
-            this.LayoutManager.ActionManager.Execute((IAction)new ExportViewAction(this.LayoutManager,
+            this.LayoutManager.ActionManager.Execute(new ExportViewAction(this.LayoutManager,
                                         bounds,
                                         new Size(MAX_OUTPUT_IMAGE_SIZE, MAX_OUTPUT_IMAGE_SIZE),
                                         ExportTarget.File), false);
@@ -1754,7 +1754,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoLockAScan(object parameter)
         {
             LockAScanAction la = new LockAScanAction(this.LayoutManager, this);
-            LayoutManager.ActionManager.Execute((IAction)la, false);
+            LayoutManager.ActionManager.Execute(la, false);
         }
         /// <summary>
         /// Gets the unlock ascan command
@@ -1767,7 +1767,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoUnlockAScan(object parameter)
         {
             UnlockAScanAction ua = new UnlockAScanAction(LayoutManager);
-            LayoutManager.ActionManager.Execute((IAction)ua, false);
+            LayoutManager.ActionManager.Execute(ua, false);
         }
         /// <summary>
         /// Gets the move ascan lock location 
@@ -1779,7 +1779,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         public void DoMoveLockLocation(object parameter)
         {
             MoveAScanLockAction mla = new MoveAScanLockAction(LayoutManager, this);
-            LayoutManager.ActionManager.Execute((IAction)mla, false);
+            LayoutManager.ActionManager.Execute(mla, false);
         }
         /// <summary>
         /// Gets the rotate right 90 degrees command
@@ -1793,7 +1793,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                this.LayoutManager.ActionManager.Execute((IAction)new AddSelectionRotationAction(LayoutManager,
+                this.LayoutManager.ActionManager.Execute(new AddSelectionRotationAction(LayoutManager,
                                                 LayoutManager.Selection, (float)(Math.PI / 2),
                                                 LayoutManager.Selection.WorldBounds.Value.GetCenter()), true);
             }
@@ -1810,7 +1810,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new AddSelectionRotationAction(LayoutManager,
+                LayoutManager.ActionManager.Execute(new AddSelectionRotationAction(LayoutManager,
                                                 LayoutManager.Selection, (float)(-Math.PI / 2),
                                                 LayoutManager.Selection.WorldBounds.Value.GetCenter()), true);
             }
@@ -1827,7 +1827,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new AddSelectionRotationAction(LayoutManager,
+                LayoutManager.ActionManager.Execute(new AddSelectionRotationAction(LayoutManager,
                 LayoutManager.Selection, (float)Math.PI,
                 LayoutManager.Selection.WorldBounds.Value.GetCenter()), true);
             }
@@ -1844,7 +1844,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new SetSelectionRotationAction(LayoutManager,
+                LayoutManager.ActionManager.Execute(new SetSelectionRotationAction(LayoutManager,
                                                 LayoutManager.Selection, 0), true);
             }
         }
@@ -1860,7 +1860,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                this.LayoutManager.ActionManager.Execute((IAction)new StackSelectionAction(this.LayoutManager, this.LayoutManager.Selection,
+                this.LayoutManager.ActionManager.Execute(new StackSelectionAction(this.LayoutManager, this.LayoutManager.Selection,
                      TileDirection.Horizontal), true);
             }
         }
@@ -1876,7 +1876,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new StackSelectionAction(LayoutManager, LayoutManager.Selection,
+                LayoutManager.ActionManager.Execute(new StackSelectionAction(LayoutManager, LayoutManager.Selection,
                                                     TileDirection.Vertical), true);
             }
         }
@@ -1892,7 +1892,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new AlignSelectionAction(LayoutManager,
+                LayoutManager.ActionManager.Execute(new AlignSelectionAction(LayoutManager,
                                                     LayoutManager.Selection, Milabex.WPF.Core.AlignDirection.Top), true);
             }
         }
@@ -1908,7 +1908,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new AlignSelectionAction(LayoutManager,
+                LayoutManager.ActionManager.Execute(new AlignSelectionAction(LayoutManager,
                                                     LayoutManager.Selection, Milabex.WPF.Core.AlignDirection.Bottom), true);
             }
         }
@@ -1924,7 +1924,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new AlignSelectionAction(LayoutManager,
+                LayoutManager.ActionManager.Execute(new AlignSelectionAction(LayoutManager,
                                                     LayoutManager.Selection, Milabex.WPF.Core.AlignDirection.Left), true);
             }
         }
@@ -1940,7 +1940,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new AlignSelectionAction(LayoutManager,
+                LayoutManager.ActionManager.Execute(new AlignSelectionAction(LayoutManager,
                                                     LayoutManager.Selection, Milabex.WPF.Core.AlignDirection.Right), true);
             }
         }
@@ -1957,7 +1957,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new RemoveSelectionAction(LayoutManager, LayoutManager.Selection), true);
+                LayoutManager.ActionManager.Execute(new RemoveSelectionAction(LayoutManager, LayoutManager.Selection), true);
             }
         }
         #region Insert shape commands
@@ -2304,7 +2304,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoZoomFit(object parameter)
         {
-            LayoutManager.ActionManager.Execute((IAction)new ZoomFitAction(this.LayoutManager), true);
+            LayoutManager.ActionManager.Execute(new ZoomFitAction(this.LayoutManager), true);
         }
         /// <summary>
         /// Gets the center display command
@@ -2316,7 +2316,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoCenterDisplay(object parameter)
         {
-            LayoutManager.ActionManager.Execute((IAction)new CenterDisplayAction(
+            LayoutManager.ActionManager.Execute(new CenterDisplayAction(
                 this.LayoutManager), false);
         }
         /// <summary>
@@ -2329,7 +2329,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoInvertBackground(object parameter)
         {
-            LayoutManager.ActionManager.Execute((IAction)new InvertBackgroundAction(this.LayoutManager), false);
+            LayoutManager.ActionManager.Execute(new InvertBackgroundAction(this.LayoutManager), false);
         }
         /// <summary>
         /// Gets the toggle grid command
@@ -2341,7 +2341,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoToggleGrid(object parameter)
         {
-            LayoutManager.ActionManager.Execute((IAction)new ToggleBackgroundAction(
+            LayoutManager.ActionManager.Execute(new ToggleBackgroundAction(
                 this.LayoutManager), false);
         }
 
@@ -2469,7 +2469,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new BringToFrontAction(LayoutManager, false), true);
+                LayoutManager.ActionManager.Execute(new BringToFrontAction(LayoutManager, false), true);
             }
         }
         /// <summary>
@@ -2484,7 +2484,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new BringToFrontAction(LayoutManager, true), true);
+                LayoutManager.ActionManager.Execute(new BringToFrontAction(LayoutManager, true), true);
             }
         }
         /// <summary>
@@ -2499,7 +2499,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new SendToBackAction(LayoutManager, LayoutManager.Selection, false), true);
+                LayoutManager.ActionManager.Execute(new SendToBackAction(LayoutManager, LayoutManager.Selection, false), true);
             }
         }
         /// <summary>
@@ -2526,7 +2526,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if(!LayoutManager.AScanLockActive)
             {
-                LayoutManager.ActionManager.Execute((IAction)new QuickActionAction(LayoutManager, LayoutManager.Selection), false);
+                LayoutManager.ActionManager.Execute(new QuickActionAction(LayoutManager, LayoutManager.Selection), false);
             }
         }
         /// <summary>
@@ -2539,7 +2539,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoClearSelection(object parameter)
         {
-            LayoutManager.ActionManager.Execute((IAction)new ClearSelectionAction(LayoutManager), false);
+            LayoutManager.ActionManager.Execute(new ClearSelectionAction(LayoutManager), false);
         }
         /// <summary>
         /// Gets the move backward command
@@ -2553,7 +2553,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new SendToBackAction(LayoutManager, LayoutManager.Selection, true), true);
+                LayoutManager.ActionManager.Execute(new SendToBackAction(LayoutManager, LayoutManager.Selection, true), true);
             }
 
         }
@@ -2569,7 +2569,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0)
             {
-                LayoutManager.ActionManager.Execute((IAction)new RemoveSelectionAction(LayoutManager, LayoutManager.Selection), true);
+                LayoutManager.ActionManager.Execute(new RemoveSelectionAction(LayoutManager, LayoutManager.Selection), true);
             }
         }
         /// <summary>
@@ -2584,7 +2584,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0 && !LayoutManager.AScanLockActive)
             {
-                LayoutManager.ActionManager.Execute((IAction)new NudgeSelectionAction(
+                LayoutManager.ActionManager.Execute(new NudgeSelectionAction(
                     LayoutManager,
                     LayoutManager.Selection, NudgeDirection.Up), true);
             }
@@ -2601,7 +2601,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0 && !LayoutManager.AScanLockActive)
             {
-                LayoutManager.ActionManager.Execute((IAction)new NudgeSelectionAction(
+                LayoutManager.ActionManager.Execute(new NudgeSelectionAction(
                     LayoutManager,
                     LayoutManager.Selection, NudgeDirection.Down), true);
             }
@@ -2618,7 +2618,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0 && !LayoutManager.AScanLockActive)
             {
-                LayoutManager.ActionManager.Execute((IAction)new NudgeSelectionAction(
+                LayoutManager.ActionManager.Execute(new NudgeSelectionAction(
                     LayoutManager,
                     LayoutManager.Selection, NudgeDirection.Left), true);
             }
@@ -2635,7 +2635,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             if (LayoutManager.Selection.Count > 0 && !LayoutManager.AScanLockActive)
             {
-                LayoutManager.ActionManager.Execute((IAction)new NudgeSelectionAction(
+                LayoutManager.ActionManager.Execute(new NudgeSelectionAction(
                     LayoutManager,
                     LayoutManager.Selection, NudgeDirection.Right), true);
             }
@@ -2758,7 +2758,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
             LayoutManager.Settings.Save();
                 SaveViewConfiguration();
             await Task.Run(() => { 
-                this.LayoutManager.ActionManager.Execute((IAction)new SaveLayoutAction(this.LayoutManager), false);
+                this.LayoutManager.ActionManager.Execute(new SaveLayoutAction(this.LayoutManager), false);
             });
             LayoutManager.Renderer.Resize(LayoutManager.Renderer.RenderTarget.Width, LayoutManager.Renderer.RenderTarget.Height);
             this.ForceDraw();
@@ -2771,7 +2771,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             LayoutManager.Settings.Save();
             SaveViewConfiguration();
-            this.LayoutManager.ActionManager.Execute((IAction)new SaveLayoutAction(this.LayoutManager), false);
+            this.LayoutManager.ActionManager.Execute(new SaveLayoutAction(this.LayoutManager), false);
             LayoutManager.Renderer.Resize(LayoutManager.Renderer.RenderTarget.Width, LayoutManager.Renderer.RenderTarget.Height);
             this.ForceDraw();
         }
