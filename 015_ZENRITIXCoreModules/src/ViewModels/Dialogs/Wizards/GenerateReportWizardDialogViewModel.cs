@@ -780,11 +780,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards
             List<ReportLayout> layouts = new List<ReportLayout>();
             using (LayoutController alc = new LayoutController())
             {
-                IEnumerable<Layout> ws = alc.ListLayouts(inspection);
-                foreach (Layout w in ws)
+                IEnumerable<Layout> inspectionLayouts = alc.ListLayouts(inspection);
+                foreach (Layout layout in inspectionLayouts)
                 {
-                    ReportLayout nwsd = new ReportLayout(rootInspection, w, null);
-                    layouts.Add(nwsd);
+                    ReportLayout reportLayout = new ReportLayout(rootInspection, layout, null);
+                    layouts.Add(reportLayout);
                 }
             }
             availableLayouts.Clear();
@@ -797,12 +797,12 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards
             using (LayoutController alc = new LayoutController())
             using (ScanController sc = new ScanController())
             {
-                IEnumerable<ScanLayoutInfo> wsplds = alc.ListScanLayoutInfos(reportLayout.Layout);
+                IEnumerable<ScanLayoutInfo> scanLayoutInfos = alc.ListScanLayoutInfos(reportLayout.Layout);
 
-                foreach (ScanLayoutInfo wspld in wsplds)
+                foreach (ScanLayoutInfo scanLayoutInfo in scanLayoutInfos)
                 {
-                    Scan s = sc.GetScan(wspld.ScanId);
-                    ReportScan rs = new ReportScan(reportView, reportLayout, s, wspld);
+                    Scan s = sc.GetScan(scanLayoutInfo.ScanId);
+                    ReportScan rs = new ReportScan(reportView, reportLayout, s, scanLayoutInfo);
                     scans.Add(rs);
                 }
             }
