@@ -1,4 +1,5 @@
 using ZENRITIX.Data.Controllers;
+using ZENRITIX.Data.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -119,7 +120,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
                     {
                         newFolder.Name = DialogViewModel.LocationName + TranslationManager.Instance.Translate("Copy_Prefix");
                     }
-                    newFolder.ListType = 700;
+                    newFolder.ListType = (int)PrefabListType.Category;
                     controller.AddPrefab(newFolder);
                     Category temp = new Category(newFolder.Id, newFolder.Name);
                     AddToSortedList(temp);

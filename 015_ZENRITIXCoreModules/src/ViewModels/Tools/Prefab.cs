@@ -4,6 +4,7 @@ using Milabex.WPF.Services;
 using ZENRITIX.Core.Services;
 using ZENRITIX.CoreModules.ViewModels.Dialogs;
 using ZENRITIX.Data.Controllers;
+using ZENRITIX.Data.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +57,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
 					{
                         newFolder.Name = DialogViewModel.LocationName + TranslationManager.Instance.Translate("Copy_Prefix");
                     }
-                    newFolder.ListType = 700;
+                    newFolder.ListType = (int)PrefabListType.Category;
                     controller.AddPrefab(newFolder);
                     Category tempCategory = new Category(newFolder.Id, newFolder.Name);
                     AddToSortedList(tempCategory);
