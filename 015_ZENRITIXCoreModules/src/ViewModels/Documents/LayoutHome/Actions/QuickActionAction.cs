@@ -130,15 +130,15 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
             this.LayoutManager.ActionManager.Execute(new ZoomFitAction(this.LayoutManager));
         }
 
-        private void SetSelectionRotation(string[] paramaters)
+        private void SetSelectionRotation(string[] parameters)
         {
-            double rotation = Double.Parse(paramaters[0], CultureInfo.InvariantCulture);
+            double rotation = Double.Parse(parameters[0], CultureInfo.InvariantCulture);
             this.LayoutManager.ActionManager.Execute(new SetSelectionRotationAction(this.LayoutManager, selection, rotation));
         }
 
-        private void AddSelectionRotation(string[] paramaters)
+        private void AddSelectionRotation(string[] parameters)
         {
-            double rotation = Double.Parse(paramaters[0], CultureInfo.InvariantCulture);
+            double rotation = Double.Parse(parameters[0], CultureInfo.InvariantCulture);
             this.LayoutManager.ActionManager.Execute(new AddSelectionRotationAction(this.LayoutManager, selection, rotation, selection.WorldBounds.Value.GetCenter()));
         }
 
