@@ -1476,7 +1476,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
     #region CalculateMeasurementsCommand
     public ICommand CalculateMeasurementsCommand { get; set; }
 
-    private SharpDX.Toolkit.Graphics.Texture2D measurementTexture;
+    private Texture2D measurementTexture;
 
     public void DoCalculateMeasurements(object param)
     {
