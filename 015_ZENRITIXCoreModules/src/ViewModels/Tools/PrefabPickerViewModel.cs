@@ -251,7 +251,6 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
             var dv = new DrawingVisual();
             using (var dc = dv.RenderOpen())
             {
-                var b = new VisualBrush(control);
                 dc.DrawRectangle(Brushes.White, null, new System.Windows.Rect(new System.Windows.Point(), new System.Windows.Size(surface.Width, surface.Height)));
             }
             bitmap.Render(dv);
