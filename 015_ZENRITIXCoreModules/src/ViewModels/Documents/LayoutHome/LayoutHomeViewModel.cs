@@ -1972,8 +1972,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         /// <param name="parameter">Command parameter</param>
         public void DoTestGenerator(object parameter)
         {
-            BaseLayoutGenerator gb = new TankShellGenerator();
-            gb.Execute(this.LayoutManager);
+            BaseLayoutGenerator generator = new TankShellGenerator();
+            generator.Execute(this.LayoutManager);
             ForceDraw();
         }
 
