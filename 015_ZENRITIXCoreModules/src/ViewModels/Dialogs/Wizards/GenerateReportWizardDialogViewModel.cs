@@ -815,12 +815,12 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards
             List<ReportArea> areas = new List<ReportArea>();
             using (ShapeController shc = new ShapeController())
             {
-                IEnumerable<Area> wspas = shc.ListAreas(reportLayout.Layout);
-                foreach (Area wspa in wspas)
+                IEnumerable<Area> layoutAreas = shc.ListAreas(reportLayout.Layout);
+                foreach (Area area in layoutAreas)
                 {
-                    if (wspa.ViewId == 0 || wspa.ViewId == reportView.View.Id)
+                    if (area.ViewId == 0 || area.ViewId == reportView.View.Id)
                     {
-                        ReportArea ra = new ReportArea(reportView, reportLayout, wspa);
+                        ReportArea ra = new ReportArea(reportView, reportLayout, area);
                         areas.Add(ra);
                     }
                 }
@@ -834,10 +834,10 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs.Wizards
             List<ReportPlate> plates = new List<ReportPlate>();
             using (PlateController pc = new PlateController())
             {
-                IEnumerable<PlateInfo> wspls = pc.ListPlates(reportLayout.Layout);
-                foreach (PlateInfo wspl in wspls)
+                IEnumerable<PlateInfo> plateInfos = pc.ListPlates(reportLayout.Layout);
+                foreach (PlateInfo plateInfo in plateInfos)
                 {
-                    ReportPlate rp = new ReportPlate(reportView, reportLayout, wspl);
+                    ReportPlate rp = new ReportPlate(reportView, reportLayout, plateInfo);
                     plates.Add(rp);
                 }
             }
