@@ -537,9 +537,9 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
                     }
                 }
 
-                View tmp = SelectedView;
+                View removedView = SelectedView;
                 selectedView = null;
-                AvailableViews.Remove(tmp);
+                AvailableViews.Remove(removedView);
                 SelectedView = AvailableViews[0];
                 ServiceManager.GetService<IEventAggregator>()
                                 .GetEvent<ViewRemovedEvent>().Publish(new ViewEventArgs(SelectedView));
