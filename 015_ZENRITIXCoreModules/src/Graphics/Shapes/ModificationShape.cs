@@ -252,8 +252,8 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes {
 
         public void Rotate(double deltaAngle, Point center)
         {
-            var c = -center.ToVector2();
-            var mat = Matrix3x2.Translation(c) * Matrix3x2.Rotation((float) -deltaAngle) * Matrix3x2.Translation(-c);
+            var negativeCenter = -center.ToVector2();
+            var mat = Matrix3x2.Translation(negativeCenter) * Matrix3x2.Rotation((float) -deltaAngle) * Matrix3x2.Translation(-negativeCenter);
 
             Position = Matrix3x2.TransformPoint(mat, Position);
             Rotation += (float) deltaAngle;

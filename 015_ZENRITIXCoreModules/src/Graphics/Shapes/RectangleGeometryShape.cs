@@ -169,8 +169,8 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
 
         public void Rotate(double deltaAngle, Point center)
         {
-            var tmp = -center.ToVector2();
-            var matrix = Matrix3x2.Translation(tmp) * Matrix3x2.Rotation((float)-deltaAngle) * Matrix3x2.Translation(-tmp);
+            var negativeCenter = -center.ToVector2();
+            var matrix = Matrix3x2.Translation(negativeCenter) * Matrix3x2.Rotation((float)-deltaAngle) * Matrix3x2.Translation(-negativeCenter);
             this.Position = Matrix3x2.TransformPoint(matrix, this.Position);
             this.Rotation += (float)deltaAngle;
         }
