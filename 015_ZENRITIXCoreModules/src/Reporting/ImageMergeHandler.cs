@@ -87,10 +87,10 @@ namespace ZENRITIX.CoreModules.Reporting
 
         private Size ScaleImageToFitCell(Image image, double cellWidth, double cellHeight)
         {
-            double d = cellWidth / ((double)image.Width);
-            double d2 = cellHeight / ((double)image.Height);
-            double d3 = Math.Min(d, d2);
-            return new Size(((double)image.Width) * d3, ((double)image.Height) * d3);
+            double widthScale = cellWidth / ((double)image.Width);
+            double heightScale = cellHeight / ((double)image.Height);
+            double scale = Math.Min(widthScale, heightScale);
+            return new Size(((double)image.Width) * scale, ((double)image.Height) * scale);
         }
     }
 }
