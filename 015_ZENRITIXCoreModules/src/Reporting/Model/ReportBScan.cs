@@ -48,11 +48,11 @@ namespace ZENRITIX.CoreModules.Reporting.Model
         {
             using (NoteController nc = new NoteController())
             {
-                var r = nc.ListNotes(BScan.Id, Data.Model.ObjectType.BScan);
+                var notes = nc.ListNotes(BScan.Id, Data.Model.ObjectType.BScan);
 
-                if (r.Count > 0)
+                if (notes.Count > 0)
                 {
-                    Notes = r[0].Body;
+                    Notes = notes[0].Body;
                 }
             }
         }
