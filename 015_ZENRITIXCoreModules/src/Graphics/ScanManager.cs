@@ -564,8 +564,7 @@ namespace ZENRITIX.CoreModules.Graphics
 
                 if (textureIndex >= 0 && (textureIndex < data.Length))
                 {
-                    float textureData = data[textureIndex];
-                    return textureData;
+                    return data[textureIndex];
                 }
                 else
                 {

@@ -215,8 +215,7 @@ namespace ZENRITIX.CoreModules.Reporting
                 if (b > max_y) max_y = b;
             }
             
-            var bounds = new Rect(new Point(min_x, min_y - 1), new Point(max_x, max_y));
-            return bounds;
+            return new Rect(new Point(min_x, min_y - 1), new Point(max_x, max_y));
         }
 
         public MemoryStream RenderAreaToStream(Rect area, ZENRITIX.Core.Controls.GradientData gradient, int layoutId, ZENRITIX.Data.EF.ScanLayer layer, int imageWidth, int imageHeight)
