@@ -156,7 +156,7 @@ namespace ZENRITIX.CoreModules.Reanalysis
 						continue; // Blank waveform
 					Array.Copy( rawData, index, wholeWaveform, 0, wholeWaveform.Length );
 					for( int i = 0; i < singleWaveform.Length; i++ )
-						singleWaveform[ i ] = (byte)Math.Max( 0, Math.Min( gain * BitConverter.ToInt16( wholeWaveform, (int)( i << 1 ) ), 255 ) );
+						singleWaveform[ i ] = (byte)Math.Max( 0, Math.Min( gain * BitConverter.ToInt16( wholeWaveform, i << 1 ), 255 ) );
 					Array.Copy( singleWaveform, 0, expectedData, offsetInExpected, ascanWidth );
 				}
 			}
@@ -449,7 +449,7 @@ namespace ZENRITIX.CoreModules.Reanalysis
 					layer.MeasurementType = (int)mType;
 					gateGroupLayer.MeasurementType = (int)mType;
 				}
-				else if( !MeasurementDataTypeHelper.AreEquivalent( (MeasurementDataType)measurementType, (MeasurementDataType)layer.MeasurementType ) )
+				else if( !MeasurementDataTypeHelper.AreEquivalent( measurementType, (MeasurementDataType)layer.MeasurementType ) )
 				{
 					layer.MeasurementType = (int)MeasurementDataType.Unknown;
 					gateGroupLayer.MeasurementType = (int)MeasurementDataType.Unknown;

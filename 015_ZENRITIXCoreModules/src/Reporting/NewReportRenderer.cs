@@ -106,7 +106,7 @@ namespace ZENRITIX.CoreModules.Reporting
             }
             if (parent is Aspose.Words.Paragraph)
             {
-                Paragraph paragraph = (Paragraph)(parent as Paragraph);
+                Paragraph paragraph = parent as Paragraph;
                 if (paragraph.GetText().Contains(ControlChar.PageBreak))
                 {
                     int endPageIndex = layoutCollector.GetEndPageIndex(paragraph);

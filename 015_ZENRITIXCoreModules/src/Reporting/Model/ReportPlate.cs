@@ -101,7 +101,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
             //Plate Locator Image
             Rect renderBoundsViewSpace = ReportLayout.RenderContext.LayoutBounds.InvertY();
 
-            LocationImage = ReportLayout.RenderContext.RenderAreaToStream(View as ZENRITIX.Data.EF.View, renderBoundsViewSpace, renderImageSize, true, null, renderBounds.GetCenter());
+            LocationImage = ReportLayout.RenderContext.RenderAreaToStream(View, renderBoundsViewSpace, renderImageSize, true, null, renderBounds.GetCenter());
 
 
 
@@ -189,7 +189,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
 
                 case "LocationImage":
                     renderImageSize = new Size(REPORT_PLATE_SIZE, REPORT_PLATE_SIZE);
-                    imageStream = ReportLayout.RenderContext.RenderAreaToStream(View as ZENRITIX.Data.EF.View, renderBoundsViewSpace, renderImageSize, true, null, renderBounds.GetCenter());
+                    imageStream = ReportLayout.RenderContext.RenderAreaToStream(View, renderBoundsViewSpace, renderImageSize, true, null, renderBounds.GetCenter());
                     break;
 
                 default:

@@ -76,7 +76,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
             Application.Current.Dispatcher.Invoke(
                    DispatcherPriority.Normal, (System.Action)(() =>
                    {
-                       ProfileImage = Layout.RenderContext.RenderProfileToStream(View as ZENRITIX.Data.EF.View, BScan, out bscanInfo);
+                       ProfileImage = Layout.RenderContext.RenderProfileToStream(View, BScan, out bscanInfo);
 
                        Vector2 start = new Vector2((float)BScan.StartX, (float)BScan.StartY);
                        float length = (new Vector2((float)BScan.EndX, (float)BScan.EndY) - start).Length();

@@ -46,7 +46,7 @@ namespace ZENRITIX.CoreModules.Services.Importers
         protected int CalculateSegmentCount(int dataLength, int bufferSize)
         {
             // Calculate the no. of segments to split this signal into
-            int segmentCount = (int)(dataLength / bufferSize);
+            int segmentCount = dataLength / bufferSize;
             if ((dataLength % bufferSize) > 0) segmentCount++;
 
             return segmentCount;

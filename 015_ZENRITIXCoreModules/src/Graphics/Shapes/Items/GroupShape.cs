@@ -188,7 +188,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes.Items {
                     foreach (var g in GroupedItems) {
                         var shape = g as ZENRITIX.Data.Model.IShape;
                         if (shape != null) {
-                            ((ZENRITIX.Data.Model.IMovable)shape).NotifyMove();
+                            shape.NotifyMove();
                         }
                     }
                 }
