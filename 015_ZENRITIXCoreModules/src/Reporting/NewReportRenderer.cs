@@ -162,7 +162,7 @@ namespace ZENRITIX.CoreModules.Reporting
 
             using (var controller = new ZENRITIX.Data.Controllers.ConfigurationController())
             {
-                var xml = controller.GetGlobalSettingValueOrDefault<String>(String.Format("Layout Gradient Layer {0}", layer), layoutID, 101, null);
+                var xml = controller.GetGlobalSettingValueOrDefault<String>(String.Format("Layout Gradient Layer {0}", layer), layoutID, (int)ZENRITIX.Data.Model.ObjectType.Layout, null);
                 if (!String.IsNullOrWhiteSpace(xml))
                 {
                     gradient = ZENRITIX.Core.Controls.GradientData.FromXml(xml);
@@ -182,7 +182,7 @@ namespace ZENRITIX.CoreModules.Reporting
 
             using (var controller = new ZENRITIX.Data.Controllers.ConfigurationController())
             {
-                var xml = controller.GetGlobalSettingValueOrDefault<String>(String.Format("Scan Gradient Layer {0}", layer), scanId, 102, null);
+                var xml = controller.GetGlobalSettingValueOrDefault<String>(String.Format("Scan Gradient Layer {0}", layer), scanId, (int)ZENRITIX.Data.Model.ObjectType.Scan, null);
                 if (!String.IsNullOrWhiteSpace(xml))
                 {
                     gradient = ZENRITIX.Core.Controls.GradientData.FromXml(xml);

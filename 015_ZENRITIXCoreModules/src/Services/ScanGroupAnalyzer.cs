@@ -117,7 +117,7 @@ namespace ZENRITIX.CoreModules.Services
                             CompositionMode = (int)BlendMode.Minimum,
                             LayoutId = layout.Id,
                             Name = ViewNameHelper.MakeSafeName(scanLayer.GateName),
-                            MeasurementTypeUnits = 999
+                            MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.Indeterminate
                         };
 
                         layoutController.AddView(view);
