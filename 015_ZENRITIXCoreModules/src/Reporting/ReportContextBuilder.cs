@@ -175,7 +175,7 @@ namespace ZENRITIX.CoreModules.Reporting
                             var reportLayout = new ReportLayout(reportInspection, layout, renderContext);
 
                             MeasurementUnit measurementUnit = MeasurementUnit.Metric;
-                            var globalSettings = configurationController.GetGlobalSettingValueOrDefault<string>("MeasurementUnit", layout.Id, 101, "Metric");
+                            var globalSettings = configurationController.GetGlobalSettingValueOrDefault<string>("MeasurementUnit", layout.Id, (int)ZENRITIX.Data.Model.ObjectType.Layout, "Metric");
                             if (globalSettings != "Metric")
                             {
                                 measurementUnit = MeasurementUnit.Imperial;

@@ -159,7 +159,7 @@ namespace ZENRITIX.CoreModules.Reporting
             {
                 //gradient
                 var gradientConfigurationId = layoutManager.Renderer.ActiveView.GetGradientConfigurationId();
-                var gradientXml = cc.GetGlobalSettingValueOrDefault<string>(gradientConfigurationId, layout.Id, 101, "");
+                var gradientXml = cc.GetGlobalSettingValueOrDefault<string>(gradientConfigurationId, layout.Id, (int)ZENRITIX.Data.Model.ObjectType.Layout, "");
                 GradientData gradient = GradientData.FromDefault();
                 if (!string.IsNullOrWhiteSpace(gradientXml))
                 {
@@ -169,7 +169,7 @@ namespace ZENRITIX.CoreModules.Reporting
                 
                 //filters
                 var filterConfigurationId = layoutManager.Renderer.ActiveView.GetFilterConfigurationId();
-                var filterXml = cc.GetGlobalSettingValueOrDefault<string>(filterConfigurationId, layout.Id, 101, "<filters></filters>");
+                var filterXml = cc.GetGlobalSettingValueOrDefault<string>(filterConfigurationId, layout.Id, (int)ZENRITIX.Data.Model.ObjectType.Layout, "<filters></filters>");
                 DeserializeFiltersFromXml(filterXml);
             }
         }
