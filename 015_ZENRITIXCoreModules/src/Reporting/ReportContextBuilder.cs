@@ -403,7 +403,7 @@ namespace ZENRITIX.CoreModules.Reporting
                 {
                     if (pinShape.Entity.ViewId == 0 || pinShape.Entity.ViewId == reportLayer.View.Id)
                     {
-                        if (pinShape.Marker.Type == 4)
+                        if (pinShape.Marker.Type == (int)ZENRITIX.Data.Model.MarkerType.AScanPin)
                         {
                             WriteProgress(string.Format("Building AScan"));
                             var reportAScan = new ReportAScan(view, reportLayout, pinShape.Marker);
@@ -427,7 +427,7 @@ namespace ZENRITIX.CoreModules.Reporting
                 {
                     if (pinShape.Entity.ViewId == 0 || pinShape.Entity.ViewId == reportLayer.View.Id)
                     {
-                        if (pinShape.Marker.Type == 4)
+                        if (pinShape.Marker.Type == (int)ZENRITIX.Data.Model.MarkerType.AScanPin)
                         {
                             WriteProgress(string.Format("Building AScan"));
                             var reportAScan = new ReportAScan(view, reportLayout, pinShape.Marker);
@@ -452,7 +452,7 @@ namespace ZENRITIX.CoreModules.Reporting
                 {
                     if (pinShape.Entity.ViewId == 0 || pinShape.Entity.ViewId == reportLayer.View.Id)
                     {
-                        if (pinShape.Marker.Type != 4)
+                        if (pinShape.Marker.Type != (int)ZENRITIX.Data.Model.MarkerType.AScanPin)
                         {
                             WriteProgress(string.Format("Building Marker"));
                             var reportMarker = new ReportMarker(view, reportLayout, pinShape.Marker);
@@ -479,7 +479,7 @@ namespace ZENRITIX.CoreModules.Reporting
                 {
                     if (pinShape.Entity.ViewId == 0 || pinShape.Entity.ViewId == reportLayer.View.Id)
                     {
-                        if (pinShape.Marker.Type != 4)
+                        if (pinShape.Marker.Type != (int)ZENRITIX.Data.Model.MarkerType.AScanPin)
                         {
                             WriteProgress(string.Format("Building Marker"));
                             var reportMarker = new ReportMarker(view, reportLayout, pinShape.Marker);
