@@ -316,14 +316,14 @@ namespace ZENRITIX.CoreModules.Reanalysis
 			switch( GetOutputDataType() )
 			{
 				case ConnectionDataType.Distance:
-					view.MeasurementTypeUnits = 50;
+					view.MeasurementTypeUnits = (int)MeasurementDataTypeUnits.mm_in;
 					break;
 				case ConnectionDataType.Percentage:
-					view.MeasurementTypeUnits = 1;
+					view.MeasurementTypeUnits = (int)MeasurementDataTypeUnits.percent;
 					break;
 				case ConnectionDataType.Error:
 				case ConnectionDataType.Unknown: // Display bottom of screen "???"
-					view.MeasurementTypeUnits = 999;
+					view.MeasurementTypeUnits = (int)MeasurementDataTypeUnits.Indeterminate;
 					break;
 			}
 		}
