@@ -58,7 +58,7 @@ namespace ZENRITIX.CoreModules.Scripting.Facades
                 {
                     ImportedLayer = true,
                     LayerName = name,
-                    MeasurementType = 999,
+                    MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.Unknown,
                     ScanGroupId = this.scanGroup.Id
                 };
                 controller.AddScanGroupLayer(scanGroupLayer);

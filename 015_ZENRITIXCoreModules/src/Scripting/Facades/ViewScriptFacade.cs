@@ -52,7 +52,7 @@ namespace ZENRITIX.CoreModules.Scripting.Facades
                     GateName = sglsf.ScanGroupLayer.LayerName,
                     ScanGroupId = sglsf.ScanGroupLayer.ScanGroupId,
                     ViewId = view.Id,
-                    MeasurementType = 999, //The MeasurementType does not exist for data only gates
+                    MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.Unknown, //The MeasurementType does not exist for data only gates
                 };
 
                 controller.AddViewLayer(viewLayer);
