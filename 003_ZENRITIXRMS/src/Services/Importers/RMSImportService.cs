@@ -374,16 +374,16 @@ namespace ZENRITIX.RMS.Services.Importers
                         switch (gateInfo.Type)
                         {
                             case AScanGateType.Amplitude:
-                                scanLayer.GateType = 1;
+                                scanLayer.GateType = (int)Data.MeasurementDataType.RMS_Amplitude;
                                 break;
                             case AScanGateType.Fixed:
-                                scanLayer.GateType = 2;
+                                scanLayer.GateType = (int)Data.MeasurementDataType.Fixed;
                                 break;
                             case AScanGateType.Peak:
-                                scanLayer.GateType = 3;
+                                scanLayer.GateType = (int)Data.MeasurementDataType.Peak;
                                 break;
                             case AScanGateType.Flank:
-                                scanLayer.GateType = 4;
+                                scanLayer.GateType = (int)Data.MeasurementDataType.Flank;
                                 break;
                         }
 
@@ -510,8 +510,8 @@ namespace ZENRITIX.RMS.Services.Importers
                 {
                     Name = "Material Thickness",
                     LayoutId = layout.Id,
-                    CompositionMode = 1,
-                    MeasurementTypeUnits = 50,
+                    CompositionMode = (int)CoreModules.Graphics.BlendMode.Minimum,
+                    MeasurementTypeUnits = (int)Data.MeasurementDataTypeUnits.mm_in,
                 };
                 lc.AddView(mtView);
                 views.Add(mtView);
@@ -520,8 +520,8 @@ namespace ZENRITIX.RMS.Services.Importers
                 {
                     Name = "Surface",
                     LayoutId = layout.Id,
-                    CompositionMode = 1,
-                    MeasurementTypeUnits = 50,
+                    CompositionMode = (int)CoreModules.Graphics.BlendMode.Minimum,
+                    MeasurementTypeUnits = (int)Data.MeasurementDataTypeUnits.mm_in,
                 };
                 lc.AddView(surfaceView);
                 views.Add(surfaceView);
@@ -530,8 +530,8 @@ namespace ZENRITIX.RMS.Services.Importers
                 {
                     Name = "Amplitude",
                     LayoutId = layout.Id,
-                    CompositionMode = 1,
-                    MeasurementTypeUnits = 1,
+                    CompositionMode = (int)CoreModules.Graphics.BlendMode.Minimum,
+                    MeasurementTypeUnits = (int)Data.MeasurementDataTypeUnits.percent,
                 };
                 lc.AddView(amplitudeView);
                 views.Add(amplitudeView);
