@@ -164,7 +164,7 @@ namespace ZENRITIX.CSV.Services.Importers
                             ScanId = scan.Id,
                             ScanFileId = scan.FileId,
                             GateName = csvOptions.ImportIntoExistingLayer ? csvOptions.SelectedScanLayer.GateName : csvOptions.NewLayerName,
-                            GateType = 9,
+                            GateType = (int)MeasurementDataType.CSV_CScan,
                             LayerNumber = 1
                         };
                         scanController.AddScanLayer(layer);
