@@ -320,8 +320,8 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                 {
                     Name = "Material Thickness",
                     LayoutId = layout.Id,
-                    CompositionMode = 1,
-                    MeasurementTypeUnits = 50,
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum,
+                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.mm_in,
                 };
                 controller.AddView(materialThickness);
                 result.Add(materialThickness);
@@ -330,8 +330,8 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                 {
                     Name = "Surface",
                     LayoutId = layout.Id,
-                    CompositionMode = 1,
-                    MeasurementTypeUnits = 50,
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum,
+                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.mm_in,
                 };
                 controller.AddView(surfaceMap);
                 result.Add(surfaceMap);
@@ -340,8 +340,8 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                 {
                     Name = "Amplitude",
                     LayoutId = layout.Id,
-                    CompositionMode = 1,
-                    MeasurementTypeUnits = 1,
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum,
+                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.percent,
                 };
                 controller.AddView(ampView);
                 result.Add(ampView);

@@ -204,7 +204,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                             GateName = "Gate 1",
                             ScanId = newscan.Id,
                             ScanFileId = newscan.FileId,
-                            GateType = 11
+                            GateType = (int)ZENRITIX.Data.MeasurementDataType.Distance
                         };
 
                         sc.AddScanLayer(gate);
@@ -246,7 +246,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                             GateName = "Echo to Echo",
                             ScanId = newscan.Id,
                             ScanFileId = newscan.FileId,
-                            GateType = 11
+                            GateType = (int)ZENRITIX.Data.MeasurementDataType.Distance
                         };
 
 

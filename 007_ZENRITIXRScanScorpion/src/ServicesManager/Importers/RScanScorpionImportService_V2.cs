@@ -278,7 +278,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                         scan.Height = height;
                         if (xpsHeader.Gate1Active)
                         {
-                            ScanLayer layer = new ScanLayer() { LayerNumber = 0, GateName = values[1], ScanId = scan.Id, ScanFileId = scan.FileId, GateType = 11 };
+                            ScanLayer layer = new ScanLayer() { LayerNumber = 0, GateName = values[1], ScanId = scan.Id, ScanFileId = scan.FileId, GateType = (int)ZENRITIX.Data.MeasurementDataType.Distance };
                             scanController.AddScanLayer(layer);
 
                             WriteProgressMessage(string.Format("Creating layer \"{0}\"", layer.GateName));
@@ -305,7 +305,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
 
                         if (xpsHeader.Gate2Active)
                         {
-                            ScanLayer layer = new ScanLayer() { LayerNumber = 1, GateName = values[2], ScanId = scan.Id, ScanFileId = scan.FileId, GateType = 11 };
+                            ScanLayer layer = new ScanLayer() { LayerNumber = 1, GateName = values[2], ScanId = scan.Id, ScanFileId = scan.FileId, GateType = (int)ZENRITIX.Data.MeasurementDataType.Distance };
                             scanController.AddScanLayer(layer);
 
                             WriteProgressMessage(string.Format("Creating layer \"{0}\"", layer.GateName));
