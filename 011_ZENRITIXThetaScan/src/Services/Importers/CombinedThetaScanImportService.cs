@@ -183,15 +183,15 @@ namespace ZENRITIX.ThetaScan.Services.Importers
 			var ret = new List<View>();
 			using (var layoutController = new LayoutController())
 			{
-				// Both default views use composition mode 1 and measurement units 50, and they
+				// Both default views use blend mode Minimum and measurement units mm_in, and they
 				// differ only by name. Each view is stored through the controller before it is
 				// returned.
 				var theView = new View
 				{
 					Name = "Gate 1",
 					LayoutId = layout.Id,
-					CompositionMode = 1,
-					MeasurementTypeUnits = 50
+					CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum,
+					MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.mm_in
 				};
 
 				layoutController.AddView(theView);
@@ -201,8 +201,8 @@ namespace ZENRITIX.ThetaScan.Services.Importers
 				{
 					Name = "Echo to Echo",
 					LayoutId = layout.Id,
-					CompositionMode = 1,
-					MeasurementTypeUnits = 50
+					CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum,
+					MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.mm_in
 				};
 
 				layoutController.AddView(theView2);
