@@ -193,7 +193,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                                 GateName = "FloormapVS2i MFL",
                                 ScanId = scan.Id,
                                 ScanFileId = scan.FileId,
-                                GateType = 5
+                                GateType = (int)ZENRITIX.Data.MeasurementDataType.MFL
                             };
 
                             scanController.AddScanLayer(scanLayer);

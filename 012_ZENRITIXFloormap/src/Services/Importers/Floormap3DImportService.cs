@@ -149,13 +149,13 @@ namespace ZENRITIX.Floormap.Services.Importers
 
                 foreach (ScanGroup scanGroup in scanGroups)
                 {
-                    ViewLayer topViewLayer = new ViewLayer { GateName = "TOP", MeasurementType = 10, ScanGroupId = scanGroup.Id, ViewId = topView.Id };
+                    ViewLayer topViewLayer = new ViewLayer { GateName = "TOP", MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.Percentage_Loss, ScanGroupId = scanGroup.Id, ViewId = topView.Id };
                     controller.AddViewLayer(topViewLayer);
 
-                    ViewLayer bottomViewLayer = new ViewLayer { GateName = "BOTTOM", MeasurementType = 10, ScanGroupId = scanGroup.Id, ViewId = bottomView.Id };
+                    ViewLayer bottomViewLayer = new ViewLayer { GateName = "BOTTOM", MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.Percentage_Loss, ScanGroupId = scanGroup.Id, ViewId = bottomView.Id };
                     controller.AddViewLayer(bottomViewLayer);
 
-                    ViewLayer topBottomViewLayer = new ViewLayer { GateName = "TOPBOTTOM", MeasurementType = 10, ScanGroupId = scanGroup.Id, ViewId = topBottomView.Id };
+                    ViewLayer topBottomViewLayer = new ViewLayer { GateName = "TOPBOTTOM", MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.Percentage_Loss, ScanGroupId = scanGroup.Id, ViewId = topBottomView.Id };
                     controller.AddViewLayer(topBottomViewLayer);
 
                     ViewLayer starsViewLayer = new ViewLayer { GateName = "Stars", MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.STARS, ScanGroupId = scanGroup.Id, ViewId = starsView.Id };

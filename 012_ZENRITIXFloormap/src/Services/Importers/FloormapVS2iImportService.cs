@@ -155,8 +155,8 @@ namespace ZENRITIX.Floormap.Services.Importers
                 {
                     Name = "MFL",
                     LayoutId = layout.Id,
-                    CompositionMode = 2,
-                    MeasurementTypeUnits = 100,
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum,
+                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.u,
                 };
 
                 cLayout.AddView(view);
@@ -167,7 +167,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                     var viewLayer = new ViewLayer()
                     {
                         GateName = "FloormapVS2i MFL",
-                        MeasurementType = 5,
+                        MeasurementType = (int)ZENRITIX.Data.MeasurementDataType.MFL,
                         ScanGroupId = sGroup.Id,
                         ViewId = view.Id
                     };

@@ -587,7 +587,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                     GateName = "SIMS MFL - Top",
                     ScanId = scan.Id,
                     ScanFileId = scan.FileId,
-                    GateType = 10 // Peak
+                    GateType = (int)ZENRITIX.Data.MeasurementDataType.Percentage_Loss
                 };
                 ScanLayer bottomLayer = new ScanLayer()
                 {
@@ -595,7 +595,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                     GateName = "SIMS MFL - Bottom",
                     ScanId = scan.Id,
                     ScanFileId = scan.FileId,
-                    GateType = 10 // Peak
+                    GateType = (int)ZENRITIX.Data.MeasurementDataType.Percentage_Loss
                 };
                 ScanLayer combinedLayer = new ScanLayer()
                 {
@@ -603,7 +603,7 @@ namespace ZENRITIX.Floormap.Services.Importers
                     GateName = "SIMS MFL - TopBottom",
                     ScanId = scan.Id,
                     ScanFileId = scan.FileId,
-                    GateType = 10 // Peak
+                    GateType = (int)ZENRITIX.Data.MeasurementDataType.Percentage_Loss
                 };
 
                 controller.AddScanLayer(topLayer);
