@@ -467,7 +467,7 @@ namespace ZENRITIX.Minoza.Services.Importers
                 {
                     Name = "Material Thickness",
                     LayoutId = layout.Id,
-                    CompositionMode = 1,
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum,
                     MeasurementTypeUnits = (int)MeasurementDataTypeUnits.mm_in,
                 };
                 layoutController.AddView(milslDCView);
@@ -477,7 +477,7 @@ namespace ZENRITIX.Minoza.Services.Importers
                 {
                     Name = "Surface",
                     LayoutId = layout.Id,
-                    CompositionMode = 1,
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum,
                     MeasurementTypeUnits = (int)MeasurementDataTypeUnits.mm_in,
                 };
                 layoutController.AddView(milslDCSurfaceView);
@@ -487,7 +487,7 @@ namespace ZENRITIX.Minoza.Services.Importers
                 {
                     Name = "Amplitude",
                     LayoutId = layout.Id,
-                    CompositionMode = 1,
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Minimum,
                     MeasurementTypeUnits = (int)MeasurementDataTypeUnits.percent,
                 };
                 layoutController.AddView(amplitudeView);
