@@ -528,8 +528,8 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                 {
                     Name = "MFL",
                     LayoutId = layout.Id,
-                    CompositionMode = 2,
-                    MeasurementTypeUnits = 100
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum,
+                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.u
                 };
 
                 layoutController.AddView(MFL);
@@ -541,8 +541,8 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                 {
                     Name = "MFLi",
                     LayoutId = layout.Id,
-                    CompositionMode = 2,
-                    MeasurementTypeUnits = 100
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum,
+                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.u
                 };
 
                 layoutController.AddView(MFLi);
@@ -554,8 +554,8 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                 {
                     Name = "Stars",
                     LayoutId = layout.Id,
-                    CompositionMode = 2,
-                    MeasurementTypeUnits = 100
+                    CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum,
+                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.u
                 };
 
                 layoutController.AddView(Stars);
