@@ -179,9 +179,9 @@ namespace ZENRITIX.RMS.Services.Importers
                     {
 
                         // Read ASCAN operating window size from 8th byte
-                        var b1 = new byte[12];
-                        sourceStream.Read(b1, 0, 12);
-                        Int32 lastReflection = BitConverter.ToInt32(b1, 8);
+                        var fileStart = new byte[12];
+                        sourceStream.Read(fileStart, 0, 12);
+                        Int32 lastReflection = BitConverter.ToInt32(fileStart, 8);
 
                         AScanDataHeader header = new AScanDataHeader();
                         header.DataPointSize = 8;
