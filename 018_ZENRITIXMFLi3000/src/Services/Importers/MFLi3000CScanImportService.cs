@@ -529,7 +529,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                     Name = "MFL",
                     LayoutId = layout.Id,
                     CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum,
-                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.u
+                    MeasurementTypeUnits = (int)MeasurementDataTypeUnits.u
                 };
 
                 layoutController.AddView(MFL);
@@ -542,7 +542,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                     Name = "MFLi",
                     LayoutId = layout.Id,
                     CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum,
-                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.u
+                    MeasurementTypeUnits = (int)MeasurementDataTypeUnits.u
                 };
 
                 layoutController.AddView(MFLi);
@@ -555,7 +555,7 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                     Name = "Stars",
                     LayoutId = layout.Id,
                     CompositionMode = (int)ZENRITIX.CoreModules.Graphics.BlendMode.Maximum,
-                    MeasurementTypeUnits = (int)ZENRITIX.Data.MeasurementDataTypeUnits.u
+                    MeasurementTypeUnits = (int)MeasurementDataTypeUnits.u
                 };
 
                 layoutController.AddView(Stars);
