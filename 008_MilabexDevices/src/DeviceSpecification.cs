@@ -1,346 +1,240 @@
-using ProtoBuf;
-using Milabex.Devices.Common.DeviceSpecificationMarkup;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
+
+using ProtoBuf;
 
 namespace Milabex.Devices
 {
     [ProtoContract]
-    public class DeviceControlGroup : DeviceControlNode
+    public class DeviceSpecification
     {
-        [ProtoMember(1)]
-        public string Name { get; set; }
-
-        [ProtoMember(2)]
-        public IEnumerable<DeviceControlNode> Children { get; set; }
-    }
-
-    [ProtoContract]
-    [ProtoInclude(100, typeof(DeviceControlGroup))]
-    [ProtoInclude(101, typeof(DeviceOutputAnalogueControl))]
-    public abstract class DeviceControlNode : System.ComponentModel.INotifyPropertyChanged
-    {
-        [ProtoMember(1)]
-        public string Key { get; set; }
-
-        public override string ToString()
-        {
-            return Key;
-        }
-
-        #region INotifyPropertyChanged
-
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
-        public void RaisePropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression)
-        {
-            if (this.PropertyChanged != null)
-            {
-                string propertyName = GetPropertyName(propertyExpression);
-                this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
-            }
-        }
-
-        protected static string GetPropertyName<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression)
-        {
-            if (propertyExpression == null)
-            {
-                throw new ArgumentNullException("propertyExpression");
-            }
-
-            var body = propertyExpression.Body as System.Linq.Expressions.MemberExpression;
-
-            if (body == null)
-            {
-                throw new ArgumentException("Invalid argument", "propertyExpression");
-            }
-
-            var property = body.Member as System.Reflection.PropertyInfo;
-
-            if (property == null)
-            {
-                throw new ArgumentException("Argument is not a property", "propertyExpression");
-            }
-
-            return property.Name;
-        }
-
-        protected bool Set<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression, ref T field, T newValue)
-        {
-            if (EqualityComparer<T>.Default.Equals(field, newValue)) return false;
-            field = newValue;
-            RaisePropertyChanged(propertyExpression);
-            return true;
-        }
-        #endregion
-    }
-
-    [ProtoContract]
-    public class DeviceOutputAnalogueControl : DeviceControlNode
-    {
-        #region Serializable members
-
-        [ProtoMember(1)]
-        public IEnumerable<DeviceParameterProperty> Properties { get; set; }
-        private string serializedValue;
-        [ProtoMember(2)]
-        public string SerializedValue
-        {
-            get
-            {
-                return serializedValue;
-            }
-            set
-            {
-                Set(() => SerializedValue, ref serializedValue, value);
-            }
-        }
-
-        #endregion
-
-        #region Non-serializable members
-
-        private object bindingValue;
-        public object BindingValue { 
-            get 
-            {
-                return bindingValue;
-            }
-
-            set
-            {
-                Set(() => BindingValue, ref bindingValue, value);
-            }
-        }
-
-        #endregion
-
-        public T GetValue<T>()
-        {
-            try
-            {
-                return (T)Convert.ChangeType(serializedValue, typeof(T));
-            }
-            catch
-            {
-                return default(T);
-            }
-        }
-    }
-
-    [ProtoContract]
-    public class DeviceParameter : DeviceParameterNode, System.Reflection.ICustomTypeProvider
-    {
-        #region Serializable members
-
-        [ProtoMember(1)]
-        public IEnumerable<DeviceParameterProperty> Properties { get; set; }
-
-        [ProtoMember(2)]
-        public IEnumerable<DeviceParameterTrigger> Triggers { get; set; }
-
-        [ProtoMember(3)]
-        public IEnumerable<DeviceParameterListValue> ListValues { get; set; }
-
-        private string serializedValue;
-        [ProtoMember(4)]
-        public string SerializedValue
-        {
-            get
-            {
-                return serializedValue;
-            }
-
-            set
-            {
-                Set(() => SerializedValue, ref serializedValue, value);
-            }
-        }
-        
-        public DeviceParameterType DataType { get; set; }
-
-        #endregion
-
-        #region Non-serializable members
-
-        private object bindingValue;
         public event EventHandler<DeviceParameterChangedEventArgs> ParameterChanged;
-        
-        public object BindingValue { 
-            get 
-            {
-                return bindingValue;
-            }
 
-            set
+        [ProtoMember(1)]
+        public string DeviceName { get; set; }
+        [ProtoMember(2)]
+        public string DeviceId { get; set; }
+        [ProtoMember(3)]
+        public int MinimumProtocolVersionSupported { get; set; }
+        [ProtoMember(4)]
+        public IEnumerable<DeviceParameterNode> Parameters { get; set; }
+        [ProtoMember(5)]
+        public IEnumerable<DeviceControlNode> Controls { get; set; }
+
+        public DeviceSpecification()
+        {
+        }
+
+        public void Deserialize(Stream sourceStream)
+        {
+            var document = XDocument.Load(sourceStream);
+            var documentElement = document.Root;
+            DeserializeHeader(documentElement);
+
+            var parametersElement = documentElement.Elements().Where(e => e.Name == "DeviceParameters").First();
+            Parameters = DeserializeParameters(parametersElement);
+
+            var controlsElement = documentElement.Elements().Where(e => e.Name == "DeviceControls").First();
+            Controls = DeserializeControls(controlsElement);
+        }
+
+        private void DeserializeHeader(XElement root)
+        {
+            var header = root.Elements().Where(e => e.Name == "DeviceHeader").First();
+            DeviceName = header.Elements().Where(e => e.Name == "DeviceName").First().Value;
+            DeviceId = header.Elements().Where(e => e.Name == "DeviceId").First().Value;
+            MinimumProtocolVersionSupported = int.Parse( header.Elements().Where(e => e.Name == "MinimumProtocolVersionSupported").First().Value);
+        }
+
+        private IEnumerable<DeviceControlNode> DeserializeControls(XElement root)
+        {
+            var nodes = new List<DeviceControlNode>();
+            foreach (var element in root.Elements())
             {
-                var isChanged = Set(() => BindingValue, ref bindingValue, value);
-                if (isChanged)
+                var name = element.Name.ToString();
+                switch (name)
                 {
-                    if (value is DeviceParameterListValue)
-                    {
-                        serializedValue = (value as DeviceParameterListValue).Key;
-                    } 
-                    else
-                    {
-                        serializedValue = value == null ? null : value.ToString();
-                    }
-                    if (ParameterChanged != null)
-                    {
-                        ParameterChanged(this, new DeviceParameterChangedEventArgs(this));
-                    }
+                    case "OutputAnalogue":
+                        var controlInstance = new DeviceOutputAnalogueControl()
+                        {
+                            Key = element.Attribute("Key").Value,
+                            Properties = DeserializeProperties(element)
+                        };
+                        nodes.Add(controlInstance);
+                        break;
+
+                    case "DeviceControlGroup":
+                        var groupNode = new DeviceControlGroup()
+                        {
+                            Key = element.Attribute("Key")?.Value,
+                            Name = element.Attribute("Name")?.Value,
+                            Children = DeserializeControls(element)
+                        };
+                        nodes.Add(groupNode);
+                        break;
+                }
+            }
+            return nodes;
+        }
+
+        private IEnumerable<DeviceParameterNode> DeserializeParameters(XElement root)
+        {
+            var nodes = new List<DeviceParameterNode>();
+            foreach (var element in root.Elements())
+            {
+                var name = element.Name.ToString();
+                switch (name)
+                {
+                    case "DeviceParameter":
+                        var parameterInstance = new DeviceParameter()
+                        {
+                            Key = element.Attribute("Key").Value,
+                            Properties = DeserializeProperties(element),
+                            Triggers = DeserializeTriggers(element),
+                            ListValues = DeserializeListValues(element),
+                            SerializedValue = GetParameterValue(element),
+                        };
+                        nodes.Add(parameterInstance);
+                        break;
+
+                    case "DeviceParameterGroup":
+                        var groupNode = new DeviceParameterGroup()
+                        {
+                            Key = element.Attribute("Key")?.Value,
+                            Name = element.Attribute("Name")?.Value,
+                            Children = DeserializeParameters(element)
+                        };
+                        nodes.Add(groupNode);
+                        break;
+                }
+            }
+            return nodes;
+        }
+
+        private string GetParameterValue(XElement element)
+        {
+            if (element.Attribute("Value") != null)
+            {
+                return element.Attribute("Value").Value;
+            }
+            else
+            {
+                return "";
+            }
+        }
+
+        public void HookParameterChangedEvents()
+        {
+            if (Parameters != null)
+            {
+                foreach (var child in Parameters)
+                {
+                    HookParameterChangedEvents(child);
                 }
             }
         }
 
-        #endregion
-
-        #region Methods
-
-        public T GetValue<T>()
+        private void HookParameterChangedEvents(DeviceParameterNode deviceParameterNode)
         {
-            try
+            if (deviceParameterNode is DeviceParameter)
             {
-                return (T)Convert.ChangeType(serializedValue, typeof(T));
-            } 
-            catch
-            {
-                return default(T);
+                (deviceParameterNode as DeviceParameter).ParameterChanged += DeviceParameter_ParameterChanged;
             }
-        }
-        
-        #endregion
-
-        #region ICustomTypeProvider
-
-        DeviceParameterCustomType customType;
-        public DeviceParameter()
-        {
-            customType = new DeviceParameterCustomType(this);
-        }
-
-        public Type GetCustomType()
-        {
-            return this.customType;
-        }
-        
-        public void SetPropertyValue(string propertyName, object value)
-        {
-            Properties.SingleOrDefault(p => p.Name == propertyName).Value = value == null ? null : value.ToString();
-        }
-
-        public object GetPropertyValue(string propertyName)
-        {
-            return Properties.SingleOrDefault(p => p.Name == propertyName).Value;
-        }
-
-        #endregion
-    }
-
-    public class DeviceParameterChangedEventArgs : EventArgs
-    {
-        public DeviceParameter Parameter { get; private set; }
-
-        public DeviceParameterChangedEventArgs(DeviceParameter parameter)
-        {
-            Parameter = parameter;
-        }
-    }
-
-    [ProtoContract]
-    public class DeviceParameterGroup : DeviceParameterNode
-    {
-        [ProtoMember(1)]
-        public string Name { get; set; }
-
-        [ProtoMember(2)]
-        public IEnumerable<DeviceParameterNode> Children { get; set; }
-    }
-
-    [ProtoContract]
-    public class DeviceParameterListValue
-    {
-        [ProtoMember(1)]
-        public string Key { get; set; }
-
-        [ProtoMember(2)]
-        public string Name { get; set; }
-    }
-
-    [ProtoContract]
-    [ProtoInclude(100, typeof(DeviceParameterGroup))]
-    [ProtoInclude(101, typeof(DeviceParameter))]
-    public abstract class DeviceParameterNode: System.ComponentModel.INotifyPropertyChanged
-    {
-        [ProtoMember(1)]
-        public string Key { get; set; }
-        
-        public override string ToString()
-        {
-            return Key;
-        }
-
-        #region INotifyPropertyChanged
-
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
-        public void RaisePropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression)
-        {
-            if (this.PropertyChanged != null)
+            else // must be a group
             {
-                string propertyName = GetPropertyName(propertyExpression);
-                this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+                foreach (var child in (deviceParameterNode as DeviceParameterGroup).Children)
+                {
+                    HookParameterChangedEvents(child);
+                }
             }
         }
 
-        protected static string GetPropertyName<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression)
+        public DeviceParameter GetParameter(string key)
         {
-            if (propertyExpression == null)
+            if (Parameters == null)
             {
-                throw new ArgumentNullException("propertyExpression");
+                return null;
             }
-
-            var body = propertyExpression.Body as System.Linq.Expressions.MemberExpression;
-
-            if (body == null)
+            foreach (var child in Parameters)
             {
-                throw new ArgumentException("Invalid argument", "propertyExpression");
+                var parameter = GetParameter(child, key);
+                if (parameter != null)
+                {
+                    return parameter;
+                }
             }
-
-            var property = body.Member as System.Reflection.PropertyInfo;
-
-            if (property == null)
-            {
-                throw new ArgumentException("Argument is not a property", "propertyExpression");
-            }
-
-            return property.Name;
+            return null;
         }
 
-        protected bool Set<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression, ref T field, T newValue)
+        private DeviceParameter GetParameter(DeviceParameterNode node, string key)
         {
-            if (EqualityComparer<T>.Default.Equals(field, newValue)) return false;
-            field = newValue;
-            RaisePropertyChanged(propertyExpression);
-            return true;
+            if (node is DeviceParameterGroup)
+            {
+                foreach (var child in (node as DeviceParameterGroup).Children)
+                {
+                    var parameter = GetParameter(child, key);
+                    if (parameter != null)
+                    {
+                        return parameter;
+                    }
+                }
+            }
+            else if (node is DeviceParameter)
+            {
+                var targetParameter = (node as DeviceParameter);
+                if (targetParameter.Key == key)
+                {
+                    return targetParameter;
+                }
+            }
+            return null;
         }
-        #endregion
-    }
 
-    [ProtoContract]
-    public class DeviceParameterProperty
-    {
-        [ProtoMember(1)]
-        public string Name { get; set; }
+        private void DeviceParameter_ParameterChanged(object sender, DeviceParameterChangedEventArgs e)
+        {
+            if (ParameterChanged != null)
+            {
+                ParameterChanged.Invoke(this, e);
+            }
+        }
 
-        [ProtoMember(2)]
-        public string Value { get; set; }
-    }
+        private IEnumerable<DeviceParameterListValue> DeserializeListValues(XElement element)
+        {
+            var listValuesElement = element.Elements().Where(e => e.Name == "DeviceParameter.ListValues").FirstOrDefault();
+            if (listValuesElement != null)
+            {
+                return (listValuesElement.Elements().Where(e => e.Name == "ListValue").Select(v => new DeviceParameterListValue
+                {
+                    Key = v.Attribute("Key").Value,
+                    Name = v.Attribute("Name").Value
+                }));
+            }
+            else
+            {
+                return null;
+            }
+        }
 
-    [ProtoContract]
-    public class DeviceParameterTrigger
-    {
-        
+        private IEnumerable<DeviceParameterProperty> DeserializeProperties(XElement element)
+        {
+            var attributes = new List<DeviceParameterProperty>();
+            foreach (var item in element.Attributes())
+            {
+                attributes.Add(new DeviceParameterProperty
+                {
+                    Name = item.Name.ToString(),
+                    Value = item.Value
+                });
+            }
+            return attributes;
+        }
+
+        private IEnumerable<DeviceParameterTrigger> DeserializeTriggers(XElement element)
+        {
+            return null;
+        }
     }
 }
