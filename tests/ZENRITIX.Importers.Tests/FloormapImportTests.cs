@@ -75,7 +75,7 @@ namespace ZENRITIX.Importers.Tests
 		}
 
 		[Fact]
-		public void Floormap3DTankWrittenBy021_EverySegmentFromTheFirstPassAt0mmIsPlaced()
+		public void Floormap3DTankWrittenByMilaBex_EverySegmentFromTheFirstPassAt0mmIsPlaced()
 		{
 			// One track of two 40 mm passes (20 lines), the first starting at 0 mm as 020 scans it.
 			var plate = new RectangularPlate(1, 1, 2000, 1000, Plate.PlateOrientation.Horizontal, Plate.PlateReference.BottomLeft);
