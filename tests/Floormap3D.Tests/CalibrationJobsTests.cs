@@ -201,6 +201,8 @@ namespace Floormap3D.Tests
                 // Save, then Close: the saved calibration is not questioned, the panel is left and Scan is offered.
                 messages.Clear();
                 ((Button)Get(form.pnlCalibrate, "BtnSaveCalibration")).PerformClick();
+                // The gain boxes filled after the calibration leave the shipped 6 mm settings' gains as they were.
+                Assert.Equal(new ushort[] { 0, 1780, 2048, 4095 }, BinarySerialize.Load<MFLScannerCalibration>(files[0]).ScannerConfiguration.Gain);
                 ((Button)Get(form.pnlCalibrate, "BtnClose")).PerformClick();
                 Assert.Empty(messages);
                 Assert.DoesNotContain(form.pnlCalibrate, form.Controls.Cast<Control>());
