@@ -53,9 +53,7 @@ namespace MilaBex.SignalProcessing
             BC1.FilterBlobs = false;
             BC1.ObjectsOrder = ObjectsOrder.XY;
             BC1.ProcessImage(Map);
-            Rectangle[] blobRectsNorm = BC1.GetObjectsRectangles();
-
-            return blobRectsNorm;
+            return BC1.GetObjectsRectangles();
         }
         public void ApplyFilter(ref Dictionary<string, double[,]> previousData, int batches)
         {

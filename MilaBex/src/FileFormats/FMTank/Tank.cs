@@ -95,9 +95,7 @@ namespace MilaBex.FileFormats.FMTank
 		public string GetName()
 		{
 			// Example: 5 March 2020, customer Acme, tank T1 give 2020-03-05-Acme-T1.
-			string result = String.Format("{0:0000}-{1:00}-{2:00}-{3}-{4}", Date.Year, Date.Month, Date.Day, Customer, TankID);
-
-			return result;
+			return String.Format("{0:0000}-{1:00}-{2:00}-{3}-{4}", Date.Year, Date.Month, Date.Day, Customer, TankID);
 		}
 
 		/// <summary>
