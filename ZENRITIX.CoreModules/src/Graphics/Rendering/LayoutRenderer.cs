@@ -867,14 +867,12 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering
         //Create a 32-bit BGRA render target for displaying the final render to the screen..
         public RenderTarget2D CreateRenderTarget(int width, int height)
         {
-            RenderTarget2D renderTarget = RenderTarget2D.New(GraphicsDevice, width, height, SharpDX.Toolkit.Graphics.PixelFormat.B8G8R8A8.UNorm, TextureFlags.ShaderResource | TextureFlags.RenderTarget, 1);
-            return renderTarget;
+            return RenderTarget2D.New(GraphicsDevice, width, height, SharpDX.Toolkit.Graphics.PixelFormat.B8G8R8A8.UNorm, TextureFlags.ShaderResource | TextureFlags.RenderTarget, 1);
         }
         //Create a 32-bit float for storig data that will be processed on the CPU..
         public RenderTarget2D CreateDataRenderTarget(int width, int height)
         {
-            RenderTarget2D renderTarget = RenderTarget2D.New(GraphicsDevice, width, height, SharpDX.Toolkit.Graphics.PixelFormat.R32.Float, TextureFlags.ShaderResource | TextureFlags.RenderTarget, 1);
-            return renderTarget;
+            return RenderTarget2D.New(GraphicsDevice, width, height, SharpDX.Toolkit.Graphics.PixelFormat.R32.Float, TextureFlags.ShaderResource | TextureFlags.RenderTarget, 1);
         }
 
         // Need to analyse area in chunks to handle very large scans..

@@ -190,9 +190,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
 		private Rect GetScanBounds()
 		{
 			ScanLayoutInfo.RecalculateBounds();
-			Rect scanBounds = ScanLayoutInfo.WorldBounds;
-
-			return scanBounds;
+			return ScanLayoutInfo.WorldBounds;
 		}
 
 		public ItemList<ReportFilter> Filters { get { return ReportView.Filters; } }

@@ -119,9 +119,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
 
         public string GetUriPath(string fileName)
         {
-            string uriPath = string.Format("/{0}", fileName);
-
-            return uriPath;
+            return string.Format("/{0}", fileName);
         }
 
         private bool isAddEnabled;
