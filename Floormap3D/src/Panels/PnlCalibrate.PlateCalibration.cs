@@ -293,6 +293,32 @@ namespace Floormap3D.Panels
             Enabled = true;
         }
 
+        /// <summary>
+        /// Ends GenerateCalibration2 when the filter finds a scan too short: closes the progress form,
+        /// tells the operator, puts the previous calibration back (or none) and re-enables the buttons.
+        /// Returns true, GenerateCalibration2's answer for a stopped calibration.
+        /// </summary>
+        private bool AbandonShortScan(MilaBex.Controls.Forms.FrmGeneralProgressBar progress, FrmMessageBox mb, MFLScannerCalibration oldcal)
+        {
+            progress.Hide();
+            progress.Dispose();
+            mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            if (oldcal != null)
+            {
+                _cal = BinarySerialize.DeepClone(oldcal);
+                mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
+            }
+            else
+            {
+                _cal = null;
+            }
+            BtnClose.Enabled = true;
+            BtnLoadCalibration.Enabled = true;
+            if (_progressBar != null) _progressBar.CancelHasBeenClicked -= RespondToCancel;
+            UpdateControlsFromCalibration(_cal);
+            return true;
+        }
+
         private bool GenerateCalibration2(FrmMessageBox mb, MFLScannerCalibration oldcal)
         {
             var progress = new MilaBex.Controls.Forms.FrmGeneralProgressBar();
@@ -305,49 +331,11 @@ namespace Floormap3D.Panels
             ConfigDetails config = null;
             double[,] inputData = _cal.ConvertRawDataToFilterVersion(_cal.TopScan);
             FilterSandbox topData = SandboxHelper.RunExternal(ref config,ref inputData,false,(decimal)_cal.Thickness,MainForm.MultiplyFilterLength(),_cal.ScannerConfiguration.ChannelsToRemove());
-            if (topData == null)
-            {
-                progress.Hide();
-                progress.Dispose();
-                mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                if (oldcal != null)
-                {
-                    _cal = BinarySerialize.DeepClone(oldcal);
-                    mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
-                }
-                else
-                {
-                    _cal = null;
-                }
-                BtnClose.Enabled = true;
-                BtnLoadCalibration.Enabled = true;
-                if (_progressBar != null) _progressBar.CancelHasBeenClicked -= RespondToCancel;
-                UpdateControlsFromCalibration(_cal);
-                return true;
-            }
+            if (topData == null) return AbandonShortScan(progress, mb, oldcal);
             _cal.TopFilteredScan = _cal.ConvertFilteredDataToList(topData.GetData());
             inputData = _cal.ConvertRawDataToFilterVersion(_cal.BottomScan);
             FilterSandbox bottomData = SandboxHelper.RunExternal(ref config, ref inputData, false, (decimal)_cal.Thickness, MainForm.MultiplyFilterLength(), _cal.ScannerConfiguration.ChannelsToRemove());
-            if (bottomData == null)
-            {
-                progress.Hide();
-                progress.Dispose();
-                mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                if (oldcal != null)
-                {
-                    _cal = BinarySerialize.DeepClone(oldcal);
-                    mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
-                }
-                else
-                {
-                    _cal = null;
-                }
-                BtnClose.Enabled = true;
-                BtnLoadCalibration.Enabled = true;
-                if (_progressBar != null) _progressBar.CancelHasBeenClicked -= RespondToCancel;
-                UpdateControlsFromCalibration(_cal);
-                return true;
-            }
+            if (bottomData == null) return AbandonShortScan(progress, mb, oldcal);
             _cal.BottomFilteredScan = _cal.ConvertFilteredDataToList(bottomData.GetData());
             _cal.BottomScan.Reverse();
             progress.IncreaseProgress();
@@ -368,51 +356,13 @@ namespace Floormap3D.Panels
             MFLScannerCalibration calCopy = BinarySerialize.DeepClone(_cal);
             inputData = _cal.ConvertRawDataToFilterVersion(calCopy.TopScan);
             FilterSandbox newTopData = SandboxHelper.RunExternal(ref sandboxConfig, ref inputData, true, (decimal) _cal.Thickness,MainForm.MultiplyFilterLength(), calCopy.ScannerConfiguration.ChannelsToRemove());
-            if (newTopData == null)
-            {
-                progress.Hide();
-                progress.Dispose();
-                mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                if (oldcal != null)
-                {
-                    _cal = BinarySerialize.DeepClone(oldcal);
-                    mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
-                }
-                else
-                {
-                    _cal = null;
-                }
-                BtnClose.Enabled = true;
-                BtnLoadCalibration.Enabled = true;
-                if (_progressBar != null) _progressBar.CancelHasBeenClicked -= RespondToCancel;
-                UpdateControlsFromCalibration(_cal);
-                return true;
-            }
+            if (newTopData == null) return AbandonShortScan(progress, mb, oldcal);
 
             calCopy.TopFilteredScan = calCopy.ConvertFilteredDataToList(newTopData.GetData());
 
             inputData = _cal.ConvertRawDataToFilterVersion(calCopy.BottomScan);
             FilterSandbox newBottomData = SandboxHelper.RunExternal(ref sandboxConfig, ref inputData, true, (decimal)_cal.Thickness, MainForm.MultiplyFilterLength(), calCopy.ScannerConfiguration.ChannelsToRemove());
-            if (newBottomData == null)
-            {
-                progress.Hide();
-                progress.Dispose();
-                mb.Show("Short scan found. Calibration invalid. Reverting to previous settings", "Short Scan found", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                if (oldcal != null)
-                {
-                    _cal = BinarySerialize.DeepClone(oldcal);
-                    mainFrm.Fm3Scanner.SetConfig(_cal.ScannerConfiguration);
-                }
-                else
-                {
-                    _cal = null;
-                }
-                BtnClose.Enabled = true;
-                BtnLoadCalibration.Enabled = true;
-                if (_progressBar != null) _progressBar.CancelHasBeenClicked -= RespondToCancel;
-                UpdateControlsFromCalibration(_cal);
-                return true;
-            }
+            if (newBottomData == null) return AbandonShortScan(progress, mb, oldcal);
 
             calCopy.BottomFilteredScan = calCopy.ConvertFilteredDataToList(newBottomData.GetData());
 
