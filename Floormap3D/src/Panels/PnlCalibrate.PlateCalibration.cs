@@ -188,21 +188,6 @@ namespace Floormap3D.Panels
             } while (_waiting);
 
 
-            if (_cancelled)
-            {
-                RevertBackToOldCal(oldCal);
-                BtnClose.Enabled = true;
-                Enabled = true;
-                BtnLoadCalibration.Enabled = true;
-                _progressBar.CancelHasBeenClicked -= RespondToCancel;
-                _scanner.DataSetReceived -= SetReverseData;
-                _scanner.ScanLineReceived -= UpdateProgress;
-                _progressBar.Hide();
-                _progressBar.Dispose();
-                _progressBar = null;
-                return;
-            }
-
             _progressBar.CancelHasBeenClicked -= RespondToCancel;
 
             _scanner.DataSetReceived -= SetReverseData;
@@ -210,6 +195,15 @@ namespace Floormap3D.Panels
             _progressBar.Hide();
             _progressBar.Dispose();
             _progressBar = null;
+
+            if (_cancelled)
+            {
+                RevertBackToOldCal(oldCal);
+                BtnClose.Enabled = true;
+                Enabled = true;
+                BtnLoadCalibration.Enabled = true;
+                return;
+            }
 
 
             if (!_cancelled)
