@@ -519,14 +519,11 @@ namespace Floormap3D.Panels
             var mb = new FrmMessageBox();
             DialogResult res = mb.Show(Resources.PnlScan_BtnRemoveItem_Click_,
                 Resources.PnlScan_BtnRemoveItem_Click_Delete_Item, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
-            if (res == DialogResult.Yes)
-            {
-                int labelNumber = NlrListItem.Value;
-                RemoveProveUpItem(labelNumber);
-
-                ReshuffleProveUps();
-            }
             if (res != DialogResult.Yes) return;
+            int labelNumber = NlrListItem.Value;
+            RemoveProveUpItem(labelNumber);
+
+            ReshuffleProveUps();
             // After a removal the selection steps back one. From the first label it wraps to the
             // last one, or to 0 when none are left.
             NlrListItem.Value = NlrListItem.Value > 1 ? NlrListItem.Value - 1 : _mainFrm.activePlate.ProveUps.Count;
