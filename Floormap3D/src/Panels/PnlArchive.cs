@@ -530,13 +530,18 @@ namespace Floormap3D.Panels
                 return;
             }
             int ret = RoboCopy(fi.Directory.FullName, destLocation);
+            // The finish handler runs only after robocopy exits with a success code, so its
+            // message matches the result.
             if (ret == 0 || ret == 1)
             {
+                var fa = new FileNameEventArgs(string.Format("Finished!"), 0);
+                Invoke(new MethodInvoker(() => compressor_CompressionFinished(null, fa)));
                 var method = new MethodInvoker(() => EnableAllButtons(true));
                 Invoke(method);
             }
             else
             {
+                Invoke(new MethodInvoker(ResetProgress));
                 if (ret != -1)
                 {
                     MessageBox.Show(string.Format("Error Code {0} occured while copying.", ret));
@@ -587,7 +592,7 @@ namespace Floormap3D.Panels
         }
 
         /// <summary>
-        /// Shared end-of-run handler, called by SevenZip and also by RoboCopy once robocopy
+        /// Shared end-of-run handler, called by SevenZip and also by RunRoboCopy once robocopy
         /// exits with a success code. It closes the zip stream if one exists. On abort, it tries to delete the
         /// destination as a file and ignores any failure. It then hides progress and restores the
         /// Archive button to its starting handler and caption.
@@ -761,17 +766,6 @@ namespace Floormap3D.Panels
             roboProcess.WaitForExit();
             int exitCode = roboProcess.ExitCode;
             roboProcess.Dispose();
-            // The finish handler runs only after robocopy exits with a success code, so its
-            // message matches the result; the exit code is then returned to RunRoboCopy.
-            if (exitCode == 0 || exitCode == 1)
-            {
-                var fa = new FileNameEventArgs(string.Format("Finished!"), 0);
-                Invoke(new MethodInvoker(() => compressor_CompressionFinished(null, fa)));
-            }
-            else
-            {
-                Invoke(new MethodInvoker(ResetProgress));
-            }
             return exitCode;
         }
 
