@@ -729,7 +729,6 @@ namespace Floormap3D.Panels
                 plate.Position = new PointF(nLRAnnularNumber.Value, 0);
 
                
-                Graphics graph = null;
                 // A saved plate with this number replaces the edited one. The tank's plate track
                 // data is cleared and the file loaded. Tracks are generated only if no track of
                 // the loaded plate has segments, so recorded tracks are kept.
@@ -789,7 +788,7 @@ namespace Floormap3D.Panels
                     lbClearAnnular.Visible = false;
                     rBAnScanwidth250.Enabled = true;
                     rBAnScanwidth300.Enabled = true;
-                    graph = CreateGraphics();
+                    Graphics graph = CreateGraphics();
                     plate.DefaultTrackWidth = this._defaultTrackWidth;
                     plate.GenerateTracks(ref graph, mainFrm.activeTank.Overlap);
                     graph.Dispose();
@@ -883,7 +882,6 @@ namespace Floormap3D.Panels
                 plate.Calibration = config;
 
 
-                Graphics graph = null;
                 // A saved sketch plate follows the annular load path. Track data is cleared and
                 // the file loaded. Tracks are generated only when none has segments. Boxes are
                 // then refilled and inputs locked.
@@ -943,7 +941,7 @@ namespace Floormap3D.Panels
                     // For an unsaved sketch plate, tracks are generated with the current track
                     // width and the tank overlap, and the inputs are unlocked.
                     BtnCreateSketched.Text = Properties.Resources.PnlNewPlate_UpdateAnnularPlate_Create;
-                    graph = CreateGraphics();
+                    Graphics graph = CreateGraphics();
                     plate.DefaultTrackWidth = this._defaultTrackWidth;
                     plate.GenerateTracks(ref graph, mainFrm.activeTank.Overlap);
                     graph.Dispose();
