@@ -81,7 +81,7 @@ namespace MilaBex.SignalProcessing
             Bitmap image = DataToImage(ref indata, 1);
            
             string filenameBefore = DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss.000");
-            // The loop covers every batch, and batches 0 to 3 each have a branch below.
+            // The loop covers every batch; batches 0 to 3 land in the output below.
             for (int batch = 0; batch < batches; batch++)
             {
                 string filename = String.Format("{0}-b{1}-",filenameBefore,batch);
@@ -145,25 +145,10 @@ namespace MilaBex.SignalProcessing
 
                 // Each batch lands in its own 64-column band of the output, at column offset 64
                 // times the batch.
-                if (batch == 0)
+                if (batch <= 3)
                 {
                     mirrorFilter.ApplyInPlace(filledImage);
-                    ImageToData(filledImage, ref data, 0);
-                }
-                else if (batch == 1)
-                {
-                    mirrorFilter.ApplyInPlace(filledImage);
-                    ImageToData(filledImage,ref data,1);
-                }
-                else if (batch == 2)
-                {
-                    mirrorFilter.ApplyInPlace(filledImage);
-                    ImageToData(filledImage, ref data, 2);
-                }
-                else if (batch == 3)
-                {
-                    mirrorFilter.ApplyInPlace(filledImage);
-                    ImageToData(filledImage, ref data, 3);
+                    ImageToData(filledImage, ref data, batch);
                 }
 
                 grayImage.Dispose();
