@@ -46,41 +46,72 @@ namespace MilaBex.SignalProcessing
             // should be at least 64.
             int BatchSize = source.GetLength(1) / batches;
 
-            try
-            {
-                int BatchIterator;
-                int Iterator;
-                double sum;
+            int BatchIterator;
+            int Iterator;
+            double sum;
 
-                for (BatchIterator = 0; BatchIterator < batches; BatchIterator++)
+            for (BatchIterator = 0; BatchIterator < batches; BatchIterator++)
+            {
+                // _workOnBatches is a bitmask: bit n enables batch n. Example: 5 selects
+                // batches 0 and 2.
+                if (((_workOnBatches >> BatchIterator) & 0x01) != 0)
                 {
-                    // _workOnBatches is a bitmask: bit n enables batch n. Example: 5 selects
-                    // batches 0 and 2.
-                    if (((_workOnBatches >> BatchIterator) & 0x01) != 0)
+                    int BatchStart = BatchIterator * BatchSize;
+                    
+                    // The last row is never checked as a start row.
+                    for (int iterator = 0; iterator < source.GetLength(0) - 1; iterator++)
                     {
-                        int BatchStart = BatchIterator * BatchSize;
-                        
-                        // The last row is never checked as a start row.
-                        for (int iterator = 0; iterator < source.GetLength(0) - 1; iterator++)
+                        // Repair runs only for LeftRight; for UpDown the output is an
+                        // unchanged copy.
+                        if (_MaxDirection != Direction.UpDown)
                         {
-                            // Repair runs only for LeftRight; for UpDown the output is an
-                            // unchanged copy.
-                            if (_MaxDirection != Direction.UpDown)
+                            sum = 0;
+                            for (Iterator = 0; Iterator < 64; Iterator++)
                             {
-                                sum = 0;
-                                for (Iterator = 0; Iterator < 64; Iterator++)
+                                sum += source[iterator, Iterator + BatchStart];
+                            }
+                            // The first column of every checked row is overwritten with the
+                            // second one, whether or not the row is bad.
+                            newMatrix[iterator, BatchStart] = newMatrix[iterator, 1 + BatchStart];
+                            // If zero then look for next value on array to determine by teh next value should be fixed with
+                            // If last row then fix all.
+                            if (System.Math.IEEERemainder(sum, 64) == 0 || sum >= (255*64))
+                            {
+                                // Fix zeroes
+                                if (iterator == 0)
                                 {
-                                    sum += source[iterator, Iterator + BatchStart];
+                                    for (int i = 0; i < 64; i++)
+                                    {
+
+                                        newMatrix[iterator, i + BatchStart] = _FixingNumber;
+                                    }
                                 }
-                                // The first column of every checked row is overwritten with the
-                                // second one, whether or not the row is bad.
-                                newMatrix[iterator, BatchStart] = newMatrix[iterator, 1 + BatchStart];
-                                // If zero then look for next value on array to determine by teh next value should be fixed with
-                                // If last row then fix all.
-                                if (System.Math.IEEERemainder(sum, 64) == 0 || sum >= (255*64))
+                                else
                                 {
-                                    // Fix zeroes
-                                    if (iterator == 0)
+                                    int h;
+                                    // Scans downward from the original source, so a good row
+                                    // is found even if a row above it was already repaired.
+                                    for (h = 1; h < source.GetLength(0) - iterator; h++)
+                                    {
+                                        sum = 0;
+                                        for (Iterator = 0; Iterator < 64; Iterator++)
+                                        {
+                                            sum += source[iterator + h, Iterator + BatchStart];
+                                        }
+                                        //If it is not zero, then fill it with this value!
+                                        if (!(System.Math.IEEERemainder(sum, 64) == 0 || sum >= (255 * 64)))
+                                        {
+                                            for (int i = 0; i < 64; i++)
+                                            {
+
+                                                newMatrix[iterator, i + BatchStart] = newMatrix[iterator + h, i + BatchStart];
+                                            }
+                                            break;
+                                        }
+                                    }
+                                    // If no good row follows, the bad row gets the fixed
+                                    // number.
+                                    if (h >= source.GetLength(0) - iterator)
                                     {
                                         for (int i = 0; i < 64; i++)
                                         {
@@ -88,50 +119,12 @@ namespace MilaBex.SignalProcessing
                                             newMatrix[iterator, i + BatchStart] = _FixingNumber;
                                         }
                                     }
-                                    else
-                                    {
-                                        int h;
-                                        // Scans downward from the original source, so a good row
-                                        // is found even if a row above it was already repaired.
-                                        for (h = 1; h < source.GetLength(0) - iterator; h++)
-                                        {
-                                            sum = 0;
-                                            for (Iterator = 0; Iterator < 64; Iterator++)
-                                            {
-                                                sum += source[iterator + h, Iterator + BatchStart];
-                                            }
-                                            //If it is not zero, then fill it with this value!
-                                            if (!(System.Math.IEEERemainder(sum, 64) == 0 || sum >= (255 * 64)))
-                                            {
-                                                for (int i = 0; i < 64; i++)
-                                                {
-
-                                                    newMatrix[iterator, i + BatchStart] = newMatrix[iterator + h, i + BatchStart];
-                                                }
-                                                break;
-                                            }
-                                        }
-                                        // If no good row follows, the bad row gets the fixed
-                                        // number.
-                                        if (h >= source.GetLength(0) - iterator)
-                                        {
-                                            for (int i = 0; i < 64; i++)
-                                            {
-
-                                                newMatrix[iterator, i + BatchStart] = _FixingNumber;
-                                            }
-                                        }
-                                    }
                                 }
                             }
-
                         }
+
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                throw;
             }
             if (_consuming)
             {
