@@ -223,15 +223,6 @@ namespace ZENRITIX.CSV.Services.Importers
             }
         }
 
-        private int CountRows(StreamReader sr) {
-            int lineCount = 0;
-            while (!sr.EndOfStream) {
-                sr.ReadLine();
-                lineCount++;
-            }
-            return lineCount;
-        }
-
         private List<string> GetFilesFromFolder(string folderPath, bool includeSubfolders) {
             List<string> sourceFiles = new List<string>();
             if (Directory.Exists(folderPath)) {
@@ -278,12 +269,7 @@ namespace ZENRITIX.CSV.Services.Importers
                 try {
 
                     using (StreamReader sr = new StreamReader(sourceFiles[0])) {
-                        int totalLines = CountRows(sr);
-                        sr.BaseStream.Seek(0, SeekOrigin.Begin);
-                        sr.DiscardBufferedData();
-                        if (sr.Peek() == '\uFEFF') {
-                            sr.Read();
-                        }
+                        int totalLines = CSVImportService.CountRows(sr);
                         int rowCount = totalLines - HeaderRowsToSkip - FooterRowsToSkip;
                         if (rowCount < 1) {
                             throw new Exception("Invalid number of rows");

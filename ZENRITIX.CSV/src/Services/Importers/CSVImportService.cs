@@ -349,7 +349,7 @@ namespace ZENRITIX.CSV.Services.Importers
         }
 
                
-        private int CountRows(StreamReader sr)
+        internal static int CountRows(StreamReader sr)
         {
             sr.BaseStream.Seek(0, SeekOrigin.Begin);
 
