@@ -21,7 +21,6 @@ namespace ZENRITIX.Core.WPF
     public partial class MonthView : UserControl
     {
         CultureInfo cultureInfo;
-        System.Globalization.Calendar systemCalendar;
         DateTimeFormatInfo dateTimeFormatInfo;
         string[] monthNames;
         List<Appointment> monthAppointments;
@@ -43,7 +42,6 @@ namespace ZENRITIX.Core.WPF
 
             InitializeComponent();
 
-            systemCalendar = cultureInfo.Calendar;
             this.Loaded += new RoutedEventHandler(MonthView_Loaded);
 
             displayMonth = displayStartDate.Month;
