@@ -146,14 +146,15 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                         }
                         progress++;
                     }
-                
-                mipRenderer.Dispose();
             }
             catch (Exception e)
             {
                 logger.Trace("Error", e);
-                mipRenderer?.Dispose();
                 throw e;
+            }
+            finally
+            {
+                mipRenderer?.Dispose();
             }
         }
 
@@ -243,13 +244,11 @@ namespace ZENRITIX.MFLi3000.Services.Importers
                             if (entry.Name.ToLower().EndsWith(".fsdata"))
                             {
                                 // Load the scan definitions
-                                XDocument loadedDocument;
+                                XDocument scanInfoDoc;
                                 using (var entryStream = entry.Open())
-                                    loadedDocument = XDocument.Load(entryStream);
+                                    scanInfoDoc = XDocument.Load(entryStream);
 
-                                Dictionary<string, GradientData> gradientData = LoadGradientData(loadedDocument);
-
-                                XDocument scanInfoDoc = loadedDocument;
+                                Dictionary<string, GradientData> gradientData = LoadGradientData(scanInfoDoc);
 
 
                                 string filename = Path.GetFileNameWithoutExtension(entry.Name);
