@@ -176,13 +176,7 @@ namespace ZENRITIX.DocumentHelper
                 catch (IOException e)
                 {
                     Console.WriteLine(e.Message);
-                    lock (queueLock)
-                    {
-                        if (!writeQueue.Contains(p))
-                        {
-                            writeQueue.Enqueue(p);
-                        }
-                    }
+                    QueueWrite(p);
                 }
                 catch (Exception e)
                 {
@@ -200,12 +194,18 @@ namespace ZENRITIX.DocumentHelper
             Console.WriteLine("FSW: " + path + " -> " + e.ChangeType);
             if (e.ChangeType == WatcherChangeTypes.Changed || e.ChangeType == WatcherChangeTypes.Renamed)
             {
-                lock (queueLock)
+                QueueWrite(path);
+            }
+        }
+
+        /// <summary>Queues a document for writing back, once.</summary>
+        static void QueueWrite(string path)
+        {
+            lock (queueLock)
+            {
+                if (!writeQueue.Contains(path))
                 {
-                    if (!writeQueue.Contains(path))
-                    {
-                        writeQueue.Enqueue(path);
-                    }
+                    writeQueue.Enqueue(path);
                 }
             }
         }
