@@ -163,7 +163,7 @@ namespace ZENRITIX.Minoza.Services.Importers
         public ICommand AddPresetCommand { get; set; }
         public void DoAddPreset(object param)
         {
-            var preset = new OmniScanConfigurationPreset() { Name = "New Preset" };
+            var preset = new OmniScanConfigurationPreset();
             SetPresetFromModel(preset);
             preset.Name = "New Preset";
             AvailablePresets.Add(preset);
