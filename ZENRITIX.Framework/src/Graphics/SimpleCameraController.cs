@@ -76,7 +76,7 @@ namespace ZENRITIX.Framework.Graphics
 
                 cameraHorizontalRotation += (float)(-horizDiff * MOUSE_HORIZ_ROTATE_SPEED);
                 cameraVerticalRotation += (float)(-vertDiff * MOUSE_VERT_ROTATE_SPEED);
-                cameraVerticalRotation = (float)Math.Max(VERTICAL_ANGLE_MIN - Math.PI / 2, Math.Min(VERTICAL_ANGLE_MAX - Math.PI / 2, cameraVerticalRotation));
+                cameraVerticalRotation = (float)Milabex.Maths.MathUtil.Clamp(cameraVerticalRotation, VERTICAL_ANGLE_MIN - Math.PI / 2, VERTICAL_ANGLE_MAX - Math.PI / 2);
 
                 Vector3 direction = new Vector3(0, 0, 1);
                 // Pitch about X is applied first, then yaw about Y, to the +Z axis, which produces

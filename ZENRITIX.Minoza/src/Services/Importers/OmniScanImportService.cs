@@ -432,7 +432,7 @@ namespace ZENRITIX.Minoza.Services.Importers
                     byte[] buffer2 = new byte[buffer.Length];
                     for (int i = 0; i < buffer.Length; i++)
                     {
-                        buffer2[i] = (byte)Math.Max(0.0f, Math.Min(255.0f, buffer[i] * 2.55f));
+                        buffer2[i] = (byte)Milabex.Maths.MathUtil.Clamp(buffer[i] * 2.55f, 0, 255);
                     }
 
                     dataStream.Write(buffer2, 0, buffer2.Length);
