@@ -96,9 +96,12 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome
         {
             Selection s = new Selection();
             s.eventsEnabled = false;
+            // A clone keeps its events off, so it does not listen to its items' bounds (Add would).
             foreach (ISelectable selectable in selectedItems)
             {
-                s.Add(selectable);
+                selectable.IsSelected = true;
+                s.selectedItems.Add(selectable);
+                s.UpdateState();
             }
             s.CalculateBounds();
             return s;
