@@ -100,19 +100,6 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
       }
     }
 
-    private bool SelectionContainsScans()
-    {
-      foreach (ISelectable item in selection.SelectedItems)
-      {
-        if (item is ScanLayoutInfo)
-          return true;
-        else if (item is GroupShape && (item as GroupShape).Contains<ScanLayoutInfo>())
-          return true;
-      }
-
-      return false;
-    }
-
     /// <summary>
     /// Mouse move.
     /// </summary>
@@ -120,7 +107,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions
     public override void MouseMove(MouseEventArgs args)
     {
       // If the scans are locked, don't move a selection that contains scans.
-      if (LayoutManager.Settings.LockScans && SelectionContainsScans())
+      if (LayoutManager.Settings.LockScans && selection.Contains<ScanLayoutInfo>())
         return;
 
       Point screenPoint = args.GetPosition(args.Source as IInputElement);

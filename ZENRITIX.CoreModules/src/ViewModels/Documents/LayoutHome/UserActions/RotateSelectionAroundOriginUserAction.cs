@@ -61,17 +61,6 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 			CreateCursor();
 		}
 
-		bool SelectionContainsScans() {
-			foreach (ISelectable item in selection.SelectedItems) {
-				if (item is ScanLayoutInfo) {
-					return true;
-				} else if (item is GroupShape && (item as GroupShape).Contains<ScanLayoutInfo>()) {
-					return true;
-				}
-			}
-			return false;
-		}
-
 		/// <summary>
 		/// Creates the rotation selection cursor
 		/// </summary>
@@ -126,7 +115,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 			}
 
 			//Block rotating selection if scans are locked
-			if (LayoutManager.Settings.LockScans && SelectionContainsScans()) {
+			if (LayoutManager.Settings.LockScans && selection.Contains<ScanLayoutInfo>()) {
 				return;
 			}
 			
