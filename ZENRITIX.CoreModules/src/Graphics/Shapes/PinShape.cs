@@ -45,20 +45,8 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         {
             RenderLayer = RenderLayer.TopLayer;
 
-            switch ((MarkerType)shapeEntity.Type)
-            {
-                case MarkerType.AScanPin:
-                    base.ObjectType = ObjectType.AScanPin;
-                    CreateAScanPinGeometry();
-                    Paths = ascanPinGeometryPaths;
-                    break;
-                default:
-                    base.ObjectType = ObjectType.NotePin;
-                    CreateNotePinGeometry();
-                    Paths = notePinGeometryPaths;
-                    break;
-            }
             Marker = shapeEntity;
+            Build();
             Entity = shapeEntity;
 
             FixedStroke = true;
