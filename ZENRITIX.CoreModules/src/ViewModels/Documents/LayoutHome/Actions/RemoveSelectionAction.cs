@@ -236,20 +236,19 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
                             if (child is IShape)
                                 AddShape(layoutController, shapeController, plateController, groupController, documentController, noteController, child as IShape);
                             else
-                                AddScan(layoutController, shapeController, plateController, groupController, child as ScanLayoutInfo);
+                                AddScan(layoutController, shapeController, plateController, groupController, documentController, noteController, child as ScanLayoutInfo);
                         }
                         groupController.AddGroup(shape.Entity as Group);
                         break;
                     default:
                         break;
                 }
-            }
 
-            if (shape.Entity != null && shape is IHasAttachments)
-                RestoreAttachments(documentController, oldId, shape.Entity.Id);
+                if (shape is IHasAttachments)
+                    RestoreAttachments(documentController, oldId, shape.Entity.Id);
 
-            if (shape.Entity != null)
                 RestoreNotes(noteController, oldId, shape.Entity.Id);
+            }
         }
 
         private void RestoreAttachments(DocumentController documentController, int oldId, int newId)
@@ -279,18 +278,14 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
             }
         }
 
-        public void AddScan(LayoutController layoutController, ShapeController shapeController, PlateController plateController, GroupController groupController, ScanLayoutInfo scanLayoutInfo)
+        public void AddScan(LayoutController layoutController, ShapeController shapeController, PlateController plateController, GroupController groupController, DocumentController documentController, NoteController noteController, ScanLayoutInfo scanLayoutInfo)
         {
             scanLayoutInfo.Id = 0;
             layoutController.AddScanLayoutInfo(scanLayoutInfo);
             LayoutManager.Renderer.ScanManager.AddScanLayoutInfo(scanLayoutInfo);
 
             if (scanLayoutInfo.LinkedShape != null)
-            {
-                using (DocumentController documentController = new DocumentController())
-                using (NoteController noteController = new NoteController())
-                    AddShape(layoutController, shapeController, plateController, groupController, documentController, noteController, scanLayoutInfo.LinkedShape);
-            }
+                AddShape(layoutController, shapeController, plateController, groupController, documentController, noteController, scanLayoutInfo.LinkedShape);
         }
 
         protected async override void UnExecuteCore()
@@ -315,7 +310,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
                                                 if (item is IShape)
                                                     AddShape(layoutController, shapeController, plateController, groupController, documentController, noteController, item as IShape);
                                                 else
-                                                    AddScan(layoutController, shapeController, plateController, groupController, item as ScanLayoutInfo);
+                                                    AddScan(layoutController, shapeController, plateController, groupController, documentController, noteController, item as ScanLayoutInfo);
                                             }
                                         }
                                     }
