@@ -185,9 +185,9 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
                 {
                     //Check to see if we already have this one in the database,
                     //if we do, we delete it and recreate all the associated gates.
+                    ViewLayer oldViewLayer = existingViewLayers.FirstOrDefault(l => l.ScanGroupId == item.ScanGroupId && l.GateName == item.Source);
                     if (item.IsSelected)
                     {
-                        ViewLayer oldViewLayer = existingViewLayers.FirstOrDefault(l => l.ScanGroupId == item.ScanGroupId && l.GateName == item.Source);
                         ViewLayer newViewLayer = new ViewLayer()
                         {
                             GateName = item.Source,
@@ -203,13 +203,9 @@ namespace ZENRITIX.CoreModules.ViewModels.Dialogs
                             controller.RemoveViewLayer(oldViewLayer);
                         }
                     }
-                    else
+                    else if (oldViewLayer != null)
                     {
-                        ViewLayer deselectedViewLayer = existingViewLayers.FirstOrDefault(l => l.ScanGroupId == item.ScanGroupId && l.GateName == item.Source);
-                        if (deselectedViewLayer != null)
-                        {
-                            controller.RemoveViewLayer(deselectedViewLayer);
-                        }
+                        controller.RemoveViewLayer(oldViewLayer);
                     }
                 }
 
