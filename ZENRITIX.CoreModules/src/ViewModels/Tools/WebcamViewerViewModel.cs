@@ -34,12 +34,9 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
 
         private void WebcamManagerService_NewFrame(object sender, NewFrameEventArgs e)
         {
-            var bitmap = (Bitmap)e.Frame.Clone();
-
             var ms = new MemoryStream();
 
-            bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
-            bitmap.Dispose();
+            e.Frame.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
             ms.Seek(0, SeekOrigin.Begin);
 
             BitmapImage bi = new BitmapImage();
