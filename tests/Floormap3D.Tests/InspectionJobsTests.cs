@@ -75,6 +75,17 @@ namespace Floormap3D.Tests
                 form.Hide();
         }
 
+        /// <summary>Lets the UI run until the archive panel's copy thread has ended (at most a minute).</summary>
+        private static void WaitForBackup(PnlArchive p)
+        {
+            DateTime end = DateTime.Now.AddMinutes(1);
+            while (((Thread)Get(p, "backupThread")).IsAlive && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
         internal static void Click(object o, string handler)
         {
             Call(o, handler, null, EventArgs.Empty);
@@ -309,12 +320,7 @@ namespace Floormap3D.Tests
                 ((TextBox)Get(p, "TxtBxDestLocation")).Text = copy;
                 messages.Clear();
                 Click(p, "BtnArchive_Click");
-                DateTime end = DateTime.Now.AddMinutes(1);
-                while (((Thread)Get(p, "backupThread")).IsAlive && DateTime.Now < end)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(20);
-                }
+                WaitForBackup(p);
                 Assert.True(File.Exists(Path.Combine(copy, Path.GetFileName(form.activeTank.FileLocation))), string.Join("|", messages));
                 // Only the finish handler says "archived to", once robocopy has exited with 0 or 1.
                 Assert.Equal(1, messages.Count(m => m == "Successfully archived to " + copy));
@@ -337,12 +343,7 @@ namespace Floormap3D.Tests
                 ((TextBox)Get(p, "TxtBxDestLocation")).Text = Path.Combine(usb, form.activeTank.GetName());
                 Click(p, "BtnArchive_Click");
                 Assert.True(((Button)Get(p, "BtnArchive")).Enabled);
-                DateTime end = DateTime.Now.AddMinutes(1);
-                while (((Thread)Get(p, "backupThread")).IsAlive && DateTime.Now < end)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(20);
-                }
+                WaitForBackup(p);
             });
         }
 
@@ -361,12 +362,7 @@ namespace Floormap3D.Tests
                 ((TextBox)Get(p, "TxtBxDestLocation")).Text = Path.Combine(data, "removed", form.activeTank.GetName() + ".zip");
                 messages.Clear();
                 Click(p, "BtnArchive_Click");
-                DateTime end = DateTime.Now.AddMinutes(1);
-                while (((Thread)Get(p, "backupThread")).IsAlive && DateTime.Now < end)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(20);
-                }
+                WaitForBackup(p);
                 Application.DoEvents();
                 Assert.Contains(messages, m => m.Contains("DirectoryNotFoundException"));
                 Assert.True(((Button)Get(p, "BtnArchive")).Enabled && ((Button)Get(p, "BtnClose")).Enabled);

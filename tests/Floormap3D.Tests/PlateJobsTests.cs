@@ -157,12 +157,7 @@ namespace Floormap3D.Tests
                 form.activePlate = new RectangularPlate(7, 2, 1400, 1000, Plate.PlateOrientation.Horizontal, Plate.PlateReference.TopLeft) { AssociatedCalibrationIndex = 1 };
                 TankFileHelper.SavePlate(MainForm.DataLocation, form.activeTank, form.activePlate);
                 string name = form.activePlate.Name;
-                form.activePlate = null;
-                form.ShowControl(form.pnlListPlates);
-                var grid = (DataGridView)InspectionJobsTests.Get(form.pnlListPlates, "dGVPlates");
-                grid.Rows.Cast<DataGridViewRow>().Single(r => r.Cells[0].Value.ToString() == name).Selected = true;
-                InspectionJobsTests.Click(form.pnlListPlates, "BtnLoadPlate_Click");
-                Assert.Equal(name, form.activePlate.Name);
+                Assert.Equal(name, ProveUpJobsTests.LoadPlate(form, name).Name);
                 Assert.Equal(0, form.activeTank.CurrentlySelectedCalibration);
                 Assert.Same(form.activePlate, form.pnlScan.plateDisplay1.GetPlate());
             });

@@ -64,7 +64,7 @@ namespace Floormap3D.Tests
         }
 
         /// <summary>Loads the plate again through the plate list's Load button.</summary>
-        private static Plate LoadPlate(MainForm form, string name)
+        internal static Plate LoadPlate(MainForm form, string name)
         {
             form.activePlate = null;
             form.ShowControl(form.pnlListPlates);
