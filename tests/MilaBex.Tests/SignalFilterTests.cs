@@ -71,5 +71,37 @@ namespace MilaBex.Tests
 
             Assert.Equal(original, data["raw"]);
         }
+
+        [Fact]
+        public void CurveFitShapesEveryStripeOfAThinPlate()
+        {
+            var data = new double[2, 256];
+            for (var row = 0; row < 2; row++)
+                for (var col = 0; col < 256; col++)
+                    data[row, col] = 1;
+            var filter = new CurveFitFilter("raw", "out", CurveFitFilter.CurveType.Flat);
+            filter.SetThickness(6m);
+
+            var result = Run(filter, data, 4, "out");
+
+            // Below 8 mm the curve is exponential with a = 0.7: 1.7 at a stripe's edges.
+            Assert.Equal(1.7, result[0, 0], 6);
+            Assert.Equal(1.7, result[1, 192], 6);
+        }
+
+        [Fact]
+        public void CombineTwoBatchesAveragesNegativeReadings()
+        {
+            var data = new double[1, 128];
+            for (var col = 0; col < 64; col++)
+            {
+                data[0, col] = -2;
+                data[0, col + 64] = 4;
+            }
+
+            var result = Run(new CombineTwoBatches("raw", "out", 0, 1, false, CombineTwoBatches.CombineType.Average), data, 2, "out");
+
+            Assert.Equal(1.0, result[0, 64]);
+        }
     }
 }
