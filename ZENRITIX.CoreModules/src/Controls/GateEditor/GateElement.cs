@@ -174,7 +174,7 @@ namespace ZENRITIX.CoreModules.Controls.GateEditor
                 case AScanGateType.Flank:                    
                 case AScanGateType.FlankTOF:
                 case AScanGateType.AmplitudeFlankTOF:
-                    return OutputConnectors[PEAK_OUTPUT_INDEX];
+                    return OutputConnectors[FLANK_OUTPUT_INDEX];
                 case AScanGateType.Fixed:
                     return OutputConnectors[FIXED_OUTPUT_INDEX];
                 case AScanGateType.Interface:    
