@@ -122,10 +122,10 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes.Items
                             point = corners[1];
                             break;
                         case PlateReference.AftUpperFlange:
-                            point = corners[2];
+                            point = corners[3];
                             break;
                         case PlateReference.AftLowerFlange:
-                            point = corners[3];
+                            point = corners[2];
                             break;
                     }
 
