@@ -68,7 +68,7 @@ namespace ZENRITIX.CoreModules.Reporting.Model
                 Vector2 start = new Vector2((float)BScan.StartX, (float)BScan.StartY);
                 float length = (new Vector2((float)BScan.EndX, (float)BScan.EndY) - start).Length();
                 double w = Layout.MeasurementUnit.ToSmallUnitFromMM(length, 0);
-                var rulerBounds = new System.Windows.Rect(0, 0, w, bscanInfo.Time * 1000);
+                var rulerBounds = new System.Windows.Rect(0, 0, w * 1000, bscanInfo.Time * 1000);
 
                 var measureVbU = new MeasurementUnit() { SmallUnitMultiplier = 1, SmallUnitName = "ms" };
 
