@@ -36,6 +36,7 @@ namespace ZENRITIX.CoreModules.Scripting.Facades
                     this.PinShape.Position = new SharpDX.Vector2((float)value.X, (float)value.Y);
                     this.PinShape.Marker.X = value.X;
                     this.PinShape.Marker.Y = value.Y;
+                    controller.UpdateMarker(this.PinShape.Marker);
                     this.LayoutManager.Renderer.DisplayZoom += 0.000000010f;
                     this.LayoutManager.ForceDraw();
                 }
