@@ -64,6 +64,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes.Items
                 ScanLayoutInfo.RenderStartX = (int)(-ScanLayoutInfo.ScaleX / 2.0);
                 ScanLayoutInfo.RenderEndX = (int)(ScanLayoutInfo.ScaleX / 2.0);
             }
+            renderEndX = new Point(ScanLayoutInfo.RenderEndX, 0);
             RenderStartX = new Point(ScanLayoutInfo.RenderStartX, 0);
             RenderEndX = new Point(ScanLayoutInfo.RenderEndX, 0);
 
@@ -72,6 +73,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes.Items
                 ScanLayoutInfo.RenderStartY = (int)(-ScanLayoutInfo.ScaleY / 2.0);
                 ScanLayoutInfo.RenderEndY = (int)(ScanLayoutInfo.ScaleY / 2.0);
             }
+            renderEndY = new Point(0, ScanLayoutInfo.RenderEndY);
             RenderStartY = new Point(0, ScanLayoutInfo.RenderStartY);
             RenderEndY = new Point(0, ScanLayoutInfo.RenderEndY);
         }
