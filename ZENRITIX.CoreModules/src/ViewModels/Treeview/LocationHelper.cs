@@ -198,8 +198,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Treeview
                         Longitude = 6.328f,
                         DefaultZoom = 2
                     };
-                    AddChildToTree(parent, new LocationViewModel(location, parent, true));
                     locationController.AddLocation(location);
+                    AddChildToTree(parent, new LocationViewModel(location, parent, true));
                 }
             }
         }
