@@ -64,6 +64,19 @@ namespace ZENRITIX.Importers.Tests
 		}
 
 		[Fact]
+		public void ScorpionReaderReadsPointXOfARowWiderThanOne()
+		{
+			// 2 A-scans a row: row 1 holds 7 8 9 (x 0) and 10 11 12 (x 1).
+			var path = WriteHeader(new[] { 2, 3 });
+			File.WriteAllBytes(path + "_DATA", new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 });
+
+			var reader = new RScanScorpionAscanReader();
+			Assert.Equal(new byte[] { 4, 5, 6 }, reader.GetAscanBuffer(path, new Point(1, 0), 2, 0).GetBuffer());
+			Assert.Equal(new byte[] { 10, 11, 12 }, reader.GetAscanBuffer(path, new Point(1, 1), 2, 0).GetBuffer());
+			reader.Close();
+		}
+
+		[Fact]
 		public void ScorpionReaderReadsTheSamePointOfAnotherScanAndSkipsTheOffsetSamples()
 		{
 			var path = WriteHeader(new[] { 1, 3 });

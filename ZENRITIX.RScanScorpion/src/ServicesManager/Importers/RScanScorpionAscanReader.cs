@@ -80,7 +80,7 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
 
         private long GetDataIndex(Point point)
         {
-            return (long)(point.Y * header.DataDimensionSizes[1]);
+            return (long)((point.Y * header.DataDimensionSizes[0] + point.X) * header.DataDimensionSizes[1]);
         }
         
         public void OpenAScanFile(string sourcePath)
