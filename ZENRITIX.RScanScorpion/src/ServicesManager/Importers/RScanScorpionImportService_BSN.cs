@@ -121,12 +121,12 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers
                     buffer.PeakDetect(5, false, out peaks, out valleys);
                     calc.CalculateGates(ascanImporter.AScanDataHeader.Gates, buffer, peaks, valleys, SAMPLE_RATE);
 
-                    double value1 = ascanImporter.AScanDataHeader.Gates[0].CalculatedValue * 1000 ?? 0;
+                    double value1 = xpsHeader.Gate1Active ? ascanImporter.AScanDataHeader.Gates[0].CalculatedValue * 1000 ?? 0 : 0;
                     double? value2 = null;
 
-                    if (ascanImporter.AScanDataHeader.Gates.Count > 1)
+                    if (xpsHeader.Gate2Active)
                     {
-                        value2 = ascanImporter.AScanDataHeader.Gates[1].CalculatedValue * 1000 ?? 0;
+                        value2 = ascanImporter.AScanDataHeader.Gates[xpsHeader.Gate1Active ? 1 : 0].CalculatedValue * 1000 ?? 0;
                     }
 
                     resultdata1[i] = (float)value1;
