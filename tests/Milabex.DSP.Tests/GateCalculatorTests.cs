@@ -74,14 +74,16 @@ namespace Milabex.DSP.Tests
         [Fact]
         public void Scorpion_gates_of_option_1_are_evaluated_as_amplitude_and_threshold_gates()
         {
-            // .bsn: Amplitude gates, the first measured from no gate (-1)
+            // .bsn: Amplitude gates, the first and the interface gate after them measured from no gate (-1)
             var bsn = new List<AScanGateInfo>
             {
                 Gate("Gate 1", AScanGateType.Amplitude, 50, 150, 100),
-                Gate("Gate 2", AScanGateType.Amplitude, 250, 350, 100, measureFrom: 0)
+                Gate("Gate 2", AScanGateType.Amplitude, 250, 350, 100, measureFrom: 0),
+                Gate("Interface", AScanGateType.Amplitude, 250, 350, 100)
             };
             Calculate(bsn);
             Assert.Equal(230 / 255.0 * 100, bsn[0].CalculatedValue.Value, 9);
+            Assert.Equal(180 / 255.0 * 100, bsn[2].CalculatedValue.Value, 9);
 
             // V1 .xps: Coincidence gates trigger where the echo first rises over the gate level
             var v1 = new List<AScanGateInfo>

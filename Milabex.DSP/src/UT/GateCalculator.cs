@@ -880,7 +880,7 @@ namespace Milabex.DSP.UT
             gateToCalculate.GateStatus = AScanGateStatus.Invalid;
 
 
-            if (indexOfGateToCalculate != 0)
+            if (indexOfGateToCalculate != 0 && gateToCalculate.IndexOfGateToMeasureFrom >= 0)
             {
                 var gateToMeasureFrom = gates[gateToCalculate.IndexOfGateToMeasureFrom];
                 // move the start X of this gate based on it's position relative to the previous gate
