@@ -101,8 +101,8 @@ namespace ZENRITIX.RScanScorpion.ServicesManager.Importers {
 						SignalBuffer1D<byte> buffer = xpsAscanReader.GetAscanBuffer(scanPath, location, dataWidth, 0);
 						buffer.PeakDetect(5, false, out peaks, out valleys);
 						calc.CalculateGates(xpsAscanReader.AScanDataHeader.Gates, buffer, peaks, valleys, SAMPLE_RATE);
-						var gate1 = xpsAscanReader.AScanDataHeader.Gates[0].CalculatedValue * 1000;
-						var gate2 = xpsAscanReader.AScanDataHeader.Gates[1].CalculatedValue * 1000;
+						var gate1 = header.Gate1Active ? xpsAscanReader.AScanDataHeader.Gates[0].CalculatedValue * 1000 : null;
+						var gate2 = header.Gate2Active ? xpsAscanReader.AScanDataHeader.Gates[header.Gate1Active ? 1 : 0].CalculatedValue * 1000 : null;
 						gateData1[y] = gate1.HasValue ? (float)gate1.Value : 0;
 						gateData2[y] = gate2.HasValue ? (float)gate2.Value : 0;
 					}
