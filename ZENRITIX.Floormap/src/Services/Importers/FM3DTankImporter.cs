@@ -217,7 +217,7 @@ namespace ZENRITIX.Floormap.Services.Importers
 
         private T LoadPlate<T>(string plateFilePath)
         {
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter { Binder = new TankFileBinder() };
 
             using (FileStream openStream = File.OpenRead(plateFilePath))
             {
