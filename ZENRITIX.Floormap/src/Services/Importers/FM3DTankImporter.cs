@@ -143,7 +143,7 @@ namespace ZENRITIX.Floormap.Services.Importers
             List<Track> tracks = new List<Track>();
             List<string> filePaths = ListAllTrackFiles(plateFilePath);
 
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter { Binder = new TankFileBinder() };
 
             foreach (var filePath in filePaths)
             {

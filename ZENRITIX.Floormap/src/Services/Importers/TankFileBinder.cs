@@ -22,6 +22,8 @@ namespace ZENRITIX.Floormap.Services.Importers
             typeof(AnnularPlate), typeof(RectangularPlate), typeof(ConfigDetails), typeof(Plate.ScanMode),
             typeof(Plate.PlateOrientation), typeof(Plate.PlateReference), typeof(DCFilter.FilterType),
             typeof(PointF), typeof(SizeF),
+            // their track files
+            typeof(Track), typeof(TrackDataSet), typeof(FilterSandbox),
         };
 
         public override Type BindToType(string assemblyName, string typeName)
