@@ -66,7 +66,7 @@ namespace ZENRITIX.Floormap.Services.Importers
             // Get the uploads folder path from which we initially load files.
             dataFolderPath = ServiceManager.GetService<IFileManagerService>().GetScansPath(targetLayout.InspectionId);
 
-            binaryFormatter = new BinaryFormatter();
+            binaryFormatter = new BinaryFormatter { Binder = new TankFileBinder() };
 
             this.targetLayout = targetLayout;
             Tank tank = new Tank();

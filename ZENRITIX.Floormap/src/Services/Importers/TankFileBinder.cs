@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using FloormapVS;
 using MilaBex.FileFormats.FMTank;
 using MilaBex.SignalProcessing;
 
@@ -24,6 +25,16 @@ namespace ZENRITIX.Floormap.Services.Importers
             typeof(PointF), typeof(SizeF),
             // their track files
             typeof(Track), typeof(TrackDataSet), typeof(FilterSandbox),
+            // SIMS tank, plate, annular and setup files
+            typeof(DataStruct.TankSave), typeof(DataStruct.Annular), typeof(DataStruct.Defect), typeof(DataStruct.AnnularPoly),
+            typeof(DataStruct.Polygon), typeof(SurfaceSetting.SurfaceDataSetting), typeof(DataStruct.MPI), typeof(DataStruct.DefectStats),
+            typeof(DataStruct.Comment), typeof(DataStruct.ShapeList), typeof(Shape), typeof(DataStruct.stats), typeof(DataStruct.Info),
+            typeof(DataStruct.Plate), typeof(DataStruct.Track), typeof(DataStruct.Nots), typeof(DataStruct.Trans),
+            typeof(DataStruct.TransDefect), typeof(DataStruct.TransNots), typeof(DataStruct.VacBox), typeof(DataStruct.Patch),
+            typeof(FloormapVS.Patch.PatchShape), typeof(DataStruct.RectangleInformation), typeof(DataStruct.Validation),
+            typeof(DataStruct.Outer_Annulars_track_data), typeof(DataStruct.Annular_tracks), typeof(Common.ImportResoluton),
+            typeof(Common.MachineType), typeof(Point), typeof(RectangleF), typeof(Color), typeof(Font), typeof(FontStyle),
+            typeof(GraphicsUnit), typeof(Bitmap),
         };
 
         public override Type BindToType(string assemblyName, string typeName)
