@@ -48,8 +48,8 @@ namespace MilaBex.AForgeHelper
                 ColorFactor = this.ColorFactor,
                 ColorPower = this.ColorPower,
                 EnableParallelProcessing = this.EnableParallelProcessing,
-                KernelSize = this.KernelSize,
                 LimitKernelSize = this.LimitKernelSize,
+                KernelSize = this.KernelSize,
                 SpatialFactor = this.SpatialFactor,
                 SpatialPower = this.SpatialPower
             };
