@@ -103,5 +103,21 @@ namespace MilaBex.Tests
 
             Assert.Equal(1.0, result[0, 64]);
         }
+
+        [Fact]
+        public void TopBottomWeightKeepsOnlyCellsReachingTheBatchPeak()
+        {
+            var data = new double[1, 256];
+            data[0, 0] = 30;
+            data[0, 1] = 70;
+            var peaks = new List<int[]> { new[] { 50 }, new[] { 50 }, new[] { 50 }, new[] { 50 } };
+            var filter = new TopBottomWeightFilter("raw");
+            filter.SetCalibrationPeaks(new ConfigDetails(0, "cal", peaks), null);
+
+            var result = Run(filter, data, 4, "TOP");
+
+            Assert.Equal(0, result[0, 0]);
+            Assert.Equal(70, result[0, 1]);
+        }
     }
 }

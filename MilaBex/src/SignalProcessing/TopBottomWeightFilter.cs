@@ -1,7 +1,7 @@
 /*
- * Takes calibration peaks through SetCalibrationPeaks and publishes a named input grid under the
- * keys TOP, TOPBOTTOM and BOTTOM. ApplyFilter also builds a grid of 256 columns in batches of 64.
- * In it, a cell of the input is kept only where it reaches the first peak value of its batch.
+ * Takes calibration peaks through SetCalibrationPeaks and publishes, under the keys TOP, TOPBOTTOM
+ * and BOTTOM, a grid of 256 columns in batches of 64 built from a named input grid. In it, a cell
+ * of the input is kept only where it reaches the first peak value of its batch.
  */
 using System.Collections.Generic;
 using MilaBex.FileFormats.FMTank;
@@ -39,11 +39,11 @@ namespace MilaBex.SignalProcessing
                     }
                 }
             }
-            // All three keys refer to the same input array, and Add throws if any of them already
+            // All three keys refer to the same filtered array, and Add throws if any of them already
             // exists.
-            previousData.Add("TOP", previousData[_inputName]);
-            previousData.Add("TOPBOTTOM", previousData[_inputName]);
-            previousData.Add("BOTTOM", previousData[_inputName]);
+            previousData.Add("TOP", dataArray);
+            previousData.Add("TOPBOTTOM", dataArray);
+            previousData.Add("BOTTOM", dataArray);
         }
 
         public void GenerateStructure()
