@@ -90,6 +90,17 @@ namespace MilaBex.Tests
         }
 
         [Fact]
+        public void ProveUpXmlSaveThatFailsKeepsItsShape()
+        {
+            using (var folder = new TempFolder())
+            {
+                var proveUp = MakePlate().ProveUps[0];
+                Assert.False(ProveUp.XmlSerializer(Path.Combine(folder.Path, "missing", "ProveUp_1" + TankFileHelper.FileExtProveUp), proveUp));
+                Assert.Equal(new RectangleF(10, 20, 30, 40), proveUp.Location.GetBounds());
+            }
+        }
+
+        [Fact]
         public void MissingPlateFileLoadsAsNothingAndCorruptTankAsNull()
         {
             using (var folder = new TempFolder())

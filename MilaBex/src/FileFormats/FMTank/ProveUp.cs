@@ -85,16 +85,18 @@ namespace MilaBex.FileFormats.FMTank
         /// </summary>
         public static bool XmlSerializer(string location, ProveUp current)
         {
+            GraphicsPath path = current.Location;
             try
             {
                 current.GPDLocation = new GraphicsPathData(current.Location);
                 current.Location = null;
                 MilaBex.FileFormats.FMTank.XmlSerialize.SaveToXml(current, location);
-                // Only reached on success, so after a failure Location can be left null.
+                // Only reached on success; after a failure the catch puts the shape back.
                 current.Location = GraphicsPathData.GetGraphicsPath(current.GPDLocation);
                 return true;
             }catch
             {
+                current.Location = path;
                 return false;
             }
         }
