@@ -115,9 +115,9 @@ namespace MilaBex.Devices.OneWire
             }
             set
             {
-                // Parsed as decimal, while the getter returns 16 hex digits. A string taken from
-                // the getter does not always parse back to the same value.
-                _ID = UInt64.Parse(value);
+                // Parsed as hex, as the getter returns 16 hex digits, so a string taken from the
+                // getter parses back to the same value.
+                _ID = UInt64.Parse(value, System.Globalization.NumberStyles.HexNumber);
             }
         }
 
