@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using MilaBex.FileFormats.FMTank;
 using MilaBex.SignalProcessing;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace MilaBex.Tests
@@ -118,6 +120,18 @@ namespace MilaBex.Tests
 
             Assert.Equal(0, result[0, 0]);
             Assert.Equal(70, result[0, 1]);
+        }
+
+        [Fact]
+        public void GpuMultiplyInBatchModeStoresItsOutput()
+        {
+            var type = typeof(IGpuFilter).Assembly.GetType("MilaBex.SignalProcessing.MultiplyFilter");
+            var filter = (IGpuFilter)Activator.CreateInstance(type, "raw", "out", 1, 2.0);
+            var data = new Dictionary<string, Texture2D> { { "raw", new Texture2D(FilterSandbox.GraphicsDevice, 64, 2, false, SurfaceFormat.Vector4) } };
+
+            filter.ApplyFilter(ref data);
+
+            Assert.True(data.ContainsKey("out"));
         }
     }
 }
