@@ -72,6 +72,21 @@ namespace Milabex.DSP.Tests
         }
 
         [Fact]
+        public void Math_operation_offset_is_added_to_the_gate_value()
+        {
+            var gates = new List<AScanGateInfo>
+            {
+                Gate("Interface", AScanGateType.Peak, 50, 150, 100),
+                Gate("Back wall", AScanGateType.Peak, 250, 350, 100, measureFrom: 0)
+            };
+            gates[1].MathOperationOffset = 0.5;
+
+            Calculate(gates);
+
+            Assert.Equal(Velocity * 4 / 2 + 0.5, gates[1].CalculatedValue.Value, 9);
+        }
+
+        [Fact]
         public void Scorpion_gates_of_option_1_are_evaluated_as_amplitude_and_threshold_gates()
         {
             // .bsn: Amplitude gates, the first and the interface gate after them measured from no gate (-1)

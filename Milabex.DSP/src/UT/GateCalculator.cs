@@ -1055,9 +1055,6 @@ namespace Milabex.DSP.UT
                     }
                     break;
             }
-
-            // use the math operation offset here so it can be used in formulas, but also shown in UI
-            gateToCalculate.CalculatedValue = gateToCalculate.CalculatedValue - gateToCalculate.MathOperationOffset;
         }
 
         private bool FlankIntersectsGate(AScanGateInfo gate, DataPoint1D<byte> flankMin, DataPoint1D<byte> flankMax)
