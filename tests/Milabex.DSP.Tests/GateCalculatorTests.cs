@@ -141,6 +141,20 @@ namespace Milabex.DSP.Tests
         }
 
         [Fact]
+        public void OmniPeak_gate_saturated_through_its_end_triggers_in_the_middle_of_the_saturation()
+        {
+            var data = new byte[512];
+            for (int i = 100; i <= 200; i++) data[i] = 255;
+            var buffer = new SignalBuffer1D<byte>(data);
+            var gates = new List<AScanGateInfo> { Gate("Omni", AScanGateType.OmniPeak, 50, 150, 100) };
+
+            new GateCalculator().CalculateGates(gates, buffer, new List<DataPoint1D<byte>>(), new List<DataPoint1D<byte>>(), SampleRateMHz);
+
+            Assert.Equal(AScanGateStatus.Valid, gates[0].GateStatus);
+            Assert.Equal(125, gates[0].TriggerPoint.Value.X);
+        }
+
+        [Fact]
         public void Kernel_simulator_agrees_with_the_gate_calculator()
         {
             var gates = new List<AScanGateInfo>

@@ -490,7 +490,7 @@ namespace Milabex.DSP.UT
                 {
                     for (int i = maxPeak.X; i <= gateToCalculate.CalculatedGateEndX; i++)
                     {
-                        if (gateSource[i] < 255)
+                        if (gateSource[i] < 255 || i + 1 > gateToCalculate.CalculatedGateEndX)
                         {
                             gateToCalculate.TriggerPoint = new System.Windows.Point((maxPeak.X + i) / 2, maxPeak.Value);
                             break;
