@@ -252,17 +252,23 @@ namespace Milabex.Devices
 
         public void CancelCommand(Guid commandId)
         {
-            if (commandCancellationTokens.ContainsKey(commandId))
+            lock (commandCancellationTokens)
             {
-                commandCancellationTokens[commandId].Cancel();
+                if (commandCancellationTokens.ContainsKey(commandId))
+                {
+                    commandCancellationTokens[commandId].Cancel();
+                }
             }
         }
 
         public void CancelAllCommands()
         {
-            foreach (var cancellationTokenKey in commandCancellationTokens.Keys)
+            lock (commandCancellationTokens)
             {
-                CancelCommand(cancellationTokenKey);
+                foreach (var cancellationTokenKey in commandCancellationTokens.Keys)
+                {
+                    CancelCommand(cancellationTokenKey);
+                }
             }
         }
 

@@ -97,6 +97,21 @@ namespace Milabex.Devices.Tests
         }
 
         [Fact]
+        public void Cancelling_all_commands_while_commands_come_and_go_does_not_throw()
+        {
+            var stop = DateTime.Now.AddSeconds(1);
+            var senders = Enumerable.Range(0, 4).Select(n => Task.Run(async () =>
+            {
+                while (DateTime.Now < stop)
+                    await Assert.ThrowsAsync<System.Collections.Generic.KeyNotFoundException>(() => manager.SendCommandAndAwaitResponseAsync(Guid.NewGuid(), new StopCommand(), 0));
+            })).ToArray();
+
+            while (DateTime.Now < stop)
+                manager.CancelAllCommands();
+            Task.WaitAll(senders);
+        }
+
+        [Fact]
         public async Task Shutdown_stops_the_heartbeats()
         {
             var heartbeats = 0;
