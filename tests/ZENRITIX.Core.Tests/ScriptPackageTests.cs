@@ -55,6 +55,21 @@ namespace ZENRITIX.Core.Tests
             Assert.True(loaded.Build(null));
         }
 
+        [Fact]
+        public void XamlFileIsEmbeddedWithItsAccentedText()
+        {
+            const string xaml = "<TextBlock Text=\"Épaisseur résiduelle\" />";
+            InternalScriptPackage package = CreateSavedPackage(PackageSource.Replace("{ }",
+                "{ using (var r = new System.IO.StreamReader(GetType().Assembly.GetManifestResourceStream(\"/VIEWS/NOTE.XAML\"))) System.AppDomain.CurrentDomain.SetData(\"xaml\", r.ReadToEnd()); }"));
+            var view = new ScriptFile(package, new Uri("/Views/Note.xaml", UriKind.Relative), ScriptFileType.XAML);
+            package.AddNewScript(view);
+            view.Text = xaml;
+            package.Save();
+
+            Assert.True(PackageLoader.LoadPackage(Path.Combine(folder, "Hello.cpk")).Build(null));
+            Assert.Equal(xaml, AppDomain.CurrentDomain.GetData("xaml"));
+        }
+
         /// <summary>
         /// The engine hands these diagnostics to IWindowManagerService.ShowWarning, whose WPF
         /// signatures Mono cannot load; the compile and the message are checked here instead.

@@ -122,7 +122,7 @@ namespace ZENRITIX.Core.Scripting
                 {
                     resourceDescriptions.Add(new ResourceDescription(scriptFile.Uri.OriginalString.ToUpper(), () =>
                     {
-                        return new MemoryStream(System.Text.Encoding.ASCII.GetBytes(scriptFile.Text));
+                        return new MemoryStream(System.Text.Encoding.UTF8.GetBytes(scriptFile.Text));
                     }, true));
                 }
             }
