@@ -40,7 +40,9 @@ namespace ZENRITIX.CoreModules.Graphics.Rendering {
 
             // render
             foreach (var renderStage in renderPipeline) {
-                renderStage.Render(context);
+                if (renderData || !renderStage.IsDataStage) {
+                    renderStage.Render(context);
+                }
             }
 
             return renderTarget;
