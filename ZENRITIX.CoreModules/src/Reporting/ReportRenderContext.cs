@@ -541,6 +541,7 @@ namespace ZENRITIX.CoreModules.Reporting
             List<ScanLayoutInfo> customScanList = new List<ScanLayoutInfo>();
             customScanList.Add(slInfo);
             layoutManager.Renderer.CustomScanList = customScanList;
+            bool hideLabels = layoutManager.Settings.HideLabels;
             layoutManager.Settings.HideLabels = true;
 
             var rotationMatrix = Matrix3x2.Translation(-originPlate.X, -originPlate.Y)
@@ -556,6 +557,8 @@ namespace ZENRITIX.CoreModules.Reporting
 
             RenderTarget2D renderTarget = layoutManager.Renderer.CreateRenderTarget((int)imageSize.Height, (int)imageSize.Width);
             layoutManager.Renderer.Render(slInfo.WorldBounds, renderTarget, rotationMatrix, orthographicMatrix, enableNonAsync: true);
+            layoutManager.Renderer.CustomScanList = null;
+            layoutManager.Settings.HideLabels = hideLabels;
 
             //5. Save the rendered image to a stream
             MemoryStream memoryStream = new MemoryStream();
