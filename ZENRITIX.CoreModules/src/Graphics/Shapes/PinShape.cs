@@ -189,7 +189,7 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes
         {
             get
             {
-                return ObjectType.NotePin;
+                return base.ObjectType;
             }
         }
 
