@@ -28,29 +28,36 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
             {
                 ServiceManager.GetService<IWindowManagerService>().ShowWaitMessage("Loading CAD drawing", false, false, true);
 
-                await Task.Run(() =>
+                try
                 {
-                    if (LayoutManager.Settings.DXFAttachmentId != 0)
-                        LayoutManager.ActionManager.Execute(new RemoveDiagramAction(LayoutManager));
-
-                    using (Data.Controllers.AttachmentController ctl = new Data.Controllers.AttachmentController())
+                    await Task.Run(() =>
                     {
-                        string path = dialogViewModel.DXFPath;
+                        if (LayoutManager.Settings.DXFAttachmentId != 0)
+                            LayoutManager.ActionManager.Execute(new RemoveDiagramAction(LayoutManager));
 
-                        string connection = Path.GetExtension(path).ToLower() == ".dwg" ? "DWGAttachment" : "DXFAttachment";
+                        using (Data.Controllers.AttachmentController ctl = new Data.Controllers.AttachmentController())
+                        {
+                            string path = dialogViewModel.DXFPath;
 
-                        var attachment = ServiceManager.GetService<IFileManagerService>()
-                            .AddAttachment(connection, path, Data.Model.AttachmentType.DXFModel, LayoutManager.Layout.Id, Data.Model.ObjectType.Layout);
-                        ctl.AddAttachment(attachment);
-                        LayoutManager.Settings.DXFAttachmentId = attachment.Id;
-                        LayoutManager.Settings.DXFScale = dialogViewModel.DXFScale;
-                        LayoutManager.Settings.DXFXOffset = LayoutManager.MeasurementUnit.ToMMFromLargeUnit(dialogViewModel.DXFXOffset) / 1000;
-                        LayoutManager.Settings.DXFYOffset = LayoutManager.MeasurementUnit.ToMMFromLargeUnit(dialogViewModel.DXFYOffset) / 1000;
-                        LayoutManager.Renderer.DXFRenderer.LoadDXF(attachment, LayoutManager.Settings.InvertBackground);
-                        LayoutManager.ForceDraw();
-                    }
+                            string connection = Path.GetExtension(path).ToLower() == ".dwg" ? "DWGAttachment" : "DXFAttachment";
 
-                });
+                            var attachment = ServiceManager.GetService<IFileManagerService>()
+                                .AddAttachment(connection, path, Data.Model.AttachmentType.DXFModel, LayoutManager.Layout.Id, Data.Model.ObjectType.Layout);
+                            ctl.AddAttachment(attachment);
+                            LayoutManager.Settings.DXFAttachmentId = attachment.Id;
+                            LayoutManager.Settings.DXFScale = dialogViewModel.DXFScale;
+                            LayoutManager.Settings.DXFXOffset = LayoutManager.MeasurementUnit.ToMMFromLargeUnit(dialogViewModel.DXFXOffset) / 1000;
+                            LayoutManager.Settings.DXFYOffset = LayoutManager.MeasurementUnit.ToMMFromLargeUnit(dialogViewModel.DXFYOffset) / 1000;
+                            LayoutManager.Renderer.DXFRenderer.LoadDXF(attachment, LayoutManager.Settings.InvertBackground);
+                            LayoutManager.ForceDraw();
+                        }
+
+                    });
+                }
+                catch (Exception ex)
+                {
+                    ServiceManager.GetService<IWindowManagerService>().ShowWarning(ex.Message);
+                }
 
                 ServiceManager.GetService<IWindowManagerService>().HideWaitMessage();
             }
