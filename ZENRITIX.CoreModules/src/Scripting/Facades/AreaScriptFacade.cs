@@ -72,6 +72,7 @@ namespace ZENRITIX.CoreModules.Scripting.Facades
 
                 gradientData.RangeMinimum = view.MinimumDataPoint;
                 gradientData.RangeMaximum = view.MaximumDataPoint;
+                this.LayoutManager.Renderer.GradientData = gradientData;
             }
         }
 
