@@ -31,7 +31,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
             this.scaleY = scaleY;
             this.anchorPoint = anchorPoint;
 
-            this.ScaleSelection(this.selection, this.anchorPoint, 0, 0);
+            this.ScaleSelection(this.selection, this.anchorPoint, 1, 1);
 
             this.finalBounds = this.selection.WorldBounds.Value;
 

@@ -3,6 +3,7 @@ using ZENRITIX.CoreModules.Graphics.Shapes;
 using ZENRITIX.Data.Model;
 using SharpDX;
 using Milabex.Core;
+using Milabex.WPF.Core.UndoRedo;
 using System;
 using System.Linq;
 using System.Windows;
@@ -195,8 +196,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 			}
 
 			//Update total scale factor
-			totalScaleX *= scaleX;
-			totalScaleY *= scaleY;
+			totalScaleX *= selection[0] is XAMLShape ? scale : scaleX;
+			totalScaleY *= selection[0] is XAMLShape ? scale : scaleY;
 
 			//Remember vector as start delta is still the same
 			startDelta = selection[0] is XAMLShape ? new Vector2((float) (startDelta.X * scale), (float) (startDelta.Y * scale)) : new Vector2(vector.X, vector.Y);
@@ -218,6 +219,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.UserActions {
 		public override void MouseUp(MouseButtonEventArgs args) {
 			base.MouseUp(args);
 			ReleaseMouse(args.Source);
+			LayoutManager.ActionManager.Append(new ApplySelectionScaleAction(LayoutManager, selection, totalScaleX, totalScaleY, anchorPoint));
 			Finish();
 		}
 	}
