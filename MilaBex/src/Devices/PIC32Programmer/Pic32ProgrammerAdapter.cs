@@ -152,9 +152,6 @@ namespace MilaBex.Devices.PIC32Programmer
         // Currently connected device
         public uint DevId;
 
-        // Intel hex image that Connect programs
-        public string HexFile = @"C:\microchip_solutions_v2013-06-15\USB\Device - WinUSB - Generic Driver Demo\Firmware\MPLAB.X\dist\PIC32MX795F512L_PIM\production\MPLAB.X.production.hex";
-
         /// <summary>
         /// Looks up DevId in the known-device table; an id not listed gives null, while DevId 0
         /// gives the "Unknown" entry.
@@ -390,7 +387,7 @@ namespace MilaBex.Devices.PIC32Programmer
 
         /// <summary>
         /// Initialises the adapter, reads the ID, erases the chip, enters serial execution and
-        /// writes each data record of HexFile one word at a time; throws if initialisation,
+        /// writes each data record of the hex file one word at a time; throws if initialisation,
         /// the status check or the erase fails.
         /// </summary>
         public void Connect()
@@ -423,7 +420,7 @@ namespace MilaBex.Devices.PIC32Programmer
                 {
                     LoadPELoader();
 
-                    string[] text = System.IO.File.ReadAllLines(HexFile);
+                    string[] text = System.IO.File.ReadAllLines(@"C:\microchip_solutions_v2013-06-15\USB\Device - WinUSB - Generic Driver Demo\Firmware\MPLAB.X\dist\PIC32MX795F512L_PIM\production\MPLAB.X.production.hex");
                     // Groups: 1 byte count, 2 16-bit address, 3 record type, 4 data, 5 checksum.
                     // Group 4 is greedy, and the checksum takes the last byte.
                     Regex re = new Regex(@"^:([0-9a-fA-F]{2})([0-9a-fA-F]{4})([0-9a-fA-F]{2})([0-9a-fA-F]*)([0-9a-fA-F]{2})$", RegexOptions.IgnoreCase);
