@@ -189,16 +189,16 @@ namespace MilaBex.SignalProcessing {
             Vector2 SourceTextureSize = new Vector2(1f / source.Width, 1f / source.Height);
             MultiplyFilter.Parameters["SourceTexture1"].SetValue(source);
             // In scalar mode the shader gets Value as mulValue. Otherwise mulValue is 0 and
-            // SourceTexture2 is bound to m2Name, or in batch mode to a texture holding Value in the
-            // texel components (one per 64-column batch) that WorkOnValues selects and 1 elsewhere.
+            // SourceTexture2 is bound to m2Name, or in batch mode to a one-texel texture holding Value in
+            // the components (one per 64-column batch) that WorkOnValues selects and 1 elsewhere.
             if (Scalar) {
                 MultiplyFilter.Parameters["mulValue"].SetValue((float)Value);
             }
             else if (_DoBatches) {
                 MultiplyFilter.Parameters["mulValue"].SetValue(0f);
                 Func<int, float> factor = bit => ((WorkOnValues >> bit) & 1) != 0 ? (float)Value : 1f;
-                Texture2D factors = new Texture2D(FilterSandbox.GraphicsDevice, source.Width, source.Height, false, SurfaceFormat.Vector4);
-                factors.SetData(Enumerable.Repeat(new Vector4(factor(0), factor(1), factor(2), factor(3)), source.Width * source.Height).ToArray());
+                Texture2D factors = new Texture2D(FilterSandbox.GraphicsDevice, 1, 1, false, SurfaceFormat.Vector4);
+                factors.SetData(new[] { new Vector4(factor(0), factor(1), factor(2), factor(3)) });
                 MultiplyFilter.Parameters["SourceTexture2"].SetValue(factors);
             }
             else {
