@@ -97,7 +97,7 @@ namespace Milabex.Devices.Tests
         }
 
         [Fact]
-        public void Cancelling_all_commands_while_commands_come_and_go_does_not_throw()
+        public async Task Cancelling_all_commands_while_commands_come_and_go_does_not_throw()
         {
             var stop = DateTime.Now.AddSeconds(1);
             var senders = Enumerable.Range(0, 4).Select(n => Task.Run(async () =>
@@ -108,7 +108,7 @@ namespace Milabex.Devices.Tests
 
             while (DateTime.Now < stop)
                 manager.CancelAllCommands();
-            Task.WaitAll(senders);
+            await Task.WhenAll(senders);
         }
 
         [Fact]
