@@ -443,8 +443,10 @@ namespace ZENRITIX.CoreModules.Graphics.Shapes.Items
                         var strokeBrush = GetDefaultStrokeBrush(surface, inverted);
                         var fillBrush = GetDefaultStrokeBrush(surface, !inverted);
 
+                        surface.PushTransform(globalTransform);
                         surface.PushTransform(WorldMatrix);
                         DrawSegmentReference(surface, PathSegments[0].Start.ToVector2(), (float)(1 / displayZoom), strokeBrush);
+                        surface.PopTransform();
                         surface.PopTransform();
                     }
                 }
