@@ -245,17 +245,17 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
                 }
 
                 if (shape is IHasAttachments)
-                    RestoreAttachments(documentController, oldId, shape.Entity.Id);
+                    RestoreAttachments(documentController, oldId, shape.Entity.Id, shape.Entity.ObjectType);
 
-                RestoreNotes(noteController, oldId, shape.Entity.Id);
+                RestoreNotes(noteController, oldId, shape.Entity.Id, shape.Entity.ObjectType);
             }
         }
 
-        private void RestoreAttachments(DocumentController documentController, int oldId, int newId)
+        private void RestoreAttachments(DocumentController documentController, int oldId, int newId, ObjectType objectType)
         {
             foreach (ManagedDocument doc in attachments)
             {
-                if (doc.ParentId == oldId)
+                if (doc.ParentId == oldId && doc.ParentType == (int)objectType)
                 {
                     doc.ParentId = newId;
                     doc.Id = 0;
@@ -264,11 +264,11 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.LayoutHome.Actions
             }
         }
 
-        private void RestoreNotes(NoteController noteController, int oldId, int newId)
+        private void RestoreNotes(NoteController noteController, int oldId, int newId, ObjectType objectType)
         {
             foreach (var note in notes)
             {
-                if (note.ParentId == oldId)
+                if (note.ParentId == oldId && note.ObjectType == (int)objectType)
                 {
                     note.ParentId = newId;
                     note.Id = 0;
