@@ -529,7 +529,7 @@ namespace Floormap3D
 						foreach (var ii in childControls)
 						{
 							IUniversalControl iu = (IUniversalControl)ii;
-							iu.UniversalDisabled();
+							iu.UniversalEnabled();
 						}
 					}
 				}
@@ -565,7 +565,7 @@ namespace Floormap3D
 		{
 			var controls = control.Controls.Cast<Control>();
 
-			return controls.SelectMany(ctrl => GetAll(ctrl, type)).Concat(controls).Where(c => c.GetType() == type);
+			return controls.SelectMany(ctrl => GetAll(ctrl, type)).Concat(controls).Where(c => type.IsInstanceOfType(c));
 		}
 
 		private void applyResources(ComponentResourceManager resources, Control.ControlCollection ctls)

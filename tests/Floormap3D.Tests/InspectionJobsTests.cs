@@ -274,6 +274,24 @@ namespace Floormap3D.Tests
         }
 
         [Fact]
+        public void UniversalLanguageSwapsTheCaptionsInsideTheLayoutAndBack()
+        {
+            Run(() =>
+            {
+                MainForm form = Open(MainForm.ProgramMode.FM3Di);
+                var exit = (Control)Get(form, "BtnExit");
+                string caption = exit.Text;
+                form.UniversalLanguage = true;
+                form.UniversalLanguageCheck();
+                Assert.Equal("", exit.Text);
+
+                form.UniversalLanguage = false;
+                form.UniversalLanguageCheck();
+                Assert.Equal(caption, exit.Text);
+            });
+        }
+
+        [Fact]
         public void ArchiveIsWrittenAsZipToTheRemovableDrive()
         {
             Run(() =>
