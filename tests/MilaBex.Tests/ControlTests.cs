@@ -32,5 +32,21 @@ namespace MilaBex.Tests
                 Assert.Equal("Plate", label.Text);
             }
         }
+
+        [Fact]
+        public void UniversalRadioButtonInButtonAppearancePaintsItsImage()
+        {
+            using (var image = new Bitmap(40, 20))
+            using (var radio = new LocalisedRadioButton { Text = "Scan", Appearance = System.Windows.Forms.Appearance.Button })
+            using (var shown = new Bitmap(40, 20))
+            {
+                using (var g = Graphics.FromImage(image))
+                    g.Clear(Color.Red);
+                radio.SetImage(image);
+                radio.UniversalEnabled();
+                radio.DrawToBitmap(shown, new Rectangle(0, 0, 40, 20));
+                Assert.Equal(Color.Red.ToArgb(), shown.GetPixel(20, 10).ToArgb());
+            }
+        }
     }
 }

@@ -9,7 +9,8 @@ namespace MilaBex.Controls.Universal
 {
     /// <summary>
     /// Radio button that can swap its text for an image; in Button appearance it paints its own
-    /// state fill, centred text or scaled image, and a tick at the top right when checked.
+    /// state fill, the universal image, centred text or scaled image, and a tick at the top right
+    /// when checked.
     /// </summary>
     public class LocalisedRadioButton : RadioButton, IUniversalControl
     {
@@ -77,6 +78,10 @@ namespace MilaBex.Controls.Universal
             Graphics g = pevent.Graphics;
             Rectangle rect = new Rectangle(0, 0, this.Width, this.Height);
             g.FillRectangle(fillB, rect);
+            if (BackgroundImage != null)
+            {
+                g.DrawImage(BackgroundImage, rect);
+            }
 
             if (this.Text != null && this.Text.Trim().Length > 0)
             {
