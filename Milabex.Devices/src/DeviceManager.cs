@@ -22,6 +22,8 @@ namespace Milabex.Devices
 
         private Dictionary<Guid, CancellationTokenSource> commandCancellationTokens = new Dictionary<Guid, CancellationTokenSource>();
 
+        private Dictionary<Guid, Guid> commandSessions = new Dictionary<Guid, Guid>();
+
         private Dictionary<Guid, SessionHeartbeatState> sessionHeartbeatStates = new Dictionary<Guid, SessionHeartbeatState>();
 
         public DeviceManager(ISessionInitiator sessionInitiator)
@@ -107,7 +109,7 @@ namespace Milabex.Devices
 
                             if (!commandResponse.Success)
                             {
-                                CancelAllCommands();
+                                CancelSessionCommands(sessionId);
                                 sessionHeartbeatState.HeartbeatRunning = false;
                             }
                             else
@@ -176,6 +178,7 @@ namespace Milabex.Devices
             lock (commandCancellationTokens)
             {
                 commandCancellationTokens.Add(command.CommandId, commandCancellationTokenSource);
+                commandSessions.Add(command.CommandId, sessionId);
             }
 
             object responseLock = new object();
@@ -246,6 +249,7 @@ namespace Milabex.Devices
                 lock (commandCancellationTokens)
                 {
                     commandCancellationTokens.Remove(command.CommandId);
+                    commandSessions.Remove(command.CommandId);
                 }
             }
         }
@@ -268,6 +272,17 @@ namespace Milabex.Devices
                 foreach (var cancellationTokenKey in commandCancellationTokens.Keys)
                 {
                     CancelCommand(cancellationTokenKey);
+                }
+            }
+        }
+
+        private void CancelSessionCommands(Guid sessionId)
+        {
+            lock (commandCancellationTokens)
+            {
+                foreach (var commandSession in commandSessions.Where(commandSession => commandSession.Value == sessionId))
+                {
+                    CancelCommand(commandSession.Key);
                 }
             }
         }

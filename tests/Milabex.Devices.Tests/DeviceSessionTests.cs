@@ -83,17 +83,27 @@ namespace Milabex.Devices.Tests
         }
 
         [Fact]
-        public async Task Missed_heartbeat_cancels_all_commands()
+        public async Task Missed_heartbeat_cancels_the_commands_of_its_session_only()
         {
-            sessionClient.IgnoreCommands = true;
-            var sessionId = ConnectDevice();
+            // A second device answers its first heartbeat and then goes deaf, so its next heartbeat fails 5 s after the first device's.
+            using (var otherClient = new TcpSessionClient())
+            {
+                var answered = new ManualResetEventSlim();
+                otherClient.CommandReceived += (sender, e) => { otherClient.IgnoreCommands = true; answered.Set(); };
+                new DeviceHost(otherClient, new UdpDiscoveryClient("127.0.0.1", 1000), new StandInAquisitionDevice()).Connect("127.0.0.1:" + UdpSessionInitiator.SESSION_INITIATION_PORT);
+                Assert.True(answered.Wait(3000));
+                sessionClient.IgnoreCommands = true;
+                var sessionId = ConnectDevice();
 
-            // Waits without a limit of its own: only the failed heartbeat (5 s) can end it.
-            var pending = manager.SendCommandAndAwaitResponseAsync(sessionId, new InitialiseDeviceCommand(), 0);
-            var finished = await Task.WhenAny(pending, Task.Delay(8000));
+                // Waits without a limit of its own: only the failed heartbeat (5 s) can end it.
+                var pending = manager.SendCommandAndAwaitResponseAsync(sessionId, new InitialiseDeviceCommand(), 0);
+                var otherPending = manager.SendCommandAndAwaitResponseAsync(otherClient.SessionId, new InitialiseDeviceCommand(), 0);
+                var finished = await Task.WhenAny(pending, Task.Delay(8000));
 
-            Assert.Same(pending, finished);
-            Assert.Equal(DeviceErrorType.CommandCancelled, (await pending).DeviceErrorType);
+                Assert.Same(pending, finished);
+                Assert.Equal(DeviceErrorType.CommandCancelled, (await pending).DeviceErrorType);
+                Assert.NotSame(otherPending, await Task.WhenAny(otherPending, Task.Delay(500)));
+            }
         }
 
         [Fact]
