@@ -602,7 +602,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.ScanHome
             using (var controller = new ConfigurationController())
             {
                 var key = string.Format("Filter Pipeline Layer {0}", layerId);
-                var filters = controller.GetGlobalSettingValueOrDefault(key, Scan.Id, 102, "");
+                var filters = controller.GetGlobalSettingValueOrDefault(key, Scan.Id, 102, "<filters></filters>");
 
                 if (!string.IsNullOrWhiteSpace(filters))
                 {
@@ -912,6 +912,8 @@ namespace ZENRITIX.CoreModules.ViewModels.Documents.ScanHome
                     {
                         GradientData = glData;
                     }
+
+                    LoadFilters(new ObservableCollection<Filter>(), layerId);
 
                 }
             }
