@@ -712,6 +712,7 @@ namespace ZENRITIX.CoreModules.ViewModels.Tools
         private void SubscribeEvents()
         {
             ServiceManager.GetService<IEventAggregator>().GetEvent<ToolItemActivatedEvent>().Subscribe(OnToolItemActivated);
+            ServiceManager.GetService<IEventAggregator>().GetEvent<MeasurementUnitChangedEvent>().Subscribe(OnMeasurementUnitActivated);
         }
 
         private void OnMeasurementUnitActivated(MeasurementUnitEventArgs obj)
