@@ -123,15 +123,18 @@ namespace MilaBex.Tests
         }
 
         [Fact]
-        public void GpuMultiplyInBatchModeStoresItsOutput()
+        public void GpuFiltersStoreTheirOutput()
         {
-            var type = typeof(IGpuFilter).Assembly.GetType("MilaBex.SignalProcessing.MultiplyFilter");
-            var filter = (IGpuFilter)Activator.CreateInstance(type, "raw", "out", 1, 2.0);
+            // Multiply in batch mode, and convolve finding its source by position (the last entry).
+            var multiply = (IGpuFilter)Activator.CreateInstance(typeof(IGpuFilter).Assembly.GetType("MilaBex.SignalProcessing.MultiplyFilter"), "raw", "out", 1, 2.0);
+            var convolve = (IGpuFilter)Activator.CreateInstance(typeof(IGpuFilter).Assembly.GetType("MilaBex.SignalProcessing.ConvolveFilter"), -1, "smooth", false, 1, new double[3, 3], 0.0, 255.0, 0.0, 1.0, false);
             var data = new Dictionary<string, Texture2D> { { "raw", new Texture2D(FilterSandbox.GraphicsDevice, 64, 2, false, SurfaceFormat.Vector4) } };
 
-            filter.ApplyFilter(ref data);
+            multiply.ApplyFilter(ref data);
+            convolve.ApplyFilter(ref data);
 
             Assert.True(data.ContainsKey("out"));
+            Assert.True(data.ContainsKey("smooth"));
         }
     }
 }

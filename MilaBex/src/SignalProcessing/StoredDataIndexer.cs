@@ -10,7 +10,7 @@ namespace MilaBex.SignalProcessing
     /// </summary>
     public static class StoredDataIndexer
     {
-        public static int GetIndex(int index, ref Dictionary<string, double[,]> storedData)
+        public static int GetIndex<T>(int index, ref Dictionary<string, T> storedData)
         {
             return index < 0 ? storedData.Count + index : index;
         }
