@@ -216,7 +216,7 @@ namespace MilaBex.SignalProcessing
         /// </summary>
         public void ApplyFilter(ref Dictionary<string, Texture2D> previousDataGpu)
         {
-            var source = (this.Source == null) ? previousDataGpu.ElementAt(StoredDataIndexer.GetIndex(this.Index, ref previousDataGpu)).Value : previousDataGpu[Source];
+            var source = (this.Source == null) ? StoredDataIndexer.GetValue(this.Index, ref previousDataGpu) : previousDataGpu[Source];
             RenderTarget2D renderTarget = new RenderTarget2D(FilterSandbox.GraphicsDevice,
                 source.Width,
                 source.Height, false,

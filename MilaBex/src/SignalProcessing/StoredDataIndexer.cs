@@ -20,7 +20,7 @@ namespace MilaBex.SignalProcessing
             return storedData.ElementAt(GetIndex(index, ref storedData)).Key;
         }
 
-        public static double[,] GetValue(int index, ref Dictionary<string, double[,]> storedData)
+        public static T GetValue<T>(int index, ref Dictionary<string, T> storedData)
         {
             return storedData.ElementAt(GetIndex(index, ref storedData)).Value;
         }
